@@ -1,0 +1,11 @@
+namespace DataPreparerToolsAndDef
+{
+    public enum RawDataSource
+    { 
+        /// <summary>
+        /// Selects the source the raw data is read from.
+        /// </summary>
+        HDB,
+        RAWDB,
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace GalleVex
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace SWTOOLS
+{
+    public enum DataDirMode { Common, Private }
+}
