@@ -193,7 +193,7 @@ namespace TalriTra
             string registryPath = "SOFTWARE\\Firebird Project\\Firebird Server\\Instances";
             // Tries the 64-bit registry view first and only falls back to the 32-bit view when the
             // key is missing there.
-            RegistryKey key = RegistryExtensions.OpenBaseKey(RegistryHive.LocalMachine, RegistryExtensions.RegistryHiveType.X64);
+            RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 			key = key.OpenSubKey(registryPath, false);
 
 			if (key != null)
@@ -208,7 +208,7 @@ namespace TalriTra
 			else
 			{
 				// x86 - Firebird Registry
-				key = RegistryExtensions.OpenBaseKey(RegistryHive.LocalMachine, RegistryExtensions.RegistryHiveType.X86);
+				key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
 				key = key.OpenSubKey(registryPath, false);
 				if (key != null)
 				{
@@ -848,13 +848,13 @@ namespace TalriTra
 
 			else if (TypNr == 1000) return Geräteklasse.PLMASTER;
 			else if ((TypNr >= 2000) && (TypNr < 2500)) return Geräteklasse.MBUS;
-			else if ((TypNr >= 2500) && (TypNr < 3500)) return Geräteklasse.MODBUS;
 			else if ((TypNr >= 2750) && (TypNr < 3000)) return Geräteklasse.MODBUSTCP;
-			else if ((TypNr >= 4000) && (TypNr < 4250)) return Geräteklasse.EIB;
 			else if (TypNr == 3000) return Geräteklasse.EMPQ2100;
 			else if (TypNr == 3025) return Geräteklasse.EMPQ2200;
 			else if (TypNr == 3050) return Geräteklasse.EMPQ2500;
 			else if (TypNr == 3075) return Geräteklasse.EMPQ3000;
+			else if ((TypNr >= 2500) && (TypNr < 3500)) return Geräteklasse.MODBUS;
+			else if ((TypNr >= 4000) && (TypNr < 4250)) return Geräteklasse.EIB;
 
 			else return Geräteklasse.UNDEFINED;
 		}

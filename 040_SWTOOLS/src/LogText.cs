@@ -177,7 +177,7 @@ namespace SWTOOLS
             { 
                 // Any failure drops the line; the folder is created so that a later call can
                 // succeed.
-                Directory.CreateDirectory(Path.GetDirectoryName(LogText.Filename));
+                try { Directory.CreateDirectory(Path.GetDirectoryName(LogText.Filename)); } catch (Exception) { }
             }//catch(Exception) 
             return true;
         }//	public static bool Write_Line(Loglevel Level,string value)

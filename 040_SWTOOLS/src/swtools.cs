@@ -531,8 +531,8 @@ namespace SWTOOLS
             catch
             {
                 // Used when the native call throws, for example if shell32 cannot be loaded. The
-                // PUBLIC environment variable then provides the root.
-                return Path.Combine(System.Environment.GetEnvironmentVariable("PUBLIC"), "Documents\\");
+                // PUBLIC environment variable then provides the root, else the common application data folder.
+                return Path.Combine(System.Environment.GetEnvironmentVariable("PUBLIC") ?? System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "Documents\\");
             }
 
         }

@@ -1,0 +1,16 @@
+#!/bin/bash
+# start.sh NAME [args]: builds if needed, sets what the program needs and starts program NAME with its own arguments.
+set -e
+cd "$(dirname "$0")"
+ROOT=$PWD
+source ./env.sh
+NAME="$1"; shift || true
+export SYSTEMDIR="${SYSTEMDIR:-$ROOT/.run/system}"
+set_systemdir "$SYSTEMDIR"
+[ -f "$ROOT/.run/built" ] && [ -z "$(find . -newer "$ROOT/.run/built" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resx' -o -name '*.xaml' \) -not -path './.run/*' | head -1)" ] ||
+  { dotnet build All.sln -nologo -v q -clp:ErrorsOnly && touch "$ROOT/.run/built"; }
+exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
+case "$NAME" in
+  *)
+    echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
+esac
