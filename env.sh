@@ -5,8 +5,9 @@ umask 000
 export ISC_USER=GARNENO
 export ISC_PASSWORD="${ISC_PASSWORD:-garneno-local}"
 # Every path of the system starts at HKLM\SOFTWARE\GARNENO\SYSTEM\SYSTEMDIR (Mono keeps HKLM as files).
+export MONO_REGISTRY_PATH="${MONO_REGISTRY_PATH:-/etc/mono/registry}"
 set_systemdir() {
-  local dir="$1" key=/etc/mono/registry/LocalMachine/software/garneno/system
+  local dir="$1" key=$MONO_REGISTRY_PATH/LocalMachine/software/garneno/system
   mkdir -p "$dir" "$key"
   cat > "$key/values.xml" <<XML
 <values>
