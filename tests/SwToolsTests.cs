@@ -56,6 +56,13 @@ namespace Tests
         }
 
         [Fact]
+        public void DataDirCommon_WorksWherePublicIsUnset()
+        {
+            Environment.SetEnvironmentVariable("PUBLIC", null);
+            Assert.False(string.IsNullOrEmpty(swtools.GetDataDir(DataDirMode.Common)));
+        }
+
+        [Fact]
         public void GeräteKlasse_ModbusTcpAndEmpqAreReachable()
         {
             Assert.Equal(Geräteklasse.EMA, FTools.GetGeräteKlasseFromTypNr(401));
