@@ -11,6 +11,11 @@ set_systemdir "$SYSTEMDIR"
   { dotnet build All.sln -nologo -v q -clp:ErrorsOnly && touch "$ROOT/.run/built"; }
 exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
 case "$NAME" in
+  PosTail)
+    # FILE from the caller's folder, made absolute (the watcher needs its folder); without one the last file.
+    [ $# -gt 0 ] && set -- "$(cd "$OLDPWD" && realpath -m -- "$1")"
+    [ -n "$DISPLAY" ] || exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$(exe 034_PosTail PosTail)" "$@"
+    exec mono "$(exe 034_PosTail PosTail)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

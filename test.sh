@@ -14,7 +14,8 @@ fi
 start_firebird
 dotnet build All.sln -nologo -v q -clp:ErrorsOnly
 set +e
-dotnet test tests/Tests.csproj --no-build -nologo --logger "console;verbosity=normal" "$@" 2>&1 | tee /tmp/garneno-test.log
+# WinForms tests need a display: the tests run under Xvfb.
+xvfb-run -a dotnet test tests/Tests.csproj --no-build -nologo --logger "console;verbosity=normal" "$@" 2>&1 | tee /tmp/garneno-test.log
 rc=${PIPESTATUS[0]}
 passed=$(sed -n 's/^ *Passed: *\([0-9]*\).*/\1/p' /tmp/garneno-test.log | tail -1)
 failed=$(sed -n 's/^ *Failed: *\([0-9]*\).*/\1/p' /tmp/garneno-test.log | tail -1)

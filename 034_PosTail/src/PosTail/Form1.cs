@@ -417,8 +417,7 @@ namespace PosTail
             if (readpos < 0)
             {
                 readpos = 0;
-                // For a file shorter than the window the whole file is read, but b keeps its full
-                // size and the unused zero bytes are decoded too.
+                // For a file shorter than the window the whole file is read.
                 LenEintrag = (int)FIL.Length;
             }
             int z = 0;  // anz momentan gefundener CR-LF
@@ -428,9 +427,8 @@ namespace PosTail
                 using (FileStream readfs = new FileStream(Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, LenEintrag, FileOptions.RandomAccess))
                 {
                     readfs.Position = readpos;
-                    // A single Read is relied on to fill the buffer; a shorter read leaves the
-                    // rest of b as zeros.
-                    readfs.Read(b, 0, LenEintrag);
+                    // A single Read is relied on; only the bytes it read are decoded.
+                    int gelesen = readfs.Read(b, 0, LenEintrag);
 
                     Encoding enc;
                     if ((string)cbKodierung.SelectedItem == "UTF8") enc = Encoding.UTF8;
@@ -441,7 +439,7 @@ namespace PosTail
                     // Decoding starts at an arbitrary byte offset, so with UTF8 the first
                     // character may be a broken multibyte sequence; it is usually cut off with the
                     // first partial line.
-                    char[] c = enc.GetChars(b);
+                    char[] c = enc.GetChars(b, 0, gelesen);
                     StringBuilder sb = new StringBuilder(c.Length);
                     // rückwärts die CR-LF suchen
                     for (int i = c.Length - 2; i > 0; i--)
@@ -606,7 +604,8 @@ namespace PosTail
             string Suchtext = E_Suchtext.Text.Trim();
             // Searching backwards selects the last hit, which is the newest line; with
             // HideSelection off it stays visible.
-            int i = rb.Find(Suchtext, RichTextBoxFinds.Reverse);
+            // An empty search text counts as no hit (Mono's Find throws on "").
+            int i = Suchtext == "" ? -1 : rb.Find(Suchtext, RichTextBoxFinds.Reverse);
             if (i >= 0)
             {
                 rb.SelectionStart = i;
