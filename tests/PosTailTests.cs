@@ -101,7 +101,12 @@ namespace Tests
         [Fact]
         public void Settings_AreKeptForTheNextRun()
         {
-            string key = @"Software\GARNENO\" + Application.ProductName;
+            // The form's Application.ProductName resolves to PosTail's product here; a user's own
+            // settings under that key are put back afterwards.
+            string key = @"Software\GARNENO\" + typeof(Form1).Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product;
+            RegistryKey vorher = Registry.CurrentUser.OpenSubKey(key);
+            var gesichert = vorher?.GetValueNames().ToDictionary(n => n, n => vorher.GetValue(n));
+            vorher?.Close();
             string file = Path.GetTempFileName();
             try
             {
@@ -127,6 +132,9 @@ namespace Tests
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(key, false);
+                if (gesichert != null)
+                    using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(key))
+                        foreach (var w in gesichert) rk.SetValue(w.Key, w.Value);
                 File.Delete(file);
             }
         }
