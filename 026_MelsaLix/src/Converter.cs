@@ -114,8 +114,8 @@ namespace MelsaLix {
       return Time.AddSeconds(Sek);
     }
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-      // This returns a double of seconds since midnight, not a UInt32.
-      return ((DateTime)value).TimeOfDay.TotalSeconds;
+      // Seconds since midnight, as the UInt32 that Convert takes.
+      return (UInt32)((DateTime)value).TimeOfDay.TotalSeconds;
     }
   }
 

@@ -280,10 +280,10 @@ namespace MelsaLix
         /// Only realised cells whose content is a TextBox count. Null content and other control
         /// types are skipped. The scan does not stop at the first error.
         /// </summary>
-        public static bool DataGridHasErrors(Microsoft.Windows.Controls.DataGrid DG)
+        public static bool DataGridHasErrors(System.Windows.Controls.DataGrid DG)
         {
             bool R = false;
-            foreach (Microsoft.Windows.Controls.DataGridColumn C in DG.Columns)
+            foreach (System.Windows.Controls.DataGridColumn C in DG.Columns)
             {
                 foreach (Object O in DG.Items)
                 {
@@ -302,19 +302,18 @@ namespace MelsaLix
 
         /// <summary>
         /// Walks the logical tree via Parent, not the visual tree. Returns the Window that is the
-        /// Parent of the first ancestor above E; E itself is not tested. Returns null when the
-        /// chain ends first.
+        /// Parent of E or of the nearest ancestor of E. Returns null when the chain ends first.
         /// </summary>
         public static System.Windows.Window FindWindow(System.Windows.FrameworkElement E)
         {
             if (E == null)
                 return null;
-            do
+            while (!(E.Parent is System.Windows.Window))
             {
                 E = E.Parent as System.Windows.FrameworkElement;
                 if (E == null)
                     return null;
-            } while (!(E.Parent is System.Windows.Window));
+            }
             return E.Parent as System.Windows.Window;
         }
 
@@ -322,9 +321,9 @@ namespace MelsaLix
         /// ColNr and RowNr are zero-based indexes into Columns and Items. Fetching the cell may
         /// scroll the grid, and nothing is styled if no cell comes back.
         /// </summary>
-        public static void ShowDGCellInErrorStyle(Microsoft.Windows.Controls.DataGrid DG, int ColNr, int RowNr, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip, System.Windows.Media.Color NormalColor, string NormalToolTip)
+        public static void ShowDGCellInErrorStyle(System.Windows.Controls.DataGrid DG, int ColNr, int RowNr, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip, System.Windows.Media.Color NormalColor, string NormalToolTip)
         {
-            Microsoft.Windows.Controls.DataGridCell C = GetDataGridCell(DG, ColNr, RowNr);
+            System.Windows.Controls.DataGridCell C = GetDataGridCell(DG, ColNr, RowNr);
             if (C != null)
                 ShowControlInErrorStyle(C, HasError, ErrorColor, ErrorToolTip, NormalColor, NormalToolTip);
         }
@@ -388,22 +387,22 @@ namespace MelsaLix
         /// realised, the scroll fallback reads Columns[column], so a column index outside Columns
         /// throws there.
         /// </summary>
-        public static Microsoft.Windows.Controls.DataGridCell GetDataGridCell(Microsoft.Windows.Controls.DataGrid DG, int column, int row)
+        public static System.Windows.Controls.DataGridCell GetDataGridCell(System.Windows.Controls.DataGrid DG, int column, int row)
         {
-            Microsoft.Windows.Controls.DataGridRow rowContainer = GetDataGridRow(DG, row);
+            System.Windows.Controls.DataGridRow rowContainer = GetDataGridRow(DG, row);
 
             if (rowContainer != null)
             {
-                Microsoft.Windows.Controls.Primitives.DataGridCellsPresenter presenter = GetVisualChild<Microsoft.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
+                System.Windows.Controls.Primitives.DataGridCellsPresenter presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
                 if (presenter == null)
                     return null;
                 // try to get the cell but it may possibly be virtualized
-                Microsoft.Windows.Controls.DataGridCell cell = (Microsoft.Windows.Controls.DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
+                System.Windows.Controls.DataGridCell cell = (System.Windows.Controls.DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
                 if (cell == null)
                 {
                     // now try to bring into view and retreive the cell
                     DG.ScrollIntoView(rowContainer, DG.Columns[column]);
-                    cell = (Microsoft.Windows.Controls.DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
+                    cell = (System.Windows.Controls.DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
                 }
                 return cell;
             }
@@ -414,14 +413,14 @@ namespace MelsaLix
         /// index must lie in 0..Items.Count-1. Past the end, ContainerFromIndex gives null and
         /// Items[index] then throws.
         /// </summary>
-        public static Microsoft.Windows.Controls.DataGridRow GetDataGridRow(Microsoft.Windows.Controls.DataGrid DG, int index)
+        public static System.Windows.Controls.DataGridRow GetDataGridRow(System.Windows.Controls.DataGrid DG, int index)
         {
-            Microsoft.Windows.Controls.DataGridRow row = (Microsoft.Windows.Controls.DataGridRow)DG.ItemContainerGenerator.ContainerFromIndex(index);
+            System.Windows.Controls.DataGridRow row = (System.Windows.Controls.DataGridRow)DG.ItemContainerGenerator.ContainerFromIndex(index);
             if (row == null)
             {
                 // may be virtualized, bring into view and try again
                 DG.ScrollIntoView(DG.Items[index]);
-                row = (Microsoft.Windows.Controls.DataGridRow)DG.ItemContainerGenerator.ContainerFromIndex(index);
+                row = (System.Windows.Controls.DataGridRow)DG.ItemContainerGenerator.ContainerFromIndex(index);
             }
             return row;
         }
