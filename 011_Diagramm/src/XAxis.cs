@@ -639,8 +639,9 @@ namespace Diagramm
 
         private DateTime FindFirstMonth(DateTime T)
         { 
-            // This returns the first day of the following month, even when T is already the 1st.
-            // For example, 1 March 00:00 gives 1 April.
+            // This returns the first day of the month at or after T: 1 March 00:00 stays,
+            // 1 March 00:01 gives 1 April.
+            if (T.Day == 1 && T.TimeOfDay == TimeSpan.Zero) return T;
             DateTime Naechster = T.AddMonths(1);
             return new DateTime(Naechster.Year, Naechster.Month, 1);
         }

@@ -8,9 +8,16 @@ namespace Diagramm
     public delegate void YAxisTypeChangedEventHandler(YAxis YAx);
     public delegate double CosidToAnzeigeHandler(double cos);
     public delegate void AktYAxisChangedEventHandler(YAxis YAx);
-    public enum YAxisType { Curve, CosPhi, State }
+    /// <summary>
+    /// Time and Percent are axis types DiagrammController tells apart; they are drawn like Curve.
+    /// </summary>
+    public enum YAxisType { Curve, CosPhi, State, Time, Percent }
     public enum YAxisPos { Left, Right }
-    public enum AutorangeMode { Off, Full, GoldenRatio }
+    /// <summary>
+    /// How Diagram.Redraw fits the axis to the points of its curves in the visible time range
+    /// (DiagramMath.AutoRange); Off keeps Min and Max as set.
+    /// </summary>
+    public enum AutorangeMode { Off, Full, GoldenRatio, ZeroBased, FullSymmetric }
 
     /// <summary>
     /// Vertical axis. Several can share one diagram; their order in D.YAxisList decides how far
@@ -304,7 +311,9 @@ namespace Diagramm
             //Setzt den Abstand der Ticks in der Benutzereinheit
             switch (AxisType)
             {
-                case YAxisType.Curve: TickInterv = GetInterv(min, max, majorTickCount); break;
+                case YAxisType.Curve:
+                case YAxisType.Time:
+                case YAxisType.Percent: TickInterv = GetInterv(min, max, majorTickCount); break;
                 case YAxisType.CosPhi: TickInterv = GetInterv(min, max, majorTickCount); break;
                 // State axes get one tick per whole number.
                 case YAxisType.State: TickInterv = 1; break;
@@ -312,9 +321,9 @@ namespace Diagramm
 
             double d = 0;
 
-            // Truncation goes towards zero, so the start can lie below min. The d >= min check
-            // skips those steps.
-            d = Math.Truncate(min / TickInterv) * TickInterv;
+            // Floor puts the start at or below min, so every tick from min to max is drawn once.
+            // The d >= min check skips the steps below min.
+            d = Math.Floor(min / TickInterv) * TickInterv;
             uint count = 0;
             while (d <= max)
             {
@@ -323,16 +332,6 @@ namespace Diagramm
                 // Ticks come every half interval, and isMajorTick sorts out which of them fall on
                 // full intervals.
                 d += (TickInterv/2); //Das vielfache 0.5, 1 oder 2 muss angeglichen werden falls TickInterv nicht durch 5 teilbar ist.
-            }
-            
-            d = Math.Truncate(max / TickInterv) * TickInterv;
-            count = 0;
-            while (d >= min)
-            {
-                if (d < max)
-                    DrawTickLines(dc, d, isMajorTick(d, TickInterv));
-                d -= (TickInterv/2);
-                count++;
             }
             
 
