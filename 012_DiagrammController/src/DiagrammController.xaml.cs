@@ -35,6 +35,7 @@ namespace DiagrammController
 			{
 				// The value must not be null, because XAxis and YAxisList are used without a
 				// check.
+				if (diagram != null) diagram.XAxis.OnTimeRangeChanged -= XAxis_OnTimeRangeChanged;
 				diagram = value;
 				RefreshBindings(diagram);
 				diagram.XAxis.OnTimeRangeChanged += 
@@ -345,15 +346,15 @@ namespace DiagrammController
 				case XAxisType.DateTime:
 					diagram.XAxis.SetXRangeTime(Von, Bis);
 					break;
-				case XAxisType.Days:
+				case XAxisType.Day:
 					diagram.XAxis.SetXRangeTime(Von, Bis);
 					break;
-				case XAxisType.DaysTOD:
+				case XAxisType.Month:
 					diagram.XAxis.SetXRangeTime(Von, Bis);
 					break;
 				// Not a time axis, so the range is left unchanged, but the diagram is still
 				// redrawn.
-				case XAxisType.xyAxis:
+				case XAxisType.Float:
 					break;
 			}
 		}

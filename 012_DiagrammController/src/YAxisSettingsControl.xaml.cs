@@ -131,14 +131,14 @@ namespace DiagrammController
         {
             switch (AutoRangeMode)
             {
-                case AutorangeMode.None:
-                    return DiagrammController.Properties.Resources.AutorangeMode_None;
+                case AutorangeMode.Off:
+                    return Properties.Resources.AutorangeMode_None;
                 case AutorangeMode.Full:
-                    return DiagrammController.Properties.Resources.AutorangeMode_Full;
+                    return Properties.Resources.AutorangeMode_Full;
                 case AutorangeMode.ZeroBased:
-                    return DiagrammController.Properties.Resources.AutorangeMode_ZeroBased;
+                    return Properties.Resources.AutorangeMode_ZeroBased;
                 case AutorangeMode.FullSymmetric:
-                    return DiagrammController.Properties.Resources.AutorangeMode_FullSymmetric;
+                    return Properties.Resources.AutorangeMode_FullSymmetric;
                 default: return string.Empty;
             }
         }

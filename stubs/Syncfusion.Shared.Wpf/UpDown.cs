@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.Windows.Shared.UpDown of Syncfusion WPF: a text box that holds a number,
-// shown with NumberDecimalDigits decimals; the arrow keys step it by one; it never goes below MinValue.
+// starting at 0, shown with NumberDecimalDigits decimals; the arrow keys step it by one; it never goes below MinValue.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -12,7 +12,7 @@ namespace Syncfusion.Windows.Shared
     public class UpDown : TextBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double?), typeof(UpDown),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
+            new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         private readonly TextSync sync;
         private Brush unfocusedBackground;
@@ -23,6 +23,7 @@ namespace Syncfusion.Windows.Shared
         {
             MinValue = double.MinValue;
             sync = new TextSync(this, Format, Parse);
+            sync.Show();
         }
 
         public double? Value { get { return (double?)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
