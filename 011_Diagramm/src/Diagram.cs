@@ -273,13 +273,13 @@ namespace Diagramm
 
         protected override Size MeasureOverride(Size constraint)
         {
+            // Die Legende bricht in der Breite des Diagramms um; das Diagramm selbst nimmt, was es bekommt.
             Legende.Measure(new Size(double.IsInfinity(constraint.Width) ? 800 : constraint.Width, double.PositiveInfinity));
-            return base.MeasureOverride(constraint);
+            return new Size();
         }
 
         protected override Size ArrangeOverride(Size arrangeSize)
         {
-            Legende.Width = arrangeSize.Width;
             Legende.Arrange(new Rect(0, arrangeSize.Height - Legende.DesiredSize.Height, arrangeSize.Width, Legende.DesiredSize.Height));
             return arrangeSize;
         }
