@@ -311,7 +311,7 @@ namespace Diagramm
             //Setzt den Abstand der Ticks in der Benutzereinheit
             switch (AxisType)
             {
-                case YAxisType.Curve:
+                case YAxisType.Curve: TickInterv = GetInterv(min, max, majorTickCount); break;
                 case YAxisType.Time:
                 case YAxisType.Percent: TickInterv = GetInterv(min, max, majorTickCount); break;
                 case YAxisType.CosPhi: TickInterv = GetInterv(min, max, majorTickCount); break;
