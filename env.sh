@@ -16,7 +16,7 @@ set_systemdir() {
 </values>
 XML
 }
-# Starts Firebird 3 on 127.0.0.1:3050 and creates the user GARNENO with the ISC_PASSWORD password.
+# Starts Firebird 3 on 127.0.0.1:3050 and creates the user GARNENO with the ISC_PASSWORD password, allowed to create databases.
 start_firebird() {
   [ -x /usr/sbin/fbguard ] || return 0
   local conf=/etc/firebird/3.0/firebird.conf
@@ -27,6 +27,6 @@ start_firebird() {
   fi
   local sysdba db=/tmp/garneno-init-$$.fdb
   sysdba=$(sed -n 's/^ISC_PASSWORD="\?\([^"]*\)"\?/\1/p' /etc/firebird/3.0/SYSDBA.password)
-  printf "create database '127.0.0.1:%s' user 'SYSDBA' password '%s';\ncreate or alter user GARNENO password '%s' grant admin role;\ncommit;\ndrop database;\n" \
+  printf "create database '127.0.0.1:%s' user 'SYSDBA' password '%s';\ncreate or alter user GARNENO password '%s' grant admin role;\ncommit;\ngrant create database to user GARNENO;\ncommit;\ndrop database;\n" \
     "$db" "$sysdba" "$ISC_PASSWORD" | ISC_USER= ISC_PASSWORD= isql-fb -q >/dev/null
 }

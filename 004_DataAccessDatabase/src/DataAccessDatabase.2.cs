@@ -45,7 +45,7 @@ namespace DataAccess_Database
                 if (ex == null) ex = CreateTable_PREP_ALARM_STATUS(dbTA);
                 // The ID column type changes apply only to the embedded database type; other types
                 // keep the column types created by the two table steps above.
-                if (DBF.DB_Type == DB_Type.MSSQL_EMBEDDED)
+                if (DBF.DB_Type == DB_Type.FIREBIRD)
                 {
                     if (ex == null) ex = Change_TBL_PREP_ALARM_HISTORY_Type_Of_DPid_To_INT(dbTA);
                     if (ex == null) ex = Change_TBL_PREP_ALARM_STATUS_Type_Of_DPid_To_INT(dbTA);
@@ -261,9 +261,9 @@ namespace DataAccess_Database
             WasCreated = false;
             switch (dB_PrepRaw)
             {
-                case DB_PREPRAW.Prep:
+                case DB_PREPRAW.PREP:
                     return Connect_DBPREP(ConnectionString, out WasCreated, CreateNewWhenfailed);
-                case DB_PREPRAW.Raw:
+                case DB_PREPRAW.RAW:
                     return Connect_DBRAW(ConnectionString, out WasCreated, CreateNewWhenfailed);
             }
             return new DatabaseNotSupportedException($"Die Datenbankart {dB_PrepRaw} wird nicht unterstützt!");
@@ -279,9 +279,9 @@ namespace DataAccess_Database
             bool tmp;
             switch (dB_PrepRaw)
             {
-                case DB_PREPRAW.Prep:
+                case DB_PREPRAW.PREP:
                     return Connect_DBPREP(ConnectionString, out tmp, false);
-                case DB_PREPRAW.Raw:
+                case DB_PREPRAW.RAW:
                     return Connect_DBRAW(ConnectionString, out tmp, false);
             }
             return new DatabaseNotSupportedException($"Die Datenbankart {dB_PrepRaw} wird nicht unterstützt!");
@@ -305,13 +305,13 @@ namespace DataAccess_Database
 
                 switch (dB_PrepRaw)
                 {
-                    case DB_PREPRAW.Prep:
+                    case DB_PREPRAW.PREP:
                         {
                             string ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_PREP, config.DB_UserName, config.DB_Password);
                             ex = Connect(config.DB_Type, dB_PrepRaw, ConnString);
                             break;
                         }
-                    case DB_PREPRAW.Raw:
+                    case DB_PREPRAW.RAW:
                         {
                             string ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_RAW, config.DB_UserName, config.DB_Password);
                             ex = Connect(config.DB_Type, dB_PrepRaw, ConnString);
@@ -347,10 +347,10 @@ namespace DataAccess_Database
                 string ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_RAW, config.DB_UserName, config.DB_Password);
                 // The first error stops the sequence, so a failure on the raw database leaves the
                 // prepared one unconnected.
-                ex = Connect(config.DB_Type, DB_PREPRAW.Raw, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
+                ex = Connect(config.DB_Type, DB_PREPRAW.RAW, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
                 if (ex != null) return ex;
                 ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_PREP, config.DB_UserName, config.DB_Password);
-                ex = Connect(config.DB_Type, DB_PREPRAW.Prep, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
+                ex = Connect(config.DB_Type, DB_PREPRAW.PREP, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
                 if (ex != null) return ex;
                 
                 return null;
@@ -370,12 +370,12 @@ namespace DataAccess_Database
             {
                 switch (dB_PrepRaw)
                 {
-                    case DB_PREPRAW.Prep:
+                    case DB_PREPRAW.PREP:
                         {
                             dbCONPREP.Close();
                             break;
                         }
-                    case DB_PREPRAW.Raw:
+                    case DB_PREPRAW.RAW:
                         {
                             dbCONRAW.Close();
                             break;
@@ -393,8 +393,8 @@ namespace DataAccess_Database
         {
             // Both connections are closed even if the first close fails. When both fail, only the
             // error from the prepared database is returned.
-            Exception ex1 = Disconnect(DB_PREPRAW.Prep);
-            Exception ex2 = Disconnect(DB_PREPRAW.Raw);
+            Exception ex1 = Disconnect(DB_PREPRAW.PREP);
+            Exception ex2 = Disconnect(DB_PREPRAW.RAW);
             if (ex1 != null) return ex1;
             else if (ex2 != null) return ex2;
             return null;
@@ -460,7 +460,7 @@ namespace DataAccess_Database
                         DpDescription.LastStatus = reader.GetInt16(20);
                         DpDescription.LastValidTimeStamp = reader.GetDateTime(21);
                         DpDescription.ValueOffset = reader.GetDouble(22);
-                        DpDescription.HasHistoryInDB = reader.GetInt16(23);
+                        DpDescription.HasHistoryInDB = reader.IsDBNull(23) ? (Int16?)null : reader.GetInt16(23);
                         DpDescription.Status = reader.GetInt16(24);
                     }
                 }
@@ -848,7 +848,7 @@ namespace DataAccess_Database
             Exception ex2 = null;
             switch (ImportMode)
             {
-                case DBImportMode.INSERT_OR_UPDATE:
+                case DBImportMode.Insert_or_UpdateWhenExists:
                     ex2 = Insert_DpDescription(DpDescription, dbTA);
                     // Only a primary-key violation on the insert falls back to an update; any
                     // other database error, or any non-database exception, is returned as is. The
@@ -860,11 +860,11 @@ namespace DataAccess_Database
                     }
                     break;
 
-                case DBImportMode.INSERT_ONLY:
+                case DBImportMode.Insert_Only:
                     ex2 = Insert_DpDescription(DpDescription, dbTA);
                     break;
 
-                case DBImportMode.UPDATE_ONLY:
+                case DBImportMode.Update_Only:
                     ex2 = Update_DpDescription(DpDescription, dbTA);
                     break;
             }

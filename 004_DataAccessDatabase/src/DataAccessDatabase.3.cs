@@ -6,8 +6,8 @@ using System.Linq;
 using DataPreparerToolsAndDef;
 using DataAccess_Base;
 using TalriTra;
-using DataPreparerConfig;
-using HDB_Reader;
+using DataPreparer_Config;
+using HDBreader;
 
 namespace DataAccess_Database
 {
@@ -155,7 +155,7 @@ namespace DataAccess_Database
 
             switch (ImportMode)
             {
-                case DBImportMode.InsertOrUpdate:
+                case DBImportMode.Insert_or_UpdateWhenExists:
                     ex2 = Insert_DpValue_Prepared(DpValue, fCOM_I, dbTA);
                     // A failed insert falls back to an update only when the error is a primary key
                     // violation. Any other error is returned as it is.
@@ -163,11 +163,11 @@ namespace DataAccess_Database
                         ex2 = Update_DpValue_Prepared(DpValue, fCOM_U, dbTA);
                     break;
 
-                case DBImportMode.InsertOnly:
+                case DBImportMode.Insert_Only:
                     ex2 = Insert_DpValue_Prepared(DpValue, fCOM_I, dbTA);
                     break;
 
-                case DBImportMode.UpdateOnly:
+                case DBImportMode.Update_Only:
                     ex2 = Update_DpValue_Prepared(DpValue, fCOM_U, dbTA);
                     break;
             }
@@ -398,7 +398,7 @@ namespace DataAccess_Database
                     // Its last value seeds the per-SysId tracker.
                     if (!lastDpValue.ContainsKey(DpValue.SysId))
                     {
-                        if (ImportMode == DBImportMode.InsertOnly)
+                        if (ImportMode == DBImportMode.Insert_Only)
                         {
                             if (DPV_Last == null)
                                 ex = Get_Last_DPValue(DpValue.SysId, Interval, out DPV_Last, dbTA);
@@ -435,7 +435,7 @@ namespace DataAccess_Database
                     if (DataPreparerTools.CompareTimeStampsRast(DpValue.TimeStamp_sec, lastDpValue[DpValue.SysId].TimeStamp_sec, (uint)Interval) >= 0)
                     {// DpValue aktualisieren nur, wenn Zeitstempel gleich oder größer
                         // HDB-Wert holen, falls existierende Daten überschrieben werden sollen
-                        if (dpDescr != null && ImportMode == DBImportMode.UpdateOnly && DpValue.Value_HDB == 0)
+                        if (dpDescr != null && ImportMode == DBImportMode.Update_Only && DpValue.Value_HDB == 0)
                             DpValue.Value_HDB = dpDescr.LastValue; // HDB-Wert muß gelesen worden sein
 
                         // The tracked entry is overwritten in place, so the description written at
@@ -458,7 +458,7 @@ namespace DataAccess_Database
                     if (DpValue.TimeStamp < dpDescr.FirstTimeStamp)
                     {
                         dpDescr.FirstTimeStamp = DpValue.TimeStamp;
-                        ex = Write_DpDescription(dpDescr, DBImportMode.UpdateOnly, dbTA);
+                        ex = Write_DpDescription(dpDescr, DBImportMode.Update_Only, dbTA);
                         if (ex != null)
                         {
                             break;
@@ -468,7 +468,7 @@ namespace DataAccess_Database
                 } // foreach DpValue
 
                 // Letzten Wert in PREP_DP_DESCRIPTION aktualisieren - nur für das 5min-Intervall
-                if (ex == null && Interval == DBInterval._5min)
+                if (ex == null && Interval == DBInterval.Interv5Minuten)
                 {
                     foreach (DP_Value lastDpVal in lastDpValue.Values)
                     {

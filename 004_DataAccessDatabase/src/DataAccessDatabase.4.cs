@@ -9,9 +9,9 @@ using System.Data;
 
 using TalriTra;
 using DataPreparerToolsAndDef;
-using DataPreparerConfig;
+using DataPreparer_Config;
 
-using HDB_Reader;
+using HDBreader;
 
 namespace DataAccess_Database
 {
@@ -43,13 +43,13 @@ namespace DataAccess_Database
             foreach (DBInterval dbInterval in Enum.GetValues(typeof(DBInterval)))
             {
                 // skip RAW interval
-                if (dbInterval == DBInterval.RawData)
+                if (dbInterval == DBInterval.IntervUndefined)
                     continue;
 
                 // The absolute table is rebuilt in place from the differences, while every other
                 // interval is only cut back to the last full raster step and left to be rasted
                 // again later.
-                if (dbInterval == DBInterval.Absolutwerte)
+                if (dbInterval == DBInterval.Interv5Minuten)
                 {
                     ExRet = RecalculateAbsolutValues(DP, dbTA);
                 }
@@ -94,7 +94,7 @@ namespace DataAccess_Database
         {
             List<DP_Value> Values;
             Exception ExRet;
-            ExRet = Read_DpValues(DP.SysId, DBInterval.Absolutwerte, DP.LastValidTimeStamp, DateTime.UtcNow, out Values, dbTA);
+            ExRet = Read_DpValues(DP.SysId, DBInterval.Interv5Minuten, DP.LastValidTimeStamp, DateTime.UtcNow, out Values, dbTA);
 
             // An empty result is an error rather than a no-op, because without a starting row
             // there is nothing to add the differences to.
@@ -153,7 +153,7 @@ namespace DataAccess_Database
 
             // OverwriteDB replaces the stored rows with the recalculated ones inside the caller's
             // transaction.
-            ExRet = Write_DpValues(DBInterval.Absolutwerte, Values, DBImportMode.OverwriteDB, dbTA);
+            ExRet = Write_DpValues(DBInterval.Interv5Minuten, Values, DBImportMode.Update_Only, dbTA);
 
             return ExRet;
         }
@@ -175,7 +175,7 @@ namespace DataAccess_Database
                 foreach (DBInterval dbInterval in Enum.GetValues(typeof(DBInterval)))
                 {
                     // skip RAW interval
-                    if (dbInterval == DBInterval.RawData)
+                    if (dbInterval == DBInterval.IntervUndefined)
                         continue;
 
                     ExRet = Delete_DpValues(SysId, dbInterval, Tmin, dbTA);
@@ -198,7 +198,7 @@ namespace DataAccess_Database
                 Value = null;
 
                 // next get the last remaining data value
-                ExRet = Get_Last_DPValue(SysId, DBInterval.Absolutwerte, out Value, dbTA);
+                ExRet = Get_Last_DPValue(SysId, DBInterval.Interv5Minuten, out Value, dbTA);
                 // A missing value is not an error here: it means everything was deleted, and Value
                 // stays null.
                 if (ExRet != null && !(ExRet is NoDataWithThisSysIdIn_PREP_DATA_TableFoundException)) 
@@ -481,7 +481,7 @@ namespace DataAccess_Database
             Exception e = null;
             switch (ImportMode)
             {
-                case DBImportMode.OnlyNewValues: e = Insert_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Insert_or_UpdateWhenExists: e = Insert_DsDescription(DsDescription, dbTA);
                     if (e != null)
                     {
                         // Only a database error on the key leads to the update; any other error is
@@ -493,9 +493,9 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.AddNewValues: e = Insert_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Insert_Only: e = Insert_DsDescription(DsDescription, dbTA);
                     break;
-                case DBImportMode.OverwriteDB: e = Update_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Update_Only: e = Update_DsDescription(DsDescription, dbTA);
                     break;
             }
 
@@ -780,7 +780,7 @@ namespace DataAccess_Database
             Exception e = null;
             switch (ImportMode)
             {
-                case DBImportMode.OnlyNewValues: e = Insert_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Insert_or_UpdateWhenExists: e = Insert_GrDescription(GrDescription, dbTA);
                     if (e != null)
                     {
                         if (e is DbException)
@@ -790,9 +790,9 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.AddNewValues: e = Insert_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Insert_Only: e = Insert_GrDescription(GrDescription, dbTA);
                     break;
-                case DBImportMode.OverwriteDB: e = Update_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Update_Only: e = Update_GrDescription(GrDescription, dbTA);
                     break;
             }
 

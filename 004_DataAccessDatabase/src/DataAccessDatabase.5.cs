@@ -93,7 +93,7 @@ namespace DataAccess_Database
                         DpListEntry.LastStatus = dbReader.GetInt16(20);
                         DpListEntry.LastValidTimeStamp = dbReader.GetDateTime(21);
                         DpListEntry.ValueOffset = dbReader.GetDouble(22);
-                        DpListEntry.HasHistoryInDB = dbReader.GetInt16(23);
+                        DpListEntry.HasHistoryInDB = dbReader.IsDBNull(23) ? (Int16?)null : dbReader.GetInt16(23);
                         DpListEntry.Status = dbReader.GetInt16(24);
 
                         // Datenpunkt in Liste übernehmen
@@ -131,7 +131,7 @@ namespace DataAccess_Database
                         GrListEntry.Field = dbReader.GetString(4).Trim();
                         GrListEntry.Location = dbReader.GetString(5).Trim();
                         GrListEntry.Description = dbReader.GetString(6).Trim();
-                        GrListEntry.Status = dbReader.GetInt16(7);
+                        GrListEntry.Status = dbReader.GetInt16(8);
 
                         // Gerät mit Key in die Liste schreiben
                         GrDescriptions.Add(GrListEntry.GrId + GrListEntry.DsId * 256, GrListEntry);
@@ -232,12 +232,12 @@ namespace DataAccess_Database
                     if (DSsFromDB.ContainsKey(DSfromDV.DsId))
                     {
                         // Datensammler mit Datenvisionbeschreibung aktualisieren
-                        Exc = Write_DsDescription(DSfromDV, DBImportMode.Update, dbTA);
+                        Exc = Write_DsDescription(DSfromDV, DBImportMode.Update_Only, dbTA);
                     }
                     else
                     {
                         // Neuen Datensammler einfügen
-                        Exc = Write_DsDescription(DSfromDV, DBImportMode.Insert, dbTA);
+                        Exc = Write_DsDescription(DSfromDV, DBImportMode.Insert_Only, dbTA);
                         Trace.WriteLine(string.Format("Neuer Datensammler gefunden: DS{0:d2}, {1}", DSfromDV.DsId, DSfromDV.Name));
                     }
 
@@ -263,12 +263,12 @@ namespace DataAccess_Database
                     if (GRsFromDB.ContainsKey(GRfromDV.GrId + GRfromDV.DsId * 256))
                     {
                         // Gerät in DataVision gefunden => Bedeutung in der Datenbank aktualisieren
-                        Exc = Write_GrDescription(GRfromDV,DBImportMode.Update,dbTA);                        
+                        Exc = Write_GrDescription(GRfromDV,DBImportMode.Update_Only,dbTA);                        
                     }
                     else
                     {
                         // Neues Gerät einfügen
-                        Exc = Write_GrDescription(GRfromDV,DBImportMode.Insert,dbTA);
+                        Exc = Write_GrDescription(GRfromDV,DBImportMode.Insert_Only,dbTA);
                         Trace.WriteLine(string.Format("Neues Gerät gefunden: DS{0:d2} GR{1:d2}, {2}", GRfromDV.DsId, GRfromDV.GrId, GRfromDV.Name));
                     }
 
@@ -323,12 +323,12 @@ namespace DataAccess_Database
                         Adopt_DpDescriptionParams(DPfromDV, DPfromDB, UpdateNamesAndUnits);
                         
                         // Datenpunkt in Datenvision gefunden => Bedeutung in der Datenbank aktualisieren
-                        Exc = Write_DpDescription(DPfromDB, DBImportMode.Update, dbTA);
+                        Exc = Write_DpDescription(DPfromDB, DBImportMode.Update_Only, dbTA);
                     }
                     else
                     {
                         // Neuen Datenpunkt einfügen
-                        Exc = Write_DpDescription(DPfromDV, DBImportMode.Insert, dbTA);
+                        Exc = Write_DpDescription(DPfromDV, DBImportMode.Insert_Only, dbTA);
                         Trace.WriteLine(string.Format("Neuer Datenpunkt gefunden: DS{0:d2} GR{1:d2} DP{2:d5}, {3}", DPfromDV.DsId, DPfromDV.GrId, DPfromDV.DpId, DPfromDV.DP_Name));
                     }
 
@@ -359,7 +359,7 @@ namespace DataAccess_Database
                     if (Exc != null) return Exc;
 
                     // den Daten der nicht mehr vorhandenen Datensammler löschen
-                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteOutdatedDs)
+                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteWhen_DSisDeleted)
                     {
                         foreach (DS_Description Ds in DSsFromDB.Values)
                         {
@@ -368,7 +368,7 @@ namespace DataAccess_Database
                             // collector.
                             foreach (DBInterval Interval in Enum.GetValues(typeof(DBInterval)))
                             {
-                                if (Interval == DBInterval.NONE) continue;
+                                if (Interval == DBInterval.IntervUndefined) continue;
                                 Exc = Delete_DP_Values(Ds.DsId, 0, 0, Interval, dbTA);
                                 if (Exc != null) return Exc;
                             }
@@ -392,13 +392,13 @@ namespace DataAccess_Database
                     if (Exc != null) return Exc;
 
                     // den Daten der nicht mehr vorhandenen Geräte löschen?
-                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteOutdatedGr)
+                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteWhen_DSorGRisDeleted)
                     {
                         foreach (GR_Description Gr in GRsFromDB.Values)
                         {
                             foreach (DBInterval Interval in Enum.GetValues(typeof(DBInterval)))
                             {
-                                if (Interval == DBInterval.NONE) continue;
+                                if (Interval == DBInterval.IntervUndefined) continue;
                                 Exc = Delete_DP_Values(Gr.DsId, Gr.GrId, 0, Interval, dbTA);
                                 if (Exc != null) return Exc;
                             }
@@ -422,13 +422,13 @@ namespace DataAccess_Database
                     if (Exc != null) return Exc;
 
                     // den Daten der nicht mehr vorhandenen Datenpunkte löschen?
-                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteOutdatedDp)
+                    if ((int)DpValueDeleteMode >= (int)DPValues_Delete_Mode.DeleteWhen_DSorGRorDPisDeleted)
                     {
                         foreach (DP_Description Dp in DPsFromDB.Values)
                         {
                             foreach (DBInterval Interval in Enum.GetValues(typeof(DBInterval)))
                             {
-                                if (Interval == DBInterval.NONE) continue;
+                                if (Interval == DBInterval.IntervUndefined) continue;
                                 Exc = Delete_DP_Values(Dp.DsId, Dp.GrId, Dp.DpId, Interval, dbTA);
                                 if (Exc != null) return Exc;
                             }
@@ -538,10 +538,9 @@ namespace DataAccess_Database
             {
                 if (dbTA == null) dbTA = dbCONRAW.BeginTransaction();
 
-                // The range starts at device 1 of the collector, not at the given GrId, so every
-                // device from 1 up to GrId is deleted (for example GrId 4 removes devices 1–4).
-                // The byte casts drop anything above 255.
-                UInt32 SysIdMin = FTools.SetSysId((byte)DsId, (byte)1, (UInt16)0);
+                // The range covers all data points of this one device. The byte casts drop
+                // anything above 255.
+                UInt32 SysIdMin = FTools.SetSysId((byte)DsId, (byte)GrId, (UInt16)0);
                 UInt32 SysIdMax = FTools.SetSysId((byte)DsId, (byte)GrId, (UInt16)65535);
                 string SQL = "DELETE FROM " + tableName + " WHERE SYS_ID BETWEEN @SysIdMin AND @SysIdMax AND VALUE_TIMESTAMP >= @TimeStamp ";
                 IDbCommand dbCommand = DBF.Create_DbCommand(SQL, dbCONRAW, dbTA);

@@ -1,9 +1,9 @@
 namespace DataAccess_Database
 {
     using DataAccess_Base;
-    using DataPreparerConfig;
+    using DataPreparer_Config;
     using DataPreparerToolsAndDef;
-    using TalriTra.HiSondeKONET;
+    using TalriTra;
     using HDBreader;
     using System;
     using System.Collections.Generic;
@@ -131,7 +131,7 @@ namespace DataAccess_Database
             // transaction is then committed empty.
             switch (ImportMode)
             {
-                case DBImportMode.InsertOrUpdate:
+                case DBImportMode.Insert_or_UpdateWhenExists:
                     Err = Insert_DpRawValue_Prepared(DpRawValue, fCOM_I, dbTA);
 
                     if (Err != null) //.. beim Schreiben aufgetreten
@@ -148,10 +148,10 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.OnlyInsert:
+                case DBImportMode.Insert_Only:
                     Err = Insert_DpRawValue_Prepared(DpRawValue, fCOM_I, dbTA);
                     break;
-                case DBImportMode.OnlyUpdate:
+                case DBImportMode.Update_Only:
                     Err = Update_DpRawValue_Prepared(DpRawValue, fCOM_U, dbTA);
                     break;
             }
@@ -248,7 +248,7 @@ namespace DataAccess_Database
 
 
         /// <summary>
-        /// Prepares the update that rewrites VALUE and STATUS of the row keyed by SYS_ID and
+        /// Prepares the update that rewrites VALUE_ABS and STATUS of the row keyed by SYS_ID and
         /// VALUE_TIMESTAMP. Parameters are added in the order SysId, TimeStamp, Value, Status, and
         /// callers fill them by that index.
         /// </summary>
@@ -258,7 +258,7 @@ namespace DataAccess_Database
             try
             {
                 string SQLString =
-                    "UPDATE RAW_DATA SET VALUE=@Value,STATUS=@Status WHERE SYS_ID=@SysId AND VALUE_TIMESTAMP=@TimeStamp";
+                    "UPDATE RAW_DATA SET VALUE_ABS=@Value,STATUS=@Status WHERE SYS_ID=@SysId AND VALUE_TIMESTAMP=@TimeStamp";
 
                 fCOM_U = this.DBF.Create_DbCommand(SQLString, dbCONRAW, dbTA);
                 fCOM_U.Prepare();
@@ -388,12 +388,12 @@ namespace DataAccess_Database
                     return Err;
 
                 // 3. Write RawValue List als Transaktion in die Database
-                Err = this.Write_DpRawValues(RawValues, DBImportMode.InsertOrUpdate, dbTA);
+                Err = this.Write_DpRawValues(RawValues, DBImportMode.Insert_or_UpdateWhenExists, dbTA);
                 if (Err != null) //.. ein Fehler ist aufgetreten
                     return Err;
 
                 // 4. Write DPDDescriptions List als Transaktion in die Database
-                Err = this.Write_DPDescriptions(DPDs, DBImportMode.OnlyUpdate);
+                Err = this.Write_DPDescriptions(DPDs, DBImportMode.Update_Only);
                 if (Err != null) //.. ein Fehler ist aufgetreten
                     return Err;
 
@@ -485,7 +485,7 @@ namespace DataAccess_Database
             }
 
             Value = null;
-            ControlValueType VType = ControlValueType.rtNone;
+            ControlValueType VType = ControlValueType.Undefined;
             try
             {
                 string SQLString = "SELECT * FROM RAW_CONTROL WHERE NAME=@name";
@@ -511,16 +511,16 @@ namespace DataAccess_Database
                         DateTime vDateTime = dbReader.GetDateTime(5);
                         switch (VType)
                         {
-                            case ControlValueType.rtInteger:
+                            case ControlValueType.Int32:
                                 Value = vInt;
                                 break;
-                            case ControlValueType.rtDouble:
+                            case ControlValueType.Double:
                                 Value = vDouble;
                                 break;
-                            case ControlValueType.rtString:
+                            case ControlValueType.String:
                                 Value = vString;
                                 break;
-                            case ControlValueType.rtDateTime:
+                            case ControlValueType.DateTime:
                                 Value = vDateTime;
                                 break;
                             // An unknown or rtNone type yields a null Value without an error.
@@ -569,11 +569,11 @@ namespace DataAccess_Database
             double vDouble = System.Double.MinValue;
             string vString = null;
             DateTime vDateTime = DateTime.MaxValue;
-            ControlValueType VType = ControlValueType.rtNone;
-            if (Value is int) { vInt = (int)Value; VType = ControlValueType.rtInteger; }
-            else if (Value is double) { vDouble = (double)Value; VType = ControlValueType.rtDouble; }
-            else if (Value is string) { vString = (string)Value; VType = ControlValueType.rtString; }
-            else if (Value is DateTime) { vDateTime = (DateTime)Value; VType = ControlValueType.rtDateTime; }
+            ControlValueType VType = ControlValueType.Undefined;
+            if (Value is int) { vInt = (int)Value; VType = ControlValueType.Int32; }
+            else if (Value is double) { vDouble = (double)Value; VType = ControlValueType.Double; }
+            else if (Value is string) { vString = (string)Value; VType = ControlValueType.String; }
+            else if (Value is DateTime) { vDateTime = (DateTime)Value; VType = ControlValueType.DateTime; }
 
             try
             {
@@ -623,11 +623,11 @@ namespace DataAccess_Database
             double vDouble = System.Double.MinValue;
             string vString = null;
             DateTime vDateTime = DateTime.MaxValue;
-            ControlValueType VType = ControlValueType.rtNone;
-            if (Value is int) { vInt = (int)Value; VType = ControlValueType.rtInteger; }
-            else if (Value is double) { vDouble = (double)Value; VType = ControlValueType.rtDouble; }
-            else if (Value is string) { vString = (string)Value; VType = ControlValueType.rtString; }
-            else if (Value is DateTime) { vDateTime = (DateTime)Value; VType = ControlValueType.rtDateTime; }
+            ControlValueType VType = ControlValueType.Undefined;
+            if (Value is int) { vInt = (int)Value; VType = ControlValueType.Int32; }
+            else if (Value is double) { vDouble = (double)Value; VType = ControlValueType.Double; }
+            else if (Value is string) { vString = (string)Value; VType = ControlValueType.String; }
+            else if (Value is DateTime) { vDateTime = (DateTime)Value; VType = ControlValueType.DateTime; }
 
             try
             {
@@ -687,7 +687,7 @@ namespace DataAccess_Database
             Exception Err = null;
             switch (ImportMode)
             {
-                case DBImportMode.InsertOrUpdate:
+                case DBImportMode.Insert_or_UpdateWhenExists:
                     Err = this.Insert_RawControl_Value(Name, Value, dbTA);
 
                     if (Err != null) //.. beim Schreiben aufgetreten
@@ -703,10 +703,10 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.OnlyInsert:
+                case DBImportMode.Insert_Only:
                     Err = this.Insert_RawControl_Value(Name, Value, dbTA);
                     break;
-                case DBImportMode.OnlyUpdate:
+                case DBImportMode.Update_Only:
                     Err = this.Update_RawControl_Value(Name, Value, dbTA);
                     break;
             }

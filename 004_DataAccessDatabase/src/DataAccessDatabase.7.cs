@@ -70,7 +70,7 @@ namespace DataAccess_Database
             System.Exception E = null;
             switch (ImportMode)
             {
-                case DBImportMode.ImportOnly_NewRecords:
+                case DBImportMode.Insert_or_UpdateWhenExists:
                     {
                         E = this.Insert_RawAlarm_Prepared(DpRawAlarm, fCOM_I, dbTA);
                         // In this mode an insert that hits an existing primary key becomes an
@@ -85,12 +85,12 @@ namespace DataAccess_Database
                     }
                 // Here a duplicate key is returned as an error and the existing row is left as it
                 // is.
-                case DBImportMode.ImportOnly_NewRecords_NoUpdates:
+                case DBImportMode.Insert_Only:
                     {
                         E = this.Insert_RawAlarm_Prepared(DpRawAlarm, fCOM_I, dbTA);
                         break;
                     }
-                case DBImportMode.ImportOnly_Update:
+                case DBImportMode.Update_Only:
                     {
                         E = this.Update_RawAlarm_Prepared(DpRawAlarm, fCOM_U, dbTA);
                         break;
@@ -241,7 +241,7 @@ namespace DataAccess_Database
 
                 // The quit record goes in with NoUpdates, so quitting the same alarm twice with an
                 // identical key returns an error instead of overwriting the first record.
-                E = Write_RawAlarms(RawAlarms, DBImportMode.ImportOnly_NewRecords_NoUpdates, dbTA);
+                E = Write_RawAlarms(RawAlarms, DBImportMode.Insert_Only, dbTA);
                 if (E != null)
                     return E;
 
@@ -251,7 +251,7 @@ namespace DataAccess_Database
                 // gets written.
                 if (R.Alarm_Timestamp <= Oldest_QuitTimeStamp_Which_Is_Not_Imported)
                 {
-                    E = Write_RawControl_Value(KEY_Oldest_QuitTimeStamp_Which_Is_Not_Imported, R.Alarm_Timestamp, DBImportMode.ImportOnly_NewRecords, dbTA);
+                    E = Write_RawControl_Value(KEY_Oldest_QuitTimeStamp_Which_Is_Not_Imported, R.Alarm_Timestamp, DBImportMode.Insert_or_UpdateWhenExists, dbTA);
                     if (E != null)
                         return E;
                 }
@@ -326,7 +326,7 @@ namespace DataAccess_Database
                 }
 
                 // Die gesammelten Quittungen in die Datenbank schreiben:
-                E = Write_PrepAlarms(PrepAlarmsQuit_s, DBImportMode.ImportOnly_NewRecords, dbTA);
+                E = Write_PrepAlarms(PrepAlarmsQuit_s, DBImportMode.Insert_or_UpdateWhenExists, dbTA);
                 if (E != null)
                     return E;
 
@@ -358,13 +358,13 @@ namespace DataAccess_Database
                 }
 
                 // Geänderte Daten in der PREP_ALARM_STATUS - Tabelle persistent speichern
-                E = Write_PrepAlarmStatusList(AlarmStatusList, DBImportMode.ImportOnly_Update, true, dbTA);
+                E = Write_PrepAlarmStatusList(AlarmStatusList, DBImportMode.Update_Only, true, dbTA);
                 if (E != null)
                     return E;
 
                 // Resetting the control value to MaxValue marks every pending acknowledgement as
                 // imported. The next call then returns early until Quit_Alarm records a new quit.
-                E = Write_RawControl_Value(KEY_Oldest_QuitTimeStamp_Which_Is_Not_Imported, DateTime.MaxValue, DBImportMode.ImportOnly_Update);
+                E = Write_RawControl_Value(KEY_Oldest_QuitTimeStamp_Which_Is_Not_Imported, DateTime.MaxValue, DBImportMode.Update_Only);
                 return E;
             }
             finally

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TalriTra;
 using DataPreparerToolsAndDef;
-using HDB_Reader;
+using HDBreader;
 using DataAccess_Base;
 using System.Data;
 using System.Data.Common;
@@ -31,7 +31,7 @@ namespace DataAccess_Database
 			switch (ImportMode) {
 				// Insert first; only a primary key violation falls back to an update of the
 				// existing row. Any other database error is returned unchanged.
-				case DBImportMode.InsertDuplicateUpdate:
+				case DBImportMode.Insert_or_UpdateWhenExists:
 					ex = Insert_PrepAlarm_Prepared(DpPrepAlarm, fCOM_I, dbTA);
 					if (ex != null && ex is DbException) {
 						if (DBF.IsPrimaryKeyViolation((DbException)ex))
@@ -40,10 +40,10 @@ namespace DataAccess_Database
 					break;
 				// A duplicate key is not swallowed here; the key violation comes back as the
 				// result and stops the batch.
-				case DBImportMode.InsertIgnoreDuplicate:
+				case DBImportMode.Insert_Only:
 					ex = Insert_PrepAlarm_Prepared(DpPrepAlarm, fCOM_I, dbTA);
 					break;
-				case DBImportMode.OnlyUpdate:
+				case DBImportMode.Update_Only:
 					ex = Update_PrepAlarm_Prepared(DpPrepAlarm, fCOM_U, dbTA);
 					break;
 				// An unknown mode writes nothing and counts as success.
@@ -283,17 +283,17 @@ namespace DataAccess_Database
 
 			// Datensatz OHNE Löschsatz für Datenpunkt in DB speichern
 			switch (ImportMode) {
-				case DBImportMode.InsertDuplicateUpdate:
+				case DBImportMode.Insert_or_UpdateWhenExists:
 					ex = Insert_PrepAlarmStatus_Prepared(PrepAlarmStatus, fCOM_I, dbTA);
 					if (ex != null && ex is DbException) {
 						if (DBF.IsPrimaryKeyViolation((DbException)ex))
 							ex = Update_PrepAlarmStatus_Prepared(PrepAlarmStatus, fCOM_U, dbTA);
 					}
 					break;
-				case DBImportMode.InsertIgnoreDuplicate:
+				case DBImportMode.Insert_Only:
 					ex = Insert_PrepAlarmStatus_Prepared(PrepAlarmStatus, fCOM_I, dbTA);
 					break;
-				case DBImportMode.OnlyUpdate:
+				case DBImportMode.Update_Only:
 					ex = Update_PrepAlarmStatus_Prepared(PrepAlarmStatus, fCOM_U, dbTA);
 					break;
 				default:
@@ -386,7 +386,7 @@ namespace DataAccess_Database
 						// PREP_Alarm_Status read
 						newAlarmStatus.Ds_Id = (UInt16)fRDR.GetInt16(0);
 						newAlarmStatus.Alarm_Id = (UInt32)fRDR.GetInt32(1);
-						newAlarmStatus.Sys_Id = (UInt16)fRDR.GetInt32(2);
+						newAlarmStatus.Sys_Id = (UInt32)fRDR.GetInt32(2);
 						newAlarmStatus.Gr_Id = (UInt16)fRDR.GetInt16(3);
 						newAlarmStatus.Dp_Id = (UInt16)fRDR.GetInt32(4);
 						newAlarmStatus.Timestamp_Comming = fRDR.GetDateTime(5);
@@ -427,16 +427,16 @@ namespace DataAccess_Database
 			string TableName = "PREP_ALARM_STATUS";
 
 			try {
-				// This runs on dbCONRAW, while reading and writing use dbCONPREP, so a transaction
-				// passed in must belong to dbCONRAW.
-				if (dbTA == null) dbTA = dbCONRAW.BeginTransaction();
+				// PREP_ALARM_STATUS lives in PREP, so a transaction passed in must belong to
+				// dbCONPREP.
+				if (dbTA == null) dbTA = dbCONPREP.BeginTransaction();
 				string sqlCmd;
 				if (DsId != 0) {
 					sqlCmd = "DELETE FROM " + TableName + " WHERE DS_ID=@DsId";
 				} else {
 					sqlCmd = "DELETE FROM " + TableName;
 				}
-				IDbCommand fCOM = DBF.Create_DbCommand(sqlCmd, dbCONRAW, dbTA);
+				IDbCommand fCOM = DBF.Create_DbCommand(sqlCmd, dbCONPREP, dbTA);
 				// The parameter is needed only when the WHERE clause is present.
 				if (DsId != 0)
 					fCOM.Parameters.Add(DBF.Create_DbParameter("@DsId", SqlDbType.Int, DsId));
@@ -500,7 +500,7 @@ namespace DataAccess_Database
 			}
 
 			// Alarmzähler zusammen mit dem increment speichern.
-			DBImportMode ImportMode = keyexists ? DBImportMode.OnlyUpdate : DBImportMode.InsertDuplicateUpdate;
+			DBImportMode ImportMode = keyexists ? DBImportMode.Update_Only : DBImportMode.Insert_or_UpdateWhenExists;
 			ex = this.Write_RawControl_Value(KEY_AlarmCounter, AlarmCounter, ImportMode);
 			return ex;
 		}
@@ -531,7 +531,7 @@ namespace DataAccess_Database
 		/// </summary>
 		public Exception Write_DatabaseVersion(int DatabaseVersion)
 		{
-			return this.Write_RawControl_Value(KEY_DbVersion, DatabaseVersion, DBImportMode.InsertDuplicateUpdate);
+			return this.Write_RawControl_Value(KEY_DbVersion, DatabaseVersion, DBImportMode.Insert_or_UpdateWhenExists);
 		}
 
 	}

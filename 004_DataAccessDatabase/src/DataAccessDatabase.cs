@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Tools = TalriTra.TalriTra;
+using Tools = TalriTra.FTools;
 
 using System.Data;
 
@@ -9,7 +9,7 @@ using DAB = DataAccess_Base;
 
 namespace DataAccess_Database
 {
-    public partial class DataAccessDatabase : DAB.ITELTATEC_DataAccess
+    public partial class DataAccessDatabase : DAB.IFRAKONET_DataAccess
     {
         /// <summary>
         /// run forward migration of database schema till this version

@@ -1,4 +1,4 @@
-using Tools = TalriTra.TalriTra;
+using Tools = TalriTra.FTools;
 
 using System.Data;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Tools = TalriTra.TalriTra;
+using Tools = TalriTra.FTools;
 
 using System.Data;
 
@@ -486,10 +486,11 @@ namespace DataAccess_Database
                         string myUpdate;
                         // An empty or blank user-defined name gives 0, any other name gives 1.
                         if (myDP.UserDefined_Name.Trim() == string.Empty)
-                            myUpdate = "UPDATE PREP_DP_DESCRIPTION SET HAS_HISTORY_IN_DB=0";
-                        else myUpdate = "UPDATE PREP_DP_DESCRIPTION SET HAS_HISTORY_IN_DB=1";
+                            myUpdate = "UPDATE PREP_DP_DESCRIPTION SET HAS_HISTORY_IN_DB=0 WHERE SYS_ID=@SysId";
+                        else myUpdate = "UPDATE PREP_DP_DESCRIPTION SET HAS_HISTORY_IN_DB=1 WHERE SYS_ID=@SysId";
 
                         c = DBF.Create_DbCommand(myUpdate, dbCONPREP, dbTA);
+                        c.Parameters.Add(DBF.Create_DbParameter("@SysId", SqlDbType.Int, myDP.SysId));
                         c.ExecuteNonQuery();
                     }
                 }

@@ -1,6 +1,6 @@
 using System;
 
-using Tools = TalriTra.TalriTra;
+using Tools = TalriTra.FTools;
 
 using System.Data;
 
@@ -54,7 +54,7 @@ namespace DataAccess_Database
                 foreach (DataPreparerToolsAndDef.DBInterval myInterval in Enum.GetValues(typeof(DataPreparerToolsAndDef.DBInterval)))
                 {
                     // The Data enum value has no interval table or name, so it is skipped.
-                    if (myInterval == DataPreparerToolsAndDef.DBInterval.Data)
+                    if (myInterval == DataPreparerToolsAndDef.DBInterval.IntervUndefined)
                         continue; //DATA TABLE DOES NOT EXIST
 
                     exc2 = CreateTable_PREP_DATA(myInterval, myDBTA);
@@ -74,7 +74,7 @@ namespace DataAccess_Database
             {
                 foreach (DataPreparerToolsAndDef.DBInterval myInterval in Enum.GetValues(typeof(DataPreparerToolsAndDef.DBInterval)))
                 {
-                    if (myInterval == DataPreparerToolsAndDef.DBInterval.Data)
+                    if (myInterval == DataPreparerToolsAndDef.DBInterval.IntervUndefined)
                         continue; //VIEW TABLE DOES NOT EXIST
 
                     exc2 = CreateView_V_PREP_DATA(myInterval, myDBTA);

@@ -82,19 +82,19 @@ namespace DataPreparer_Config
 
         public DatapreparerConfig()
         {
-            DB_Type = DB_Type.DPT_Firebird;
-            DB_Hostname = "  localhost";
+            DB_Type = DB_Type.FIREBIRD;
+            DB_Hostname = "localhost";
             DB_DatabaseName_PREP = DataPreparerTools.GetDataBasePath(DB_Type, DB_PREPRAW.PREP);
-            DB_UserName = "  garneno";
+            DB_UserName = "garneno";
             // The default password comes from DB_password, built with the same key used to encrypt
             // the stored file.
             DB_password dbpw = new DB_password(key);
             DB_Password = dbpw.Get_Firebird_PW_For_User_GARNENO();
-            DS_Filter = "  DS_FILTER=; INCLUDEVIRTUALDS";
+            DS_Filter = "DS_FILTER=; INCLUDEVIRTUALDS";
             OnlyChannels = false;
             ReadNamesAndUnits = false;
             MinImportDate = new DateTime(2000, 1, 1);
-            Delete_Mode = DPValues_Delete_Mode.Delete_All;
+            Delete_Mode = DPValues_Delete_Mode.DeleteWhen_DSorGRorDPisDeleted;
             // The default culture is the one the operating system was installed with, stored as
             // its name, for example "de-DE".
             CultureInfo ci = CultureInfo.InstalledUICulture;
@@ -168,7 +168,7 @@ namespace DataPreparer_Config
 
         private static string GetConfigFilename()
         {
-            return FTools.GetSystempfad() + "KONFIGPRGDATA  \\DATAPREPARER\\DATAPREPARER.XML";
+            return FTools.GetSystempfad() + "KONFIGPRGDATA\\DATAPREPARER\\DATAPREPARER.XML";
         }
     }
 }

@@ -51,7 +51,7 @@ namespace HDBreader
         public byte Status { get; set; }
 
         /// <summary>
-        /// Derived from Value truncated to int, not from the Status byte; 2.9 gives 2.
+        /// Derived from the Status byte.
         /// </summary>
         public HDBEntry_Status HDBStatus
         {
@@ -59,7 +59,7 @@ namespace HDBreader
             {
                 try
                 {
-                    return (HDBEntry_Status)(int)Value;
+                    return FTools.Get_HDBEntryStatus(Status);
                 }
                 catch (Exception)
                 {

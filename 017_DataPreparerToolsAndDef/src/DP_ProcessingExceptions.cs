@@ -81,8 +81,8 @@ namespace DataPreparerToolsAndDef
                         else if (FirstLine.StartsWith("DS"))
                         {
                             // For example, "DS3GR7" is split into a DS part 3 and a GR part 7.
-                            FirstLine = swtools.GetEintrag(FirstLine, 0, "DS", "GR");
-                            if (!ushort.TryParse(FirstLine, out Ds))
+                            string DsPart = swtools.GetEintrag(FirstLine, 0, "DS", "GR");
+                            if (!ushort.TryParse(DsPart, out Ds))
                             {
                                 returnException = new ReadExceptionListException(string.Format("Invalid DS-ID in Line \"{0}\"", line));
                                 continue; // Fehler in der Zeile, wird nicht einbezogen. Fehlermeldung an den Aufrufer

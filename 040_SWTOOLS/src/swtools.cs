@@ -359,7 +359,7 @@ namespace SWTOOLS
         /// <param name="KeywordBegin"></param>
         /// <param name="KeywordEnd"></param>
         /// <returns></returns>
-        public static string GetEintrag(string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ)
+        public static string GetEintrag(string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ = false)
         {
 
             // PosStart equal to the length is allowed and yields an empty remainder.
@@ -1017,7 +1017,7 @@ namespace SWTOOLS
         /// </summary>
         /// <param name="Ex"></param>
         /// <returns></returns>
-        public static string GetCompleteExceptionMessage(Exception Ex)
+        public static string GetCompleteExceptionMessage(this Exception Ex)
         {
             string Message = Ex.Message;
             Exception IntEX = Ex.InnerException;
