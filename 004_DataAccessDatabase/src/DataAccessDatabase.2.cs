@@ -43,7 +43,7 @@ namespace DataAccess_Database
                 if (ex == null) ex = Insert_HAS_HISTORY_IN_DB_COLUMN(dbTA);
                 if (ex == null) ex = CreateTable_PREP_ALARM_HISTORY(dbTA);
                 if (ex == null) ex = CreateTable_PREP_ALARM_STATUS(dbTA);
-                // The ID column type changes apply only to the embedded database type; other types
+                // The ID column type changes apply only to Firebird (ALTER ... TYPE is its syntax); other types
                 // keep the column types created by the two table steps above.
                 if (DBF.DB_Type == DB_Type.FIREBIRD)
                 {
@@ -252,7 +252,7 @@ namespace DataAccess_Database
 
         /// <summary>
         /// Connects one of the two databases, creating it when it cannot be opened and
-        /// CreateNewWhenfailed is set. Any value outside Prep and Raw returns a
+        /// CreateNewWhenfailed is set. Any value outside PREP and RAW returns a
         /// DatabaseNotSupportedException instead of throwing.
         /// </summary>
         public Exception Connect(DB_Type DB_Type, DB_PREPRAW dB_PrepRaw, string ConnectionString, out bool WasCreated, bool CreateNewWhenfailed = false)

@@ -404,7 +404,7 @@ namespace DataAccess_Database
                                 ex = Get_Last_DPValue(DpValue.SysId, Interval, out DPV_Last, dbTA);
                             if (ex == null)
                             {
-                                // In InsertOnly mode, values at or before the last stored
+                                // In Insert_Only mode, values at or before the last stored
                                 // timestamp are skipped. Skipped values neither seed the tracker
                                 // nor get written.
                                 if (DpValue.TimeStamp <= DPV_Last.TimeStamp)

@@ -38,7 +38,7 @@ namespace DataAccess_Database
                 return Ex;
             }
 
-            // RawData is skipped because its rows are the source the other intervals are built
+            // IntervUndefined is skipped because its rows are the source the other intervals are built
             // from; only the derived tables are recalculated or cut back.
             foreach (DBInterval dbInterval in Enum.GetValues(typeof(DBInterval)))
             {
@@ -151,7 +151,7 @@ namespace DataAccess_Database
                 dpValue_LastCalculated = dpValue;
             }
 
-            // OverwriteDB replaces the stored rows with the recalculated ones inside the caller's
+            // Update_Only replaces the stored rows with the recalculated ones inside the caller's
             // transaction.
             ExRet = Write_DpValues(DBInterval.Interv5Minuten, Values, DBImportMode.Update_Only, dbTA);
 
@@ -159,7 +159,7 @@ namespace DataAccess_Database
         }
 
         /// <summary>
-        /// Deletes all values of one data point from Tmin onwards in every interval except RawData,
+        /// Deletes all values of one data point from Tmin onwards in every interval except IntervUndefined,
         /// then resets the point's description to the newest value left, all in one transaction.
         /// </summary>
         public Exception Delete_DpValues(uint SysId, DateTime Tmin)
@@ -460,8 +460,8 @@ namespace DataAccess_Database
         }
 
         /// <summary>
-        /// OnlyNewValues inserts and, only on a primary key violation, updates the existing row
-        /// instead. AddNewValues only inserts and fails on duplicates. OverwriteDB only updates,
+        /// Insert_or_UpdateWhenExists inserts and, only on a primary key violation, updates the existing row
+        /// instead. Insert_Only only inserts and fails on duplicates. Update_Only only updates,
         /// which changes nothing when the row does not exist.
         /// </summary>
         private Exception Write_DsDescription(DS_Description DsDescription, DBImportMode ImportMode, IDbTransaction dbTA = null)

@@ -363,7 +363,7 @@ namespace DataAccess_Database
                     {
                         foreach (DS_Description Ds in DSsFromDB.Values)
                         {
-                            // Values are kept per interval table, so every DBInterval except NONE
+                            // Values are kept per interval table, so every DBInterval except IntervUndefined
                             // is cleared. DpId 0 and GrId 0 widen the deletion to the whole
                             // collector.
                             foreach (DBInterval Interval in Enum.GetValues(typeof(DBInterval)))

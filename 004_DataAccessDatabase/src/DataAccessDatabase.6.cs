@@ -139,7 +139,7 @@ namespace DataAccess_Database
                         if (Err is DbException) //.. es liegt eine Datenbankzugriffsausnahme vor
                         {
                             // A primary-key violation means a row with this key already exists, so
-                            // InsertOrUpdate retries the same entry as an update inside the same
+                            // Insert_or_UpdateWhenExists retries the same entry as an update inside the same
                             // transaction. Any other failure, database or not, is returned
                             // unchanged.
                             if (this.DBF.IsPrimaryKeyViolation((DbException)Err))
@@ -369,7 +369,7 @@ namespace DataAccess_Database
 
         /// <summary>
         /// Replaces the stored raw values of one DsId/GrId pair. It deletes them, writes the new
-        /// list with InsertOrUpdate, and updates the descriptions. The delete and the new values
+        /// list with Insert_or_UpdateWhenExists, and updates the descriptions. The delete and the new values
         /// share one transaction, so a failure in either step restores the old rows.
         /// </summary>
         public Exception ReplaceAllDpRawValues_And_UpdateLastValidTimeStamp
@@ -523,7 +523,7 @@ namespace DataAccess_Database
                             case ControlValueType.DateTime:
                                 Value = vDateTime;
                                 break;
-                            // An unknown or rtNone type yields a null Value without an error.
+                            // An unknown or Undefined type yields a null Value without an error.
                             default:
                                 Value = null;
                                 break;

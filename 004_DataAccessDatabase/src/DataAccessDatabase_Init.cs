@@ -53,7 +53,7 @@ namespace DataAccess_Database
             {
                 foreach (DataPreparerToolsAndDef.DBInterval myInterval in Enum.GetValues(typeof(DataPreparerToolsAndDef.DBInterval)))
                 {
-                    // The Data enum value has no interval table or name, so it is skipped.
+                    // The IntervUndefined enum value has no interval table or name, so it is skipped.
                     if (myInterval == DataPreparerToolsAndDef.DBInterval.IntervUndefined)
                         continue; //DATA TABLE DOES NOT EXIST
 
