@@ -9,9 +9,9 @@ using System.Data;
 
 using TalriTra;
 using DataPreparerToolsAndDef;
-using DataPreparerConfig;
+using DataPreparer_Config;
 
-using HDB_Reader;
+using HDBreader;
 
 namespace DataAccess_Database
 {
@@ -38,18 +38,18 @@ namespace DataAccess_Database
                 return Ex;
             }
 
-            // RawData is skipped because its rows are the source the other intervals are built
+            // IntervUndefined is skipped because its rows are the source the other intervals are built
             // from; only the derived tables are recalculated or cut back.
             foreach (DBInterval dbInterval in Enum.GetValues(typeof(DBInterval)))
             {
                 // skip RAW interval
-                if (dbInterval == DBInterval.RawData)
+                if (dbInterval == DBInterval.IntervUndefined)
                     continue;
 
                 // The absolute table is rebuilt in place from the differences, while every other
                 // interval is only cut back to the last full raster step and left to be rasted
                 // again later.
-                if (dbInterval == DBInterval.Absolutwerte)
+                if (dbInterval == DBInterval.Interv5Minuten)
                 {
                     ExRet = RecalculateAbsolutValues(DP, dbTA);
                 }
@@ -94,7 +94,7 @@ namespace DataAccess_Database
         {
             List<DP_Value> Values;
             Exception ExRet;
-            ExRet = Read_DpValues(DP.SysId, DBInterval.Absolutwerte, DP.LastValidTimeStamp, DateTime.UtcNow, out Values, dbTA);
+            ExRet = Read_DpValues(DP.SysId, DBInterval.Interv5Minuten, DP.LastValidTimeStamp, DateTime.UtcNow, out Values, dbTA);
 
             // An empty result is an error rather than a no-op, because without a starting row
             // there is nothing to add the differences to.
@@ -151,15 +151,15 @@ namespace DataAccess_Database
                 dpValue_LastCalculated = dpValue;
             }
 
-            // OverwriteDB replaces the stored rows with the recalculated ones inside the caller's
+            // Update_Only replaces the stored rows with the recalculated ones inside the caller's
             // transaction.
-            ExRet = Write_DpValues(DBInterval.Absolutwerte, Values, DBImportMode.OverwriteDB, dbTA);
+            ExRet = Write_DpValues(DBInterval.Interv5Minuten, Values, DBImportMode.Update_Only, dbTA);
 
             return ExRet;
         }
 
         /// <summary>
-        /// Deletes all values of one data point from Tmin onwards in every interval except RawData,
+        /// Deletes all values of one data point from Tmin onwards in every interval except IntervUndefined,
         /// then resets the point's description to the newest value left, all in one transaction.
         /// </summary>
         public Exception Delete_DpValues(uint SysId, DateTime Tmin)
@@ -175,7 +175,7 @@ namespace DataAccess_Database
                 foreach (DBInterval dbInterval in Enum.GetValues(typeof(DBInterval)))
                 {
                     // skip RAW interval
-                    if (dbInterval == DBInterval.RawData)
+                    if (dbInterval == DBInterval.IntervUndefined)
                         continue;
 
                     ExRet = Delete_DpValues(SysId, dbInterval, Tmin, dbTA);
@@ -198,7 +198,7 @@ namespace DataAccess_Database
                 Value = null;
 
                 // next get the last remaining data value
-                ExRet = Get_Last_DPValue(SysId, DBInterval.Absolutwerte, out Value, dbTA);
+                ExRet = Get_Last_DPValue(SysId, DBInterval.Interv5Minuten, out Value, dbTA);
                 // A missing value is not an error here: it means everything was deleted, and Value
                 // stays null.
                 if (ExRet != null && !(ExRet is NoDataWithThisSysIdIn_PREP_DATA_TableFoundException)) 
@@ -460,8 +460,8 @@ namespace DataAccess_Database
         }
 
         /// <summary>
-        /// OnlyNewValues inserts and, only on a primary key violation, updates the existing row
-        /// instead. AddNewValues only inserts and fails on duplicates. OverwriteDB only updates,
+        /// Insert_or_UpdateWhenExists inserts and, only on a primary key violation, updates the existing row
+        /// instead. Insert_Only only inserts and fails on duplicates. Update_Only only updates,
         /// which changes nothing when the row does not exist.
         /// </summary>
         private Exception Write_DsDescription(DS_Description DsDescription, DBImportMode ImportMode, IDbTransaction dbTA = null)
@@ -481,7 +481,7 @@ namespace DataAccess_Database
             Exception e = null;
             switch (ImportMode)
             {
-                case DBImportMode.OnlyNewValues: e = Insert_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Insert_or_UpdateWhenExists: e = Insert_DsDescription(DsDescription, dbTA);
                     if (e != null)
                     {
                         // Only a database error on the key leads to the update; any other error is
@@ -493,9 +493,9 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.AddNewValues: e = Insert_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Insert_Only: e = Insert_DsDescription(DsDescription, dbTA);
                     break;
-                case DBImportMode.OverwriteDB: e = Update_DsDescription(DsDescription, dbTA);
+                case DBImportMode.Update_Only: e = Update_DsDescription(DsDescription, dbTA);
                     break;
             }
 
@@ -780,7 +780,7 @@ namespace DataAccess_Database
             Exception e = null;
             switch (ImportMode)
             {
-                case DBImportMode.OnlyNewValues: e = Insert_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Insert_or_UpdateWhenExists: e = Insert_GrDescription(GrDescription, dbTA);
                     if (e != null)
                     {
                         if (e is DbException)
@@ -790,9 +790,9 @@ namespace DataAccess_Database
                         }
                     }
                     break;
-                case DBImportMode.AddNewValues: e = Insert_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Insert_Only: e = Insert_GrDescription(GrDescription, dbTA);
                     break;
-                case DBImportMode.OverwriteDB: e = Update_GrDescription(GrDescription, dbTA);
+                case DBImportMode.Update_Only: e = Update_GrDescription(GrDescription, dbTA);
                     break;
             }
 
