@@ -274,7 +274,7 @@ namespace Data_Collector
                     {
                         // NaN with status Init marks a value that has never been read, distinct
                         // from a read error.
-                        DVpoints.DpValues.Add(DP, new DatapointValue(DVpoints) { Dp = DP, Status = ReadStatus.Init, TimestampTryRead = DateTime.MinValue, TimestampValidRead = DateTime.MinValue, Value = double.NaN  });
+                        DVpoints.DpValues.Add(DP, new DatapointValue(DVpoints) { Dp = DP, Status = ReadStatus.Undefined, TimestampTryRead = DateTime.MinValue, TimestampValidRead = DateTime.MinValue, Value = double.NaN  });
                     }
                 // The key combines device and dataview, so the same dataview can be collected for
                 // several devices at once.
@@ -319,7 +319,7 @@ namespace Data_Collector
         /// </summary>
         private void DoDataCollect()
         {
-            LogText.Write_Line(Loglevel.Debug, "DataCollector-Thread gestartet!", TimeMode.LocalTime);
+            LogText.Write_Line(Loglevel.Debug, "DataCollector-Thread gestartet!", TimeMode.Time_Date_ms);
             // Der Zeitpunkt des letzten Reconnects.
             DateTime LastReconnect = DateTime.MinValue;
             // Shutdownstatue
@@ -338,9 +338,9 @@ namespace Data_Collector
                     // so an unreachable device is not hammered and no connection is held when
                     // nothing is requested.
                     if (mbClient.Connect())
-                        LogText.Write_Line(Loglevel.Info, "Verbindung erfolgreich hergestellt!", TimeMode.LocalTime);
+                        LogText.Write_Line(Loglevel.Info, "Verbindung erfolgreich hergestellt!", TimeMode.Time_Date_ms);
                     else
-                        LogText.Write_Line(Loglevel.Info, "Verbindung konnte nicht hergestellt werden!", TimeMode.LocalTime);
+                        LogText.Write_Line(Loglevel.Info, "Verbindung konnte nicht hergestellt werden!", TimeMode.Time_Date_ms);
                     LastReconnect = DateTime.Now;
                 }
                 if (mbClient.Connected)
@@ -350,7 +350,7 @@ namespace Data_Collector
                     if (!ReadDatapoints())
                     {
                         mbClient.Disconnect();
-                        LogText.Write_Line(Loglevel.Info, "Verbindung getrennt!", TimeMode.LocalTime);
+                        LogText.Write_Line(Loglevel.Info, "Verbindung getrennt!", TimeMode.Time_Date_ms);
                     }
                 }
                 else
@@ -375,13 +375,13 @@ namespace Data_Collector
 
             // Ende des DataCollector Threads.
             mbClient.Disconnect();
-            LogText.Write_Line(Loglevel.Debug, "DataCollector-Thread beendet!", TimeMode.LocalTime);
+            LogText.Write_Line(Loglevel.Debug, "DataCollector-Thread beendet!", TimeMode.Time_Date_ms);
 
             // Beenden wegen Timeout?
             if (DoShutdown)
             {
                 AssemblyName AN = Assembly.GetEntryAssembly().GetName();
-                LogText.Write_Line(Loglevel.Info, string.Format("{0} V{1} beendet", AN.Name, AN.Version), TimeMode.LocalTime);
+                LogText.Write_Line(Loglevel.Info, string.Format("{0} V{1} beendet", AN.Name, AN.Version), TimeMode.Time_Date_ms);
                 // Ends the whole process, not only this thread; whoever is blocked in Stop never
                 // returns.
                 Environment.Exit(0);
@@ -409,10 +409,10 @@ namespace Data_Collector
                                 DatapointValuesOfDataViews[dvid].DpValues.ContainsKey(DP))
                             {
                                 DatapointValuesOfDataViews[dvid].DpValues[DP].Value = double.NaN;
-                                DatapointValuesOfDataViews[dvid].DpValues[DP].Status = ReadStatus.ConnectionError;
+                                DatapointValuesOfDataViews[dvid].DpValues[DP].Status = ReadStatus.ServerError;
                                 DatapointValuesOfDataViews[dvid].DpValues[DP].TimestampTryRead = DateTime.Now;
                                 // Anzeige des gelesenen Datenpunktwerts.
-                                LogText.Write_Line(Loglevel.Debug_Raw, DatapointValuesOfDataViews[dvid].DpValues[DP].ToString(), TimeMode.LocalTime);
+                                LogText.Write_Line(Loglevel.Debug_Raw, DatapointValuesOfDataViews[dvid].DpValues[DP].ToString(), TimeMode.Time_Date_ms);
                             }
 
                         }
@@ -453,7 +453,7 @@ namespace Data_Collector
                     foreach (DataView_DataPoints dvps in ExpiredList)
                     {
                         datapointValuesOfDataViews.Remove(new DataviewID(dvps.DeviceId, dvps.DataView.ID));
-                        LogText.Write_Line(Loglevel.Debug, string.Format("Datenpunkte von Dataview {0} \"{1}\" wurden entfernt!", dvps, dvps.DataView.Name), TimeMode.LocalTime);
+                        LogText.Write_Line(Loglevel.Debug, string.Format("Datenpunkte von Dataview {0} \"{1}\" wurden entfernt!", dvps, dvps.DataView.Name), TimeMode.Time_Date_ms);
                     }
                 }
             }
@@ -495,28 +495,28 @@ namespace Data_Collector
                             // Reinterprets the signed result as unsigned, so -1 gives 4294967295.
                             ConvertedValue = (UInt32)ModbusClient.ConvertRegistersToInt32(components, ModbusClient.RegisterOrder.LowHigh, DPoint.Offset);
                             break;
-                        case DataType.Float:
+                        case DataType.Single:
                             ConvertedValue = ModbusClient.ConvertRegistersToFloat(components, ModbusClient.RegisterOrder.LowHigh, DPoint.Offset);
                             break;
                         case DataType.Reserved:
                             ConvertedValue = double.NaN;
                             break;
                         default:
-                            if ((DPoint.DataType >= DataType.Bit00_Int32) && (DPoint.DataType <= DataType.Bit31_Int32))
+                            if ((DPoint.DataType >= DataType.Uint32_Bit00) && (DPoint.DataType <= DataType.Uint32_Bit31))
                             {
                                 int IVal = ModbusClient.ConvertRegistersToInt32(components, ModbusClient.RegisterOrder.LowHigh, DPoint.Offset);
                                 // The bit number comes from the distance between the enum value
                                 // and Bit00_Int32, so Bit05_Int32 tests bit 5; this relies on the
                                 // BitNN members being consecutive.
-                                int IBit = DPoint.DataType - DataType.Bit00_Int32;
+                                int IBit = DPoint.DataType - DataType.Uint32_Bit00;
                                 // Bit datapoints are reported as 1 or 0; with value 0x24, bit 2
                                 // gives 1 and bit 3 gives 0.
                                 ConvertedValue = ((IVal & (1 << IBit)) != 0) ? 1 : 0;
                             }
-                            else if ((DPoint.DataType >= DataType.Bit00_Int16) && (DPoint.DataType <= DataType.Bit15_Int16))
+                            else if ((DPoint.DataType >= DataType.Uint16_Bit00) && (DPoint.DataType <= DataType.Uint16_Bit15))
                             {
                                 UInt16 UVal = (UInt16)components[DPoint.Offset];
-                                int UBit = DPoint.DataType - DataType.Bit00_Int16;
+                                int UBit = DPoint.DataType - DataType.Uint16_Bit00;
                                 ConvertedValue = ((UVal & (1 << UBit)) > 0) ? 1 : 0;
                             }
                             else
@@ -533,11 +533,11 @@ namespace Data_Collector
                         {
                             DatapointValue DPV = DatapointValuesOfDataViews[dvid].DpValues[DPoint];
                             DPV.Value = ConvertedValue;
-                            DPV.Status = ReadStatus.Val;
+                            DPV.Status = ReadStatus.Valid;
                             DPV.TimestampTryRead = DateTime.Now;
                             DPV.TimestampValidRead = DateTime.Now;
                             // Anzeige des gelesenen Datenpunktwerts.
-                            LogText.Write_Line(Loglevel.Debug_Raw, DPV.ToString(), TimeMode.LocalTime);
+                            LogText.Write_Line(Loglevel.Debug_Raw, DPV.ToString(), TimeMode.Time_Date_ms);
                         }
                     }
 
@@ -559,16 +559,16 @@ namespace Data_Collector
                             DPV.Status = ReadStatus.Timeout;
                         else if (Ex is IOException)
                         {
-                            DPV.Status = ReadStatus.ConnectionError;
+                            DPV.Status = ReadStatus.ServerError;
                             // An IOException triggers a reconnect for every datapoint of the
                             // range, not once per failure.
                             mbClient.Reconnect();
                         }
                         else
-                            DPV.Status = ReadStatus.OtherError;
+                            DPV.Status = ReadStatus.ReadError;
                         DPV.TimestampTryRead = DateTime.Now;
                         // Anzeige des gelesenen Datenpunktwerts.
-                        LogText.Write_Line(Loglevel.Debug_Raw, DPV.ToString(), TimeMode.LocalTime);
+                        LogText.Write_Line(Loglevel.Debug_Raw, DPV.ToString(), TimeMode.Time_Date_ms);
                     }
 
                 }

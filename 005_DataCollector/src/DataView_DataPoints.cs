@@ -47,7 +47,7 @@ namespace Data_Collector
             // Called from every ValueCalc read, so querying any single value keeps the whole view
             // alive.
             LastAccess = DateTime.Now;
-            LogText.Write_Line(Loglevel.Debug_Raw, string.Format("Expirationdate von {0} wurde zurückgesetzt!", this), TimeMode.LocalTime);
+            LogText.Write_Line(Loglevel.Debug_Raw, string.Format("Expirationdate von {0} wurde zurückgesetzt!", this), TimeMode.Time_Date_ms);
         }
 
         /// <summary>

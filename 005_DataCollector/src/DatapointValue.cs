@@ -85,7 +85,7 @@ namespace Data_Collector
         {
             // Only valid readings show the scaled value and the time of the last good read; all
             // other states show status and the time of the last attempt.
-            if (Status == ReadStatus.Val)
+            if (Status == ReadStatus.Valid)
                 return string.Format("{0,40}: {1,15:F3} {2,-10} {3,-20}", Dp.Name, (Value * Dp.Mul + Dp.Add), Dp.Unit, TimestampValidRead.ToString("HH:mm:ss.f"));
             else
                 return string.Format("{0,40}: {1} {2})", Dp.Name, Status, TimestampTryRead.ToString("HH:mm:ss.f"));

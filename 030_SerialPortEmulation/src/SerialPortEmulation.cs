@@ -46,7 +46,7 @@ namespace SerialPort_Emulation
         {
             if (IsOpen) Close();
 
-            LogText.Write_Line(Loglevel.INFO, "Verbindung mit Comserver wird hergestellt...");
+            LogText.Write_Line(Loglevel.Info, "Verbindung mit Comserver wird hergestellt...");
 
             if (!ExternalComserverUsed)
             {
@@ -61,7 +61,7 @@ namespace SerialPort_Emulation
             bool State = WaitUntilConnected(2000);
             if (State)
             {
-                LogText.Write_Line(Loglevel.INFO, "Verbindung mit Comserver erfolgreich hergestellt!");
+                LogText.Write_Line(Loglevel.Info, "Verbindung mit Comserver erfolgreich hergestellt!");
                 // A previous polling thread must have finished before a new one starts, because
                 // DoReceiveData resets both flags on entry and on exit and two threads would
                 // overwrite each other's state.
@@ -75,7 +75,7 @@ namespace SerialPort_Emulation
             }
             else
             {
-                LogText.Write_Line(Loglevel.ERROR, "Verbindung mit Comserver konnte nicht hergestellt!");
+                LogText.Write_Line(Loglevel.Errors, "Verbindung mit Comserver konnte nicht hergestellt!");
             }
             return IsOpen;
         }
@@ -124,13 +124,13 @@ namespace SerialPort_Emulation
             return !TimeIsOut;
         }
 
-        public void Read(byte[] buffer, int offset, int count)
+        public int Read(byte[] buffer, int offset, int count)
         {
             byte[] _Buffer = new byte[count];
-            // Receive may return fewer bytes than count, yet all count bytes of _Buffer are
-            // copied, so any unfilled tail reaches the caller as zeros.
-            tc.Client.Receive(_Buffer, SocketFlags.None);
-            Array.Copy(_Buffer, 0, buffer, offset, _Buffer.Length);
+            // Receive may return fewer bytes than count; only those are copied and counted.
+            int _Received = tc.Client.Receive(_Buffer, SocketFlags.None);
+            Array.Copy(_Buffer, 0, buffer, offset, _Received);
+            return _Received;
         }
 
         public void Write(byte[] buffer, int offset, int count)
@@ -183,7 +183,7 @@ namespace SerialPort_Emulation
                 Thread.Sleep(100);
             }
 
-            LogText.Write_Line(Loglevel.INFO, "Serial-Polling-Thread gestartet!");
+            LogText.Write_Line(Loglevel.Info, "Serial-Polling-Thread gestartet!");
             while (IsOpen && !ReadThread_StopRequested)
             {
 
@@ -209,7 +209,7 @@ namespace SerialPort_Emulation
                 }
             }
 
-            LogText.Write_Line(Loglevel.INFO, "Serial-Polling-Thread beendet!");
+            LogText.Write_Line(Loglevel.Info, "Serial-Polling-Thread beendet!");
             ReadThread_Running = false;
             ReadThread_StopRequested = false;
         }
@@ -271,7 +271,7 @@ namespace SerialPort_Emulation
                 strExeFilePath = swtools.ibksl(strExeFilePath);
                 Comserver_Process = System.Diagnostics.Process.Start(strExeFilePath + "TOOLS\\comserver.exe", ComServerParams);
 
-                LogText.Write_Line(Loglevel.INFO, "Comserver gestartet!");
+                LogText.Write_Line(Loglevel.Info, "Comserver gestartet!");
                 // Gives the bridge program a second to begin listening before the TCP connect is
                 // attempted.
                 Thread.Sleep(1000);
@@ -282,7 +282,7 @@ namespace SerialPort_Emulation
             {
                 Comserver_Process = null;
 
-                LogText.Write_Line(Loglevel.ERROR, "Comserver konnte nicht gestartet werden!");
+                LogText.Write_Line(Loglevel.Errors, "Comserver konnte nicht gestartet werden!");
                 return Ex;
             }
         }
@@ -291,7 +291,9 @@ namespace SerialPort_Emulation
         {
             try
             {
-                // Only drops the reference; the started process itself is not ended here.
+                // Ends the started bridge, so a new Open does not start a second one on the same port.
+                if ((Comserver_Process != null) && (!Comserver_Process.HasExited))
+                    Comserver_Process.Kill();
                 Comserver_Process = null;
                 return null;
             }

@@ -175,6 +175,7 @@ namespace OBRINO_Konfiguration
         Uint16_Bit08, Uint16_Bit09, Uint16_Bit10, Uint16_Bit11, Uint16_Bit12, Uint16_Bit13, Uint16_Bit14, Uint16_Bit15,
         Int16, Uint16, Int32, Uint32,
         Single, Double,
+        Reserved,
     }
 
     public enum DatavisualisationType

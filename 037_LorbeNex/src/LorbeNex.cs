@@ -73,7 +73,7 @@ namespace LorbeNex
                 AssemblyName an = Assembly.GetEntryAssembly().GetName();
 
                 LogText.Write_Line("");
-                LogText.Write_Line(Loglevel.Info, $"{an.Name} V{an.Version} gestartet!", TimeMode.LocalTime);
+                LogText.Write_Line(Loglevel.Info, $"{an.Name} V{an.Version} gestartet!", TimeMode.Time_Date_ms);
 
                 CheckParam(args);
 
@@ -83,7 +83,7 @@ namespace LorbeNex
                 //		/ShutdownTimeout=300 bis 10 bis 0 bis -10   : Wartezeit, bis zum auschecken des letzten clients zur Termination des Servers 
 
                 LogText.SetLogLevel(Loglevel.Debug, OBRINOTools.Param_Debug);
-                LogText.SetLogLevel(Loglevel.Error, true);
+                LogText.SetLogLevel(Loglevel.Errors, true);
                 LogText.SetLogLevel(Loglevel.Info, true);
                 LogText.SetLogLevel(Loglevel.History, true);
                 dc = new DataCollector();
@@ -104,9 +104,9 @@ namespace LorbeNex
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.Error, ex.ToString(), TimeMode.LocalTime);
+                LogText.Write_Line(Loglevel.Errors, ex.ToString(), TimeMode.Time_Date_ms);
                 AssemblyName an = Assembly.GetEntryAssembly().GetName();
-                LogText.Write_Line(Loglevel.Info, $"{an.Name} V{an.Version} beendet", TimeMode.LocalTime);
+                LogText.Write_Line(Loglevel.Info, $"{an.Name} V{an.Version} beendet", TimeMode.Time_Date_ms);
                 Environment.Exit(-1);
             }
         }

@@ -26,6 +26,9 @@ namespace SWTOOLS
         public static bool LogLevel_Level_6 = false;
         public static bool LogLevel_Level_7 = false;
         public static bool LogLevel_Debug = false;
+        public static bool LogLevel_Info = false;
+        public static bool LogLevel_History = false;
+        public static bool LogLevel_Debug_Raw = false;
         public static string Filename;
         public static byte LogLevel = 0;
 
@@ -42,6 +45,9 @@ namespace SWTOOLS
                 case Loglevel.Level_6: LogLevel_Level_6 = value; break;
                 case Loglevel.Level_7: LogLevel_Level_7 = value; break;
                 case Loglevel.Debug: LogLevel_Debug = value; break;
+                case Loglevel.Info: LogLevel_Info = value; break;
+                case Loglevel.History: LogLevel_History = value; break;
+                case Loglevel.Debug_Raw: LogLevel_Debug_Raw = value; break;
             }
         }
 
@@ -76,6 +82,9 @@ namespace SWTOOLS
                 case Loglevel.Level_6: return LogLevel_Level_6;
                 case Loglevel.Level_7: return LogLevel_Level_7;
                 case Loglevel.Debug: return LogLevel_Debug;
+                case Loglevel.Info: return LogLevel_Info;
+                case Loglevel.History: return LogLevel_History;
+                case Loglevel.Debug_Raw: return LogLevel_Debug_Raw;
 
             }
             return false;
@@ -115,7 +124,14 @@ namespace SWTOOLS
         public static bool Write_Line(Loglevel Level,string value)
         {
             if(CheckLoglevel(Level) == false) return false;
+            return Write_Line(value);
+        }
 
+        /// <summary>
+        /// Writes the line whatever levels are set.
+        /// </summary>
+        public static bool Write_Line(string value)
+        {
             try
             {
                 // The data folder and file name are recomputed on every call, so a change of

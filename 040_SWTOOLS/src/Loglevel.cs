@@ -41,5 +41,17 @@ namespace SWTOOLS
         /// Nachverfolgung
         /// </summary>
         Debug = 128,
+        /// <summary>
+        /// Information
+        /// </summary>
+        Info = 256,
+        /// <summary>
+        /// Verlauf
+        /// </summary>
+        History = 512,
+        /// <summary>
+        /// Rohdaten-Nachverfolgung
+        /// </summary>
+        Debug_Raw = 1024,
     }
 }

@@ -276,7 +276,7 @@ namespace SWTOOLS
         /// </summary>
         /// <param name="Pfad"></param>
         /// <returns></returns>
-        public static string ibksl(string Pfad)
+        public static string ibksl(this string Pfad)
         {
             // Only Path.DirectorySeparatorChar is checked, so a path ending in '/' still gets a
             // backslash.
@@ -359,7 +359,7 @@ namespace SWTOOLS
         /// <param name="KeywordBegin"></param>
         /// <param name="KeywordEnd"></param>
         /// <returns></returns>
-        public static string GetEintrag(string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ)
+        public static string GetEintrag(this string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ)
         {
 
             // PosStart equal to the length is allowed and yields an empty remainder.

@@ -51,8 +51,8 @@ namespace LorbeNex.Controllers
                 string s = swtools.ibksl(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));
                 string exe = s + "TOOLS\\getCOMPorts.exe";
                 string txt = s + "TOOLS\\COMPorts.txt";
-                if (File.Exists(txt))
-                    File.Delete(txt);
+                if (System.IO.File.Exists(txt))
+                    System.IO.File.Delete(txt);
                 Process p = Process.Start(
                     new ProcessStartInfo(exe)
                     {
@@ -63,9 +63,9 @@ namespace LorbeNex.Controllers
                 Thread.Sleep(100);
                 while (!p.HasExited)
                     Thread.Sleep(5);
-                if (!File.Exists(txt))
+                if (!System.IO.File.Exists(txt))
                     return null;
-                return File.ReadAllLines(txt).OrderByNatural(port => port).ToList();
+                return System.IO.File.ReadAllLines(txt).OrderByNatural(port => port).ToList();
                 // END Native Alternative
             }
             catch (Exception)
@@ -81,7 +81,7 @@ namespace LorbeNex.Controllers
         {
             conSetup.CopyFrom(ConSetup);
 
-            LogText.Write_Line(Loglevel.Info, "Verbindung geändert: " + ConSetup.ToString(), TimeMode.LocalTime);
+            LogText.Write_Line(Loglevel.Info, "Verbindung geändert: " + ConSetup.ToString(), TimeMode.Time_Date_ms);
             Exception e = ConSetup.Save();
             if (e == null)
             {
