@@ -248,8 +248,10 @@ namespace Data_Collector
         {
             // Join blocks until the loop sees the flag, which can take one full read cycle plus
             // the 500 ms pause; Stop before Start throws because CollectorThread is still null.
+            // A thread that Start created but did not start (no CONSETUP.XML) is not joined.
             AbortCollectorThread = true;
-            CollectorThread.Join();
+            if (CollectorThread.IsAlive)
+                CollectorThread.Join();
         }
 
 

@@ -58,7 +58,8 @@ namespace LorbeNex.Controllers
                     {
                         CreateNoWindow = true,
                         UseShellExecute = false,
-                        WorkingDirectory = s + "TOOLS\\"
+                        // No trailing backslash: Mono maps backslashes in file names (MONO_IOMAP), not in the working folder.
+                        WorkingDirectory = s + "TOOLS"
                     });
                 Thread.Sleep(100);
                 while (!p.HasExited)
