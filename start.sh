@@ -11,6 +11,13 @@ set_systemdir "$SYSTEMDIR"
   { dotnet build All.sln -nologo -v q -clp:ErrorsOnly && touch "$ROOT/.run/built"; }
 exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
 case "$NAME" in
+  LorbeNex)
+    # Web API on 127.0.0.1:5000 only (/LOCAL=TRUE); its TOOLS folder gets the comserver and getCOMPorts stand-ins.
+    B="$ROOT/037_LorbeNex/bin/Debug/net48"; mkdir -p "$B/TOOLS"
+    cp "$(exe stubs/comserver comserver)" "$(exe stubs/getCOMPorts getCOMPorts)" "$B/TOOLS/"
+    exec mono "$B/LorbeNex.exe" /LOCAL=TRUE "$@" ;;
+  ModbusSlave)
+    exec mono "$(exe stubs/ModbusSlave ModbusSlave)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac
