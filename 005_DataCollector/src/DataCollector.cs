@@ -274,7 +274,7 @@ namespace Data_Collector
                 foreach (RegisterRangeDescription RRD in DV.RegisterRangeDescriptions)
                     foreach (Datapoint DP in RRD.Datapoints)
                     {
-                        // NaN with status Init marks a value that has never been read, distinct
+                        // NaN with status Undefined marks a value that has never been read, distinct
                         // from a read error.
                         DVpoints.DpValues.Add(DP, new DatapointValue(DVpoints) { Dp = DP, Status = ReadStatus.Undefined, TimestampTryRead = DateTime.MinValue, TimestampValidRead = DateTime.MinValue, Value = double.NaN  });
                     }
@@ -508,8 +508,8 @@ namespace Data_Collector
                             {
                                 int IVal = ModbusClient.ConvertRegistersToInt32(components, ModbusClient.RegisterOrder.LowHigh, DPoint.Offset);
                                 // The bit number comes from the distance between the enum value
-                                // and Bit00_Int32, so Bit05_Int32 tests bit 5; this relies on the
-                                // BitNN members being consecutive.
+                                // and Uint32_Bit00, so Uint32_Bit05 tests bit 5; this relies on the
+                                // Uint32_BitNN members being consecutive.
                                 int IBit = DPoint.DataType - DataType.Uint32_Bit00;
                                 // Bit datapoints are reported as 1 or 0; with value 0x24, bit 2
                                 // gives 1 and bit 3 gives 0.
