@@ -48,23 +48,29 @@ namespace Tests
         {
             string linkA = Path.Combine(Path.GetTempPath(), "garneno-ttyA-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             string linkB = linkA.Replace("ttyA", "ttyB");
-            using (var deviceA = new Slave("--pty", linkA, "--unit", "3"))
-            using (var deviceB = new Slave("--pty", linkB, "--unit", "3"))
-            using (var lx = new LorbeNex(Setup("Serial", linkA, 0, "Even")))
+            try
             {
-                // bits 0 and 3 of register 100; register 103/102 = 12.5f (0x41480000)
-                deviceA.Set(100, 9, 102, 0, 103, 0x4148);
-                deviceB.Set(100, 2, 102, 0, 103, 0xC120);
+                using (var deviceA = new Slave("--pty", linkA, "--unit", "3"))
+                using (var deviceB = new Slave("--pty", linkB, "--unit", "3"))
+                using (var lx = new LorbeNex(Setup("Serial", linkA, 0, "Even")))
+                {
+                    // bits 0 and 3 of register 100; register 103/102 = 12.5f (0x41480000)
+                    deviceA.Set(100, 9, 102, 0, 103, 0x4148);
+                    deviceB.Set(100, 2, 102, 0, 103, 0xC120);
 
-                lx.Post("DataView/PostDataView/2003");
-                Assert.Equal(new[] { 1, 1, 12.5 }, lx.ValidValues(2003), new Near());
+                    lx.Post("DataView/PostDataView/2003");
+                    Assert.Equal(new[] { 1, 1, 12.5 }, lx.ValidValues(2003), new Near());
 
-                // The bridge to device A has to end, else it goes on serving device A on port 7777.
-                lx.Post("ConnectionSetup/PostConnectionSetup", "ModbusConnectionType=Serial&COMPort=" + Uri.EscapeDataString(linkB) + "&Baudrate=9600&Parity=None&StopBits=Two");
-                Assert.Equal(new[] { 0, 0, -10.0 }, lx.ValidValues(2003, v => v[2] < 0), new Near());
+                    // The bridge to device A has to end, else it goes on serving device A on port 7777.
+                    lx.Post("ConnectionSetup/PostConnectionSetup", "ModbusConnectionType=Serial&COMPort=" + Uri.EscapeDataString(linkB) + "&Baudrate=9600&Parity=None&StopBits=Two");
+                    Assert.Equal(new[] { 0, 0, -10.0 }, lx.ValidValues(2003, v => v[2] < 0), new Near());
+                }
             }
-            File.Delete(linkA);
-            File.Delete(linkB);
+            finally
+            {
+                File.Delete(linkA);
+                File.Delete(linkB);
+            }
         }
 
         [Fact]
