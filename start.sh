@@ -16,6 +16,13 @@ case "$NAME" in
     [ $# -gt 0 ] && set -- "$(cd "$OLDPWD" && realpath -m -- "$1")"
     [ -n "$DISPLAY" ] || exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$(exe 034_PosTail PosTail)" "$@"
     exec mono "$(exe 034_PosTail PosTail)" "$@" ;;
+  LorbeNex)
+    # Web API on 127.0.0.1:5000 only (/LOCAL=TRUE); its TOOLS folder gets the comserver and getCOMPorts stand-ins.
+    B="$ROOT/037_LorbeNex/bin/Debug/net48"; mkdir -p "$B/TOOLS"
+    cp "$(exe stubs/comserver comserver)" "$(exe stubs/getCOMPorts getCOMPorts)" "$B/TOOLS/"
+    exec mono "$B/LorbeNex.exe" /LOCAL=TRUE "$@" ;;
+  ModbusSlave)
+    exec mono "$(exe stubs/ModbusSlave ModbusSlave)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac
