@@ -58,8 +58,11 @@ namespace Modbus_TCP_Server
                 {
                     // Each coupler listens on BasePort plus its ID. Example: base 9000 and coupler
                     // 3 give port 9003. The sum is an int, so values past 65535 make the
-                    // constructor throw.
-                    TcpListener tcpServer = new TcpListener(IPAddress.Any, BasePort + bk.ID);
+                    // constructor throw. With the PQM on this machine (/IP=127.0.0.1) the servers
+                    // listen on the loopback interface only, else on all interfaces.
+                    IPAddress pqmAdr;
+                    bool pqmLocal = IPAddress.TryParse(IpAddr, out pqmAdr) && IPAddress.IsLoopback(pqmAdr);
+                    TcpListener tcpServer = new TcpListener(pqmLocal ? IPAddress.Loopback : IPAddress.Any, BasePort + bk.ID);
 
                     Console.WriteLine($"Modbus-TCP-Server für Buskoppler {bk.ID}: \"{bk.Name}\" hört an Port {BasePort + bk.ID}...");
 
@@ -205,7 +208,7 @@ namespace Modbus_TCP_Server
 
                         // ModbusRequest to PQM
 
-                        Auftrag_Raw a = new Auftrag_Raw(eProtokoll.Modbus_RTU, bk.ID);
+                        Auftrag_Raw a = new Auftrag_Raw(eProtokoll.MODBUS_Anfrage, bk.ID);
 
                         a.wByte(mbp.UnitIdent, 0);
                         a.wByte(mbp.FCode, 1);
@@ -228,15 +231,10 @@ namespace Modbus_TCP_Server
 
                         GarnenoData.wUInt16(ref bResponse, mbp.TransactionNo, 0);
                         GarnenoData.wUInt16(ref bResponse, mbp.ProtocolIdent, 2);
-                        // The MBAP length counts the unit id plus the PDU, so the meter's answer
-                        // length plus one. Example: 5 answer bytes give a length field of 6. On
-                        // the error path this value is still taken from ReceiveData, not from the
-                        // two exception bytes written below.
-                        GarnenoData.wUInt16(ref bResponse, (UInt16)(a.ReceiveData.Length+1), 4);
                         GarnenoData.wByte(ref bResponse, mbp.UnitIdent, 6);
 
                         if ((result is NoError) &&
-                            (a.Status == eStatus.Response))
+                            (a.Status == eStatus.StatFertig))
                         {
                             // Byte 7: FCode für die Antwort wenn kein Fehler
 
@@ -249,21 +247,21 @@ namespace Modbus_TCP_Server
 
                             GarnenoData.wByte(ref bResponse, (byte)(mbp.FCode + 128), 7);
 
-                            if (a.Status == eStatus.Exception_5)
+                            if (a.Status == eStatus.DevErrAdressFehler)
                             {
                                 // Byte 8: ModbusErrorCode 02
                                 GarnenoData.wByte(ref bResponse, 02, 8);
                             }
                             else
                             {
-                                if (a.Status == eStatus.Exception_4)
+                                if (a.Status == eStatus.DevErrDatenlängePasstNichtZumProtokoll)
                                 {
                                     // Byte 8: ModbusErrorCode 03
                                     GarnenoData.wByte(ref bResponse, 03, 8);
                                 }
                                 else
                                 {
-                                    if (a.Status == eStatus.Exception_B)
+                                    if (a.Status == eStatus.DevErrGeraetBusy)
                                     {
                                         // Byte 8: ModbusErrorCode 06
                                         GarnenoData.wByte(ref bResponse, 06, 8);
@@ -276,6 +274,10 @@ namespace Modbus_TCP_Server
                                 }
                             }
                         }
+
+                        // The MBAP length counts the unit id plus the PDU: the meter's answer
+                        // length plus one, or 3 for an exception answer (unit, FCode+128, code).
+                        GarnenoData.wUInt16(ref bResponse, (UInt16)(bResponse.Length - 6), 4);
 
                         // Sending Response
                         await stream.WriteAsync(bResponse, 0, bResponse.Length);

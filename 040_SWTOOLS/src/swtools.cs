@@ -359,7 +359,7 @@ namespace SWTOOLS
         /// <param name="KeywordBegin"></param>
         /// <param name="KeywordEnd"></param>
         /// <returns></returns>
-        public static string GetEintrag(string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ)
+        public static string GetEintrag(this string S, int PosStart, string KeywordBegin, string KeywordEnd, bool IgnoreKeywordInAZ = false)
         {
 
             // PosStart equal to the length is allowed and yields an empty remainder.

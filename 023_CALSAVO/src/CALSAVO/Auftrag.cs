@@ -123,10 +123,7 @@ namespace CalsaVo
 		public string rString() { return rString(0, AnzahlToReadWrite); }
 		public string rString(bool convert) { return rString(0, AnzahlToReadWrite, convert); }
 		public void wString(string s, ushort Offset, int Anzahl, bool convert) { lock (Sync) { GarnenoData.wString(ref SendData, s, Offset, Anzahl, convert); } }
-		/// <summary>
-		/// The convert argument is ignored; this overload always passes true.
-		/// </summary>
-		public void wString(string s, ushort Offset, bool convert) { wString(s, Offset, s.Length, true); }
+		public void wString(string s, ushort Offset, bool convert) { wString(s, Offset, s.Length, convert); }
 		public void wString(string s, ushort Offset, int Anzahl) { wString(s, Offset, Anzahl, true); }
 		public void wString(string s, ushort Offset) { wString(s, Offset, s.Length, true); }
 

@@ -1,5 +1,6 @@
 using System;
 using SWTOOLS;
+using CalsaVo;
 
 namespace CALSAVO
 {

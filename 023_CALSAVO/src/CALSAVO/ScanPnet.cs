@@ -36,8 +36,6 @@ namespace CalsaVo
             lastEx = null;
             abbruch = false;
 
-            // Handlers are attached before connecting, so an early return leaves them attached and
-            // a later scan would attach them again.
             pqm.OnAuftragReady += Pqm_OnAuftragReady;
             pqm2.OnAuftragReady += Pqm2_OnAuftragReady;
 
@@ -45,9 +43,12 @@ namespace CalsaVo
             // follow-up reads made while the first is still busy with the scan jobs.
             if (!(pqm.Connect() && pqm2.Connect()))
             {
-                // Only the first connection's error is returned, even when the second one failed
-                // to connect.
-                return pqm.LastEx;
+                // Returns the error of the connection that failed; the handlers are detached and
+                // the first connection closed, so a later scan starts the same way.
+                pqm.OnAuftragReady -= Pqm_OnAuftragReady;
+                pqm2.OnAuftragReady -= Pqm2_OnAuftragReady;
+                pqm.Close();
+                return (pqm.LastEx is NoError) ? pqm2.LastEx : pqm.LastEx;
             }
 
             try
@@ -73,6 +74,7 @@ namespace CalsaVo
             finally
             {
                 pqm.OnAuftragReady -= Pqm_OnAuftragReady;
+                pqm2.OnAuftragReady -= Pqm2_OnAuftragReady;
                 pqm.Close();
                 pqm2.Close();
             }

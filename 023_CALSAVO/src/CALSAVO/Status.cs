@@ -1,4 +1,5 @@
 using TalriTra;
+using CalsaVo;
 
 
 namespace CALSAVO
@@ -40,9 +41,7 @@ namespace CALSAVO
                 case eStatus.DevErrAlarmwegExistiertNicht: return Errors.DevErrAlarmwegExistiertNicht;
                 case eStatus.DevErrZeitDifferenzZuGross: return Errors.DevErrZeitDifferenzZuGross;
                 case eStatus.DevErrZuVieleDaten: return Errors.DevErrZuVieleDaten;
-                // This code is mapped to the waiting-for-dial-up message rather than a text of its
-                // own.
-                case eStatus.DevErrFehlerInEMIS1500: return Errors.DevErrWarteAufDFUVerbindung;
+                case eStatus.DevErrFehlerInEMIS1500: return Errors.DevErrFehlerInEMIS1500;
                 case eStatus.DevErrWarteAufDFUVerbindung: return Errors.DevErrWarteAufDFUVerbindung;
                 case eStatus.DevErrBuskopplerNichtErreichbar: return Errors.DevErrBuskopplerNichtErreichbar;
                 case eStatus.DevErrProtokollFehler: return Errors.DevErrProtokollFehler;
@@ -85,7 +84,6 @@ namespace CALSAVO
                 case eStatus.StatNochNichtGesendet: return Errors.StatNochNichtGesendet;
                 case eStatus.StatInArbeit: return Errors.StatInArbeit;
                 case eStatus.StatFertig: return Errors.StatFertig;
-                case eStatus.StatErledigt: return Errors.StatErledigt;
                 // Any code not listed falls back to a generic message with the status value filled
                 // in, so new codes still produce text.
                 default: return string.Format(Errors.Fehler_X, Stat);
