@@ -11,6 +11,17 @@ set_systemdir "$SYSTEMDIR"
   { dotnet build All.sln -nologo -v q -clp:ErrorsOnly && touch "$ROOT/.run/built"; }
 exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
 case "$NAME" in
+  PqmGateway)
+    exec mono "$(exe stubs/PqmGateway PqmGateway)" "$@" ;;
+  ModbusTCPServer)
+    # Starts the meter-gateway (PQM) stand-in on 127.0.0.1:8000 first (configuration $PQM_CFG, default
+    # stubs/PqmGateway/PQM.CFG) unless something answers there already; it ends with the gateway.
+    if ! (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null; then
+      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" & PQM_PID=$!
+      trap 'kill $PQM_PID 2>/dev/null' EXIT
+      for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null && break; sleep 0.2; done
+    fi
+    mono "$(exe 031_ModbusTCPServer ModbusTCPServer)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

@@ -1,0 +1,110 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The Modbus TCP gateway (031) as a process, on the meter-gateway stand-in (127.0.0.1:8000)
+    /// with Modbus coupler 2 and an RTU slave at unit 1; a Modbus TCP client on 127.0.0.1.
+    /// </summary>
+    public class ModbusTcpServerTests : IClassFixture<ModbusTcpServerTests.Gateway>
+    {
+        public sealed class Gateway : IDisposable
+        {
+            static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
+            static readonly string Configuration = new DirectoryInfo(TestBin).Parent.Name;
+            static readonly string Root = Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", ".."));
+
+            readonly CalsaVoTests.Pqm pqm;
+            readonly Process process;
+            public readonly int Port;
+
+            public Gateway()
+            {
+                pqm = new CalsaVoTests.Pqm("coupler 2 2500 100 000102 MODBUS Modbus-Koppler", "modbus 2 1");
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                Port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+
+                string exe = Path.Combine(Root, "031_ModbusTCPServer", "bin", Configuration, "net48", "ModbusTCPServer.exe");
+                var psi = new ProcessStartInfo("mono", "\"" + exe + "\" /IP=127.0.0.1 /BASEPORT=" + (Port - 2))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                };
+                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+                process = Process.Start(psi);
+                var listening = new ManualResetEventSlim();
+                process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("an Port " + Port)) listening.Set(); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                if (!listening.Wait(30000))
+                {
+                    Dispose();
+                    throw new TimeoutException("ModbusTCPServer does not listen on " + Port);
+                }
+            }
+
+            public void Dispose()
+            {
+                try { process.StandardInput.WriteLine(); } catch (IOException) { }
+                if (!process.WaitForExit(10000)) process.Kill();
+                process.WaitForExit();
+                pqm.Dispose();
+            }
+        }
+
+        readonly Gateway gw;
+        public ModbusTcpServerTests(Gateway gw) { this.gw = gw; }
+
+        static byte[] Request(TcpClient c, ushort tid, byte unit, params byte[] pdu)
+        {
+            byte[] req = Frame(tid, unit, pdu);
+            NetworkStream s = c.GetStream();
+            s.Write(req, 0, req.Length);
+            byte[] buf = new byte[260];
+            int n = s.Read(buf, 0, buf.Length);
+            return buf.Take(n).ToArray();
+        }
+
+        static byte[] Frame(ushort tid, byte unit, params byte[] pdu) =>
+            new byte[] { (byte)(tid >> 8), (byte)tid, 0, 0, 0, (byte)(pdu.Length + 1), unit }.Concat(pdu).ToArray();
+
+        [Fact]
+        public void WritesRegisters_ReadsThemBack()
+        {
+            using (var c = new TcpClient())
+            {
+                c.ReceiveTimeout = 10000;
+                c.Connect(IPAddress.Loopback, gw.Port);
+                // 16: write 2 registers at 100; 6: write one at 102; 3: read 3 from 100
+                Assert.Equal(Frame(1, 1, 16, 0, 100, 0, 2), Request(c, 1, 1, 16, 0, 100, 0, 2, 4, 0x12, 0x34, 0xAB, 0xCD));
+                Assert.Equal(Frame(2, 1, 6, 0, 102, 0, 42), Request(c, 2, 1, 6, 0, 102, 0, 42));
+                Assert.Equal(Frame(3, 1, 3, 6, 0x12, 0x34, 0xAB, 0xCD, 0, 42), Request(c, 3, 1, 3, 0, 100, 0, 3));
+            }
+        }
+
+        [Fact]
+        public void ExceptionReplies_HaveLengthThree()
+        {
+            using (var c = new TcpClient())
+            {
+                c.ReceiveTimeout = 10000;
+                c.Connect(IPAddress.Loopback, gw.Port);
+                // illegal function, answered by the slave
+                Assert.Equal(Frame(7, 1, 0x2B | 0x80, 1), Request(c, 7, 1, 0x2B, 0x0E, 1, 0));
+                // a unit no slave answers: the gateway's own exception, "target device failed to respond"
+                Assert.Equal(Frame(8, 9, 3 | 0x80, 0x0B), Request(c, 8, 9, 3, 0, 100, 0, 3));
+            }
+        }
+    }
+}
