@@ -31,7 +31,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ModbusJobs_WriteTypedValues_ReadThemBack()
+        public async Task ModbusJobs_WriteTypedValues_ReadThemBack()
         {
             using (new Pqm("coupler 1 2600 100 000101 MODBUS Koppler", "modbus 1 7"))
             {
@@ -42,17 +42,17 @@ namespace Tests
                     var w = new Auftrag_MODBUS(1, 7, 16, 200, 6, eRW.Write);
                     w.wSingle(3.5f, 0);
                     w.wUInt16(4711, 4);
-                    Assert.IsType<NoError>(pqm.Do_Auftrag_Async(w).Result);
+                    Assert.IsType<NoError>(await pqm.Do_Auftrag_Async(w));
 
                     var r = new Auftrag_MODBUS(1, 7, 3, 200, 6);
-                    Assert.IsType<NoError>(pqm.Do_Auftrag_Async(r).Result);
+                    Assert.IsType<NoError>(await pqm.Do_Auftrag_Async(r));
                     Assert.Equal(eStatus.StatFertig, r.Status);
                     Assert.Equal(3.5f, r.rSingle(0));
                     Assert.Equal(4711, r.rUInt16(4));
 
                     // A unit without a slave: the gateway's device error becomes the job's status.
                     var none = new Auftrag_MODBUS(1, 8, 3, 200, 2);
-                    Assert.IsType<DevErrorException>(pqm.Do_Auftrag_Async(none).Result);
+                    Assert.IsType<DevErrorException>(await pqm.Do_Auftrag_Async(none));
                     Assert.Equal(eStatus.DevErrGeraetAntwortetNicht, none.Status);
                     Assert.IsType<DevErrorException>(pqm.LastEx);
                 }
@@ -61,7 +61,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BuskopplerList_KeepsModbusCouplers()
+        public async Task BuskopplerList_KeepsModbusCouplers()
         {
             using (new Pqm("coupler 1 2600 100 000101 MODBUS Modbus-Koppler Süd", "coupler 4 1000 100 000104 PNET PNET-Koppler",
                            "coupler 9 3500 258 000109 MODBUS Letzter"))
@@ -78,13 +78,13 @@ namespace Tests
                 Assert.Equal("000109", bks[1].SerNr);
 
                 var list = new PQM_Buskoppler("127.0.0.1");
-                Assert.IsType<NoError>(list.GetBuskopplerListe().Result);
+                Assert.IsType<NoError>(await list.GetBuskopplerListe());
                 Assert.Equal(new byte[] { 1, 4, 9 }, list.BKs.Keys);
             }
         }
 
         [Fact]
-        public void ScanPnet_FindsTheDevicesOfTheCoupler()
+        public async Task ScanPnet_FindsTheDevicesOfTheCoupler()
         {
             using (new Pqm("coupler 3 1000 100 000103 PNET PNET-Koppler",
                            "pnet 3 5 1 0 u16 21", "pnet 3 5 2 0 text Einspeisung Trafo 1", "pnet 3 5 4 3 text PQM158120    004711",
@@ -95,7 +95,7 @@ namespace Tests
                 var checkedAddrs = new List<byte>();
                 scan.onAddrChecked += (byte adr, eStatus st, out bool abbruch) => { checkedAddrs.Add(adr); abbruch = false; };
 
-                Assert.IsType<NoError>(scan.Scan_Async(3).Result);
+                Assert.IsType<NoError>(await scan.Scan_Async(3));
                 Assert.IsType<NoError>(scan.LastEx);
                 Assert.Equal(Enumerable.Range(1, 125).Select(i => (byte)i), checkedAddrs);
                 Assert.Equal(new byte[] { 5, 125 }, scan.DVs.Keys);
