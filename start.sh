@@ -23,6 +23,10 @@ case "$NAME" in
     exec mono "$B/LorbeNex.exe" /LOCAL=TRUE "$@" ;;
   ModbusSlave)
     exec mono "$(exe stubs/ModbusSlave ModbusSlave)" "$@" ;;
+  AlarmViewer)
+    # Console program on RAW_EMIS/PREP_EMIS of the local Firebird server; needs a terminal (waits for keys).
+    start_firebird
+    exec mono "$(exe 002_AlarmViewerApp AlarmViewerApp)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

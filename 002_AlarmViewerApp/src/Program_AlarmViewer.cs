@@ -117,6 +117,8 @@ namespace AlarmViewerApp
 
             DatapreparerConfig DC;
             Exception Fehler = DatapreparerConfig.LoadConfig(out DC);
+            // First start: the defaults are stored, as the AlarmCollector does, because Connect_All reads the file.
+            if (Fehler is FileNotFoundException) Fehler = DatapreparerConfig.StoreConfig(DC);
             // Runs before the config error check so that error messages already reach the log
             // listener.
             init();
@@ -130,13 +132,14 @@ namespace AlarmViewerApp
                 Trace.WriteLine(string.Empty);
 
                 bool close;
-                Fehler = CheckCommandLineParams(DC, out close);
+                Fehler = CheckCommandLineParams(DC, args, out close);
                 if (Fehler != null)
                 {
                     Trace.WriteLine("FEHLER! Beim Verarbeiten der Komandozeilenparameter ist folgender fehlerhaft aufgetreten:\n" + Fehler.Message);
                 }
                 else
                 {
+                    DataPreparerTools.SetCulture(DC.Culture);
                     try
                     {
                         //Datenbankzugriffsklasse Instanzieren!
@@ -181,7 +184,7 @@ namespace AlarmViewerApp
                     finally
                     {
                         AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
-                        Trace.WriteLine(DateTime.Now.ToString() + string.Format(" *** AlarmCollector V{0} beendet! ***", swtools.GetMainAssemblyName().Version.ToString()));
+                        Trace.WriteLine(DateTime.Now.ToString() + string.Format(" *** AlarmViewer V{0} beendet! ***", swtools.GetMainAssemblyName().Version.ToString()));
                     }
                 }
             }
@@ -315,7 +318,7 @@ namespace AlarmViewerApp
             int counter = 0;
             foreach (PREP_Alarm_Status stat in AlarmStatusList.Values)
             {
-                if ((stat.Status == AlarmStatus.Aktiv || stat.Status == AlarmStatus.Quittiert) || // Nur aktive Alarme anzeigen...
+                if ((stat.Status == AlarmStatus.active || stat.Status == AlarmStatus.active_acknowledged) || // Nur aktive Alarme anzeigen...
                     ShowAllAlarms)                                                               // Oder aber, wenn alle angezeigt werden sollen (beim 1. Start)
                 {
                     Console.WriteLine(stat.ToString());
@@ -446,14 +449,14 @@ namespace AlarmViewerApp
         /// change Config. Any other non-empty parameter stops processing with
         /// UnknownParameterException. close is always false here.
         /// </summary>
-        private static Exception CheckCommandLineParams(DatapreparerConfig Config, out bool close)
+        private static Exception CheckCommandLineParams(DatapreparerConfig Config, string[] args, out bool close)
         {
             close = false;
             Exception Fehler = null;
-            string cmdLine = Environment.CommandLine;
+            string cmdLine = string.Join(" ", args);
 
             swtools.MoveEintrag(ref cmdLine, "/");
-            string[] cmdParams = cmdLine.Split('/'); //mit "/" wird der PGM-Filename vom aufrufenden Cmdfile abgetrennt!
+            string[] cmdParams = cmdLine.Split('/');
             foreach (string param in cmdParams)
             {
                 string cmd = param.Trim().ToUpper();
@@ -492,7 +495,7 @@ namespace AlarmViewerApp
         {
             if (Message != string.Empty)
                 Console.WriteLine(Message);
-            bool cancel = (Console.KeyAvailable && Console.ReadKey().Key == ConsoleKey.Escape) || (FCommand.CheckfileCommand(FileCommand.FC_QUIT));
+            bool cancel = (Console.KeyAvailable && Console.ReadKey().Key == ConsoleKey.Escape) || (FCommand.CheckfileCommand(FileCommand.ALARMCOLLECTOR_QUIT));
             if (cancel)
             {
                 Trace.WriteLine(string.Format("{0}: Beenden der Anwendung angefordert!", DateTime.Now));

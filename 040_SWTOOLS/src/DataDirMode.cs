@@ -7,5 +7,9 @@ namespace SWTOOLS
         /// </summary>
         Common = 0,
         Private = 1,
+        /// <summary>
+        /// The FRAKONET system folder (registry SYSTEMDIR).
+        /// </summary>
+        USE_FRAKONET_ROOT = 2,
     }
 }

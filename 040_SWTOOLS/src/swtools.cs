@@ -665,6 +665,11 @@ namespace SWTOOLS
                 case SWTOOLS.DataDirMode.Private:
                     Pfad = GetMyDocumentsDirForThisApplication();
                     break;
+                case SWTOOLS.DataDirMode.USE_FRAKONET_ROOT:
+                    // The system folder HKLM\SOFTWARE\GARNENO\SYSTEM\SYSTEMDIR, read as TalriTra.FTools.GetSystempfad reads it.
+                    using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\GARNENO\\SYSTEM", false))
+                        Pfad = ibksl(rk?.GetValue("SYSTEMDIR") as string ?? string.Empty);
+                    break;
                 // Unknown modes fall back to the shared documents folder.
                 default:
                     Pfad = GetCommonDocumentsDirForThisApplication();
