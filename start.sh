@@ -34,6 +34,10 @@ case "$NAME" in
       for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null && break; sleep 0.2; done
     fi
     mono "$(exe 031_ModbusTCPServer ModbusTCPServer)" "$@" ;;
+  AlarmViewer)
+    # Console program on RAW_EMIS/PREP_EMIS of the local Firebird server; needs a terminal (waits for keys).
+    start_firebird
+    exec mono "$(exe 002_AlarmViewerApp AlarmViewerApp)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac
