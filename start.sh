@@ -38,6 +38,16 @@ case "$NAME" in
     # Console program on RAW_EMIS/PREP_EMIS of the local Firebird server; needs a terminal (waits for keys).
     start_firebird
     exec mono "$(exe 002_AlarmViewerApp AlarmViewerApp)" "$@" ;;
+  AlriRex)
+    # Example of 018's connection dialog (a library): opens it on the connection string given and prints the
+    # result and the string it returns; under Xvfb when there is no DISPLAY. Its "read bus-coupler list" asks
+    # the PQM stand-in, started on 127.0.0.1:8000 (configuration $PQM_CFG) unless something answers there.
+    if ! (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null; then
+      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" >&2 & PQM_PID=$!
+      trap 'kill $PQM_PID 2>/dev/null' EXIT
+    fi
+    X=(); [ -n "$DISPLAY" ] || X=(xvfb-run -a -s "-screen 0 1280x1024x24")
+    "${X[@]}" mono "$(exe 018_AlriRex/Example AlriRexExample)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using CALSAVO;
+using CalsaVo;
 using SWTOOLS;
 using System.Net;
 using AlriRex.Properties;
@@ -33,7 +34,7 @@ namespace AlriRex
 
         /// <summary>
         /// Clears the selection first so that a type missing from cbGerät leaves nothing selected,
-        /// and the connection list is then emptied through gt_Undefined.
+        /// and the connection list is then emptied through Gerätetyp.Undefined.
         /// </summary>
         private void SelectGeräteTyp(Gerätetyp gt)
         {
@@ -55,7 +56,7 @@ namespace AlriRex
             }
             else
             {
-                FillVerbindungsart(Gerätetyp.gt_Undefined);
+                FillVerbindungsart(Gerätetyp.Undefined);
             }
         }
 
@@ -83,7 +84,7 @@ namespace AlriRex
         /// </summary>
         private void InitKonfigForm()
         {
-            this.CT = GARNENOConnectionType.COM_DIRECT_PAKS;
+            this.CT = GARNENOConnectionType.EM232_RS232;
             this.CP = new ComParam();
             cbTAPIModemname.Items.Clear();
             cbTAPIModemname.Items.AddRange(Modem.GetModems().ToArray());
@@ -93,22 +94,22 @@ namespace AlriRex
             FillcbCOMSERVERComPort();
         }
 
-        private bool ReadVerbindungswege(out List<Verbindungsweg> VW)
+        private bool ReadVerbindungswege(out List<BuskopplerInfo> VW)
         {
-            Verbindung Link = new Verbindung();
-            VW = new List<Verbindungsweg>();
-            Link.Open(string.Format("EMIS_TCP:IPAdr={0}", tbEthernetIPAdresse.Text));
-            if (Link.WaitForConnection())
+            // The meter gateway of the device answers on TCP port 8000.
+            PQM_Com Link = new PQM_Com(tbEthernetIPAdresse.Text, 8000);
+            VW = new List<BuskopplerInfo>();
+            if (Link.Connect())
             {
                 try
                 {
                     Auftrag_EMIS Auftrag = new Auftrag_EMIS(258);
-                    eStatus Ret = Link.DoAuftrag(Auftrag);
+                    Exception Ret = Link.Do_Auftrag_Async(Auftrag).Result;
                     // Each bus coupler entry is a fixed 63-byte record, so a trailing partial
                     // record is dropped; for example 130 data bytes give 2 entries and 4 unread
                     // bytes.
-                    int Anzahl = Auftrag.Daten.Length / 63;
-                    if (Ret == eStatus.StatusOK)
+                    int Anzahl = Auftrag.ReceiveData.Length / 63;
+                    if (Ret is NoError)
                     {
                         for (ushort eintrag = 0; eintrag < Anzahl; eintrag++)
                         {
@@ -118,13 +119,13 @@ namespace AlriRex
                                 // Record layout by offset: 0 one byte, 1 a 40-char string, 41 a
                                 // 12-char string, 53 and 55 two UInt16 values, 57 a 6-char string;
                                 // 1+40+12+2+2+6 = 63.
-                                Verbindungsweg V = new Verbindungsweg(
-                                    Auftrag.rByte(pos),
-                                    Auftrag.rString((ushort)(pos + 1), 40, false),
-                                    Auftrag.rString((ushort)(pos + 41), 12, false),
-                                    Auftrag.rUInt16((ushort)(pos + 53)),
-                                    Auftrag.rUInt16((ushort)(pos + 55)),
-                                    Auftrag.rString((ushort)(pos + 57), 6, false));
+                                BuskopplerInfo V = new BuskopplerInfo() {
+                                    ID = Auftrag.rByte(pos),
+                                    Name = Auftrag.rString((ushort)(pos + 1), 40, false),
+                                    TypStr = Auftrag.rString((ushort)(pos + 41), 12, false),
+                                    TypNr = Auftrag.rUInt16((ushort)(pos + 53)),
+                                    Version = Auftrag.rUInt16((ushort)(pos + 55)),
+                                    SerNr = Auftrag.rString((ushort)(pos + 57), 6, false) };
                                 VW.Add(V);
                             }
                             catch (Exception ex)
@@ -137,7 +138,7 @@ namespace AlriRex
                     }
                     else
                     {
-                        MessageBox.Show(string.Format(Resources.FehlermeldungVerbindungswegeKonntenNichtGelesenWerden, Link.LastErrorMsg), Resources.MsgBoxHeaderFehler, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(string.Format(Resources.FehlermeldungVerbindungswegeKonntenNichtGelesenWerden, Link.LastEx.Message), Resources.MsgBoxHeaderFehler, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return false;
                     }
                 }
@@ -148,7 +149,7 @@ namespace AlriRex
             }
             else
             {
-                MessageBox.Show(string.Format(Resources.FehlermeldungVerbindungZumBuskopplerNichtZuÖffnen, Link.LastErrorMsg), Resources.MsgBoxHeaderFehler, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(string.Format(Resources.FehlermeldungVerbindungZumBuskopplerNichtZuÖffnen, Link.LastEx.Message), Resources.MsgBoxHeaderFehler, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         }
@@ -210,45 +211,45 @@ namespace AlriRex
         /// </summary>
         private bool Init_CT_CP(Gerätetyp[] erlaubteGeräte, out GARNENOConnectionType CT, ref ComParam CP)
         {
-            CP.Init();
-            CT = GARNENOConnectionType.COM_DIRECT_PAKS;
+            CP = new ComParam();
+            CT = GARNENOConnectionType.EM232_RS232;
             if (ConnectionTools.GARNENOConnectionTypeErlaubt(erlaubteGeräte, CT, CP))
             {
                 return true;
             }
 
-            CT = GARNENOConnectionType.ETHER_DIRECT_IDSU;
+            CT = GARNENOConnectionType.EMG_TCP;
             if (ConnectionTools.GARNENOConnectionTypeErlaubt(erlaubteGeräte, CT, CP))
             {
                 return true;
             }
 
-            CT = GARNENOConnectionType.ETHER_DIRECT_EMIS;
+            CT = GARNENOConnectionType.EMIS_TCP;
             if (ConnectionTools.GARNENOConnectionTypeErlaubt(erlaubteGeräte, CT, CP))
             {
-                // When AMEV is the only allowed device, the coupler ID starts at 0, which
-                // DatenInMaske reads as AMEV instead of PES.
-                if ((erlaubteGeräte.Length == 1) && (erlaubteGeräte[0] == Gerätetyp.gt_AMEV))
+                // When EMISBK is the only allowed device, the coupler ID starts at 0, which
+                // DatenInMaske reads as EMISBK instead of EMIS.
+                if ((erlaubteGeräte.Length == 1) && (erlaubteGeräte[0] == Gerätetyp.EMISBK))
                 {
                     CP.BkId = 0;
                 }
                 return true;
             }
 
-            CT = GARNENOConnectionType.COM_DIRECT_PC;
+            CT = GARNENOConnectionType.EMP_RS232;
             if (ConnectionTools.GARNENOConnectionTypeErlaubt(erlaubteGeräte, CT, CP))
             {
                 return true;
             }
 
-            CT = GARNENOConnectionType.COM_DIRECT_COMSERVER;
+            CT = GARNENOConnectionType.EML_RS232;
             if (ConnectionTools.GARNENOConnectionTypeErlaubt(erlaubteGeräte, CT, CP))
             {
                 return true;
             }
             // Leaves CT undefined when no type is allowed, so callers can tell that nothing
             // matched.
-            CT = GARNENOConnectionType.CALSAVOConnectionType_Undef;
+            CT = GARNENOConnectionType.NONE;
             return false;
         }
 
@@ -336,13 +337,13 @@ namespace AlriRex
             if (this.tcVerbindungseinstellungen.SelectedTab == this.tpETHER)
             {
                 CP.IPAdr = this.tbEthernetIPAdresse.Text;
-                // The bus coupler ID is written only for PES (always -1) and AMEV (taken from the
-                // spinner); other device types leave it at the value set by CP.Init.
-                if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.gt_PES)
+                // The bus coupler ID is written only for EMIS (always -1) and EMISBK (taken from the
+                // spinner); other device types leave it at the ComParam default.
+                if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.EMIS)
                 {
                     CP.BkId = -1;
                 }
-                else if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.gt_AMEV)
+                else if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.EMISBK)
                 {
                     CP.BkId = (sbyte)nuEthernetBKID.Value;
                 }
@@ -351,11 +352,11 @@ namespace AlriRex
             else if (this.tcVerbindungseinstellungen.SelectedTab == this.tpRAS)
             {
                 CP.IPAdr = this.tbRASIPAdresse.Text;
-                if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.gt_PES)
+                if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.EMIS)
                 {
                     CP.BkId = -1;
                 }
-                else if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.gt_AMEV)
+                else if (((eGerät)cbGerät.SelectedItem).Typ == Gerätetyp.EMISBK)
                 {
                     CP.BkId = (sbyte)nuRASBKID.Value;
                 }
@@ -478,96 +479,96 @@ namespace AlriRex
             // rebuilds cbVerbindung and preselects its first entry.
             switch (CT)
             {
-                case GARNENOConnectionType.CALSAVOConnectionType_Undef:
+                case GARNENOConnectionType.NONE:
                     if (cbGerät.Items.Count == 1)
                     {
                         cbGerät.SelectedIndex = 0;
                     }
                     else
                     {
-                        SelectGeräteTyp(Gerätetyp.gt_Undefined);
+                        SelectGeräteTyp(Gerätetyp.Undefined);
                     }
                     break;
 
-                case GARNENOConnectionType.ETHER_DIRECT_IDSU:
-                    SelectGeräteTyp(Gerätetyp.gt_IDSU);
+                case GARNENOConnectionType.EMG_TCP:
+                    SelectGeräteTyp(Gerätetyp.EMG);
                     SelectVerbindungsart(Verbindungsart.Ethernet);
                     pRASBKID.Visible = false;
                     break;
 
-                // The sign of BkId decides the device type: negative means PES, otherwise AMEV.
-                // This mirrors DatenVonTab and FillVerbindungsart, which store -1 for PES.
-                case GARNENOConnectionType.ETHER_DIRECT_EMIS:
+                // The sign of BkId decides the device type: negative means EMIS, otherwise EMISBK.
+                // This mirrors DatenVonTab and FillVerbindungsart, which store -1 for EMIS.
+                case GARNENOConnectionType.EMIS_TCP:
                     if (CP.BkId < 0)
                     {
-                        SelectGeräteTyp(Gerätetyp.gt_PES);
+                        SelectGeräteTyp(Gerätetyp.EMIS);
                     }
                     else
                     {
-                        SelectGeräteTyp(Gerätetyp.gt_AMEV);
+                        SelectGeräteTyp(Gerätetyp.EMISBK);
                     }
                     SelectVerbindungsart(Verbindungsart.Ethernet);
                     break;
 
-                case GARNENOConnectionType.RAS_EMIS:
+                case GARNENOConnectionType.EMIS_RAS:
                     if (CP.BkId < 0)
                     {
-                        SelectGeräteTyp(Gerätetyp.gt_PES);
+                        SelectGeräteTyp(Gerätetyp.EMIS);
                     }
                     else
                     {
-                        SelectGeräteTyp(Gerätetyp.gt_AMEV);
+                        SelectGeräteTyp(Gerätetyp.EMISBK);
                     }
                     SelectVerbindungsart(Verbindungsart.RAS);
                     break;
 
-                case GARNENOConnectionType.COM_DIRECT_PAKS:
-                    SelectGeräteTyp(Gerätetyp.gt_PAKS);
+                case GARNENOConnectionType.EM232_RS232:
+                    SelectGeräteTyp(Gerätetyp.EM232);
                     SelectVerbindungsart(Verbindungsart.Serial);
                     break;
 
-                case GARNENOConnectionType.TAPI_PAKS:
-                    SelectGeräteTyp(Gerätetyp.gt_PAKS);
+                case GARNENOConnectionType.EM232_MODEM:
+                    SelectGeräteTyp(Gerätetyp.EM232);
                     SelectVerbindungsart(Verbindungsart.TAPI);
                     break;
 
-                case GARNENOConnectionType.COMSERVER_PAKS:
-                    SelectGeräteTyp(Gerätetyp.gt_PAKS);
+                case GARNENOConnectionType.EM232_WTCOMSRV:
+                    SelectGeräteTyp(Gerätetyp.EM232);
                     SelectVerbindungsart(Verbindungsart.COM);
                     break;
 
-                case GARNENOConnectionType.COM_DIRECT_PC:
-                    SelectGeräteTyp(Gerätetyp.gt_PC);
+                case GARNENOConnectionType.EMP_RS232:
+                    SelectGeräteTyp(Gerätetyp.EMPEMT);
                     SelectVerbindungsart(Verbindungsart.Serial);
                     break;
 
-                case GARNENOConnectionType.TAPI_PC:
-                    SelectGeräteTyp(Gerätetyp.gt_PC);
+                case GARNENOConnectionType.EMP_MODEM:
+                    SelectGeräteTyp(Gerätetyp.EMPEMT);
                     SelectVerbindungsart(Verbindungsart.TAPI);
                     break;
 
-                case GARNENOConnectionType.COMSERVER_PC:
-                    SelectGeräteTyp(Gerätetyp.gt_PC);
+                case GARNENOConnectionType.EMP_WTCOMSRV:
+                    SelectGeräteTyp(Gerätetyp.EMPEMT);
                     SelectVerbindungsart(Verbindungsart.COM);
                     break;
 
-                case GARNENOConnectionType.COM_DIRECT_COMSERVER:
-                    SelectGeräteTyp(Gerätetyp.gt_COMSERVER);
+                case GARNENOConnectionType.EML_RS232:
+                    SelectGeräteTyp(Gerätetyp.EML);
                     SelectVerbindungsart(Verbindungsart.Serial);
                     break;
 
-                case GARNENOConnectionType.TAPI_COMSERVER:
-                    SelectGeräteTyp(Gerätetyp.gt_COMSERVER);
+                case GARNENOConnectionType.EML_MODEM:
+                    SelectGeräteTyp(Gerätetyp.EML);
                     SelectVerbindungsart(Verbindungsart.TAPI);
                     break;
 
-                case GARNENOConnectionType.COMSERVER_COMSERVER:
-                    SelectGeräteTyp(Gerätetyp.gt_COMSERVER);
+                case GARNENOConnectionType.EML_WTCOMSRV:
+                    SelectGeräteTyp(Gerätetyp.EML);
                     SelectVerbindungsart(Verbindungsart.COM);
                     break;
 
                 default:
-                    SelectGeräteTyp(Gerätetyp.gt_Undefined);
+                    SelectGeräteTyp(Gerätetyp.Undefined);
                     break;
 
             }
@@ -584,94 +585,94 @@ namespace AlriRex
         {
             eGerät G = (eGerät)cbGerät.SelectedItem;
             eVerbindung V = (eVerbindung)cbVerbindung.SelectedItem;
-            CT = GARNENOConnectionType.COM_DIRECT_PAKS;
-            CP.Init();
+            CT = GARNENOConnectionType.EM232_RS232;
+            CP = new ComParam();
             if (G == null)
             {
                 return false;
             }
             switch (G.Typ)
             {
-                case Gerätetyp.gt_Undefined:
+                case Gerätetyp.Undefined:
                     return false;
 
-                case Gerätetyp.gt_PC:
+                case Gerätetyp.EMPEMT:
                     switch (V.Art)
                     {
                         case Verbindungsart.TAPI:
-                            CT = GARNENOConnectionType.TAPI_PC;
+                            CT = GARNENOConnectionType.EMP_MODEM;
                             break;
                         case Verbindungsart.COM:
-                            CT = GARNENOConnectionType.COMSERVER_PC;
+                            CT = GARNENOConnectionType.EMP_WTCOMSRV;
                             break;
                         case Verbindungsart.Serial:
-                            CT = GARNENOConnectionType.COM_DIRECT_PC;
+                            CT = GARNENOConnectionType.EMP_RS232;
                             break;
                         default:
                             return false;
                     }
                     break;
 
-                case Gerätetyp.gt_COMSERVER:
+                case Gerätetyp.EML:
                     switch (V.Art)
                     {
                         case Verbindungsart.TAPI:
-                            CT = GARNENOConnectionType.TAPI_COMSERVER;
+                            CT = GARNENOConnectionType.EML_MODEM;
                             break;
                         case Verbindungsart.COM:
-                            CT = GARNENOConnectionType.COMSERVER_COMSERVER;
+                            CT = GARNENOConnectionType.EML_WTCOMSRV;
                             break;
                         case Verbindungsart.Serial:
-                            CT = GARNENOConnectionType.COM_DIRECT_COMSERVER;
+                            CT = GARNENOConnectionType.EML_RS232;
                             break;
                         default:
                             return false;
                     }
                     break;
 
-                case Gerätetyp.gt_PAKS:
+                case Gerätetyp.EM232:
                     switch (V.Art)
                     {
                         case Verbindungsart.TAPI:
-                            CT = GARNENOConnectionType.TAPI_PAKS;
+                            CT = GARNENOConnectionType.EM232_MODEM;
                             break;
                         case Verbindungsart.COM:
-                            CT = GARNENOConnectionType.COMSERVER_PAKS;
+                            CT = GARNENOConnectionType.EM232_WTCOMSRV;
                             break;
                         case Verbindungsart.Serial:
-                            CT = GARNENOConnectionType.COM_DIRECT_PAKS;
+                            CT = GARNENOConnectionType.EM232_RS232;
                             break;
                         default:
                             return false;
                     }
                     break;
 
-                case Gerätetyp.gt_PES:
+                case Gerätetyp.EMIS:
                     switch (V.Art)
                     {
                         case Verbindungsart.RAS:
-                            CT = GARNENOConnectionType.RAS_EMIS;
+                            CT = GARNENOConnectionType.EMIS_RAS;
                             break;
                         case Verbindungsart.Ethernet:
-                            CT = GARNENOConnectionType.ETHER_DIRECT_EMIS;
+                            CT = GARNENOConnectionType.EMIS_TCP;
                             break;
                     }
                     break;
 
-                case Gerätetyp.gt_AMEV:
+                case Gerätetyp.EMISBK:
                     switch (V.Art)
                     {
                         case Verbindungsart.RAS:
-                            CT = GARNENOConnectionType.RAS_EMIS;
+                            CT = GARNENOConnectionType.EMIS_RAS;
                             break;
                         case Verbindungsart.Ethernet:
-                            CT = GARNENOConnectionType.ETHER_DIRECT_EMIS;
+                            CT = GARNENOConnectionType.EMIS_TCP;
                             break;
                     }
                     break;
 
-                case Gerätetyp.gt_IDSU:
-                    CT = GARNENOConnectionType.ETHER_DIRECT_IDSU;
+                case Gerätetyp.EMG:
+                    CT = GARNENOConnectionType.EMG_TCP;
                     break;
 
                 default:
@@ -704,7 +705,7 @@ namespace AlriRex
         }
 
         /// <summary>
-        /// Changing the device type also adjusts CP.BkId: PES forces -1 and AMEV raises a negative
+        /// Changing the device type also adjusts CP.BkId: EMIS forces -1 and EMISBK raises a negative
         /// ID to 0. This happens before index 0 is selected, whose change handler loads CP into the
         /// tab.
         /// </summary>
@@ -717,33 +718,33 @@ namespace AlriRex
                 // no tab is switched.
                 default:
                     return;
-                case Gerätetyp.gt_Undefined:
+                case Gerätetyp.Undefined:
                     return;
-                case Gerätetyp.gt_PC:
+                case Gerätetyp.EMPEMT:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Serial));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.TAPI));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.COM));
                     break;
 
-                case Gerätetyp.gt_COMSERVER:
+                case Gerätetyp.EML:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Serial));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.TAPI));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.COM));
                     break;
 
-                case Gerätetyp.gt_PAKS:
+                case Gerätetyp.EM232:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Serial));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.TAPI));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.COM));
                     break;
 
-                case Gerätetyp.gt_PES:
+                case Gerätetyp.EMIS:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Ethernet));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.RAS));
                     CP.BkId = -1;
                     break;
 
-                case Gerätetyp.gt_AMEV:
+                case Gerätetyp.EMISBK:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Ethernet));
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.RAS));
                     if (CP.BkId < 0)
@@ -752,7 +753,7 @@ namespace AlriRex
                     }
                     break;
 
-                case Gerätetyp.gt_IDSU:
+                case Gerätetyp.EMG:
                     this.cbVerbindung.Items.Add(new eVerbindung(Verbindungsart.Ethernet));
                     break;
             }
@@ -801,7 +802,7 @@ namespace AlriRex
                 return;
             }
             // The device is needed to decide whether the bus coupler ID panel applies, because
-            // only AMEV uses an ID on Ethernet and RAS.
+            // only EMISBK uses an ID on Ethernet and RAS.
             eVerbindung V = (eVerbindung)(this.cbVerbindung.Items[this.cbVerbindung.SelectedIndex]);
             eGerät G = (eGerät)cbGerät.SelectedItem;
             if (V == null)
@@ -814,11 +815,11 @@ namespace AlriRex
                     this.tcVerbindungseinstellungen.SelectedTab = this.tpUNDEFINED;
                     break;
                 case Verbindungsart.Ethernet:
-                    pEthernetBKID.Visible = G.Typ == Gerätetyp.gt_AMEV;
+                    pEthernetBKID.Visible = G.Typ == Gerätetyp.EMISBK;
                     this.tcVerbindungseinstellungen.SelectedTab = this.tpETHER;
                     break;
                 case Verbindungsart.RAS:
-                    pRASBKID.Visible = G.Typ == Gerätetyp.gt_AMEV;
+                    pRASBKID.Visible = G.Typ == Gerätetyp.EMISBK;
                     this.tcVerbindungseinstellungen.SelectedTab = this.tpRAS;
                     break;
                 case Verbindungsart.TAPI:
@@ -953,12 +954,13 @@ namespace AlriRex
         }
 
         /// <summary>
-        /// Checks run only when the close came from bOK; Cancel closes without checks. The flag is
-        /// cleared so that a later Cancel after a rejected OK is not checked.
+        /// Checks run only when the close came from bOK; Cancel closes without checks. bOK has set
+        /// DialogResult OK by now (Mono raises FormClosing before bOK_Click), and a cancelled close
+        /// sets it back to None, so a later Cancel after a rejected OK is not checked.
         /// </summary>
         private void FormKonfigVerbindung_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (OK_Pressed)
+            if (this.DialogResult == DialogResult.OK)
             {
                 OK_Pressed = false;
                 if (Eingabefehler || !CheckDaten())
@@ -1038,9 +1040,9 @@ namespace AlriRex
         /// <summary>
         /// Returns the first listed coupler with this ID, or null if there is none.
         /// </summary>
-        private Verbindungsweg GetBusKoppler(byte ID)
+        private BuskopplerInfo GetBusKoppler(byte ID)
         {
-            foreach (Verbindungsweg vw in cbBuskopplerListe.Items)
+            foreach (BuskopplerInfo vw in cbBuskopplerListe.Items)
             {
                 if (vw.ID == ID)
                     return vw;
@@ -1051,7 +1053,7 @@ namespace AlriRex
         private void bReadBuskopplerListe_Click(object sender, EventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            List<Verbindungsweg> L;
+            List<BuskopplerInfo> L;
             if (ReadVerbindungswege(out L))
             {
                 cbBuskopplerListe.Items.Clear();
@@ -1088,7 +1090,7 @@ namespace AlriRex
         {
             if (cbBuskopplerListe.SelectedItem != null)
             {
-                nuEthernetBKID.Value = ((Verbindungsweg)cbBuskopplerListe.SelectedItem).ID;
+                nuEthernetBKID.Value = ((BuskopplerInfo)cbBuskopplerListe.SelectedItem).ID;
             }
         }
 

@@ -68,6 +68,10 @@ namespace CALSAVO
         EMISBK,
         EM232,
         EMPEMT,
-        EML
+        EML,
+        /// <summary>
+        /// No device chosen (AlriRex's connection dialog: empty connection list).
+        /// </summary>
+        Undefined
     }
 }
