@@ -2,12 +2,16 @@
 // port 8000: it answers the bus-coupler list (EMIS command 258) from its configuration, passes
 // Modbus jobs to simulated Modbus RTU slaves that keep their holding registers, and answers PNET
 // reads and writes from the configured memory of its PNET devices. Only on 127.0.0.1.
+// It also stands in for the data collector (EMIS 1500 / PQM 1588) that SWCOM's jobs go to: device
+// requests for the text of a data point (SPEC: names and units) and the alarm protocol from a
+// time and reference id on (EMIS command 0x0110), both from its configuration.
 //
 // Frame in both directions (numbers high byte first): Handle (2), protocol code (2), length of the
 // rest (2), then the data. Device errors are answered with protocol 0x11 (general answer) and the
 // error number at 7-8 after one byte at 6 (the job's coupler).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -38,6 +42,10 @@ namespace PqmGateway
         public List<Coupler> Couplers = new List<Coupler>();
         public Dictionary<Tuple<byte, byte>, ushort[]> ModbusSlaves = new Dictionary<Tuple<byte, byte>, ushort[]>();
         public Dictionary<Tuple<byte, byte>, Dictionary<ushort, byte[]>> PnetDevices = new Dictionary<Tuple<byte, byte>, Dictionary<ushort, byte[]>>();
+        /// <summary>Texts of data points of the collector's devices, by coupler, device (GR) and DP.</summary>
+        public Dictionary<Tuple<byte, byte, ushort>, string> Specs = new Dictionary<Tuple<byte, byte, ushort>, string>();
+        /// <summary>The collector's alarm protocol: time, reference id and the line as sent.</summary>
+        public List<Tuple<DateTime, ushort, string>> Alarms = new List<Tuple<DateTime, ushort, string>>();
 
         public static Config Load(string file)
         {
@@ -46,40 +54,59 @@ namespace PqmGateway
             foreach (string raw in File.ReadAllLines(file, Encoding.UTF8))
             {
                 nr++;
-                string line = raw.Split('#')[0].Trim();
-                if (line == "") continue;
-                string[] f = Regex.Split(line, @"\s+");
-                try
-                {
-                    switch (f[0].ToLowerInvariant())
-                    {
-                        case "coupler":
-                            cfg.Couplers.Add(new Coupler
-                            {
-                                ID = byte.Parse(f[1]), TypNr = ushort.Parse(f[2]), Version = ushort.Parse(f[3]),
-                                SerNr = f[4], TypStr = f[5], Name = string.Join(" ", f.Skip(6))
-                            });
-                            break;
-                        case "modbus":
-                            cfg.ModbusSlaves[Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]))] = new ushort[65536];
-                            break;
-                        case "pnet":
-                            f = new Regex(@"\s+").Split(line, 7);
-                            byte[] value = f[5] == "u16"
-                                ? new[] { (byte)(ushort.Parse(f[6]) >> 8), (byte)ushort.Parse(f[6]) }
-                                : f[5] == "text" ? Encoding.GetEncoding(1252).GetBytes(f[6]) : throw new FormatException("u16 or text expected");
-                            cfg.WritePnet(byte.Parse(f[1]), byte.Parse(f[2]), ushort.Parse(f[3]), ushort.Parse(f[4]), value);
-                            break;
-                        default:
-                            throw new FormatException("unknown entry " + f[0]);
-                    }
-                }
-                catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is OverflowException)
-                {
-                    throw new FormatException(string.Format("{0}:{1}: {2}", file, nr, ex.Message));
-                }
+                try { cfg.Add(raw); }
+                catch (FormatException ex) { throw new FormatException(string.Format("{0}:{1}: {2}", file, nr, ex.Message)); }
             }
             return cfg;
+        }
+
+        /// <summary>Takes one line of the configuration; a wrong line throws FormatException.</summary>
+        public void Add(string raw)
+        {
+            string line = raw.Split('#')[0].Trim();
+            if (line == "") return;
+            string[] f = Regex.Split(line, @"\s+");
+            try
+            {
+                switch (f[0].ToLowerInvariant())
+                {
+                    case "coupler":
+                        Couplers.Add(new Coupler
+                        {
+                            ID = byte.Parse(f[1]), TypNr = ushort.Parse(f[2]), Version = ushort.Parse(f[3]),
+                            SerNr = f[4], TypStr = f[5], Name = string.Join(" ", f.Skip(6))
+                        });
+                        break;
+                    case "modbus":
+                        ModbusSlaves[Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]))] = new ushort[65536];
+                        break;
+                    case "pnet":
+                        f = new Regex(@"\s+").Split(line, 7);
+                        byte[] value = f[5] == "u16"
+                            ? new[] { (byte)(ushort.Parse(f[6]) >> 8), (byte)ushort.Parse(f[6]) }
+                            : f[5] == "text" ? Encoding.GetEncoding(1252).GetBytes(f[6]) : throw new FormatException("u16 or text expected");
+                        WritePnet(byte.Parse(f[1]), byte.Parse(f[2]), ushort.Parse(f[3]), ushort.Parse(f[4]), value);
+                        break;
+                    case "spec":
+                        f = new Regex(@"\s+").Split(line, 5);
+                        Specs[Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), ushort.Parse(f[3]))] = f[4];
+                        break;
+                    case "alarm":
+                        {
+                            string entry = line.Substring(f[0].Length).Trim();
+                            string[] a = entry.Split(';');
+                            if (a.Length < 7) throw new FormatException("alarm entry with 7 fields expected");
+                            Alarms.Add(Tuple.Create(DateTime.ParseExact(a[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), ushort.Parse(a[1]), entry));
+                            break;
+                        }
+                    default:
+                        throw new FormatException("unknown entry " + f[0]);
+                }
+            }
+            catch (Exception ex) when (ex is IndexOutOfRangeException || ex is OverflowException)
+            {
+                throw new FormatException(ex.Message);
+            }
         }
 
         public void WritePnet(byte bk, byte adr, ushort swNo, int offset, byte[] value)
@@ -97,7 +124,9 @@ namespace PqmGateway
     public class Gateway
     {
         // Protocol codes (CalsaVo.eProtokoll) and device error numbers (CalsaVo.eStatus = -1000 - n).
-        const ushort PNET = 0x10, ALLGEMEINE_ANTWORT = 0x11, EMIS = 0x20, MODBUS = 0x60;
+        const ushort PNET = 0x10, ALLGEMEINE_ANTWORT = 0x11, GERAET = 0x12, EMIS = 0x20, MODBUS = 0x60;
+        const ushort EMIS_BUSKOPPLERLISTE = 258, EMIS_ALARMPROTOKOLL = 0x0110;
+        const byte SPEC = 1;
         const ushort GERAET_ANTWORTET_NICHT = 1, PROTOKOLLFEHLER = 6, BUSKOPPLER_NICHT_ERREICHBAR = 7, PROTOKOLL_UNBEKANNT = 129;
 
         readonly Config cfg;
@@ -114,6 +143,9 @@ namespace PqmGateway
         }
 
         public void Stop() { listener.Stop(); }
+
+        /// <summary>Takes one more configuration line while running (e.g. a new alarm entry).</summary>
+        public void Add(string line) { lock (sync) cfg.Add(line); }
 
         async Task AcceptLoop()
         {
@@ -173,6 +205,7 @@ namespace PqmGateway
             {
                 case EMIS: reply = Emis(data, out error); break;
                 case PNET: reply = Pnet(data, out error); break;
+                case GERAET: reply = Geraet(data, out error); break;
                 case MODBUS: reply = Modbus(data, out error); break;
                 default: reply = null; error = PROTOKOLL_UNBEKANNT; break;
             }
@@ -188,7 +221,8 @@ namespace PqmGateway
         byte[] Emis(byte[] data, out ushort error)
         {
             error = PROTOKOLLFEHLER;
-            if (data.Length < 2 || (data[0] << 8 | data[1]) != 258) return null;
+            if (data.Length >= 8 && (data[0] << 8 | data[1]) == EMIS_ALARMPROTOKOLL) return AlarmProtokoll(data);
+            if (data.Length < 2 || (data[0] << 8 | data[1]) != EMIS_BUSKOPPLERLISTE) return null;
             var r = new List<byte> { 0 };
             Encoding enc = Encoding.GetEncoding(1252);
             foreach (Coupler bk in cfg.Couplers)
@@ -203,6 +237,43 @@ namespace PqmGateway
         }
 
         static byte[] Fixed(byte[] b, int n) { Array.Resize(ref b, n); return b; }
+
+        /// <summary>
+        /// EMIS command 0x0110, time (seconds since 1980, 4) and reference id (2): the alarm entries
+        /// logged after that time, and those at that time from that reference id on, as lines
+        /// (code page 1252, CR LF between them) after one byte 0; as many as fit in one frame.
+        /// </summary>
+        byte[] AlarmProtokoll(byte[] data)
+        {
+            DateTime t = new DateTime(1980, 1, 1).AddSeconds((uint)(data[2] << 24 | data[3] << 16 | data[4] << 8 | data[5]));
+            ushort refId = (ushort)(data[6] << 8 | data[7]);
+            var lines = cfg.Alarms.Where(a => a.Item1 > t || (a.Item1 == t && a.Item2 >= refId)).Select(a => a.Item3);
+            var r = new List<byte> { 0 };
+            Encoding enc = Encoding.GetEncoding(1252);
+            foreach (string line in lines)
+            {
+                byte[] b = enc.GetBytes((r.Count > 1 ? "\r\n" : "") + line);
+                if (r.Count + b.Length > 60000) break;
+                r.AddRange(b);
+            }
+            return r.ToArray();
+        }
+
+        /// <summary>
+        /// Device request: coupler, device (GR), data point (2), job type (1: SPEC, the text of the
+        /// data point). Answers the coupler byte and the text (code page 1252).
+        /// </summary>
+        byte[] Geraet(byte[] data, out ushort error)
+        {
+            error = PROTOKOLLFEHLER;
+            if (data.Length < 5 || data[4] != SPEC) return null;
+            error = BUSKOPPLER_NICHT_ERREICHBAR;
+            if (!cfg.Couplers.Any(c => c.ID == data[0])) return null;
+            error = GERAET_ANTWORTET_NICHT;
+            string text;
+            if (!cfg.Specs.TryGetValue(Tuple.Create(data[0], data[1], (ushort)(data[2] << 8 | data[3])), out text)) return null;
+            return new[] { data[0] }.Concat(Encoding.GetEncoding(1252).GetBytes(text)).ToArray();
+        }
 
         /// <summary>
         /// PNET job: coupler, bus address, 0x12 read (count 2 follows) or 0x11 write (bytes follow),

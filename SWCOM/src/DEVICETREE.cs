@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using TalriTra;
+
+namespace SWCOM
+{
+    /// <summary>
+    /// Where the device tree is read from.
+    /// </summary>
+    public enum DeviceTreeSource
+    {
+        /// <summary>
+        /// The device-tree file of this system: DEVICETREE.XML in SYSTEMDIR.
+        /// </summary>
+        LocalFile,
+    }
+
+    /// <summary>
+    /// How a data point is processed by its device. The number is stored as PROCESSING of the DP
+    /// description; 0 (NON_PROCESSED) is a point that is not recorded.
+    /// </summary>
+    public enum VerarbeitungsArt
+    {
+        NON_PROCESSED = 0,
+        LEIST_SUM = 1,
+        LEIST_CH1 = 2,
+        AMP_CH1 = 3,
+        ENERGIE = 4,
+        STEUERINFO = 5,
+        ZAEHLER = 6,
+        TIM_TEXT = 7,
+        DIGITALINFO = 8,
+        REDUNDANT_INDEX = 9,
+        KONFIG_INFO = 10,
+        STEUERINFO_NIO_RETRIGGERABLE = 11,
+        TIM_NUM = 12,
+        USER_SPEC = 13,
+    }
+
+    /// <summary>
+    /// How the value of a data point is shown.
+    /// </summary>
+    public enum Darstellungsart
+    {
+        NORMAL = 0,
+        MASKED = 1,
+        INDEX_UP_NON_SKIPPING = 2,
+    }
+
+    /// <summary>
+    /// Kind of a data point: a value of its own or a reference to another point.
+    /// </summary>
+    public enum DataType
+    {
+        VALUE = 0,
+        REFERENCE = 1,
+    }
+
+    /// <summary>
+    /// The device tree: data collectors (Datensammler) → bus couplers (Buskoppler) → devices
+    /// (Gerät) → data points (DP_Base). The file is this model serialized as XML (XmlSerializer).
+    /// </summary>
+    public class DEVICETREE
+    {
+        /// <summary>
+        /// Type number of a virtual data collector; it is read only with INCLUDEVIRTUALDS in the filter.
+        /// </summary>
+        public const ushort VirtualDS_TypNr = 10000;
+
+        public List<Datensammler> DSList { get; set; } = new List<Datensammler>();
+
+        public Datensammler getDS(byte DsId)
+        {
+            return DSList.FirstOrDefault(DS => DS.ID == DsId);
+        }
+
+        /// <summary>
+        /// The SysID (DS, bus coupler, device, DP) of a SysId number DS&lt;&lt;24 | GR&lt;&lt;16 | DP;
+        /// null when the tree has no such device.
+        /// </summary>
+        public SysID Get_SWCSysId_From_SysIdNo(uint SysIdNo)
+        {
+            byte DsId, GrId;
+            ushort DpId;
+            FTools.GetIDsFromSysID(SysIdNo, out DsId, out GrId, out DpId);
+            Datensammler DS = getDS(DsId);
+            Gerät GR = DS?.getGR(GrId);
+            if (GR == null)
+                return null;
+            return new SysID(DS.ID, GR.BK.ID, GR.ID, DpId);
+        }
+
+        /// <summary>
+        /// Reads the tree from File and keeps the data collectors that Filter selects
+        /// ("[DS-FILTER=]1,2[;INCLUDEVIRTUALDS]"): without IDs every collector, else those listed;
+        /// virtual collectors (TypNr 10000) only with INCLUDEVIRTUALDS.
+        /// </summary>
+        internal static Exception Load(string File, string Filter, out DEVICETREE DT)
+        {
+            DT = null;
+            List<ushort> IDs;
+            bool IncludeVirtualDS;
+            Exception Ex = ParseFilter(Filter, out IDs, out IncludeVirtualDS);
+            if (Ex != null)
+                return Ex;
+            if (!System.IO.File.Exists(File))
+                return new DeviceTreeNotFoundException(String.Format("Der Gerätebaum {0} wurde nicht gefunden!", File));
+            try
+            {
+                using (FileStream FS = System.IO.File.OpenRead(File))
+                    DT = (DEVICETREE)new XmlSerializer(typeof(DEVICETREE)).Deserialize(FS);
+            }
+            catch (Exception e)
+            {
+                return e;
+            }
+
+            DT.DSList.RemoveAll(DS => DS.TypNr == VirtualDS_TypNr ? !IncludeVirtualDS : (IDs.Count > 0 && !IDs.Contains(DS.ID)));
+            foreach (Datensammler DS in DT.DSList)
+                foreach (Buskoppler BK in DS.BKList)
+                {
+                    BK.DS = DS;
+                    foreach (Gerät GR in BK.GRList)
+                        GR.BK = BK;
+                }
+            return null;
+        }
+
+        static Exception ParseFilter(string Filter, out List<ushort> IDs, out bool IncludeVirtualDS)
+        {
+            IDs = new List<ushort>();
+            IncludeVirtualDS = false;
+            string F = (Filter ?? String.Empty).ToUpperInvariant().Replace(" ", "");
+            int Pos = F.IndexOf("FILTER=");
+            if (Pos >= 0)
+                F = F.Substring(Pos + "FILTER=".Length);
+            foreach (string Entry in F.Split(',', ';'))
+            {
+                ushort ID;
+                if (Entry == "INCLUDEVIRTUALDS")
+                    IncludeVirtualDS = true;
+                else if (ushort.TryParse(Entry, out ID))
+                    IDs.Add(ID);
+                else if (Entry != String.Empty)
+                    return new FormatException(String.Format("Ungültiger DS-Filter: {0}", Filter));
+            }
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// A data collector; its jobs go to IPAdr:Port (the 023 transport, PQM_Com).
+    /// </summary>
+    public class Datensammler
+    {
+        [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public string Name { get; set; } = String.Empty;
+        [XmlAttribute] public ushort TypNr { get; set; }
+        [XmlAttribute] public string Description { get; set; } = String.Empty;
+        [XmlAttribute] public string IPAdr { get; set; } = String.Empty;
+        [XmlAttribute] public int Port { get; set; } = 8000;
+
+        public List<Buskoppler> BKList { get; set; } = new List<Buskoppler>();
+
+        public Gerät getGR(byte GrId)
+        {
+            return BKList.SelectMany(BK => BK.GRList).FirstOrDefault(GR => GR.ID == GrId);
+        }
+    }
+
+    public class Buskoppler
+    {
+        [XmlAttribute] public ushort ID { get; set; }
+
+        public List<Gerät> GRList { get; set; } = new List<Gerät>();
+
+        [XmlIgnore] public Datensammler DS { get; set; }
+    }
+
+    public class Gerät
+    {
+        [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public string Name { get; set; } = String.Empty;
+        [XmlAttribute] public ushort TypNr { get; set; }
+        [XmlAttribute] public string Bereich { get; set; } = String.Empty;
+        [XmlAttribute] public string Standort { get; set; } = String.Empty;
+        [XmlAttribute] public string Description { get; set; } = String.Empty;
+        [XmlAttribute] public bool Aktiv { get; set; } = true;
+        /// <summary>
+        /// Only the data points named in GRspez_DPInfoList (the channels) are taken.
+        /// </summary>
+        [XmlAttribute] public bool OnlyChannels { get; set; }
+
+        public DPSet DP { get; set; } = new DPSet();
+
+        [XmlIgnore] public SortedList<ushort, GRspez_DPInfo> GRspez_DPInfoList { get; } = new SortedList<ushort, GRspez_DPInfo>();
+
+        [XmlArray("GRspez_DPInfoList")]
+        public GRspez_DPInfo[] GRspez_DPInfos
+        {
+            get { return GRspez_DPInfoList.Values.ToArray(); }
+            set { GRspez_DPInfoList.Clear(); foreach (GRspez_DPInfo I in value) GRspez_DPInfoList[I.ID] = I; }
+        }
+
+        [XmlIgnore] public Buskoppler BK { get; set; }
+
+        /// <summary>
+        /// Modbus devices have the type numbers 2500..3499.
+        /// </summary>
+        public bool IsModbusDevice { get { return TypNr >= 2500 && TypNr < 3500; } }
+    }
+
+    /// <summary>
+    /// The data points of a device by their ID.
+    /// </summary>
+    public class DPSet
+    {
+        [XmlIgnore] public SortedList<ushort, DP_Base> DPList { get; } = new SortedList<ushort, DP_Base>();
+
+        [XmlElement("DP_Base")]
+        public DP_Base[] DPs
+        {
+            get { return DPList.Values.ToArray(); }
+            set { DPList.Clear(); foreach (DP_Base D in value) DPList[D.ID] = D; }
+        }
+    }
+
+    public class DP_Base
+    {
+        [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public string Name { get; set; } = String.Empty;
+        [XmlAttribute] public VerarbeitungsArt Verarbeitung { get; set; }
+        /// <summary>
+        /// Processing for the data preparation (PROCESSING_PREP, Data_Preparation.Aggregation).
+        /// </summary>
+        [XmlAttribute] public short Verarbeitung_Prep { get; set; }
+        [XmlAttribute] public Darstellungsart Darstellungsart { get; set; }
+        [XmlAttribute] public DataType Type { get; set; }
+        /// <summary>
+        /// DP of the same device whose text is this point's name (the sign is ignored); 0: none.
+        /// </summary>
+        [XmlAttribute] public int NameID { get; set; }
+        /// <summary>
+        /// DP of the same device whose text is this point's unit (the sign is ignored); 0: none.
+        /// </summary>
+        [XmlAttribute] public int EinheitID { get; set; }
+        [XmlAttribute] public string Einheit { get; set; } = String.Empty;
+        [XmlAttribute] public byte Aktiv_In_TCF { get; set; }
+    }
+
+    /// <summary>
+    /// Description of a channel (data point ID) of a device.
+    /// </summary>
+    public class GRspez_DPInfo
+    {
+        [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public string Kanalname { get; set; } = String.Empty;
+        [XmlAttribute] public string Bereich { get; set; } = String.Empty;
+        [XmlAttribute] public string Medium { get; set; } = String.Empty;
+        [XmlAttribute] public string Standort { get; set; } = String.Empty;
+        [XmlAttribute] public string Bemerkung { get; set; } = String.Empty;
+    }
+
+    /// <summary>
+    /// Address of a data point in the system: data collector, bus coupler, device, data point.
+    /// </summary>
+    public class SysID
+    {
+        public ushort DS { get; }
+        public ushort BK { get; }
+        public ushort GR { get; }
+        public ushort DP { get; }
+
+        public SysID(ushort DS, ushort BK, ushort GR, ushort DP)
+        {
+            this.DS = DS;
+            this.BK = BK;
+            this.GR = GR;
+            this.DP = DP;
+        }
+
+        public override string ToString()
+        {
+            return String.Format("DS{0:00} BK{1:00} GR{2:00} DP{3:0000}", DS, BK, GR, DP);
+        }
+    }
+
+    public class DeviceTreeNotFoundException : Exception
+    {
+        public DeviceTreeNotFoundException(string Message) : base(Message) { }
+    }
+}
