@@ -198,6 +198,12 @@ namespace Tests
                 WaitUntil(() => eap.Status != AuftragsStatus.Busy);
                 Assert.Equal(new[] { "2024-03-01 10:00:00;10;1003;01050003;1;0;Neu" }, eap.AlarmStrings);
                 Assert.Equal(3, eap.Alarmcounter);
+
+                // Cancelled (001 on a quit request): the request ends with ErrAuftragAbgebrochen.
+                eap.Abbruch = true;
+                Assert.Null(swc.StartGetEMISAlarms(1, new DateTime(2024, 3, 1, 9, 30, 0), 10, ref eap));
+                WaitUntil(() => eap.Status != AuftragsStatus.Busy);
+                Assert.Equal((AuftragsStatus)(int)eStatus.ErrAuftragAbgebrochen, eap.Status);
             }
             finally
             {
