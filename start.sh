@@ -48,6 +48,22 @@ case "$NAME" in
     fi
     X=(); [ -n "$DISPLAY" ] || X=(xvfb-run -a -s "-screen 0 1280x1024x24")
     "${X[@]}" mono "$(exe 018_AlriRex/Example AlriRexExample)" "$@" ;;
+  DataPreparer)
+    # Console batch job: device history (RAW_DATA, HDB files) into PREP_EMIS on the local Firebird server. With
+    # READ_NAMES_AND_UNITS (argument or DATAPREPARER.XML) it asks the devices: the data-collector stand-in is
+    # started on the port DEVICETREE.XML names ($PQM_CFG) unless something answers there.
+    start_firebird
+    if printf '%s\n' "$@" | grep -qi 'READ_NAMES_AND_UNITS=TRUE' ||
+       { ! printf '%s\n' "$@" | grep -qi 'READ_NAMES_AND_UNITS=' &&
+         grep -qi 'ReadNamesAndUnits="true"' "$SYSTEMDIR/KONFIGPRGDATA\\DATAPREPARER\\DATAPREPARER.XML" 2>/dev/null; }; then
+      P=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" 2>/dev/null | head -1 | tr -dc 0-9); P=${P:-8000}
+      if ! (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null; then
+        mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" /PORT=$P >/dev/null & PQM_PID=$!
+        trap 'kill $PQM_PID 2>/dev/null' EXIT
+        for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null && break; sleep 0.2; done
+      fi
+    fi
+    mono "$(exe 007_DataPreparerApp DataPreparerApp)" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

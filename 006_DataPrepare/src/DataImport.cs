@@ -32,7 +32,7 @@ namespace DataPrepare
         {
 
            // Maps a device data point to the database value type. MASKED display turns most
-           // numeric kinds into Coded_Bool, and anything not listed falls to Unknown.
+           // numeric kinds into Double_Binär, and anything not listed falls to Undefined.
            switch (DP.Verarbeitung)
 			{
                 case VerarbeitungsArt.NON_PROCESSED:
@@ -41,22 +41,22 @@ namespace DataPrepare
                 case VerarbeitungsArt.AMP_CH1:
                 case VerarbeitungsArt.ENERGIE:
                     if (DP.Darstellungsart == Darstellungsart.MASKED)
-                        return DataPreparerToolsAndDef.DataBaseDPType.Coded_Bool;
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                        return DataPreparerToolsAndDef.DataBaseDPType.Double_Binär;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
                 case VerarbeitungsArt.STEUERINFO:
                     return DataPreparerToolsAndDef.DataBaseDPType.Enumerated;
 
                 case VerarbeitungsArt.ZAEHLER:
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
 				case VerarbeitungsArt.TIM_TEXT:
 					return DataPreparerToolsAndDef.DataBaseDPType.Date;
 
 				case VerarbeitungsArt.DIGITALINFO:
                     if (DP.Darstellungsart == Darstellungsart.MASKED)
-                        return DataPreparerToolsAndDef.DataBaseDPType.Coded_Bool;
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                        return DataPreparerToolsAndDef.DataBaseDPType.Double_Binär;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
                 // For redundant index points, REFERENCE wins over MASKED, so a masked reference
                 // still maps to Coded_Num.
@@ -64,27 +64,27 @@ namespace DataPrepare
                     if (DP.Type == SWCOM.DataType.REFERENCE)
                         return DataPreparerToolsAndDef.DataBaseDPType.Coded_Num;
                     if (DP.Darstellungsart == Darstellungsart.MASKED)
-                        return DataPreparerToolsAndDef.DataBaseDPType.Coded_Bool;
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                        return DataPreparerToolsAndDef.DataBaseDPType.Double_Binär;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
                 case VerarbeitungsArt.KONFIG_INFO:
                     if (DP.Darstellungsart == Darstellungsart.MASKED)
-                        return DataPreparerToolsAndDef.DataBaseDPType.Coded_Bool;
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                        return DataPreparerToolsAndDef.DataBaseDPType.Double_Binär;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
                 case VerarbeitungsArt.STEUERINFO_NIO_RETRIGGERABLE:
                     return DataPreparerToolsAndDef.DataBaseDPType.Enumerated;
 				
 				case VerarbeitungsArt.TIM_NUM:
-                    return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
 				case VerarbeitungsArt.USER_SPEC: 
                     if (DP.Darstellungsart == Darstellungsart.MASKED)
-                        return DataPreparerToolsAndDef.DataBaseDPType.Coded_Bool;
-					return DataPreparerToolsAndDef.DataBaseDPType.Numeric;
+                        return DataPreparerToolsAndDef.DataBaseDPType.Double_Binär;
+					return DataPreparerToolsAndDef.DataBaseDPType.Double_Analog;
 
                 default:
-                    return DataPreparerToolsAndDef.DataBaseDPType.Unknown;
+                    return DataPreparerToolsAndDef.DataBaseDPType.Undefined;
 			}
         }
 
@@ -228,8 +228,8 @@ namespace DataPrepare
                                                 Boolean Interpolate = false)
         {
             Exception Ex = null;
-            // The enum value of the interval is its length in seconds. For example, _300_s gives
-            // 300.
+            // The enum value of the interval is its length in seconds. For example, Interv5Minuten
+            // gives 300.
             uint IntervalSec = (uint)(int)dbInterval;
 
             TimeSpan TS_90 =new TimeSpan(DaysToReadFromHDBperDeviceBeforeImport,0,0,0);
@@ -274,13 +274,13 @@ namespace DataPrepare
             // The device tree is read once for all devices. It is used only for the OnlyChannels
             // check.
             Ex = DVI.ReadDPsFromDevicetree(DeviceTreeFilterParams);
-            Trace.WriteLine(string.Format("{0}: Lesen des FRAKONET-Gerätebaums erfolgreich abgeschlossen!", DateTime.Now));
 
             if (Ex != null)
             {
                 Trace.WriteLine(string.Format("{0}: Beim Lesen des  Gerätebaums ist folgender Fehler aufgetreten:\n{1}", DateTime.Now, Ex.Message));
                 return Ex;
             }
+            Trace.WriteLine(string.Format("{0}: Lesen des FRAKONET-Gerätebaums erfolgreich abgeschlossen!", DateTime.Now));
             //lesen der Geräte aus der DB
             Trace.WriteLine(string.Format("{0}: Lese Geräteliste aus DB...", DateTime.Now));
             System.Collections.Generic.SortedList<uint, GR_Description> GR_Descriptions;
@@ -518,23 +518,23 @@ namespace DataPrepare
         {
             // The rollups build on each other. Each level reads the table the previous step
             // filled, so the order is fixed and the first error stops the chain.
-            Exception Ex = FillTable(DA, DBInterval._300_s, DBInterval._900_s,SysIdFilter);
+            Exception Ex = FillTable(DA, DBInterval.Interv5Minuten, DBInterval.Interv15Minuten,SysIdFilter);
             
             if (Ex!=null)
                 return Ex;
 
-            Ex = FillTable(DA, DBInterval._900_s, DBInterval._3600_s,SysIdFilter);
+            Ex = FillTable(DA, DBInterval.Interv15Minuten, DBInterval.IntervStunde,SysIdFilter);
             
             if (Ex!=null)
                 return Ex;
 
 
-            Ex = FillTable(DA, DBInterval._3600_s, DBInterval._86400_s,SysIdFilter);
+            Ex = FillTable(DA, DBInterval.IntervStunde, DBInterval.IntervTag,SysIdFilter);
             
             if (Ex != null)
                 return Ex;
 
-            Ex = FillTable(DA, DBInterval._86400_s, DBInterval._604800_s,SysIdFilter);
+            Ex = FillTable(DA, DBInterval.IntervTag, DBInterval.IntervWoche,SysIdFilter);
             
             if (Ex != null)
                 return Ex;
@@ -585,7 +585,7 @@ namespace DataPrepare
 
             Trace.WriteLine(string.Format("{0}: Schreibe in DB {1} im Bereich {2} bis {3}", DateTime.Now, FTools.GetSysIdStr(SysId), HDBPreparedData.First().TimeStamp, HDBPreparedData.Last().TimeStamp));
             // The interval in seconds is cast back to the matching DBInterval enum value.
-            Exception Ex = DA.Write_DpValues((DBInterval)(int)Interval_Sec, HDBPreparedData, DBImportMode.ADD);
+            Exception Ex = DA.Write_DpValues((DBInterval)(int)Interval_Sec, HDBPreparedData, DBImportMode.Insert_Only);
             return Ex==null;
         }
 
@@ -601,7 +601,7 @@ namespace DataPrepare
                                                                        String DeviceTreeFilterParams = "" ,
                                                                        Boolean OnlyChannels = false,
                                                                        Boolean ReadNamesAndUnitsFromDevices = true,
-                                                                       DataPreparerToolsAndDef.DPValues_Delete_Mode DpValueDeleteMode = DataPreparerToolsAndDef.DPValues_Delete_Mode.DELETE_DPs_NOT_FOUND_IN_DEVICETRANSLATION_TABLE,
+                                                                       DataPreparerToolsAndDef.DPValues_Delete_Mode DpValueDeleteMode = DataPreparerToolsAndDef.DPValues_Delete_Mode.DeleteWhen_DSorGRorDPisDeleted,
                                                                        SortedList<uint, uint> SysIdFilter = null)
         {
 
@@ -667,8 +667,7 @@ namespace DataPrepare
 
             int Devices = SI.Get_All_DSs_and_GRs(out DSs, out GRs );
             
-            // With no collectors or devices in the tree, the run aborts. Both cases return the
-            // same exception type, with different messages.
+            // With no collectors or devices in the tree, the run aborts.
             if (DSs == null || DSs.Count == 0)
             {
                 Trace.WriteLine(string.Format("{0}: Keine Datensammler im FRAKONET-Gerätebaum gefunden!", DateTime.Now));
@@ -678,7 +677,7 @@ namespace DataPrepare
             if (GRs == null || GRs.Count == 0)
             {
                 Trace.WriteLine(string.Format("{0}: Keine Geräte im FRAKONET-Gerätebaum gefunden!", DateTime.Now));
-                return new NoDataCollectorFoundInFrakonetDeviceTree(DataPrepare.Properties.Resources.ErrorMsgNoGRFound);
+                return new NoDeviceFoundInFrakonetDeviceTree(DataPrepare.Properties.Resources.ErrorMsgNoGRFound);
             }
 
 
@@ -788,9 +787,8 @@ namespace DataPrepare
                     ProcPrepare = 105;
 
 
-                // Uses g, which may be null when channel info existed but the device was not found
-                // in the tree.
-                if (g.TypNr == 10100 && DP.Darstellungsart == SWCOM.Darstellungsart.INDEX_UP_NON_SKIPPING)
+                // g may be null when channel info existed but the device was not found in the tree.
+                if (g != null && g.TypNr == 10100 && DP.Darstellungsart == SWCOM.Darstellungsart.INDEX_UP_NON_SKIPPING)
                     ProcPrepare = 3;
 
                 // New descriptions start with no history. The flag is set later by whatever marks

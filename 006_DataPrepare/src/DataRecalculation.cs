@@ -91,7 +91,7 @@ namespace DataPrepare
                 if (CurDP.DpType != 5) continue; //nur für D-Werte erlaubt
 
                 //Compare last calculation time stamp with last modification time stamp
-                if (DataPreparerTools.CompareTimeStampsRast(CurDP.LastValidTimeStamp, CurDP.LastTimeStamp, DBInterval._5_min_) < 0) //timestamps are different, recalculation is needed
+                if (DataPreparerTools.CompareTimeStampsRast(CurDP.LastValidTimeStamp, CurDP.LastTimeStamp, DBInterval.Interv5Minuten) < 0) //timestamps are different, recalculation is needed
                 {
                     AnzRecalulated++;
                     Trace.WriteLine($"Beim Datenpunkt {CurDP} ist ab {CurDP.LastValidTimeStamp} eine Neuberechnung erforderlich...");

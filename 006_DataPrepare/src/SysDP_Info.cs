@@ -32,7 +32,7 @@ namespace DataPrepare
             // constructed, so they should be created after this call.
             SWC = new SWCOM_Local();
 
-            Exception Ex = SWC.ReadDeviceTree(DeviceTreeSource.File, Params, out DV);
+            Exception Ex = SWC.ReadDeviceTree(DeviceTreeSource.LocalFile, Params, out DV);
             return Ex;
         }
 
@@ -40,7 +40,7 @@ namespace DataPrepare
         {
             SWC = new SWCOM_Local();
 
-            Exception Ex = SWC.Start(DeviceTreeSource.File, Params);
+            Exception Ex = SWC.Start(DeviceTreeSource.LocalFile, Params);
             // DV is taken even if Start returned an exception, so it can be null or incomplete in
             // that case.
             DV = this.SWC.DeviceTree;

@@ -106,7 +106,7 @@ namespace DataPreparerApp
         /// Reads /-separated parameters into Config. Returns the first error, and sets close when
         /// the run should end after storing.
         /// </summary>
-        static Exception CheckCommandLineParams(DatapreparerConfig Config, out Boolean close)
+        static Exception CheckCommandLineParams(DatapreparerConfig Config, string[] args, out Boolean close)
         {
              close = false;
             // The file listener is added here, so trace lines written earlier in Main, such as a
@@ -115,7 +115,7 @@ namespace DataPreparerApp
             Exception Ex = null;
             Boolean Store = false;
             
-            String CommandLine = Environment.CommandLine;
+            String CommandLine = string.Join(" ", args);
             
             swtools.MoveEintrag(ref CommandLine, "/");
             // Splitting on '/' means no value may contain a slash: a date such as 2015/01/31 or a
@@ -335,10 +335,10 @@ namespace DataPreparerApp
             try
             {
 
-                WriteHeartBeat();
                 string CommandfilePath = FTools.GetSystempfad() + "KONFIGPRGDATA\\DATAPREPARER\\";
                 if (!Directory.Exists(CommandfilePath))
                     Directory.CreateDirectory(CommandfilePath);
+                WriteHeartBeat();
                 FCommand = new CommandFile(CommandfilePath + "DATAPREPARER.INI", "DATAPREPARER.INI");
 
                 // Always the Firebird PREP path, whatever DB_Type is configured.
@@ -378,7 +378,7 @@ namespace DataPreparerApp
                 // StoreConfig and after the date clamp. USERNAME and PASSWORD therefore override
                 // the Firebird login for this run, and a MIN_IMPORTDATE before 2000-01-01 is kept
                 // as given.
-                Ex = CheckCommandLineParams(Config, out close);
+                Ex = CheckCommandLineParams(Config, args, out close);
                 if (close)
                     return;
                 if (Ex == null)
@@ -395,7 +395,11 @@ namespace DataPreparerApp
                 try
                 {
                     //************** Verbindung zur Datenbank herstellen *************
-                    Ex = DA.Connect_All();
+                    // Connect_All would read DATAPREPARER.XML again; this run's settings (command line included) are used instead.
+                    bool Created;
+                    Ex = DA.Connect(Config.DB_Type, DB_PREPRAW.RAW, new DBFactory(Config.DB_Type).SetConnectionString(Config.DB_Hostname, Config.DB_DatabaseName_RAW, Config.DB_UserName, Config.DB_Password), out Created, true);
+                    if (Ex == null)
+                        Ex = DA.Connect(Config.DB_Type, DB_PREPRAW.PREP, new DBFactory(Config.DB_Type).SetConnectionString(Config.DB_Hostname, Config.DB_DatabaseName_PREP, Config.DB_UserName, Config.DB_Password), out Created, true);
                     if (Ex != null)
                     {
                         Trace.WriteLine("Beim Versuch eine Verbindung zur Datenbank herzustellen bzw. beim Erzeugen der Datenbank ist folgender Fehler aufgetreten:\n" + Ex);
@@ -439,9 +443,9 @@ namespace DataPreparerApp
 
                     //********************* Import der Daten aus der HDB ********************
                     Trace.WriteLine(String.Format("{0}: Import der HDB-Daten gestartet...",DateTime.Now));
-                    DBInterval interval = DBInterval.FiveMinutes;
+                    DBInterval interval = DBInterval.Interv5Minuten;
                     sW = Stopwatch.StartNew();
-                    Ex = DataImport.Import_HDB_Data(interval, DA, HDBLoadMode.ERROR_OR_512, Config.MinImportDate, Config.DaysToReadFromHDBperDeviceBeforeImport, Config.DS_Filter, Ident_Filter, Config.OnlyChannels, Config.InterpolateValuesWhenMovingOnGrid);
+                    Ex = DataImport.Import_HDB_Data(interval, DA, HDBLoadMode.CheckOnlyWithLastDateGreater1980, Config.MinImportDate, Config.DaysToReadFromHDBperDeviceBeforeImport, Config.DS_Filter, Ident_Filter, Config.OnlyChannels, Config.InterpolateValuesWhenMovingOnGrid);
 
                     
                     if (Ex != null)
@@ -552,7 +556,7 @@ namespace DataPreparerApp
             // KeyAvailable does not consume the key, so once a key is pressed every later check
             // also reports a cancel. The console input must not be redirected, otherwise
             // KeyAvailable throws InvalidOperationException.
-            bool Abbruch = Console.KeyAvailable || FCommand.CheckfileCommand(FileCommand.Stop);
+            bool Abbruch = Console.KeyAvailable || FCommand.CheckfileCommand(FileCommand.DATAPREPARER_QUIT);
             
             if (Abbruch)
             {

@@ -11,5 +11,9 @@ namespace SWTOOLS
         /// The FRAKONET system folder (registry SYSTEMDIR).
         /// </summary>
         USE_FRAKONET_ROOT = 2,
+        /// <summary>
+        /// The folder of the program (exe).
+        /// </summary>
+        IsEXE = 3,
     }
 }

@@ -670,6 +670,9 @@ namespace SWTOOLS
                     using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\GARNENO\\SYSTEM", false))
                         Pfad = ibksl(rk?.GetValue("SYSTEMDIR") as string ?? string.Empty);
                     break;
+                case SWTOOLS.DataDirMode.IsEXE:
+                    Pfad = ibksl(AppDomain.CurrentDomain.BaseDirectory);
+                    break;
                 // Unknown modes fall back to the shared documents folder.
                 default:
                     Pfad = GetCommonDocumentsDirForThisApplication();
