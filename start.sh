@@ -7,6 +7,7 @@ source ./env.sh
 NAME="$1"; shift || true
 export SYSTEMDIR="${SYSTEMDIR:-$ROOT/.run/system}"
 set_systemdir "$SYSTEMDIR"
+mkdir -p "$ROOT/.run"
 [ -f "$ROOT/.run/built" ] && [ -z "$(find . -newer "$ROOT/.run/built" \( -name '*.cs' -o -name '*.csproj' -o -name '*.resx' -o -name '*.xaml' \) -not -path './.run/*' | head -1)" ] ||
   { dotnet build All.sln -nologo -v q -clp:ErrorsOnly && touch "$ROOT/.run/built"; }
 exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
