@@ -325,7 +325,7 @@ namespace DataPreparerApp
 
 
         /// <summary>
-        /// Order matters: heartbeat, directories, config load, Firebird login, store, culture, date
+        /// Order matters: directories, heartbeat, config load, Firebird login, store, culture, date
         /// clamp, command line, then the database steps.
         /// </summary>
         static void Main(string[] args)
