@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using ConfigFile;
 using TalriTra;
 using SWTOOLS;
-using TBN;
 using ResultCode = Calrito.OPCToolbox.ResultCode;
 
 namespace SyneTec
@@ -246,11 +245,11 @@ namespace SyneTec
             if (G != null)
             {
                 G.StopReadTimeoutTimer();
-                LogText.Write_Line(Loglevel.INFO, String.Format("ReadTimeout-Timer für Gruppe {0} gestoppt!", G.ID));
+                LogText.Write_Line(Loglevel.Info, String.Format("ReadTimeout-Timer für Gruppe {0} gestoppt!", G.ID));
             }
             else
             {
-                LogText.Write_Line(Loglevel.INFO, String.Format("FEHLER! Gruppe {0} nicht in Groups gefunden!", executionContext));
+                LogText.Write_Line(Loglevel.Info, String.Format("FEHLER! Gruppe {0} nicht in Groups gefunden!", executionContext));
             }
 
         }

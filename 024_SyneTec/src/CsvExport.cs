@@ -66,12 +66,12 @@ namespace SyneTec
                 csvExportThread.SetApartmentState(ApartmentState.STA);
                 csvExportThread.IsBackground = true;
                 csvExportThread.Priority = ThreadPriority.Lowest;
-                LogText.Write_Line(Loglevel.FOR_DEVELOPERS, String.Format("{0} wird gestartet!", csvExportThread.Name), TimeMode.UTCTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Debug, String.Format("{0} wird gestartet!", csvExportThread.Name), TimeMode.Time_Date_ms);
                 csvExportIntervall = TIMEEVENT.Find(config.BasicSettings.CSV_Import_TimeEvent_ID) as TIMEEVENT_INTERVAL;
                 if (csvExportIntervall == null)
                 {
-                    LogText.Write_Line(Loglevel.ERRORS, String.Format("{0}: Es konnte kein CSV-Export-Intervall ermittelt werden!\nEs wird ein Standard-Intervall von 3600Sek. verwendet!", csvExportThread.Name),
-                        TimeMode.LOCALTIME_WITH_MSEC);
+                    LogText.Write_Line(Loglevel.Errors, String.Format("{0}: Es konnte kein CSV-Export-Intervall ermittelt werden!\nEs wird ein Standard-Intervall von 3600Sek. verwendet!", csvExportThread.Name),
+                        TimeMode.Time_Date_ms);
                     // Fallback used when the configured time event is missing or is not an
                     // interval. Interval is in seconds, and Start is in the 1980-based format that
                     // swtools.Time1980ToTime converts.
@@ -88,9 +88,9 @@ namespace SyneTec
             {
                 // If the exception came from the Thread constructor, csvExportThread may still be
                 // null or may be the previous thread, and reading its Name here can throw again.
-                LogText.Write_Line(Loglevel.ERRORS, string.Format("{0} konnte nicht gestartet werden!\n", csvExportThread.Name) +
+                LogText.Write_Line(Loglevel.Errors, string.Format("{0} konnte nicht gestartet werden!\n", csvExportThread.Name) +
                     swtools.GetCompleteExceptionMessage(ex),
-                    TimeMode.LOCALTIME_WITH_MSEC);
+                    TimeMode.Time_Date_ms);
                 return OPCErrors.errOpcServerThreadStartFailed;
             }
             return OPCErrors.OK;
@@ -105,7 +105,7 @@ namespace SyneTec
 
             if (csvExportThread != null && csvExportThread.IsAlive)
             {
-                LogText.Write_Line(Loglevel.FOR_DEVELOPERS, String.Format("{0} wird beendet...", csvExportThread.Name), TimeMode.UTCTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Debug, String.Format("{0} wird beendet...", csvExportThread.Name), TimeMode.Time_Date_ms);
                 // The worker checks this flag only after its 200 ms sleep, so a stop can wait for
                 // a full export that is in progress, including loader waits of up to 120 s per
                 // collector.
@@ -125,13 +125,13 @@ namespace SyneTec
                 }
                 if (timeout)
                 {
-                    LogText.Write_Line(Loglevel.ERRORS, String.Format("Der CsvExport-Thread konnte nicht beendet werden! ({0})", OPCErrors.errTimeoutWhenStoppingThread),
-                        TimeMode.LOCALTIME_WITH_MSEC);
+                    LogText.Write_Line(Loglevel.Errors, String.Format("Der CsvExport-Thread konnte nicht beendet werden! ({0})", OPCErrors.errTimeoutWhenStoppingThread),
+                        TimeMode.Time_Date_ms);
                     return OPCErrors.errTimeoutWhenStoppingThread;
                 }
                 else
                 {
-                    LogText.Write_Line(Loglevel.PROTOCOL, String.Format("{0} erfolgreich beendet!", csvExportThread.Name), TimeMode.UTCTIME_WITH_MSEC);
+                    LogText.Write_Line(Loglevel.Info, String.Format("{0} erfolgreich beendet!", csvExportThread.Name), TimeMode.Time_Date_ms);
                 }
             }
             return OPCErrors.OK;
@@ -166,7 +166,7 @@ namespace SyneTec
             try
             {
                 csvExportThreadBereit = true;
-                LogText.Write_Line(Loglevel.PROTOCOL, String.Format("CSV-Export-Thread {0} gestartet!", csvExportThread.Name), TimeMode.LOCALTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Info, String.Format("CSV-Export-Thread {0} gestartet!", csvExportThread.Name), TimeMode.Time_Date_ms);
                 do
                 {
                     //Sollzeit des nächsten CSV-Exports prüfen und ggf. die vorhandenen Opc-Daten im Thread in die Datei schreiben
@@ -176,18 +176,18 @@ namespace SyneTec
                         // The next slot is set before the work starts, so a failing or skipped
                         // export still waits a full interval instead of retrying every 200 ms.
                         SetNextIntervallStart();
-                        LogText.Write_Line(Loglevel.PROTOCOL, String.Empty);
+                        LogText.Write_Line(Loglevel.Info, String.Empty);
                         if (oCC.BuildCsvFileForSetup == 1)
-                            LogText.Write_Line(Loglevel.PROTOCOL, "Erstellen der CSV-Datei zur Konfiguration des virtuellen Gerätes gestartet...", TimeMode.LOCALTIME_WITH_MSEC);
+                            LogText.Write_Line(Loglevel.Info, "Erstellen der CSV-Datei zur Konfiguration des virtuellen Gerätes gestartet...", TimeMode.Time_Date_ms);
                         else
-                            LogText.Write_Line(Loglevel.PROTOCOL, "Automatischer CSV-Export gestartet...", TimeMode.LOCALTIME_WITH_MSEC);
+                            LogText.Write_Line(Loglevel.Info, "Automatischer CSV-Export gestartet...", TimeMode.Time_Date_ms);
 
                         if (oCC.BuildCsvFileForSetup != 1)
                         {
                             if (!MinOneDataFileInUseExists())
                             {
-                                LogText.Write_Line(Loglevel.ERRORS, String.Format("Es sind keine Daten für den CSV-Export vorhanden! Es wird kein Export ausgeführt!"),
-                                    TimeMode.LOCALTIME_WITH_MSEC);
+                                LogText.Write_Line(Loglevel.Errors, String.Format("Es sind keine Daten für den CSV-Export vorhanden! Es wird kein Export ausgeführt!"),
+                                    TimeMode.Time_Date_ms);
                                 // In a do/while, continue jumps to the while (!disposed)
                                 // condition. It skips the 200 ms sleep and the stop-flag check,
                                 // but the timer has already moved on, so the loop just idles.
@@ -206,8 +206,8 @@ namespace SyneTec
                             }
                             else
                             {
-                                LogText.Write_Line(Loglevel.ERRORS, String.Format("Die DAT-Dateien für den letzen CSV-Export existieren immer noch!\nEs wird jetzt versucht diese Dateien zu importieren. Die aktuellen Daten werden erst zum nächsten Intervall exportiert.",
-                                        CsvFilename), TimeMode.LOCALTIME_WITH_MSEC);
+                                LogText.Write_Line(Loglevel.Errors, String.Format("Die DAT-Dateien für den letzen CSV-Export existieren immer noch!\nEs wird jetzt versucht diese Dateien zu importieren. Die aktuellen Daten werden erst zum nächsten Intervall exportiert.",
+                                        CsvFilename), TimeMode.Time_Date_ms);
                             }
                         }
                         OPCErrors exportResult = CreateCSVFile(out exportedDataCount);
@@ -242,7 +242,7 @@ namespace SyneTec
                                     }
                                     else
                                     {
-                                        LogText.Write_Line(Loglevel.ERRORS, "FEHLER! Keine Daten zum Exportieren gefunden!", TimeMode.LOCALTIME_WITH_MSEC);
+                                        LogText.Write_Line(Loglevel.Errors, "FEHLER! Keine Daten zum Exportieren gefunden!", TimeMode.Time_Date_ms);
                                     }
                                 }
                                 else if (exportResult == OPCErrors.errDatenloaderTimeout)
@@ -253,19 +253,19 @@ namespace SyneTec
                             }
                             else
                             {
-                                LogText.Write_Line(Loglevel.PROTOCOL, String.Format("OK! CSV-Datei mit {0} Datensätzen wurde erfolgreich erstellt!", exportedDataCount), TimeMode.LOCALTIME_WITH_MSEC);
+                                LogText.Write_Line(Loglevel.Info, String.Format("OK! CSV-Datei mit {0} Datensätzen wurde erfolgreich erstellt!", exportedDataCount), TimeMode.Time_Date_ms);
                             }
                         }
                         else
                         {
-                            LogText.Write_Line(Loglevel.ERRORS, String.Format("FEHLER! Der CSV-Export nach TELTATEC ist fehlgeschlagen! ({0})", exportResult), TimeMode.LOCALTIME_WITH_MSEC);
+                            LogText.Write_Line(Loglevel.Errors, String.Format("FEHLER! Der CSV-Export nach TELTATEC ist fehlgeschlagen! ({0})", exportResult), TimeMode.Time_Date_ms);
                         }
                         // The setup request is one-shot. It is reset here even when building the
                         // setup file failed.
                         if (oCC.BuildCsvFileForSetup == 1)
                         {
                             oCC.BuildCsvFileForSetup = 0;
-                            LogText.Write_Line(Loglevel.FOR_DEVELOPERS, "DoCsvExport: oCC.BuildCsvFileForSetup auf 0 gesetzt!");
+                            LogText.Write_Line(Loglevel.Debug, "DoCsvExport: oCC.BuildCsvFileForSetup auf 0 gesetzt!");
                         }
                     }
                     // Polling every 200 ms bounds how quickly both the stop flag and a setup
@@ -277,7 +277,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERRORS, swtools.GetCompleteExceptionMessage(ex), TimeMode.LOCALTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Errors, swtools.GetCompleteExceptionMessage(ex), TimeMode.Time_Date_ms);
             }
             finally
             {
@@ -297,9 +297,9 @@ namespace SyneTec
             Projects = new List<Projekt>();
             Exception exception = null;
 
-            // usedDss has each collector ID once, so each project is fetched once per collector.
-            // Two collectors in the same project can add that project twice. Only the last error
-            // is returned, but every project found is kept.
+            // usedDss has each collector ID once, so each project is fetched once per collector;
+            // a project is kept once even when several of its collectors are used. Only the last
+            // error is returned, but every project found is kept.
             foreach (ushort DS_Id in usedDss.Values)
             {
                 Projekt projekt;
@@ -308,7 +308,7 @@ namespace SyneTec
                 {
                     exception = ex;
                 }
-                if (projekt != null)
+                if (projekt != null && !Projects.Exists(p => p.ID == projekt.ID))
                 {
                     Projects.Add(projekt);
                 }
@@ -368,7 +368,7 @@ namespace SyneTec
                 exception = GetUsedProjects(out usedProjects);
                 if (exception != null)
                 {
-                    LogText.Write_Line(Loglevel.ERRORS, exception.ToString(), TimeMode.LOCALTIME_WITH_MSEC);
+                    LogText.Write_Line(Loglevel.Errors, exception.ToString(), TimeMode.Time_Date_ms);
                 }
 
                 //In der Konfiguration vorhandenen DatenSammler-ID ermittlen
@@ -383,15 +383,17 @@ namespace SyneTec
                         if (usedDss.Values.Contains(datensammler.ID))
                         {
                             i++;
-                            string parameter = String.Format("/PROJEKT: name={0} /CSVIMPORT: dsid={1}, filename={2}", projekt.Name, datensammler.ID, csvFileName);
+                            // The file name is quoted, so a backslash in it reaches the loader also where arguments are
+                            // split like a shell does (Mono).
+                            string parameter = String.Format("/PROJEKT: name={0} /CSVIMPORT: dsid={1}, filename=\"{2}\"", projekt.Name, datensammler.ID, csvFileName);
                             Process process = Process.Start(datenLoaderFileName, parameter);
-                            LogText.Write_Line(Loglevel.FOR_DEVELOPERS, String.Format("Datenloader gestartet!\n{0} {1}", datenLoaderFileName, parameter), TimeMode.LOCALTIME_WITH_MSEC);
+                            LogText.Write_Line(Loglevel.Debug, String.Format("Datenloader gestartet!\n{0} {1}", datenLoaderFileName, parameter), TimeMode.Time_Date_ms);
                             // This waits up to 120 s for each loader run. On timeout the process
                             // is killed and the rest of the export is abandoned.
                             bool ok = process.WaitForExit(120000);
                             if (ok)
                             {
-                                LogText.Write_Line(Loglevel.FOR_DEVELOPERS, "Datenloader hat sich ordnungsgemäß beendet!", TimeMode.LOCALTIME_WITH_MSEC);
+                                LogText.Write_Line(Loglevel.Debug, "Datenloader hat sich ordnungsgemäß beendet!", TimeMode.Time_Date_ms);
                                 Resultfile resultfile = new Resultfile();
                                 // The result file name depends on the Windows user and the project
                                 // name, so it is read from the program folder right after each
@@ -405,21 +407,21 @@ namespace SyneTec
                                         string resultText = GetResultText(resultfile.ErrorList);
                                         if (resultText != null)
                                         {
-                                            LogText.Write_Line(Loglevel.PROTOCOL, resultText, TimeMode.LOCALTIME_WITH_MSEC);
+                                            LogText.Write_Line(Loglevel.Info, resultText, TimeMode.Time_Date_ms);
                                         }
                                         else
                                         {
-                                            LogText.Write_Line(Loglevel.PROTOCOL, String.Format("OK! CSV-Export Projekt {0}, DS{1} erfolgreich ausgeführt", projekt.Name, datensammler.ID), TimeMode.LOCALTIME_WITH_MSEC);
+                                            LogText.Write_Line(Loglevel.Info, String.Format("OK! CSV-Export Projekt {0}, DS{1} erfolgreich ausgeführt", projekt.Name, datensammler.ID), TimeMode.Time_Date_ms);
                                         }
                                     }
                                     else
                                     {
-                                        LogText.Write_Line(Loglevel.ERRORS, String.Format("FEHLER! Beim CSV-Export nach TELTATEC (Projekt {0}, DS{1}) ist der Fehler {2} aufgetreten!", projekt.Name, datensammler.ID, resultfile.Status), TimeMode.LOCALTIME_WITH_MSEC);
+                                        LogText.Write_Line(Loglevel.Errors, String.Format("FEHLER! Beim CSV-Export nach TELTATEC (Projekt {0}, DS{1}) ist der Fehler {2} aufgetreten!", projekt.Name, datensammler.ID, resultfile.Status), TimeMode.Time_Date_ms);
                                         if (resultfile.ErrorList != null && resultfile.ErrorList.Count > 0)
                                         {
                                             foreach (string item in resultfile.ErrorList)
                                             {
-                                                LogText.Write_Line(Loglevel.ERRORS, item);
+                                                LogText.Write_Line(Loglevel.Errors, item);
                                             }
                                         }
                                         // Status -1025 maps to errNoLicense and stops at once. The
@@ -446,14 +448,14 @@ namespace SyneTec
                                 }
                                 else
                                 {
-                                    LogText.Write_Line(Loglevel.ERRORS, String.Format("FEHLER! Exception beim Lesen der Ergebnisdatei des Datenloaders nach dem CSV-Export {0}, DS{1} nach TELTATEC!\n{2}", projekt.Name, datensammler.ID, swtools.GetCompleteExceptionMessage(exception)), TimeMode.LOCALTIME_WITH_MSEC);
+                                    LogText.Write_Line(Loglevel.Errors, String.Format("FEHLER! Exception beim Lesen der Ergebnisdatei des Datenloaders nach dem CSV-Export {0}, DS{1} nach TELTATEC!\n{2}", projekt.Name, datensammler.ID, swtools.GetCompleteExceptionMessage(exception)), TimeMode.Time_Date_ms);
                                     return OPCErrors.errLoadDatenloaderResultFileFailed;
                                 }
                             }
                             else
                             {
                                 process.Kill();
-                                LogText.Write_Line(Loglevel.ERRORS, "Timeout beim Warten auf den Datenloader während des CSV-Exports! Der Prozess wurde zwangsbeendet!", TimeMode.LOCALTIME_WITH_MSEC);
+                                LogText.Write_Line(Loglevel.Errors, "Timeout beim Warten auf den Datenloader während des CSV-Exports! Der Prozess wurde zwangsbeendet!", TimeMode.Time_Date_ms);
                                 return OPCErrors.errDatenloaderTimeout;
                             }
                         }
@@ -463,7 +465,7 @@ namespace SyneTec
                 // files are kept.
                 if (i == 0)
                 {
-                    LogText.Write_Line(Loglevel.ERRORS, "FEHLER! Es wurden keine Datensammler mit OPC-Kanälen in der TELTATEC-Konfiguration gefunden. Der CSV-Export wurde abgebrochen!", TimeMode.LOCALTIME_WITH_MSEC);
+                    LogText.Write_Line(Loglevel.Errors, "FEHLER! Es wurden keine Datensammler mit OPC-Kanälen in der TELTATEC-Konfiguration gefunden. Der CSV-Export wurde abgebrochen!", TimeMode.Time_Date_ms);
                     return OPCErrors.errCsvNoDevicesFound;
                 }
             }
@@ -471,7 +473,7 @@ namespace SyneTec
             {
                 // Exceptions here are logged only, and the error so far is returned. The caller
                 // may then delete the data.
-                LogText.Write_Line(Loglevel.ERRORS, String.Format("Fehler beim Start des Datenloaders für den CSV-Export nach TELTATEC!\n{0}", swtools.GetCompleteExceptionMessage(ex)));
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Start des Datenloaders für den CSV-Export nach TELTATEC!\n{0}", swtools.GetCompleteExceptionMessage(ex)));
             }
             return opcError;
         }
@@ -523,7 +525,7 @@ namespace SyneTec
             }
             catch (Exception exception)
             {
-                LogText.Write_Line(Loglevel.ERRORS, String.Format("FEHLER! Löschen der CSV-Datei fehlgeschlagen!\n{0}", swtools.GetCompleteExceptionMessage(exception)), TimeMode.LOCALTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("FEHLER! Löschen der CSV-Datei fehlgeschlagen!\n{0}", swtools.GetCompleteExceptionMessage(exception)), TimeMode.Time_Date_ms);
                 return false;
             }
         }
@@ -548,7 +550,7 @@ namespace SyneTec
             }
             catch (Exception exception)
             {
-                LogText.Write_Line(Loglevel.ERRORS, String.Format("Umbenennen der CSV-Datei fehlgeschlagen!\n{0}", swtools.GetCompleteExceptionMessage(exception)), TimeMode.LOCALTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Umbenennen der CSV-Datei fehlgeschlagen!\n{0}", swtools.GetCompleteExceptionMessage(exception)), TimeMode.Time_Date_ms);
                 return false;
             }
         }

@@ -179,7 +179,7 @@ namespace SyneTec
             sw.WriteLine("[DATA]");
             foreach (OPCSERVER opcServer in config.OpcServers)
             {
-                int opcServerId = opcServer.ID;
+                ushort opcServerId = opcServer.ID;
                 ServerHistoryData shd = new ServerHistoryData(opcServerId, config, dataDir, oCC);
                 List<ServerHistoryEntry> shes;
                 OPCErrors result = shd.ReadAllEntries(out shes);
@@ -189,14 +189,15 @@ namespace SyneTec
                 {
                     oE = result;
                 }
-                if (result == OPCErrors.OK)
+                // A partly bad file (under 10 % bad lines) still gives its good entries.
+                if (result == OPCErrors.OK || result == OPCErrors.errReadFromServerHistoryFilePartialyFailed)
                 {
                     foreach (ServerHistoryEntry she in shes)
                     {
                         DATAPOINT dp = DATAPOINT.Find(she.DP_Id);
                         if (dp == null)
                         {
-                            LogText.Write_Line(Loglevel.ERRORS, String.Format("beim Erstellen der CSV-Datei wurde der Datenpunkt {0} in der Konfiguration nicht gefunden!",she.DP_Id), TimeMode.UTCTIME_WITH_MSEC);
+                            LogText.Write_Line(Loglevel.Errors, String.Format("beim Erstellen der CSV-Datei wurde der Datenpunkt {0} in der Konfiguration nicht gefunden!",she.DP_Id), TimeMode.Time_Date_ms);
                             if (oE == OPCErrors.OK)
                             {
                                 oE = OPCErrors.errCreateCSVDatapointNotFound;
@@ -254,14 +255,14 @@ namespace SyneTec
                     }
                     if (oE != OPCErrors.OK)
                     {
-                        LogText.Write_Line(Loglevel.ERRORS, String.Format("Erstellen der CSV-Datei fehlgeschlagen! ({0})", oE), TimeMode.UTCTIME_WITH_MSEC);
+                        LogText.Write_Line(Loglevel.Errors, String.Format("Erstellen der CSV-Datei fehlgeschlagen! ({0})", oE), TimeMode.Time_Date_ms);
                     }
                     return oE;
                 }
             }
             catch (Exception exception)
             {
-                LogText.Write_Line(Loglevel.ERRORS, String.Format("Erstellen der CSV-Datei fehlgeschlagen! \n({0})", swtools.GetCompleteExceptionMessage(exception)), TimeMode.UTCTIME_WITH_MSEC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Erstellen der CSV-Datei fehlgeschlagen! \n({0})", swtools.GetCompleteExceptionMessage(exception)), TimeMode.Time_Date_ms);
                 return OPCErrors.errCreateCSVFileFailed;
             }
         }

@@ -66,9 +66,9 @@ namespace SyneTec
 
             int iret = Calrito_OPC_DaSession.Activate_OPC_Licence();
             if (iret == 0)
-                LogText.Write_Line(Loglevel.NORMAL, "OK! OPC-Client-Lizenz erfolgreich aktiviert!", TimeMode.Local);
+                LogText.Write_Line(Loglevel.Info, "OK! OPC-Client-Lizenz erfolgreich aktiviert!", TimeMode.Time_Date_s);
             else
-                LogText.Write_Line(Loglevel.ERROR, string.Format("FEHLER! OPC-Client-Lizenz konnte nicht aktiviert werden! (Fehlercode {0})", iret), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Errors, string.Format("FEHLER! OPC-Client-Lizenz konnte nicht aktiviert werden! (Fehlercode {0})", iret), TimeMode.Time_Date_s);
 
             // The watchdog fires before Start may have run; it returns early while csvExport is
             // null.
@@ -133,7 +133,7 @@ namespace SyneTec
             }
             catch (Exception ex) 
             {
-                LogText.Write_Line(Loglevel.ERROR, swtools.GetCompleteExceptionMessage(ex), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Errors, swtools.GetCompleteExceptionMessage(ex), TimeMode.Time_Date_s);
                 // Any watchdog failure asks the host to close instead of continuing with unknown
                 // state.
                 CloseRequested = true;
@@ -159,7 +159,7 @@ namespace SyneTec
                     UpdateIni(GetInfoString());
                     if (newConfig.Config_Version != config.Config_Version)
                     {
-                        LogText.Write_Line(Loglevel.NORMAL, "Die Konfiguration des OPC-Clients hat sich geändert!", TimeMode.Local);
+                        LogText.Write_Line(Loglevel.Info, "Die Konfiguration des OPC-Clients hat sich geändert!", TimeMode.Time_Date_s);
                         if (IsRunning)
                         {
                             if (Stop() == OPCErrors.OK)
@@ -170,11 +170,11 @@ namespace SyneTec
                                 OPCErrors oPCErrors = Start();
                                 if (oPCErrors == OPCErrors.OK)
                                 {
-                                    LogText.Write_Line(Loglevel.NORMAL, "Der OPC-Client wurde erfolgreich neu gestartet!", TimeMode.Local);
+                                    LogText.Write_Line(Loglevel.Info, "Der OPC-Client wurde erfolgreich neu gestartet!", TimeMode.Time_Date_s);
                                 }
                                 else
                                 {
-                                    LogText.Write_Line(Loglevel.NORMAL, string.Format("Beim Start des OPC-Clients ist der Fehler {0} aufgetreten!", oPCErrors), TimeMode.Local);
+                                    LogText.Write_Line(Loglevel.Info, string.Format("Beim Start des OPC-Clients ist der Fehler {0} aufgetreten!", oPCErrors), TimeMode.Time_Date_s);
                                 }
                             }
                         }
@@ -183,7 +183,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, swtools.GetCompleteExceptionMessage(ex), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Errors, swtools.GetCompleteExceptionMessage(ex), TimeMode.Time_Date_s);
                 // A failed reload or restart requests a close instead of leaving the clients half
                 // stopped.
                 CloseRequested = true;
@@ -228,7 +228,7 @@ namespace SyneTec
             Exception exConfigFile = LoadConfigFile(configFileName, out config);
             if (exConfigFile != null)
             {
-                LogText.Write_Line(Loglevel.ERROR, "Die Konfiguration des OPC-Clients konnte nicht geladen werden!\n" + swtools.GetCompleteExceptionMessage(exConfigFile), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Errors, "Die Konfiguration des OPC-Clients konnte nicht geladen werden!\n" + swtools.GetCompleteExceptionMessage(exConfigFile), TimeMode.Time_Date_s);
                 return OPCErrors.errConfigLoadFailed;
             }
 
@@ -318,7 +318,7 @@ namespace SyneTec
                 //Aktionen, wenn der neue zweite Modus für das Setup gilt
                 if (bChangeToNormal && oCC.BuildCsvFileForSetup > 0)
                 {
-                    LogText.Write_Line(Loglevel.OPCCLIENT, "OCC-FSW_IniFile_ChangedOrCreated 1:  BuildCsvFileForSetup = " + oCC.BuildCsvFileForSetup.ToString());
+                    LogText.Write_Line(Loglevel.Debug, "OCC-FSW_IniFile_ChangedOrCreated 1:  BuildCsvFileForSetup = " + oCC.BuildCsvFileForSetup.ToString());
                     string dataDir = Path.Combine(configFilePath, "DATA\\");
                     //ggf.alte temporäre Datendateien löschen!
                     try
@@ -334,20 +334,20 @@ namespace SyneTec
                     }
                     catch (Exception ex)
                     {
-                        LogText.Write_Line(Loglevel.ERROR, string.Format("Alte Datendateien konnten nicht gelöscht werden!\n{0}",
-                            swtools.GetCompleteExceptionMessage(ex)), TimeMode.Local);
+                        LogText.Write_Line(Loglevel.Errors, string.Format("Alte Datendateien konnten nicht gelöscht werden!\n{0}",
+                            swtools.GetCompleteExceptionMessage(ex)), TimeMode.Time_Date_s);
                     }
                 }
-                LogText.Write_Line(Loglevel.OPCCLIENT, "OCC-FSW_IniFile_ChangedOrCreated 2:  BuildCsvFileForSetup = " + oCC.BuildCsvFileForSetup.ToString(), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Debug, "OCC-FSW_IniFile_ChangedOrCreated 2:  BuildCsvFileForSetup = " + oCC.BuildCsvFileForSetup.ToString(), TimeMode.Time_Date_s);
                 if (oCC.CloseRequested)
                 {
                     CloseRequested = true;
-                    LogText.Write_Line(Loglevel.OPCCLIENT, "OCC-FSW_IniFile_ChangedOrCreated 3:  CloseRequested = TRUE", TimeMode.Local);
+                    LogText.Write_Line(Loglevel.Debug, "OCC-FSW_IniFile_ChangedOrCreated 3:  CloseRequested = TRUE", TimeMode.Time_Date_s);
                 }
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, swtools.GetCompleteExceptionMessage(ex), TimeMode.Local);
+                LogText.Write_Line(Loglevel.Errors, swtools.GetCompleteExceptionMessage(ex), TimeMode.Time_Date_s);
                 CloseRequested = true;
             }
             FSW_IniFile.EnableRaisingEvents = true;
@@ -377,8 +377,8 @@ namespace SyneTec
         }
 
         /// <summary>
-        /// On load failure the out value is a freshly created default settings object, and the
-        /// shared OpcClientSettings member is left unchanged.
+        /// On load failure the out value is a freshly created default settings object, which
+        /// Create_OpcClientSettings also makes the shared OpcClientSettings member.
         /// </summary>
         private Exception LoadConfigFile(string FileName, out OPCCLIENT_SETTINGS OpcConfig)
         {

@@ -126,14 +126,14 @@ namespace SyneTec
                 // handlers unless Stop removed them first.
                 ThreadControlTimer.Elapsed += new ElapsedEventHandler(ThreadControlTimer_Elapsed);
 
-                LogText.Write_Line(Loglevel.Debug, string.Format("{0} wird gestartet!", opcServerThread.Name), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Debug, string.Format("{0} wird gestartet!", opcServerThread.Name), TimeMode.Time_ms);
                 ThreadControlTimer.Start();
             }
             catch (Exception e)
             {
                 // If the Thread constructor itself throws, opcServerThread may still be null or
                 // refer to the previous thread here.
-                LogText.Write_Line(Loglevel.Error, string.Format("{0} konnte nicht gestartet werden!\n", opcServerThread.Name) + swtools.GetCompleteExceptionMessage(e), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Errors, string.Format("{0} konnte nicht gestartet werden!\n", opcServerThread.Name) + swtools.GetCompleteExceptionMessage(e), TimeMode.Time_ms);
                 return OPCErrors.errOpcServerThreadStartFailed;
             }
             return OPCErrors.OK;
@@ -182,7 +182,7 @@ namespace SyneTec
 
                 if (Timeout)
                 {
-                    LogText.Write_Line(Loglevel.Error, string.Format("OPC-Server {0}: Der OpcServer-Thread konnte nicht beendet werden! ({1})", OpcServerId, OPCErrors.errTimeoutWhenStoppingThread), TimeMode.Milliseconds);
+                    LogText.Write_Line(Loglevel.Errors, string.Format("OPC-Server {0}: Der OpcServer-Thread konnte nicht beendet werden! ({1})", OpcServerId, OPCErrors.errTimeoutWhenStoppingThread), TimeMode.Time_ms);
                     return OPCErrors.errTimeoutWhenStoppingThread;
                 }
             }
@@ -217,7 +217,7 @@ namespace SyneTec
                     group.Read_Timeout += new ReadTimeoutHandler(G_Read_Timeout);//Error-Event-Behandlung
                 }
 
-                LogText.Write_Line(Loglevel.Info, string.Format("OPC-Server {0}, Thread {1} gestartet: OPC-Connect, Ergebnis: {2}", OpcServerId, ThreadNr,errorCode), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Info, string.Format("OPC-Server {0}, Thread {1} gestartet: OPC-Connect, Ergebnis: {2}", OpcServerId, ThreadNr,errorCode), TimeMode.Time_ms);
 
                 if (errorCode == OPCErrors.OK)
                 {
@@ -247,14 +247,14 @@ namespace SyneTec
                             lock (SyncStatic)
                             {
                                 errorCode = group.Start_Read();
-                                LogText.Write_Line(Loglevel.Debug, string.Format("OPC-Server {0}, Thread {1}: Start Read Group {2}: {3}", OpcServerId, ThreadNr, group.ID, errorCode), TimeMode.Milliseconds);
+                                LogText.Write_Line(Loglevel.Debug, string.Format("OPC-Server {0}, Thread {1}: Start Read Group {2}: {3}", OpcServerId, ThreadNr, group.ID, errorCode), TimeMode.Time_ms);
                                 if (errorCode != OPCErrors.OK)
                                 {
                                     // A failed start ends this thread; the watchdog sees
                                     // connection lost and not ready, and starts a new one.
                                     serverConnectionLost = true;
                                     beenden_des_OpcServerThreads_Angefordert = true;
-                                    LogText.Write_Line(Loglevel.Error, string.Format("OPC-Server {0}, Thread {1}: Verbindung fehlgeschlagen bzw. verloren  Group {2}: {3}", OpcServerId, ThreadNr, group.ID, errorCode), TimeMode.Milliseconds);
+                                    LogText.Write_Line(Loglevel.Errors, string.Format("OPC-Server {0}, Thread {1}: Verbindung fehlgeschlagen bzw. verloren  Group {2}: {3}", OpcServerId, ThreadNr, group.ID, errorCode), TimeMode.Time_ms);
                                     // Leaves only the group loop; the do-while then exits because
                                     // termination was requested.
                                     break;
@@ -278,13 +278,13 @@ namespace SyneTec
             }
             catch (Exception e)
             {
-                LogText.Write_Line(Loglevel.Error, string.Format("OPC-Server {0}, Thread {1}: Exception aufgetreten!: {2}", OpcServerId, ThreadNr, e), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Errors, string.Format("OPC-Server {0}, Thread {1}: Exception aufgetreten!: {2}", OpcServerId, ThreadNr, e), TimeMode.Time_ms);
             }
             finally
             {
                 //Ausgabe zur Kontrolle
                 Thread.Sleep(1000);
-                LogText.Write_Line(Loglevel.Info, string.Format("OPC-Server {0}, Thread {1} beendet!",OpcServerId,ThreadNr), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Info, string.Format("OPC-Server {0}, Thread {1} beendet!",OpcServerId,ThreadNr), TimeMode.Time_ms);
 
                 oPCClientBereit = false;
 
@@ -322,11 +322,11 @@ namespace SyneTec
             // never go negative.
             if (Count_NoReadEventDetected > 0) Count_NoReadEventDetected--;
             // Attempts so far = max minus remaining, e.g. 3 - 1 = 2 gives "2/3".
-            LogText.Write_Line(Loglevel.Debug, string.Format("FEHLER! Der Leseaufruf für die Datenpunkte der Gruppe {0} ist fehlgeschlagen! ({1}/{2} Versuchen bis Anwendung beendet wird!", G.ID, MaxReadTimeoutErrors - Count_NoReadEventDetected, MaxReadTimeoutErrors), TimeMode.Milliseconds);
+            LogText.Write_Line(Loglevel.Debug, string.Format("FEHLER! Der Leseaufruf für die Datenpunkte der Gruppe {0} ist fehlgeschlagen! ({1}/{2} Versuchen bis Anwendung beendet wird!", G.ID, MaxReadTimeoutErrors - Count_NoReadEventDetected, MaxReadTimeoutErrors), TimeMode.Time_ms);
 
             if (Count_NoReadEventDetected == 0)
             {
-                LogText.Write_Line(Loglevel.Error, string.Format("FEHLER! Der Leseaufruf für die Datenpunkte der Gruppe {0} ist {1} mal fehlgeschlagen!", G.ID, MaxReadTimeoutErrors), TimeMode.Milliseconds);
+                LogText.Write_Line(Loglevel.Errors, string.Format("FEHLER! Der Leseaufruf für die Datenpunkte der Gruppe {0} ist {1} mal fehlgeschlagen!", G.ID, MaxReadTimeoutErrors), TimeMode.Time_ms);
             }
         }
         #endregion OPC-Server read_timeout
@@ -360,7 +360,7 @@ namespace SyneTec
         /// </summary>
         private void OPC_ReadCompleted(Calrito.OPCToolbox.Client.DaSession aDaSession, UInt32 executionContext, string[] itemIDs, string[] itemPaths, Calrito.OPCToolbox.ValueQT[] values, int[] results, int result)
         {
-            LogText.Write_Line(Loglevel.Debug, string.Format("OPC-Server {0}, Thread {1}: Read Complete Group {2}", OpcServerId, ThreadNr, executionContext), TimeMode.Milliseconds);
+            LogText.Write_Line(Loglevel.Debug, string.Format("OPC-Server {0}, Thread {1}: Read Complete Group {2}", OpcServerId, ThreadNr, executionContext), TimeMode.Time_ms);
             
             lock (SyncStatic)
             {
@@ -398,9 +398,9 @@ namespace SyneTec
                         Loglevel logLevel;
                         // Any quality other than 0xC0 is logged as an error so non-good values
                         // show up at the normal log level.
-                        if (valueQT.Quality != 0xC0)
+                        if (valueQT.Quality != Calrito.OPCToolbox.EnumQuality.GOOD)
                         {
-                            logLevel = Loglevel.Error;
+                            logLevel = Loglevel.Errors;
                         }
                         else
                         {
@@ -413,30 +413,30 @@ namespace SyneTec
                                 if (LogText.Write_Line(logLevel,
                                     string.Format("    {0,-70}, {1}: {2,15} {3}"
                                         , ItemId, valueQT.TimeStamp.ToLocalTime().ToString("HH:mm:ss.fff")
-                                        , ((double)valueQT.Data).ToString("F3"), valueQT.Quality.ToString()), TimeMode.Milliseconds)) LogWrites++;
+                                        , ((double)valueQT.Data).ToString("F3"), valueQT.Quality.ToString()), TimeMode.Time_ms)) LogWrites++;
                             }
                             else if (valueQT.Data.GetType() == typeof(float))
                             {
                                 if (LogText.Write_Line(logLevel,
                                     string.Format("    {0,-70}, {1}: {2,15} {3}",
                                       ItemId, valueQT.TimeStamp.ToLocalTime().ToString("HH:mm:ss.fff")
-                                    , ((float)valueQT.Data).ToString("F3"), valueQT.Quality.ToString()), TimeMode.Milliseconds)) LogWrites++;
+                                    , ((float)valueQT.Data).ToString("F3"), valueQT.Quality.ToString()), TimeMode.Time_ms)) LogWrites++;
                             }
                             else
                             {
                                 if (LogText.Write_Line(logLevel,
                                     string.Format("    {0,-70}, {1}: {2,15} {3}", 
                                         ItemId, valueQT.TimeStamp.ToLocalTime().ToString("HH:mm:ss.fff")
-                                        , valueQT.Data.ToString(), valueQT.Quality.ToString()), TimeMode.Milliseconds)) LogWrites++;
+                                        , valueQT.Data.ToString(), valueQT.Quality.ToString()), TimeMode.Time_ms)) LogWrites++;
                             }
                         }
                         else
                         {
-                            if (LogText.Write_Line(Loglevel.Error,
+                            if (LogText.Write_Line(Loglevel.Errors,
                                       string.Format("    {0,-70}, {1}: {2,15} {3}"
                                         , ItemId,
                                           valueQT.TimeStamp.ToLocalTime().ToString("HH:mm:ss.fff"),
-                                          "???", valueQT.Quality.ToString()), TimeMode.Milliseconds)) LogWrites++;
+                                          "???", valueQT.Quality.ToString()), TimeMode.Time_ms)) LogWrites++;
                         }
                         i++;
                     }
@@ -447,7 +447,7 @@ namespace SyneTec
                 }
                 catch (Exception e)
                 {
-                    LogText.Write_Line(Loglevel.Error, swtools.GetCompleteExceptionMessage(e), TimeMode.Milliseconds);
+                    LogText.Write_Line(Loglevel.Errors, swtools.GetCompleteExceptionMessage(e), TimeMode.Time_ms);
                 }
             }
         }

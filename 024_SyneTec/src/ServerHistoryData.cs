@@ -66,7 +66,7 @@ namespace SyneTec
             ConfigFile.DATAPOINT dp = ConfigFile.DATAPOINT.Find(OpcItem, deviceID);
             if (dp == null)
             {
-                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Schreiben von OpcItem \"{0}\" (GroupId {1}):\nDer zugehörige Datenpunkt wurde in der aktuellen Konfiguration nicht gefunden!", OpcItem, GroupId), TimeMode.UTC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Schreiben von OpcItem \"{0}\" (GroupId {1}):\nDer zugehörige Datenpunkt wurde in der aktuellen Konfiguration nicht gefunden!", OpcItem, GroupId), TimeMode.Time_Date_s);
                 return OPCErrors.errDatapointNotFound;
             }
             try
@@ -78,7 +78,7 @@ namespace SyneTec
                 // a duplicate; only the last group id is remembered.
                 if (timeSpan.TotalMilliseconds < 1000 && GroupId == groupId_Old)
                 {
-                    LogText.Write_Line(Loglevel.OPCCLIENT, string.Format("2. ReadComplete-Ereignis vom selben Aufruf detektiert (Gruppe {0})", GroupId), TimeMode.Local);
+                    LogText.Write_Line(Loglevel.Debug, string.Format("2. ReadComplete-Ereignis vom selben Aufruf detektiert (Gruppe {0})", GroupId), TimeMode.Time_Date_s);
                     return OPCErrors.errDatasetWithThisTimeStampExists;
                 }
                 else
@@ -127,7 +127,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Schreiben von OpcItem {0}:\n{1}", OpcItem, swtools.GetCompleteExceptionMessage(ex)), TimeMode.UTC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Schreiben von OpcItem {0}:\n{1}", OpcItem, swtools.GetCompleteExceptionMessage(ex)), TimeMode.Time_Date_s);
                 return OPCErrors.errWritingDataEntryToFile;
             }
         }
@@ -180,7 +180,7 @@ namespace SyneTec
                             if (!UInt16.TryParse(sEintrag, out DP_ID))
                             {
                                 //trotzdem ist er unbrauchbar!
-                                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen der DP-ID von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.UTC);
+                                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen der DP-ID von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.Time_Date_s);
                                 lineError++;
                                 continue;
                             }
@@ -189,7 +189,7 @@ namespace SyneTec
                             if (!UInt32.TryParse(sEintrag, out timeStamp1980))
                             {
                                 //trotzdem ist er unbrauchbar!
-                                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen des Zeitstempels von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.UTC);
+                                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen des Zeitstempels von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.Time_Date_s);
                                 lineError++;
                                 continue;
                             }
@@ -200,7 +200,7 @@ namespace SyneTec
                                 System.Globalization.DateTimeStyles.AllowWhiteSpaces, out timeStampOpcTime))
                             {
                                 //trotzdem ist er unbrauchbar!
-                                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen der OPC-Uhrzeit von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.UTC);
+                                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen der OPC-Uhrzeit von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.Time_Date_s);
                                 lineError++;
                                 continue;
                             }
@@ -213,7 +213,7 @@ namespace SyneTec
                                 if (!swtools.GetDouble(sEintrag, out value))
                                 {
                                     //trotzdem ist er unbrauchbar!
-                                    LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen des Messwertes von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.UTC);
+                                    LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen des Messwertes von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.Time_Date_s);
                                     lineError++;
                                     continue;
                                 }
@@ -222,7 +222,7 @@ namespace SyneTec
                                 if (!int.TryParse(sEintrag, out quality))
                                 {
                                     //trotzdem ist er unbrauchbar!
-                                    LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen der Quality von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.UTC);
+                                    LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen der Quality von {0}!\n===>{1}!", dataFilename, entryString), TimeMode.Time_Date_s);
                                     lineError++;
                                     continue;
                                 }
@@ -239,7 +239,7 @@ namespace SyneTec
                     // Error rate in percent of data lines, e.g. 2 bad lines out of 50 give 4,
                     // below the threshold of 10.
                     if ((lineError * 100) / line_Max < 10)
-                        return OPCErrors.errTerminationFailed;
+                        return OPCErrors.errReadFromServerHistoryFilePartialyFailed;
                     else
                         return OPCErrors.errReadFromServerHistoryFileFailed;
                 }
@@ -248,7 +248,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Lesen von {0}!\n{1}!", filename_ForCsvExport, swtools.GetCompleteExceptionMessage(ex)), TimeMode.UTC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Lesen von {0}!\n{1}!", filename_ForCsvExport, swtools.GetCompleteExceptionMessage(ex)), TimeMode.Time_Date_s);
                 return OPCErrors.errReadFromServerHistoryFileFailed;
             }
         }
@@ -269,7 +269,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Umbennen der Datendatei von OPC-Server {0} vor dem CSV-Import!:\n{1}", opcServerId, swtools.GetCompleteExceptionMessage(ex)), TimeMode.UTC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Umbennen der Datendatei von OPC-Server {0} vor dem CSV-Import!:\n{1}", opcServerId, swtools.GetCompleteExceptionMessage(ex)), TimeMode.Time_Date_s);
                 return ex;
             }
         }
@@ -289,7 +289,7 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                LogText.Write_Line(Loglevel.ERROR, String.Format("Fehler beim Löschen der Datendatei von OPC-Server {0} vor dem CSV-Import!:\n{1}", opcServerId, swtools.GetCompleteExceptionMessage(ex)), TimeMode.UTC);
+                LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Löschen der Datendatei von OPC-Server {0} vor dem CSV-Import!:\n{1}", opcServerId, swtools.GetCompleteExceptionMessage(ex)), TimeMode.Time_Date_s);
                 return ex;
             }
         }

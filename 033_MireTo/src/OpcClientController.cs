@@ -60,7 +60,7 @@ namespace MireTo {
             // Write INFO with current datapointe collection
 
             Exception ex = null;
-            LogText.Write_Line(Loglevel.Info, "Update Start: BuildCsvFileForSetup = " + BuildCsvFileForSetup, TimeMode.Utc);
+            LogText.Write_Line(Loglevel.Info, "Update Start: BuildCsvFileForSetup = " + BuildCsvFileForSetup, TimeMode.Time_Date_s);
 
             // Get file name
             var fullName = FOpcTools.GetOpcClientIniFileName();
@@ -90,7 +90,7 @@ namespace MireTo {
                     if (BuildCsvFileForSetup == 0) BuildCsvFileForSetup = iVal;
                 } else
                     BuildCsvFileForSetup = 0;
-                LogText.Write_Line(Loglevel.Info, "Update: BuildCsvFileForSetup = " + BuildCsvFileForSetup, TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Info, "Update: BuildCsvFileForSetup = " + BuildCsvFileForSetup, TimeMode.Time_Date_s);
 
                 // Check close request 
                 if (swtools.INI_GetInteger(inidata, "CONTROL", "CloseRequested", out iVal))
@@ -111,7 +111,7 @@ namespace MireTo {
                 ex = FOpcTools.WriteIni(fullName, inidata);
             }
             if (ex != null) {
-                LogText.Write_Line(Loglevel.Error, string.Format("Update {0} failed! ({1})", fullName, ex.Message), TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Errors, string.Format("Update {0} failed! ({1})", fullName, ex.Message), TimeMode.Time_Date_s);
             }
 
             return ex;
@@ -130,7 +130,7 @@ namespace MireTo {
             int v = 0;
             if (CloseRequest) v = 1;
 
-            LogText.Write_Line(Loglevel.Info, string.Format("Set CloseRequestFlag to {0}...", v), TimeMode.Utc);
+            LogText.Write_Line(Loglevel.Info, string.Format("Set CloseRequestFlag to {0}...", v), TimeMode.Time_Date_s);
 
             // Get file name
             var fullName = FOpcTools.GetOpcClientIniFileName();
@@ -147,9 +147,9 @@ namespace MireTo {
             }
 
             if (ex == null) {
-                LogText.Write_Line(Loglevel.Info, "CloseRequestFlag successfully set!", TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Info, "CloseRequestFlag successfully set!", TimeMode.Time_Date_s);
             } else {
-                LogText.Write_Line(Loglevel.Error, string.Format("Setting CloseRequestFlag failed! ({0})", ex.Message), TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Errors, string.Format("Setting CloseRequestFlag failed! ({0})", ex.Message), TimeMode.Time_Date_s);
             }
             return ex == null;
         }
@@ -192,9 +192,9 @@ namespace MireTo {
             // ToLocalTime treats a Local value as already local, so only the text in the log
             // changes, not the stored seconds.
             if (ex == null) {
-                LogText.Write_Line(Loglevel.Info, string.Format("Watchdog written: TimeStampOldestValue = {0}  TimeStampLastCsvExport = {1} ", TimeStampOldestValueRead.ToLocalTime(), TimeStampLastCsvExport.ToLocalTime()), TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Info, string.Format("Watchdog written: TimeStampOldestValue = {0}  TimeStampLastCsvExport = {1} ", TimeStampOldestValueRead.ToLocalTime(), TimeStampLastCsvExport.ToLocalTime()), TimeMode.Time_Date_s);
             } else {
-                LogText.Write_Line(Loglevel.Error, string.Format("Writting  TimeStampOldestValue failed! ({0})", ex.Message), TimeMode.Utc);
+                LogText.Write_Line(Loglevel.Errors, string.Format("Writting  TimeStampOldestValue failed! ({0})", ex.Message), TimeMode.Time_Date_s);
             }
             return ex == null;
         }
@@ -242,7 +242,7 @@ namespace MireTo {
 
                 return true;
             }
-            LogText.Write_Line(Loglevel.Error, string.Format("Reading  TimeStampOldestValue failed! ({0})", ex.Message), TimeMode.Utc);
+            LogText.Write_Line(Loglevel.Errors, string.Format("Reading  TimeStampOldestValue failed! ({0})", ex.Message), TimeMode.Time_Date_s);
 
             return false;
         }

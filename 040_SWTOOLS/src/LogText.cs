@@ -26,6 +26,7 @@ namespace SWTOOLS
         public static bool LogLevel_Level_6 = false;
         public static bool LogLevel_Level_7 = false;
         public static bool LogLevel_Debug = false;
+        public static bool LogLevel_Info = false;
         public static string Filename;
         public static byte LogLevel = 0;
 
@@ -42,6 +43,7 @@ namespace SWTOOLS
                 case Loglevel.Level_6: LogLevel_Level_6 = value; break;
                 case Loglevel.Level_7: LogLevel_Level_7 = value; break;
                 case Loglevel.Debug: LogLevel_Debug = value; break;
+                case Loglevel.Info: LogLevel_Info = value; break;
             }
         }
 
@@ -76,6 +78,7 @@ namespace SWTOOLS
                 case Loglevel.Level_6: return LogLevel_Level_6;
                 case Loglevel.Level_7: return LogLevel_Level_7;
                 case Loglevel.Debug: return LogLevel_Debug;
+                case Loglevel.Info: return LogLevel_Info;
 
             }
             return false;

@@ -41,5 +41,9 @@ namespace SWTOOLS
         /// Nachverfolgung
         /// </summary>
         Debug = 128,
+        /// <summary>
+        /// Meldungen zum Ablauf
+        /// </summary>
+        Info = 256,
     }
 }
