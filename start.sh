@@ -23,8 +23,10 @@ lay_opcclient() {
 }
 case "$NAME" in
   OpcClient)
+    # Runs until CloseRequested=1 in OPCCLIENT.INI; under Xvfb when there is no DISPLAY (it stops through WinForms).
     lay_opcclient
-    exec xvfb-run -a mono "$OPCCLIENT_DIR/GarnenoOpcClient.exe" "$@" ;;
+    [ -n "$DISPLAY" ] || exec xvfb-run -a mono "$OPCCLIENT_DIR/GarnenoOpcClient.exe" "$@"
+    exec mono "$OPCCLIENT_DIR/GarnenoOpcClient.exe" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

@@ -42,7 +42,7 @@ namespace SWTOOLS
         /// </summary>
         Debug = 128,
         /// <summary>
-        /// Meldungen zum Ablauf
+        /// Information
         /// </summary>
         Info = 256,
     }
