@@ -51,7 +51,7 @@ namespace Tests
                 Assert.Null(Config_File.SaveToFile(FOpcTools.GetOpcClientConfigFileName(), Config));
 
                 File.WriteAllLines(SystemDir + "SIMULATION.INI", new[] {
-                    "[" + Url + "]", "A.Temp = 20.5 0.5", "A.Druck = 3", "B.Strom = 7 1", "A.Status = 1 0 UNCERTAIN" });
+                    "[" + Url + "]", "A.Temp = 20.5 0.5", "A.Druck = 3", "B.Strom = 7 1", "A.Status = 1 0 UNCERTAIN", "B.Spannung = 230" });
                 Directory.CreateDirectory(SystemDir + "KONFIGPRGDATA/DATENLOADER");
                 File.WriteAllText(SystemDir + "KONFIGPRGDATA/DATENLOADER/SYSTEM.DTD",
                     "<!ELEMENT SYSTEM (PROJEKTE)><!ELEMENT PROJEKTE (P*)><!ELEMENT P (E_DATENSAMMLER?)>" +
@@ -87,7 +87,7 @@ namespace Tests
                 host.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
                 host.BeginOutputReadLine();
                 host.BeginErrorReadLine();
-                Wait(() => { string info; return FOpcTools.ReadInfo(out info) == null && info != string.Empty; }, 30, "client start");
+                Wait(() => { string info; return FOpcTools.ReadInfo(out info) == null && !string.IsNullOrEmpty(info); }, 30, "client start");
             }
 
             public void Wait(Func<bool> condition, int seconds, string what)
@@ -193,6 +193,23 @@ namespace Tests
                 int closeRequested;
                 Assert.True(swtools.INI_GetInteger(ini, "CONTROL", "CloseRequested", out closeRequested));
                 Assert.Equal(0, closeRequested);
+            }
+        }
+
+        [Fact]
+        public void ChangedConfigVersion_RestartsTheClientWithTheNewConfig()
+        {
+            using (OpcClientSystem sys = new OpcClientSystem())
+            {
+                sys.Start();
+                // saved as the configurator does: a new version with a data point of DS9 (project B)
+                sys.Config.DataPoints.Add(new DATAPOINT { OpcItem = "B.Spannung", TimeEvent_Id = 1, OpcServer_Id = 1, DS_Id = 9, GR_Id = 1, Unit = "V" });
+                sys.Config.Config_Version++;
+                Assert.Null(Config_File.SaveToFile(FOpcTools.GetOpcClientConfigFileName(), sys.Config));
+
+                sys.Wait(() => { string info; return FOpcTools.ReadInfo(out info) == null && info != null && info.Contains("DS9:1DPs;"); }, 30, "the restart");
+                sys.Wait(() => File.Exists(sys.LoaderLog) && File.ReadAllText(sys.LoaderLog).Contains("PROJEKT=B DS_ID=9 Status=0"), 30, "the new point's import");
+                Assert.Equal(0, sys.RequestClose());
             }
         }
 

@@ -30,6 +30,11 @@ namespace SyneTec
         FileSystemWatcher FSW_OPCConfig;
         FileSystemWatcher FSW_IniFile;
         Timer WatchdogTimer;
+        /// <summary>
+        /// Serializes the watcher handlers: the events of one write can be raised on several threads
+        /// at once (Mono), and two restarts or ini updates must not run side by side.
+        /// </summary>
+        private readonly object FSW_Sync = new object();
 
         class DSinfo
         {
@@ -147,6 +152,7 @@ namespace SyneTec
         /// </summary>
         private void FSW_Changed(object sender, FileSystemEventArgs e)
         {
+            lock (FSW_Sync)
             try
             {
                 configFileName = FOpcTools.GetOpcClientConfigFileName();
@@ -309,6 +315,7 @@ namespace SyneTec
             // Disabled during handling because UpdateIni writes the ini file itself; re-enabled
             // unconditionally at the end.
             FSW_IniFile.EnableRaisingEvents = false;
+            lock (FSW_Sync)
             try
             {
                 // Mode before reloading the ini; together with the check below it detects a change
