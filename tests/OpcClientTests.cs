@@ -197,6 +197,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Watchdog_WritesTheReadAndImportIntervalsForTheService()
+        {
+            using (OpcClientSystem sys = new OpcClientSystem())
+            {
+                sys.Start();
+                // read as the service (029) does; the first watchdog pass comes 10 s after the start
+                DateTime file, oldest = DateTime.MinValue, lastExport;
+                int maxInterval = 0, csvInterval = 0;
+                sys.Wait(() => new OpcClientController().ReadOldestValueReadTimeStamp(out file, out oldest, out lastExport, out maxInterval, out csvInterval)
+                    && maxInterval != 0 && maxInterval != 9999, 25, "the watchdog");
+                Assert.Equal(1, maxInterval);
+                Assert.Equal(5, csvInterval);
+                Assert.InRange(oldest, DateTime.UtcNow.AddSeconds(-30), DateTime.UtcNow.AddSeconds(5));
+            }
+        }
+
+        [Fact]
         public void ChangedConfigVersion_RestartsTheClientWithTheNewConfig()
         {
             using (OpcClientSystem sys = new OpcClientSystem())
