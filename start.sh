@@ -14,7 +14,7 @@ exe() { echo "$ROOT/$1/bin/Debug/net48/$2.exe"; }
 # GarnenoOpcClient.exe, the DatenLoader stand-in in PROGRAMDIR\DatenLoader\, a sample configuration in SYSTEMDIR
 # (kept if present) and the simulated OPC server of the toolkit stand-in (OPCTOOLBOX_SIMULATION).
 lay_opcclient() {
-  OPCCLIENT_DIR="${PROGRAMDIR:-$SYSTEMDIR/}FRAKONET-OPC-CLIENT"
+  OPCCLIENT_DIR="${PROGRAMDIR:-$SYSTEMDIR}/FRAKONET-OPC-CLIENT"
   mkdir -p "$OPCCLIENT_DIR" "$OPCCLIENT_DIR/../DatenLoader"
   cp "$ROOT"/GarnenoOpcClient/bin/Debug/net48/*.{exe,dll,config} "$OPCCLIENT_DIR/"
   cp "$ROOT"/stubs/DatenLoader/bin/Debug/net48/DatenLoader.exe* "$OPCCLIENT_DIR/../DatenLoader/"
