@@ -76,6 +76,19 @@ case "$NAME" in
       fi
     fi
     mono "$(exe 007_DataPreparerApp DataPreparerApp)" "$@" ;;
+  AlarmCollector)
+    # Console program: the alarms of the data collectors of DEVICETREE.XML (the sample stubs/PqmGateway/DEVICETREE.XML
+    # is copied into SYSTEMDIR when there is none) into RAW_EMIS/PREP_EMIS; needs a terminal (ends on a key). The
+    # data-collector stand-in with its alarm list ($PQM_CFG) is started on the tree's port unless something answers there.
+    start_firebird
+    [ -f "$SYSTEMDIR/DEVICETREE.XML" ] || cp "$ROOT/stubs/PqmGateway/DEVICETREE.XML" "$SYSTEMDIR/"
+    P=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" | head -1 | tr -dc 0-9); P=${P:-8000}
+    if ! (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null; then
+      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" /PORT=$P >/dev/null & PQM_PID=$!
+      trap 'kill $PQM_PID 2>/dev/null' EXIT
+      for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null && break; sleep 0.2; done
+    fi
+    mono "$(exe 001_AlarmCollectorApp AlarmCollectorApp)" "$@" ;;
   OpcClient)
     # Runs until CloseRequested=1 in OPCCLIENT.INI; under Xvfb when there is no DISPLAY (it stops through WinForms).
     lay_opcclient

@@ -144,15 +144,14 @@ namespace AlarmCollectorApp
 
       // The life-check is written before any setup, so a slow startup does not look like a dead
       // service.
-      WriteHeartBeat();
-
       string Command_Path = FTools.GetSystempfad() + @"KONFIGPRGDATA\DATAPREPARER\";
       if (!Directory.Exists(Command_Path))
         Directory.CreateDirectory(Command_Path);
+      WriteHeartBeat();
       // Polled in CheckCancel for the quit command.
       FCommand = new CommandFile(Command_Path + "DATAPREPARER.INI", "DATAPREPARER.INI");
 
-      string pathtodummy = Path.GetDirectoryName(DataPreparerTools.GetDataBasePath(DB_Type.Firebird, DB_PREPRAW.PREP_EMIS));
+      string pathtodummy = Path.GetDirectoryName(DataPreparerTools.GetDataBasePath(DB_Type.FIREBIRD, DB_PREPRAW.PREP));
       if (!Directory.Exists(pathtodummy))
         Directory.CreateDirectory(pathtodummy);
 
@@ -166,7 +165,7 @@ namespace AlarmCollectorApp
       #region Password version for Firebird
       // For Firebird, the user and password are always overwritten, whatever the configuration
       // file holds.
-      if (config.DB_Type == DB_Type.Firebird)
+      if (config.DB_Type == DB_Type.FIREBIRD)
       {
         config.DB_UserName = "garneno";
         DB_password db_pw = new DB_password(key);
@@ -187,18 +186,18 @@ namespace AlarmCollectorApp
       // TRACE.LOG.
       init();
 
-      DataPreparerTools.SetCulture(config.Culture);
       Trace.WriteLine(string.Format("Verwendete Einstellungen:" + "\n{0}", config));
       Trace.WriteLine(string.Empty);
 
       // Command-line options are applied after the configuration is stored, so they only affect
       // this run.
-      ex = CheckCommandLineParams(config, out close);
+      ex = CheckCommandLineParams(config, args, out close);
       if (ex != null)
       {
         Trace.WriteLine(@"FEHLER! Beim Verarbeiten der Komandozeilenparameter ist folgender fehlerhaft aufgetreten:" + "\n" + ex.Message);
         return;
       }
+      DataPreparerTools.SetCulture(config.Culture);
 
       //Standard-Start um kommunizieren zu können
       SWCOM_Local SWC = new SWCOM_Local();
@@ -364,7 +363,7 @@ namespace AlarmCollectorApp
                 ex = GetAlarms(EAP, out Alarms);
                 if (ex == null)
                 {
-                  ex = DA.Write_RawAlarms(Alarms, DBImportMode.UseDefault);
+                  ex = DA.Write_RawAlarms(Alarms, DBImportMode.Insert_or_UpdateWhenExists);
                   if (ex == null)
                   {
                     //Kopiere neue Alarme von der RAW_ALARM-Tabelle in die PREP_ALARM-Tabelle
@@ -424,9 +423,9 @@ namespace AlarmCollectorApp
             // newest stored alarm can come back. The timestamp/Ref_Id check in
             // CopyNewRawAlarmsToPrepAlarms skips it when copying to PREP_ALARM.
             ex = SWC.StartGetEMISAlarms((byte)EAP.DSid, EAP.TBeginUTC, EAP.Refid, ref EAP);
+            if (ex != null)
+              return ex;
           }
-          if (ex != null)
-            return ex;
         }
 
         // The life-check file is touched only when no collector reported an error in this pass.
@@ -548,7 +547,7 @@ namespace AlarmCollectorApp
         // ex still holds the Read_RawAlarms result here, which is null, so a collector with no new
         // alarms moves on to the next one.
         if (PrepAlarm.Count > 0)
-          ex = DA.Write_PrepAlarms(PrepAlarm, DBImportMode.UseDefault);
+          ex = DA.Write_PrepAlarms(PrepAlarm, DBImportMode.Insert_or_UpdateWhenExists);
         if (ex != null)
           return ex;
       }
@@ -599,7 +598,7 @@ namespace AlarmCollectorApp
         AddOrUpdateAlarmsToAlarmStatus(DA, NewAlarms, ref AlarmStatusList);
 
       // The whole list is written on every call, including when NewAlarms is empty.
-      ex = DA.Write_PrepAlarmStatusList(AlarmStatusList, DBImportMode.UseDefault, true);
+      ex = DA.Write_PrepAlarmStatusList(AlarmStatusList, DBImportMode.Insert_or_UpdateWhenExists, true);
 
       return ex;
     }
@@ -612,7 +611,7 @@ namespace AlarmCollectorApp
         PrepAlarmStatus_Key Key;
         PREP_Alarm_Status Status;
         // A reset-all entry closes every alarm of the same collector that came earlier and is
-        // still Comming or Quitted, by setting its going time to the reset time. It adds no status
+        // still active or active_acknowledged, by setting its going time to the reset time. It adds no status
         // entry of its own.
         if (PA.IsResetAllAlarms)
         {
@@ -621,9 +620,10 @@ namespace AlarmCollectorApp
           {
             if (Old_Status.Ds_Id == PA.Ds_Id && 
                 Old_Status.Timestamp_Comming < PA.Alarm_Timestamp && 
-                (Old_Status.Status == AlarmStatus.Comming || Old_Status.Status == AlarmStatus.Quitted))
+                (Old_Status.Status == AlarmStatus.active || Old_Status.Status == AlarmStatus.active_acknowledged))
             {
               Old_Status.Timestamp_Going = PA.Alarm_Timestamp;
+              Old_Status.StatusIsUpToDate = false;
             }
           }
         }
@@ -650,7 +650,7 @@ namespace AlarmCollectorApp
             AlarmStatusList.Add(Key, Status);
           }
           //Neueste COMMING-Meldung wählen (unter der Vorraussetzung, dass es auch eine Meldung gibt:
-          if (PA.Alarm_Status == (ushort)AlarmStatus.Comming &&
+          if (PA.Alarm_Status == (ushort)AlarmStatus.active &&
             //ODER es gibt neuere Meldungen als die in Status eingetragene
             (PA.Alarm_Timestamp > Status.Timestamp_Comming ||
             DataPreparerTools.DateTimeIsEqual(Status.Timestamp_Comming, DateTime.MaxValue)))
@@ -661,7 +661,7 @@ namespace AlarmCollectorApp
             Status.Timestamp_Quit = DateTime.MaxValue;
             Status.User_Quit = string.Empty;
           }
-          else if (PA.Alarm_Status == (ushort)AlarmStatus.Going &&
+          else if (PA.Alarm_Status == (ushort)AlarmStatus.inactive &&
             //ODER es gibt neuere Meldungen als die in Status eingetragene
             (PA.Alarm_Timestamp > Status.Timestamp_Going ||
             DataPreparerTools.DateTimeIsEqual(Status.Timestamp_Going, DateTime.MaxValue)))
@@ -669,7 +669,7 @@ namespace AlarmCollectorApp
             Status.Alarm_Text = PA.Alarm_Text;
             Status.Timestamp_Going = PA.Alarm_Timestamp;
           }
-          else if (PA.Alarm_Status == (ushort)AlarmStatus.Quitted &&
+          else if (PA.Alarm_Status == (ushort)AlarmStatus.active_acknowledged &&
             //ODER es gibt neuere Meldungen als die in Status eingetragene
             (PA.Alarm_Timestamp > Status.Timestamp_Quit ||
             DataPreparerTools.DateTimeIsEqual(Status.Timestamp_Quit, DateTime.MaxValue)))
@@ -697,9 +697,9 @@ namespace AlarmCollectorApp
       {
         if (UsedDSs.ContainsKey(status.Ds_Id) == false)
           continue;
-        // Active means Comming or Quitted. Only collectors from the current device tree are
+        // Active means active or active_acknowledged. Only collectors from the current device tree are
         // listed.
-        if (status.Status == AlarmStatus.Comming || status.Status == AlarmStatus.Quitted)
+        if (status.Status == AlarmStatus.active || status.Status == AlarmStatus.active_acknowledged)
           Console.WriteLine(status.ToString());
       }
       Console.WriteLine("------------------------------------------------------------------------------------------------------------------------");
@@ -781,12 +781,12 @@ namespace AlarmCollectorApp
     #endregion
 
     #region Handling of CommandLine-Params
-    private static Exception CheckCommandLineParams(DatapreparerConfig Config, out bool close)
+    private static Exception CheckCommandLineParams(DatapreparerConfig Config, string[] args, out bool close)
     {
       close = false;
       Exception ex = null;
 
-      string CLString = Environment.CommandLine;
+      string CLString = string.Join(" ", args);
       SWTOOLS.swtools.MoveEintrag(ref CLString, "/");
       string[] CLParams = CLString.Split(new char[] { '/' });
       foreach (string Param in CLParams)
@@ -811,7 +811,7 @@ namespace AlarmCollectorApp
           Config.DS_Filter = StrCombined;
         }
         else if (Str.Trim() != string.Empty)
-          return new UnknownParameterException(string.Format(@"Ubn", Str));
+          return new UnknownParameterException(string.Format(@"Unbekannter Parameter '{0}'", Str));
       }
       return ex;
     }
@@ -829,7 +829,7 @@ namespace AlarmCollectorApp
         Console.WriteLine(Message);
       // A pending key is not read from the buffer, so it stays available until something reads it.
       bool b = Console.KeyAvailable;
-      b = b || FCommand.CheckfileCommand(FileCommand.Q);
+      b = b || FCommand.CheckfileCommand(FileCommand.ALARMCOLLECTOR_QUIT);
 
       if (b)
       {
@@ -850,9 +850,9 @@ namespace AlarmCollectorApp
     static void init()
     {
       // BIN-Verzeichnis der Anwendung ist Data-Verzeichnis
-      swtools.DataDirMode = DataDirMode.DataRelativeToApplicationDir;
+      swtools.DataDirMode = DataDirMode.IsEXE;
 
-      swtools.DataDir = swtools.GetDataDir(DataDirMode.DataRelativeToApplicationDir);
+      swtools.DataDir = swtools.GetDataDir(DataDirMode.IsEXE);
 
       string FullPath = swtools.DataDir + LogfileName;
       Directory.CreateDirectory(Path.GetDirectoryName(FullPath));
