@@ -49,6 +49,11 @@ namespace Tests
             public void Quit(string sys)
             {
                 File.WriteAllText(Path.Combine(sys, "KONFIGPRGDATA", "DATAPREPARER", "DATAPREPARER.INI"), "[COMMANDS]\r\nALARMCOLLECTOR_QUIT_REQUESTED=TRUE\r\n");
+                WaitForExit();
+            }
+
+            public void WaitForExit()
+            {
                 Assert.True(p.WaitForExit(30000), Output);
                 p.WaitForExit();
             }
@@ -202,6 +207,25 @@ namespace Tests
                     }
                 }
                 finally { gateway.Stop(); }
+            }
+        }
+
+        [Fact]
+        public void UnknownParameter_IsNamed_AndEndsTheCollectorBeforeTheDeviceTree()
+        {
+            string sys = TestSystem.NewSystemDir();
+            try
+            {
+                using (var collector = new Collector("/DS-FILTER=1", "/NONSENSE"))
+                {
+                    collector.WaitForExit();
+                    Assert.Contains("Unbekannter Parameter 'NONSENSE'", collector.Output);
+                    Assert.DoesNotContain("Gerätebaum wird gelesen", collector.Output);
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(sys, true); } catch (Exception) { }
             }
         }
     }
