@@ -81,6 +81,17 @@ case "$NAME" in
     lay_opcclient
     [ -n "$DISPLAY" ] || exec xvfb-run -a mono "$OPCCLIENT_DIR/GarnenoOpcClient.exe" "$@"
     exec mono "$OPCCLIENT_DIR/GarnenoOpcClient.exe" "$@" ;;
+  CalmeLor)
+    # The Windows service (029) under mono-service, in the foreground: starts and watches the OPC client laid as for
+    # OpcClient; under Xvfb when there is no DISPLAY (the client needs one). Stop it (OnStop closes the client):
+    # kill $(cat .run/CalmeLor.lock)
+    lay_opcclient
+    # The service starts PROGRAMDIR + "FRAKONET-OPC-CLIENT\GarnenoOpcClient.exe": Mono finds the exe (MONO_IOMAP) but
+    # takes the folder before the backslash as the client's application base; MONO_PATH shows it its assemblies.
+    export MONO_PATH="$OPCCLIENT_DIR"
+    B="$ROOT/029_CalmeLor/bin/Debug/net48"
+    X=(); [ -n "$DISPLAY" ] || X=(xvfb-run -a)
+    exec "${X[@]}" mono-service --no-daemon -l:"$ROOT/.run/CalmeLor.lock" -d:"$B" "$B/CalmeLor.exe" "$@" ;;
   *)
     echo "usage: start.sh NAME [args]   (see README.md for the programs)" >&2; exit 2 ;;
 esac

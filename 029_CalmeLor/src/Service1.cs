@@ -71,8 +71,8 @@ namespace CalmeLor
             oCC.SetRequestClose(false);
 
             AssemblyName CurrentAssembly = SWTOOLS.swtools.GetMainAssemblyName();
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Empty);
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, $"*** Service START (V{CurrentAssembly.Version}) *** ", SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Empty);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, $"*** Service START (V{CurrentAssembly.Version}) *** ", SWTOOLS.TimeMode.Time_Date_ms);
 
             TimerCallback Watchdogtimercallback = new TimerCallback(Watchdog);
             // Prefills the timestamp fields. The result is not checked here because each watchdog
@@ -88,7 +88,7 @@ namespace CalmeLor
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             Exception exc = (Exception)e.ExceptionObject;
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, $"{SWTOOLS.swtools.GetCompleteExceptionMessage(exc)}", SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, $"{SWTOOLS.swtools.GetCompleteExceptionMessage(exc)}", SWTOOLS.TimeMode.Time_Date_ms);
             throw (exc);
         }
 
@@ -101,7 +101,7 @@ namespace CalmeLor
         {
             if (Proc != null && Proc.HasExited == true)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, Properties.Resources.MsgApplicationHasStopped, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, Properties.Resources.MsgApplicationHasStopped, SWTOOLS.TimeMode.Time_Date_ms);
                 WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 if (StopServiceApplication() == true)
                 {
@@ -127,7 +127,7 @@ namespace CalmeLor
             // healthy.
             if (ST_ServiceApplicationRunTime.ElapsedMilliseconds > RestartIntervall)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgRestartAfterRunTimeElapsed, ST_ServiceApplicationRunTime.Elapsed.TotalHours), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgRestartAfterRunTimeElapsed, ST_ServiceApplicationRunTime.Elapsed.TotalHours), SWTOOLS.TimeMode.Time_Date_ms);
                 // Reschedules before restarting so the next check comes 30 s later, giving the new
                 // client time to write its watchdog file.
                 WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
@@ -138,7 +138,7 @@ namespace CalmeLor
             }
             else
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Debug, Properties.Resources.MsgWatchdogCheck, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Debug, Properties.Resources.MsgWatchdogCheck, SWTOOLS.TimeMode.Time_Date_ms);
 
                 if (oCC.ReadOldestValueReadTimeStamp(out TimeStampWatchdogFile, out TimeStampOldestValueRead, out TimeStampLastCsvExport, out MaxIntervalValueRead, out IntervalCsvImport) == true)
                 {
@@ -147,7 +147,7 @@ namespace CalmeLor
                     ds1 = DateTime.UtcNow.Subtract(TimeStampWatchdogFile).TotalSeconds; //wenn Timestamp des Watchdog-Files älter als 15 Sek, 
                     if (ds1 > 15)
                     {
-                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgWatchdogFileToOld, TimeStampWatchdogFile.ToLocalTime()), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgWatchdogFileToOld, TimeStampWatchdogFile.ToLocalTime()), SWTOOLS.TimeMode.Time_Date_ms);
                         fActionNecessary = false;
                         WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
                         if (StopServiceApplication() == true)
@@ -165,7 +165,7 @@ namespace CalmeLor
                     {
                         // A timeout here is only logged. It returns without restarting and skips
                         // the CSV check.
-                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgTimeoutOldestValueRead, TimeStampOldestValueRead.ToLocalTime()), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgTimeoutOldestValueRead, TimeStampOldestValueRead.ToLocalTime()), SWTOOLS.TimeMode.Time_Date_ms);
                         return;
                     }
 
@@ -175,7 +175,7 @@ namespace CalmeLor
                     ds = (IntervalCsvImport * 2);
                     if (IntervalCsvImport > 0 && ds2 > ds)
                     {
-                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgTimeoutCsvImport, TimeStampLastCsvExport.ToLocalTime()), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgTimeoutCsvImport, TimeStampLastCsvExport.ToLocalTime()), SWTOOLS.TimeMode.Time_Date_ms);
                         fActionNecessary = false;
                         WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
                         if (StopServiceApplication() == true)
@@ -188,13 +188,13 @@ namespace CalmeLor
                     if (fActionNecessary == true)
                     {
                         // Debug log of each measured age beside its limit.
-                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Debug, string.Format(Properties.Resources.MsgWatchdogCheckSuccess, ds1, 15d, ds3, ds4, ds2, ds), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                        SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Debug, string.Format(Properties.Resources.MsgWatchdogCheckSuccess, ds1, 15d, ds3, ds4, ds2, ds), SWTOOLS.TimeMode.Time_Date_ms);
                     }
                 }
                 else
                 {
                     // If the watchdog data cannot be read, the client is restarted.
-                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, Properties.Resources.MsgReadingWatchdogFailed, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, Properties.Resources.MsgReadingWatchdogFailed, SWTOOLS.TimeMode.Time_Date_ms);
                     if (StopServiceApplication() == true)
                     {
                         StartServiceApplication();
@@ -210,14 +210,14 @@ namespace CalmeLor
         /// </summary>
         private bool KillApplication()
         {
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, Properties.Resources.MsgApplicationKill, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, Properties.Resources.MsgApplicationKill, SWTOOLS.TimeMode.Time_Date_ms);
             try
             {
                 Proc.Kill();
             }
             catch (Exception ex)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgApplicationKillException, ex), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgApplicationKillException, ex), SWTOOLS.TimeMode.Time_Date_ms);
             }
 
             //wait until serviceApplication is closed
@@ -232,11 +232,11 @@ namespace CalmeLor
 
             if (timeout == false)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, Properties.Resources.MsgApplicationKillSuccess, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, Properties.Resources.MsgApplicationKillSuccess, SWTOOLS.TimeMode.Time_Date_ms);
             }
             else
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, Properties.Resources.MsgApplicationKillError, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, Properties.Resources.MsgApplicationKillError, SWTOOLS.TimeMode.Time_Date_ms);
             }
             return (!timeout);
         }
@@ -249,12 +249,15 @@ namespace CalmeLor
         /// </summary>
         private bool StopServiceApplication()
         {
-            // Stopped first so the run check does not treat this deliberate exit as a crash.
+            // Stopped first so the run check does not treat this deliberate exit as a crash;
+            // StartServiceApplication switches it on again.
             ApplicationRunCheckTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            // Nothing to stop when no start has succeeded yet.
+            if (Proc == null) return (true);
 
             if (oCC.SetRequestClose(true) == true)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, Properties.Resources.MsgApplicationStop, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, Properties.Resources.MsgApplicationStop, SWTOOLS.TimeMode.Time_Date_ms);
                 //wait until serviceApplication is closed
                 Stopwatch sw = Stopwatch.StartNew();
                 bool timeout = false;
@@ -266,7 +269,7 @@ namespace CalmeLor
 
                 if (timeout == false)
                 {
-                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, Properties.Resources.MsgApplicationStopSuccess, SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, Properties.Resources.MsgApplicationStopSuccess, SWTOOLS.TimeMode.Time_Date_ms);
                 }
                 else
                 {
@@ -283,17 +286,17 @@ namespace CalmeLor
 
         protected override void OnStart(string[] args)
         {
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgServiceStart, ServiceApplication_Name), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgServiceStart, ServiceApplication_Name), SWTOOLS.TimeMode.Time_Date_ms);
 
             // A failed start is only logged. OnStart returns normally and the service stays
             // running.
             if(StartServiceApplication() == true)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgServiceStartSuccess, Proc.ProcessName, Proc.Handle), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgServiceStartSuccess, Proc.ProcessName, Proc.Handle), SWTOOLS.TimeMode.Time_Date_ms);
             }
             else
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgServiceStartError, programPath), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgServiceStartError, programPath), SWTOOLS.TimeMode.Time_Date_ms);
             }
         }
 
@@ -301,16 +304,17 @@ namespace CalmeLor
         {
             // The run time clock restarts on every attempt, even when Process.Start fails.
             ST_ServiceApplicationRunTime = Stopwatch.StartNew();
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgApplicationStart, ServiceApplication_Name), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgApplicationStart, ServiceApplication_Name), SWTOOLS.TimeMode.Time_Date_ms);
             try
             {
                 Proc = Process.Start(programPath);
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgApplicationStartSuccess, Proc.ProcessName, Proc.Handle), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                ApplicationRunCheckTimer.Change(5000, 5000);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgApplicationStartSuccess, Proc.ProcessName, Proc.Handle), SWTOOLS.TimeMode.Time_Date_ms);
                 return (true);
             }
             catch (Exception ex)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgApplicationStartError, programPath, ex), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgApplicationStartError, programPath, ex), SWTOOLS.TimeMode.Time_Date_ms);
                 return (false);
             }
 
@@ -319,21 +323,21 @@ namespace CalmeLor
 
         protected override void OnStop()
         {
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgServiceStop, ServiceApplication_Name));
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgServiceStop, ServiceApplication_Name));
             // Exceptions are caught so OnStop always completes and writes the final log line.
             try
             {
                 if (StopServiceApplication() == true)
                 {
-                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, string.Format(Properties.Resources.MsgServiceStopSuccess, Proc.ProcessName), SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+                    SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgServiceStopSuccess, Proc.ProcessName), SWTOOLS.TimeMode.Time_Date_ms);
                 }
             }
             catch (Exception ex)
             {
-                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.AllwaysShow, string.Format(Properties.Resources.MsgServiceStopError, programPath, ex));
+                SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgServiceStopError, programPath, ex));
             }
 
-            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Option1, $"*** Service STOPPED! *** ", SWTOOLS.TimeMode.yyyy_MM_dd_HHmmssff);
+            SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, $"*** Service STOPPED! *** ", SWTOOLS.TimeMode.Time_Date_ms);
         }
     }
 }
