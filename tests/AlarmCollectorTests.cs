@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using DataAccess_Base;
 using Xunit;
 
@@ -19,60 +16,13 @@ namespace Tests
     /// </summary>
     public class AlarmCollectorTests
     {
-        static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Exe = Path.Combine(Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", "..")),
-            "001_AlarmCollectorApp", "bin", new DirectoryInfo(TestBin).Parent.Name, "net48", "AlarmCollectorApp.exe");
+        static readonly string Exe = ConsoleProgram.PartExe("001_AlarmCollectorApp", "AlarmCollectorApp.exe");
 
-        sealed class Collector : IDisposable
+        /// <summary>Asks the collector to end through the quit command in DATAPREPARER.INI and waits for its end.</summary>
+        static void Quit(ConsoleProgram collector, string sys)
         {
-            readonly Process p;
-            readonly StringBuilder output = new StringBuilder();
-
-            public Collector(params string[] args)
-            {
-                var psi = new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", args))
-                {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    StandardOutputEncoding = Encoding.UTF8,
-                };
-                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-                psi.EnvironmentVariables["LANG"] = "C.UTF-8";
-                p = Process.Start(psi);
-                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-                p.BeginOutputReadLine();
-            }
-
-            public string Output { get { lock (output) return output.ToString(); } }
-
-            public void Quit(string sys)
-            {
-                File.WriteAllText(Path.Combine(sys, "KONFIGPRGDATA", "DATAPREPARER", "DATAPREPARER.INI"), "[COMMANDS]\r\nALARMCOLLECTOR_QUIT_REQUESTED=TRUE\r\n");
-                WaitForExit();
-            }
-
-            public void WaitForExit()
-            {
-                Assert.True(p.WaitForExit(30000), Output);
-                p.WaitForExit();
-            }
-
-            public void WaitUntil(Func<bool> done)
-            {
-                Stopwatch sw = Stopwatch.StartNew();
-                while (!done())
-                {
-                    Assert.True(sw.ElapsedMilliseconds < 60000 && !p.HasExited, "timed out:\n" + Output);
-                    Thread.Sleep(200);
-                }
-            }
-
-            public void Dispose()
-            {
-                try { if (!p.HasExited) p.Kill(); } catch (InvalidOperationException) { }
-                p.WaitForExit(10000);
-            }
+            File.WriteAllText(Path.Combine(sys, "KONFIGPRGDATA", "DATAPREPARER", "DATAPREPARER.INI"), "[COMMANDS]\r\nALARMCOLLECTOR_QUIT_REQUESTED=TRUE\r\n");
+            Assert.True(collector.WaitForExit(30000), collector.Output);
         }
 
         static PqmGateway.Gateway StandIn(string sys, params string[] alarms)
@@ -140,9 +90,9 @@ namespace Tests
                     "2024-03-01 09:00:00;3;1002;01050002;1;1;Überstrom L1");
                 try
                 {
-                    using (var collector = new Collector("/DS-FILTER=1", "/CULTURE:de-DE"))
+                    using (var collector = new ConsoleProgram(Exe, "/DS-FILTER=1", "/CULTURE:de-DE"))
                     {
-                        collector.WaitUntil(() => Status(db).Count == 2);
+                        collector.WaitUntil(() => Status(db).Count == 2, 60000);
                         Assert.Equal(new ushort[] { 1, 2, 3 }, Raw(db).Select(a => a.Ref_Id).OrderBy(r => r));
                         List<PREP_Alarm> history = History(db);
                         Assert.Equal(3, history.Count);
@@ -152,20 +102,20 @@ namespace Tests
                         Assert.Equal(new DateTime(2024, 3, 1, 8, 5, 0), Status(db)[new PrepAlarmStatus_Key(1, 1001)].Timestamp_Going);
                         int counter = Counter(db);
                         Assert.True(counter > 0);
-                        collector.WaitUntil(() => collector.Output.Contains("Status:      AKTIV"));
+                        collector.WaitUntil(() => collector.Output.Contains("Status:      AKTIV"), 60000);
                         // /CULTURE:de-DE took effect: the active alarms are listed with German dates.
                         Assert.Contains("[DS01, GR05, DP00002] Status:      AKTIV, Kommt: 01.03.2024 09:00:00", collector.Output);
                         Assert.DoesNotContain("Alarm 0001001 von [DS01,", collector.Output);
 
                         // The next pass: only the alarm logged since the last RAW_ALARM entry is added.
                         gateway.Add("alarm 2024-03-01 09:30:00;4;1003;01050001;1;0;Unterspannung L1");
-                        collector.WaitUntil(() => Status(db).Count == 3);
+                        collector.WaitUntil(() => Status(db).Count == 3, 60000);
                         Assert.Equal(new ushort[] { 1, 2, 3, 4 }, Raw(db).Select(a => a.Ref_Id).OrderBy(r => r));
                         Assert.Equal(4, History(db).Count);
                         Assert.Equal(AlarmStatus.active, StatusOf(db, 1003));
                         Assert.True(Counter(db) > counter);
 
-                        collector.Quit(db.SystemDir);
+                        Quit(collector, db.SystemDir);
                         Assert.Contains("Beenden der Anwendung angefordert!", collector.Output);
                         Assert.Equal(4, Raw(db).Count);
                         Assert.Equal(4, History(db).Count);
@@ -185,25 +135,25 @@ namespace Tests
                     "2024-03-01 09:00:00;2;1002;01050002;1;1;Überstrom L1");
                 try
                 {
-                    using (var collector = new Collector())
+                    using (var collector = new ConsoleProgram(Exe))
                     {
-                        collector.WaitUntil(() => Status(db).Count == 2);
+                        collector.WaitUntil(() => Status(db).Count == 2, 60000);
                         // An operator acknowledges the alarm (as a viewer would): the collector imports it.
                         Assert.Null(db.DA.Quit_Alarm(1, 1002, "Meier"));
-                        collector.WaitUntil(() => StatusOf(db, 1002) == AlarmStatus.active_acknowledged);
+                        collector.WaitUntil(() => StatusOf(db, 1002) == AlarmStatus.active_acknowledged, 60000);
                         Assert.Equal("Meier", Status(db)[new PrepAlarmStatus_Key(1, 1002)].User_Quit);
                         Assert.Equal(AlarmStatus.active, StatusOf(db, 1001));
-                        collector.Quit(db.SystemDir);
+                        Quit(collector, db.SystemDir);
                     }
                     // The next run reads the status rows from the database; the collector logs "Reset all alarms".
                     DateTime reset = DateTime.UtcNow.AddSeconds(5);
                     gateway.Add(string.Format("alarm {0:yyyy-MM-dd HH:mm:ss};3;0;01000000;1;0;Reset all alarms", reset));
-                    using (var collector = new Collector())
+                    using (var collector = new ConsoleProgram(Exe))
                     {
-                        collector.WaitUntil(() => StatusOf(db, 1001) == AlarmStatus.inactive);
+                        collector.WaitUntil(() => StatusOf(db, 1001) == AlarmStatus.inactive, 60000);
                         Assert.Equal(AlarmStatus.inactive_acknowledged, StatusOf(db, 1002));
                         Assert.Equal(2, Status(db).Count);
-                        collector.Quit(db.SystemDir);
+                        Quit(collector, db.SystemDir);
                     }
                 }
                 finally { gateway.Stop(); }
@@ -216,9 +166,9 @@ namespace Tests
             string sys = TestSystem.NewSystemDir();
             try
             {
-                using (var collector = new Collector("/DS-FILTER=1", "/NONSENSE"))
+                using (var collector = new ConsoleProgram(Exe, "/DS-FILTER=1", "/NONSENSE"))
                 {
-                    collector.WaitForExit();
+                    Assert.True(collector.WaitForExit(30000), collector.Output);
                     Assert.Contains("Unbekannter Parameter 'NONSENSE'", collector.Output);
                     Assert.DoesNotContain("Gerätebaum wird gelesen", collector.Output);
                 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Text;
-using System.Threading;
 using DataAccess_Base;
 using TalriTra;
 using Xunit;
@@ -16,51 +13,12 @@ namespace Tests
     /// </summary>
     public class AlarmViewerTests
     {
-        static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Exe = Path.Combine(Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", "..")),
-            "002_AlarmViewerApp", "bin", new DirectoryInfo(TestBin).Parent.Name, "net48", "AlarmViewerApp.exe");
+        static readonly string Exe = ConsoleProgram.PartExe("002_AlarmViewerApp", "AlarmViewerApp.exe");
 
-        sealed class Viewer : IDisposable
+        /// <summary>Waits until the output holds text count times.</summary>
+        static void WaitFor(ConsoleProgram viewer, string text, int count = 1)
         {
-            readonly Process p;
-            readonly StringBuilder output = new StringBuilder();
-
-            public Viewer(params string[] args)
-            {
-                var psi = new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", args))
-                {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    StandardOutputEncoding = Encoding.UTF8,
-                };
-                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-                psi.EnvironmentVariables["LANG"] = "C.UTF-8";
-                p = Process.Start(psi);
-                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-                p.BeginOutputReadLine();
-            }
-
-            public string Output { get { lock (output) return output.ToString(); } }
-
-            /// <summary>Waits until the output holds text count times.</summary>
-            public void WaitFor(string text, int count = 1)
-            {
-                Stopwatch sw = Stopwatch.StartNew();
-                while (Occurrences(Output, text) < count)
-                {
-                    Assert.True(sw.ElapsedMilliseconds < 30000 && !p.HasExited, "no \"" + text + "\" in:\n" + Output);
-                    Thread.Sleep(100);
-                }
-            }
-
-            public bool WaitForExit() { bool ended = p.WaitForExit(30000); if (ended) p.WaitForExit(); return ended; }
-
-            public void Dispose()
-            {
-                try { if (!p.HasExited) p.Kill(); } catch (InvalidOperationException) { }
-                p.WaitForExit(10000);
-            }
+            viewer.WaitUntil(() => Occurrences(viewer.Output, text) >= count, 30000);
         }
 
         static int Occurrences(string s, string text)
@@ -88,13 +46,13 @@ namespace Tests
             {
                 RaiseAlarm(db, 1, 11, "Spannung L1");
                 RaiseAlarm(db, 3, 31, "Frequenz");
-                using (var viewer = new Viewer("/DS-FILTER=1,2", "/CULTURE:de-DE"))
+                using (var viewer = new ConsoleProgram(Exe, "/DS-FILTER=1,2", "/CULTURE:de-DE"))
                 {
-                    viewer.WaitFor("berwachung aktiv...");
+                    WaitFor(viewer, "berwachung aktiv...");
                     RaiseAlarm(db, 2, 21, "Strom L2");
-                    viewer.WaitFor("berwachung aktiv...", 2);
+                    WaitFor(viewer, "berwachung aktiv...", 2);
                     File.WriteAllText(Path.Combine(db.SystemDir, "KONFIGPRGDATA", "DATAPREPARER", "DATAPREPARER.INI"), "[COMMANDS]\r\nALARMCOLLECTOR_QUIT_REQUESTED=TRUE\r\n");
-                    Assert.True(viewer.WaitForExit(), viewer.Output);
+                    Assert.True(viewer.WaitForExit(30000), viewer.Output);
 
                     string output = viewer.Output;
                     string[] screens = output.Split(new[] { "Aktive Alarme vom " }, StringSplitOptions.None);
@@ -120,9 +78,9 @@ namespace Tests
             string sys = TestSystem.NewSystemDir();
             try
             {
-                using (var viewer = new Viewer("/NONSENSE"))
+                using (var viewer = new ConsoleProgram(Exe, "/NONSENSE"))
                 {
-                    Assert.True(viewer.WaitForExit(), viewer.Output);
+                    Assert.True(viewer.WaitForExit(30000), viewer.Output);
                     Assert.Contains("Unbekannter Parameter 'NONSENSE'", viewer.Output);
                     Assert.DoesNotContain("Verbindung zu den Datenbanken", viewer.Output);
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -21,9 +20,8 @@ namespace Tests
     /// </summary>
     public class DataPreparerTests
     {
-        static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string ExeDir = Path.Combine(Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", "..")),
-            "007_DataPreparerApp", "bin", new DirectoryInfo(TestBin).Parent.Name, "net48");
+        static readonly string Exe = ConsoleProgram.PartExe("007_DataPreparerApp", "DataPreparerApp.exe");
+        static readonly string ExeDir = Path.GetDirectoryName(Exe);
         // A Monday: on the grid of every table.
         static readonly DateTime T0 = new DateTime(2024, 3, 4, 0, 0, 0);
 
@@ -44,23 +42,15 @@ namespace Tests
         {
             string log = ExeDir + "/TRACE.LOG";
             long start = File.Exists(log) ? new FileInfo(log).Length : 0;
-            using (Process p = Start(args))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(120000), output);
-            }
+            using (ConsoleProgram p = Start(args))
+                Assert.True(p.WaitForExit(120000), p.Output);
             return Tail(log, start);
         }
 
-        static Process Start(params string[] args)
+        static ConsoleProgram Start(params string[] args)
         {
-            var psi = new ProcessStartInfo("mono", "\"" + ExeDir + "/DataPreparerApp.exe\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
-            {
-                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8,
-            };
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            Process p = Process.Start(psi);
-            p.StandardInput.Close();
+            var p = new ConsoleProgram(Exe, args);
+            p.Input.Close();
             return p;
         }
 
@@ -292,21 +282,12 @@ namespace Tests
 
                 string log = ExeDir + "/TRACE.LOG";
                 long start = File.Exists(log) ? new FileInfo(log).Length : 0;
-                using (Process p = Start())
+                using (ConsoleProgram p = Start())
                 {
-                    var output = new StringBuilder();
-                    p.OutputDataReceived += (s, a) => { if (a.Data != null) lock (output) output.AppendLine(a.Data); };
-                    p.BeginOutputReadLine();
-                    Stopwatch sw = Stopwatch.StartNew();
-                    while (!output.ToString().Contains("Lade HDB-Daten DS01 GR05"))
-                    {
-                        Assert.True(sw.ElapsedMilliseconds < 60000 && !p.HasExited, output.ToString());
-                        System.Threading.Thread.Sleep(50);
-                    }
+                    p.WaitUntil(() => p.Output.Contains("Lade HDB-Daten DS01 GR05"), 60000);
                     File.WriteAllText(Path.Combine(db.SystemDir, "KONFIGPRGDATA", "DATAPREPARER", "DATAPREPARER.INI"), "[COMMANDS]\r\nDATAPREPARER_QUIT_REQUESTED=TRUE\r\n");
                     Assert.True(p.WaitForExit(60000));
-                    p.WaitForExit();
-                    Assert.Contains("Abbruch angefordert!", output.ToString());
+                    Assert.Contains("Abbruch angefordert!", p.Output);
                 }
                 Assert.Contains("Beenden der Anwendung angefordert!", Tail(log, start));
                 Assert.DoesNotContain("Daten-Tabellen mit größeren Intervallen werden aktualisiert", Tail(log, start));

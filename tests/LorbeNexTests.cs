@@ -18,10 +18,6 @@ namespace Tests
     {
         const string Url = "http://127.0.0.1:5000/api/";
         static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Configuration = new DirectoryInfo(TestBin).Parent.Name;
-        static readonly string Root = Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", ".."));
-
-        static string Output(string project, string exe) => Path.Combine(Root, project, "bin", Configuration, "net48", exe);
 
         [Fact]
         public void DataViewOverModbusTcp_ListedAddedAndReadScaled_UnknownIdGivesNoValues()
@@ -171,7 +167,7 @@ namespace Tests
 
             public Slave(params string[] args)
             {
-                p = Mono(TestBin, Output("stubs/ModbusSlave", "ModbusSlave.exe"), args);
+                p = Mono(TestBin, ConsoleProgram.PartExe("stubs/ModbusSlave", "ModbusSlave.exe"), args);
                 string link = args[0] == "--pty" ? args[1] : null;
                 for (int i = 0; i < 100; i++)
                 {
@@ -206,7 +202,7 @@ namespace Tests
 
             public LorbeNex(string conSetup, params string[] args)
             {
-                string bin = Path.GetDirectoryName(Output("037_LorbeNex", "LorbeNex.exe"));
+                string bin = Path.GetDirectoryName(ConsoleProgram.PartExe("037_LorbeNex", "LorbeNex.exe"));
                 foreach (string f in Directory.GetFiles(bin, "*", SearchOption.AllDirectories))
                 {
                     string to = Path.Combine(Dir, f.Substring(bin.Length + 1));
@@ -214,7 +210,7 @@ namespace Tests
                     File.Copy(f, to);
                 }
                 Directory.CreateDirectory(Path.Combine(Dir, "TOOLS"));
-                File.Copy(Output("stubs/comserver", "comserver.exe"), Path.Combine(Dir, "TOOLS", "comserver.exe"), true);
+                File.Copy(ConsoleProgram.PartExe("stubs/comserver", "comserver.exe"), Path.Combine(Dir, "TOOLS", "comserver.exe"), true);
                 File.Delete(Path.Combine(Dir, "CONFIG", "CONSETUP.XML"));
                 if (conSetup != null)
                     File.WriteAllText(Path.Combine(Dir, "CONFIG", "CONSETUP.XML"), conSetup);

@@ -1,10 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -17,12 +15,8 @@ namespace Tests
     {
         public sealed class Gateway : IDisposable
         {
-            static readonly string TestBin = AppDomain.CurrentDomain.BaseDirectory;
-            static readonly string Configuration = new DirectoryInfo(TestBin).Parent.Name;
-            static readonly string Root = Path.GetFullPath(Path.Combine(TestBin, "..", "..", "..", ".."));
-
             readonly CalsaVoTests.Pqm pqm;
-            readonly Process process;
+            readonly ConsoleProgram server;
             public readonly int Port;
 
             public Gateway()
@@ -33,32 +27,21 @@ namespace Tests
                 Port = ((IPEndPoint)free.LocalEndpoint).Port;
                 free.Stop();
 
-                string exe = Path.Combine(Root, "031_ModbusTCPServer", "bin", Configuration, "net48", "ModbusTCPServer.exe");
-                var psi = new ProcessStartInfo("mono", "\"" + exe + "\" /IP=127.0.0.1 /BASEPORT=" + (Port - 2))
-                {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                };
-                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-                process = Process.Start(psi);
-                var listening = new ManualResetEventSlim();
-                process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("an Port " + Port)) listening.Set(); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                if (!listening.Wait(30000))
+                server = new ConsoleProgram(ConsoleProgram.PartExe("031_ModbusTCPServer", "ModbusTCPServer.exe"), "/IP=127.0.0.1", "/BASEPORT=" + (Port - 2));
+                try { server.WaitUntil(() => server.Output.Contains("an Port " + Port), 30000); }
+                catch
                 {
                     Dispose();
-                    throw new TimeoutException("ModbusTCPServer does not listen on " + Port);
+                    throw;
                 }
             }
 
             public void Dispose()
             {
-                try { process.StandardInput.WriteLine(); } catch (IOException) { }
-                if (!process.WaitForExit(10000)) process.Kill();
-                process.WaitForExit();
+                // A line on its input ends the server; one that does not end within 10 s is killed.
+                try { server.Input.WriteLine(); } catch (IOException) { }
+                server.WaitForExit(10000);
+                server.Dispose();
                 pqm.Dispose();
             }
         }
