@@ -5,7 +5,7 @@ cd "$(dirname "$0")"
 source ./env.sh
 need=""
 command -v mono >/dev/null || need="$need mono-complete"
-command -v xvfb-run >/dev/null || need="$need xvfb"
+command -v xvfb-run >/dev/null && command -v xauth >/dev/null || need="$need xvfb xauth"
 [ -x /usr/sbin/fbguard ] || need="$need firebird3.0-server"
 if [ -n "$need" ]; then
   apt-get update -qq
