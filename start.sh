@@ -22,6 +22,16 @@ lay_opcclient() {
   cp -rn "$ROOT/GarnenoOpcClient/system/." "$SYSTEMDIR/"
   export OPCTOOLBOX_SIMULATION="${OPCTOOLBOX_SIMULATION:-$ROOT/GarnenoOpcClient/OpcSimulation.ini}"
 }
+# Starts the meter-gateway / data-collector stand-in (configuration $PQM_CFG, default stubs/PqmGateway/PQM.CFG) on
+# 127.0.0.1:PORT unless something answers there already; it ends with this script; its output goes to OUT.
+start_pqm() {
+  (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0
+  mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" /PORT=$1 > "$2" & PQM_PID=$!
+  trap 'kill $PQM_PID 2>/dev/null' EXIT
+  for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null && break; sleep 0.2; done
+}
+# The port of the first data collector in SYSTEMDIR's DEVICETREE.XML (8000 when none is named).
+tree_port() { local p; p=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" 2>/dev/null | head -1 | tr -dc 0-9); echo "${p:-8000}"; }
 case "$NAME" in
   PosTail)
     # FILE from the caller's folder, made absolute (the watcher needs its folder); without one the last file.
@@ -40,11 +50,7 @@ case "$NAME" in
   ModbusTCPServer)
     # Starts the meter-gateway (PQM) stand-in on 127.0.0.1:8000 first (configuration $PQM_CFG, default
     # stubs/PqmGateway/PQM.CFG) unless something answers there already; it ends with the gateway.
-    if ! (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null; then
-      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" & PQM_PID=$!
-      trap 'kill $PQM_PID 2>/dev/null' EXIT
-      for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null && break; sleep 0.2; done
-    fi
+    start_pqm 8000 /dev/stdout
     mono "$(exe 031_ModbusTCPServer ModbusTCPServer)" "$@" ;;
   AlarmViewer)
     # Console program on RAW_EMIS/PREP_EMIS of the local Firebird server; needs a terminal (waits for keys).
@@ -54,10 +60,7 @@ case "$NAME" in
     # Example of 018's connection dialog (a library): opens it on the connection string given and prints the
     # result and the string it returns; under Xvfb when there is no DISPLAY. Its "read bus-coupler list" asks
     # the PQM stand-in, started on 127.0.0.1:8000 (configuration $PQM_CFG) unless something answers there.
-    if ! (exec 3<>/dev/tcp/127.0.0.1/8000) 2>/dev/null; then
-      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" >&2 & PQM_PID=$!
-      trap 'kill $PQM_PID 2>/dev/null' EXIT
-    fi
+    start_pqm 8000 /dev/stderr
     X=(); [ -n "$DISPLAY" ] || X=(xvfb-run -a -s "-screen 0 1280x1024x24")
     "${X[@]}" mono "$(exe 018_AlriRex/Example AlriRexExample)" "$@" ;;
   DataPreparer)
@@ -68,12 +71,7 @@ case "$NAME" in
     if printf '%s\n' "$@" | grep -qi 'READ_NAMES_AND_UNITS=TRUE' ||
        { ! printf '%s\n' "$@" | grep -qi 'READ_NAMES_AND_UNITS=' &&
          grep -qi 'ReadNamesAndUnits="true"' "$SYSTEMDIR/KONFIGPRGDATA\\DATAPREPARER\\DATAPREPARER.XML" 2>/dev/null; }; then
-      P=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" 2>/dev/null | head -1 | tr -dc 0-9); P=${P:-8000}
-      if ! (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null; then
-        mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" /PORT=$P >/dev/null & PQM_PID=$!
-        trap 'kill $PQM_PID 2>/dev/null' EXIT
-        for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null && break; sleep 0.2; done
-      fi
+      start_pqm "$(tree_port)" /dev/null
     fi
     mono "$(exe 007_DataPreparerApp DataPreparerApp)" "$@" ;;
   AlarmCollector)
@@ -82,12 +80,7 @@ case "$NAME" in
     # data-collector stand-in with its alarm list ($PQM_CFG) is started on the tree's port unless something answers there.
     start_firebird
     [ -f "$SYSTEMDIR/DEVICETREE.XML" ] || cp "$ROOT/stubs/PqmGateway/DEVICETREE.XML" "$SYSTEMDIR/"
-    P=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" | head -1 | tr -dc 0-9); P=${P:-8000}
-    if ! (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null; then
-      mono "$(exe stubs/PqmGateway PqmGateway)" "${PQM_CFG:-$ROOT/stubs/PqmGateway/PQM.CFG}" /PORT=$P >/dev/null & PQM_PID=$!
-      trap 'kill $PQM_PID 2>/dev/null' EXIT
-      for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$P) 2>/dev/null && break; sleep 0.2; done
-    fi
+    start_pqm "$(tree_port)" /dev/null
     mono "$(exe 001_AlarmCollectorApp AlarmCollectorApp)" "$@" ;;
   OpcClient)
     # Runs until CloseRequested=1 in OPCCLIENT.INI; under Xvfb when there is no DISPLAY (it stops through WinForms).
