@@ -1,5 +1,6 @@
 // Stand-in for the commercial OPC Classic DA client toolkit "Calrito.OPCToolbox" (a .NET wrapper over a
-// native Windows DLL, COM/DCOM). It holds only the members the OPC client engine (024_SyneTec) calls.
+// native Windows DLL, COM/DCOM). It holds only the members the OPC client engine (024_SyneTec) and the
+// configurator (028_SyneTec: browsing, AddressSpace.cs) call.
 // Its sessions do not talk COM: they read item values from a simulated OPC DA server described in a
 // text file, named by the environment variable OPCTOOLBOX_SIMULATION:
 //
@@ -135,6 +136,11 @@ namespace Calrito.OPCToolbox.Client
             get { return url != string.Empty; }
         }
 
+        public string Url
+        {
+            get { return url; }
+        }
+
         public int Connect(bool deep, bool active, ExecutionOptions executionOptions)
         {
             items = LoadServer(url);
@@ -204,6 +210,51 @@ namespace Calrito.OPCToolbox.Client
                 values = vals;
                 results = res;
             }
+            return ResultCode.S_OK;
+        }
+
+        /// <summary>
+        /// The branches or leaves (ElementTypeFilter) right below the element itemId ("" is the root) of the
+        /// address space that the item ids of the server's section make: each '.' of an id opens a branch.
+        /// </summary>
+        public int Browse(string itemId, string itemPath, DaAddressSpaceElementBrowseOptions browseOptions, out DaAddressSpaceElement[] elements, ExecutionOptions executionOptions)
+        {
+            elements = null;
+            if (CurrentState != EnumObjectState.CONNECTED)
+                return ResultCode.E_FAIL;
+
+            string prefix = string.IsNullOrEmpty(itemId) ? string.Empty : itemId + ".";
+            List<DaAddressSpaceElement> found = new List<DaAddressSpaceElement>();
+            HashSet<string> seen = new HashSet<string>();
+            lock (items)
+            {
+                foreach (string id in items.Keys)
+                {
+                    if (id.Length <= prefix.Length || !id.StartsWith(prefix, StringComparison.Ordinal))
+                        continue;
+                    int dot = id.IndexOf('.', prefix.Length);
+                    EnumAddressSpaceElementType type = dot < 0 ? EnumAddressSpaceElementType.LEAF : EnumAddressSpaceElementType.BRANCH;
+                    string childId = dot < 0 ? id : id.Substring(0, dot);
+                    if (type == browseOptions.ElementTypeFilter && seen.Add(childId))
+                        found.Add(new DaAddressSpaceElement(type, childId.Substring(prefix.Length), childId, string.Empty, 0, this));
+                }
+            }
+            elements = found.ToArray();
+            return ResultCode.S_OK;
+        }
+
+        /// <summary>
+        /// the properties of an item: its value (2) and quality (3); a branch has none
+        /// </summary>
+        internal int GetDaProperties(string itemId, out DaProperty[] properties)
+        {
+            properties = null;
+            if (CurrentState != EnumObjectState.CONNECTED)
+                return ResultCode.E_FAIL;
+            lock (items)
+                properties = items.ContainsKey(itemId ?? string.Empty)
+                    ? new[] { new DaProperty(2, "Item Value", string.Empty), new DaProperty(3, "Item Quality", string.Empty) }
+                    : new DaProperty[0];
             return ResultCode.S_OK;
         }
 
