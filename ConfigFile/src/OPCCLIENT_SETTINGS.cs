@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Serialization;
 using SWTOOLS;
@@ -23,12 +24,13 @@ namespace ConfigFile
         [XmlArray("TIMEEVENT_SETTINGS")]
         [XmlArrayItem("TIMEEVENT")]
         public List<TIMEEVENT> TimeEvents;
+        // Observable: the configurator's lists (028) show the servers and data points added and removed
         [XmlArray("OPCSERVER_SETTINGS")]
         [XmlArrayItem("OPCSERVER")]
-        public List<OPCSERVER> OpcServers;
+        public ObservableCollection<OPCSERVER> OpcServers;
         [XmlArray("DATAPOINT_SETTINGS")]
         [XmlArrayItem("DATAPOINT")]
-        public List<DATAPOINT> DataPoints;
+        public ObservableCollection<DATAPOINT> DataPoints;
 
         /// <summary>
         /// Leere Konfiguration (auch für die XML-Deserialisierung)
@@ -37,8 +39,8 @@ namespace ConfigFile
         {
             BasicSettings = new BASIC_SETTINGS();
             TimeEvents = new List<TIMEEVENT>();
-            OpcServers = new List<OPCSERVER>();
-            DataPoints = new List<DATAPOINT>();
+            OpcServers = new ObservableCollection<OPCSERVER>();
+            DataPoints = new ObservableCollection<DATAPOINT>();
         }
 
         /// <summary>
@@ -165,12 +167,12 @@ namespace ConfigFile
 
         public static OPCSERVER Find(ushort ID)
         {
-            return OpcClientSettings.OpcServers.Find(x => x.ID == ID);
+            return OpcClientSettings.OpcServers.FirstOrDefault(x => x.ID == ID);
         }
 
         public static OPCSERVER Find(string URL)
         {
-            return OpcClientSettings.OpcServers.Find(x => x.URL == URL);
+            return OpcClientSettings.OpcServers.FirstOrDefault(x => x.URL == URL);
         }
 
         public override string ToString()
@@ -223,7 +225,7 @@ namespace ConfigFile
 
         public static DATAPOINT Find(ushort ID)
         {
-            return OpcClientSettings.DataPoints.Find(x => x.ID == ID);
+            return OpcClientSettings.DataPoints.FirstOrDefault(x => x.ID == ID);
         }
 
         public static DATAPOINT Find(string OpcItem, ushort TimeEvent_Id)
@@ -233,7 +235,7 @@ namespace ConfigFile
 
         public static List<DATAPOINT> FindAll(string OpcItem, ushort TimeEvent_Id)
         {
-            return OpcClientSettings.DataPoints.FindAll(x => x.OpcItem == OpcItem && x.TimeEvent_Id == TimeEvent_Id);
+            return OpcClientSettings.DataPoints.Where(x => x.OpcItem == OpcItem && x.TimeEvent_Id == TimeEvent_Id).ToList();
         }
     }
 }
