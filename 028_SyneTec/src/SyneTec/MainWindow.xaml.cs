@@ -18,6 +18,7 @@ using MelsaLix;
 using ConfigFile;
 using OPC_Server_Browser;
 using MireTo;
+using TalriTra;
 
 namespace SyneTec
 {
@@ -109,7 +110,7 @@ namespace SyneTec
                 case AnzeigeMode.ERROR:
                     aBrush = Brushes.Red;
                     break;
-                case AnzeigeMode.NEUTRAL:
+                case AnzeigeMode.INFO:
                     aBrush = Brushes.Beige;
                     break;
                 case AnzeigeMode.OK:
@@ -173,9 +174,8 @@ namespace SyneTec
         private Exception LoadConfigFile(string FileName, out OPCCLIENT_SETTINGS OpcConfig)
         {
             object aObject = new object();
-            // LoadFromFile fills aObject through the ref parameter. The placeholder object is
-            // replaced only when the load succeeds.
-            Exception ex = Config_File.LoadFromFile(FileName, typeof(OPCCLIENT_SETTINGS), ref aObject);
+            // LoadFromFile fills aObject through the out parameter; it is used only when the load succeeds.
+            Exception ex = Config_File.LoadFromFile(FileName, typeof(OPCCLIENT_SETTINGS), out aObject);
             if (ex == null)
             {
                 OpcConfig = (OPCCLIENT_SETTINGS)aObject;
@@ -345,7 +345,7 @@ namespace SyneTec
                 CloseOPC();
 
             this.Cursor = Cursors.Wait;
-            ShowStatusText(Properties.Resources.StatTxtGetOPCServers, 10000, AnzeigeMode.NEUTRAL);
+            ShowStatusText(Properties.Resources.StatTxtGetOPCServers, 10000, AnzeigeMode.INFO);
             // DoEvents lets the wait cursor and status text render before the call to the server
             // browser blocks.
             WpfApplication.DoEvents();
@@ -920,8 +920,7 @@ namespace SyneTec
             if (lbOpcServers.SelectedItem == null)
                 return;
 
-            // The server's ToString() is used as the connection URL.
-            InitOPC(lbOpcServers.SelectedItem.ToString());
+            InitOPC(AktServer.URL);
 
             FillAndBindCbSelectedDPs();
         }
@@ -1020,7 +1019,7 @@ namespace SyneTec
         private bool WaitUntilClientServiceStartComplete()
         {
             this.Cursor = Cursors.Wait;
-            ShowStatusText(Properties.Resources.StatTxtWaitUntilServiceStartComplete, 20000, AnzeigeMode.NEUTRAL);
+            ShowStatusText(Properties.Resources.StatTxtWaitUntilServiceStartComplete, 20000, AnzeigeMode.INFO);
             WpfApplication.DoEvents();
 
             string s;
@@ -1035,7 +1034,7 @@ namespace SyneTec
                 timeout = (sw.ElapsedMilliseconds > 20000);
                 Thread.Sleep(2000);
             } while (s == string.Empty && !timeout);
-            ShowStatusText(string.Empty, 1000, AnzeigeMode.NEUTRAL);
+            ShowStatusText(string.Empty, 1000, AnzeigeMode.INFO);
             this.Cursor = Cursors.Arrow;
 
             return !timeout;
@@ -1077,7 +1076,8 @@ namespace SyneTec
             }
 
             // Wait until Client_Service_Task is ready
-            WaitUntilClientServiceStartComplete();
+            if (!e.Cancel)
+                WaitUntilClientServiceStartComplete();
         }
         #endregion
 
