@@ -82,6 +82,8 @@ namespace WpfApplication1
             {
                 // On a rejected parameter no window is opened.
                 MessageBox.Show(ret.Message, "Ungültiger Startparameter", MessageBoxButton.OK);
+                // No window was opened, so closing the last one never ends the application.
+                Shutdown();
             }
 
         }

@@ -4,6 +4,7 @@ using System.Text;
 using System.Net;
 using TalriTra; using SWTOOLS;
 using CALSAVO;
+using CalsaVo;
 using System.Diagnostics;
 
 namespace Network_Tools
@@ -58,8 +59,9 @@ namespace Network_Tools
         /// <param name="Line"></param>
         public ScanInfo(string Line)
         {
-            string str_IP = swtools.GetEintrag(Line, 0, "IP-Addr.:", "=>").Trim().TrimStart('0').Replace(".0", ".");
-            IPAddr = IPAddress.Parse(str_IP);
+            // The octets are saved with leading zeros ("192.168.001.008"): each is read as a decimal number.
+            string str_IP = swtools.GetEintrag(Line, 0, "IP-Addr.:", "=>").Trim();
+            IPAddr = new IPAddress(Array.ConvertAll(str_IP.Split('.'), byte.Parse));
 
             string[] strMac = swtools.GetEintrag(Line.Replace('|', ';'), 0, "MAC-Addr.:", ";").Trim().Split(':');
             Byte[] Bytes = new Byte[6];
@@ -128,53 +130,40 @@ namespace Network_Tools
             Name = string.Empty;
             SerNr = 0;
 
-            Verbindung Verb = new Verbindung();
-            Verb.Open(this.ConnectionString);
-            Verb.ConnectTimeout = 2000;
-
-            Stopwatch time = Stopwatch.StartNew();
-            while (Verb.IsConnecting)
-            {
-                System.Threading.Thread.Sleep(5);
-                // Waits at most ConnectTimeout (2000 ms) for the connection, polling every 5 ms.
-                if (time.ElapsedMilliseconds > Verb.ConnectTimeout)
-                {
-                    break;
-                }
-            }
-
-            if (!Verb.IsConnected)
+            // The device answers on TCP port 8000 (PQM_Com).
+            PQM_Com Verb = new PQM_Com(IPAddr.ToString(), 8000);
+            if (!Verb.Connect())
                 return false;
 
             try
             {
                 // Typ der EMMC abfragen
-                Auftrag Auftrag_ID = new Auftrag_PNET(eProtokoll.EMG_TCP, 0, 1, 0, 2, eRW.lesen, null);
+                Auftrag Auftrag_ID = new Auftrag_PNET(eProtokoll.PNET_Anfrage, 0, 1, 0, 2, eRW.Read, null);
                 Auftrag_ID.Timeout = new TimeSpan(0, 0, 0, 0, 1000);
 
                 // Name der EMMC2200 erfragen
-                Auftrag Auftrag_Name = new Auftrag_PNET(eProtokoll.EMG_TCP, 0, 2, 0, 40, eRW.lesen, null);
+                Auftrag Auftrag_Name = new Auftrag_PNET(eProtokoll.PNET_Anfrage, 0, 2, 0, 40, eRW.Read, null);
                 Auftrag_Name.Timeout = new TimeSpan(0, 0, 0, 0, 1000);
 
                 // Seriennr. der EMMC2200 erfragen
-                Auftrag Auftrag_SerNr = new Auftrag_PNET(eProtokoll.EMG_TCP, 0, 4, 3, 19, eRW.lesen, null);
+                Auftrag Auftrag_SerNr = new Auftrag_PNET(eProtokoll.PNET_Anfrage, 0, 4, 3, 19, eRW.Read, null);
                 Auftrag_SerNr.Timeout = new TimeSpan(0, 0, 0, 0, 1000);
 
                 // Abfrage der Typ-ID
-                if (Verb.DoAuftrag(Auftrag_ID) != eStatus.OK)
+                if (!(Verb.Do_Auftrag_Async(Auftrag_ID).Result is NoError))
                     return false;
-                this.TypNr = Auftrag_ID.rUInt16();
+                this.TypNr = Auftrag_ID.rUInt16(0);
                 // Type 70 is rejected; the open connection is still closed by finally.
                 if (this.TypNr == 70) // 70 = EM-C
                     return false;
 
                 // Abfrage des Namens
-                if (Verb.DoAuftrag(Auftrag_Name) != eStatus.OK)
+                if (!(Verb.Do_Auftrag_Async(Auftrag_Name).Result is NoError))
                     return false;
                 this.Name = Auftrag_Name.rString();
 
                 // Seriennr erfragen
-                if (Verb.DoAuftrag(Auftrag_SerNr) != eStatus.OK)
+                if (!(Verb.Do_Auftrag_Async(Auftrag_SerNr).Result is NoError))
                     return false;
                 UInt32 Dummy;
                 // The serial number is the 6 characters at offset 13 of the response string.
@@ -200,21 +189,9 @@ namespace Network_Tools
             Name = string.Empty;
             SerNr = 0;
 
-            Verbindung Verb = new Verbindung();
-            Verb.Open(this.ConnectionString);
-            Verb.ConnectTimeout = 2000;
-
-            Stopwatch time = Stopwatch.StartNew();
-            while (Verb.IsConnecting)
-            {
-                System.Threading.Thread.Sleep(5);
-                if (time.ElapsedMilliseconds > Verb.ConnectTimeout)
-                {
-                    break;
-                }
-            }
-
-            if (!Verb.IsConnected)
+            // The device answers on TCP port 8000 (PQM_Com).
+            PQM_Com Verb = new PQM_Com(IPAddr.ToString(), 8000);
+            if (!Verb.Connect())
                 return false;
 
             try
@@ -223,10 +200,10 @@ namespace Network_Tools
                 Auftrag_EMIS Auftrag = new Auftrag_EMIS(1);
                 Auftrag.Timeout = new TimeSpan(0, 0, 0, 0, 1000);
 
-                if (Verb.DoAuftrag(Auftrag) != eStatus.OK)
+                if (!(Verb.Do_Auftrag_Async(Auftrag).Result is NoError))
                     return false;
 
-                this.TypNr = Auftrag.rUInt16();
+                this.TypNr = Auftrag.rUInt16(0);
 
                 UInt32 Dummy;
                 // In the EMIS response, the serial number is at offset 38 (6 characters) and the

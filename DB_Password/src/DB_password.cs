@@ -1,4 +1,6 @@
 using System;
+using FirebirdSql.Data.FirebirdClient;
+using FirebirdSql.Data.Services;
 
 namespace DB_Password
 {
@@ -18,6 +20,17 @@ namespace DB_Password
         public string Get_Firebird_PW_For_User_GARNENO()
         {
             return Environment.GetEnvironmentVariable("ISC_PASSWORD") ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Changes the password of the Firebird user User on the server of this machine (the
+        /// services API, signed in as that user with the old password). A wrong old password
+        /// throws the server's FbException.
+        /// </summary>
+        public static void ChangePassword(string User, string OldPassword, string NewPassword)
+        {
+            string cs = new FbConnectionStringBuilder { DataSource = "localhost", UserID = User, Password = OldPassword }.ToString();
+            new FbSecurity(cs).ModifyUser(new FbUserData { UserName = User, UserPassword = NewPassword });
         }
     }
 }
