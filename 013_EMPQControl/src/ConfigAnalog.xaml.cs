@@ -12,6 +12,7 @@ using TalriTra;
 using MelsaLix;
 using GARNENO_Interfaces;
 using DrameNo;
+using SWTOOLS;
 
 namespace EMPQ_Control
 {
@@ -315,7 +316,7 @@ namespace EMPQ_Control
       var vis = Def.ID == 0 ? Visibility.Collapsed : Visibility.Visible;
       var OpType = cbOutputType2.SelectedItem as AnalogOutputTypeEntry;
       var OpTypeVal = OpType == null ? AnalogOutputType.Deactivated : OpType.OutputType;
-      var MinMaxVisible = vis != this.Visibility || OpTypeVal == AnalogOutputType.Deactivated ? Visibility.Collapsed : Visibility.Visible;
+      var MinMaxVisible = vis != Visibility.Visible || OpTypeVal == AnalogOutputType.Deactivated ? Visibility.Collapsed : Visibility.Visible;
 
       SetMinMaxVisibility_CH2(MinMaxVisible);
       lOutputType2.Visibility = vis;

@@ -13,6 +13,7 @@ using System.Reflection;
 
 using GARNENO_Interfaces;
 using DrameNo;
+using SWTOOLS;
 using TalriTra;
 using MelsaLix;
 

@@ -12,7 +12,6 @@ using System.Windows.Data;
 using System.Collections.ObjectModel;
 using System.Net.Sockets;
 using System.ComponentModel;
-using Microsoft.Windows.Controls;
 
 namespace EMPQ_Control
 {
@@ -574,7 +573,7 @@ namespace EMPQ_Control
                 case EventType.E_TIMEEVENT:
                     cond = cbTimeEvent_ID.SelectedIndex < 0;
                     FWTools.ShowControlInErrorStyle(cbTimeEvent_ID, cond, Colors.Pink, ConfigEreignisse_Res.KeinZeitereignisAusgewählt);
-                    if (cond) Result.Add(cbSourceConfigChanged);
+                    if (cond) Result.Add(cbTimeEvent_ID);
                     break;
                 case EventType.E_LIMITEXCEEDING:
                     cond = cbLimitExceding_Source_ID.SelectedIndex < 0;
@@ -721,7 +720,7 @@ namespace EMPQ_Control
                     break;
                 case ActionType.ACT_DISPLAY:
                     cond = cbACT_DISPLAY_DisplayDuration.SelectedIndex < 0;
-                    FWTools.ShowControlInErrorStyle(cbACT_DISPLAY_DisplayDuration, cond, Colors.Pink, ConfigEreignisse_Res.DruckertypAuswählen);
+                    FWTools.ShowControlInErrorStyle(cbACT_DISPLAY_DisplayDuration, cond, Colors.Pink, ConfigEreignisse_Res.AnzeigedauerAuswählen);
                     if (cond) Result.Add(cbACT_DISPLAY_DisplayDuration);
                     break;
             }
@@ -1436,7 +1435,7 @@ namespace EMPQ_Control
 
         private void DataGridCell_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Microsoft.Windows.Controls.DataGridCell cell = sender as Microsoft.Windows.Controls.DataGridCell;
+            System.Windows.Controls.DataGridCell cell = sender as System.Windows.Controls.DataGridCell;
             // A single click focuses and selects the cell, so the first click on a combo cell is
             // not spent on selection alone.
             if (cell != null && !cell.IsEditing && !cell.IsReadOnly)
@@ -1454,17 +1453,17 @@ namespace EMPQ_Control
                     }
                 }
 
-                Microsoft.Windows.Controls.DataGrid dataGrid = FindVisualParent<Microsoft.Windows.Controls.DataGrid>(cell);
+                System.Windows.Controls.DataGrid dataGrid = FindVisualParent<System.Windows.Controls.DataGrid>(cell);
                 if (dataGrid != null)
                 {
-                    if (dataGrid.SelectionUnit != Microsoft.Windows.Controls.DataGridSelectionUnit.FullRow)
+                    if (dataGrid.SelectionUnit != System.Windows.Controls.DataGridSelectionUnit.FullRow)
                     {
                         if (!cell.IsSelected)
                             cell.IsSelected = true;
                     }
                     else
                     {
-                        Microsoft.Windows.Controls.DataGridRow row = FindVisualParent<Microsoft.Windows.Controls.DataGridRow>(cell);
+                        System.Windows.Controls.DataGridRow row = FindVisualParent<System.Windows.Controls.DataGridRow>(cell);
                         if (row != null && !row.IsSelected)
                         {
                             row.IsSelected = true;
@@ -1599,7 +1598,7 @@ namespace EMPQ_Control
             lbActions.ScrollIntoView(lbActions.SelectedItem);
         }
 
-        private void dgEventControlledActions_BeginningEdit(object sender, Microsoft.Windows.Controls.DataGridBeginningEditEventArgs e)
+        private void dgEventControlledActions_BeginningEdit(object sender, System.Windows.Controls.DataGridBeginningEditEventArgs e)
         {
             // Any edit started in the grid counts as a change, even if the value stays the same.
             ParameterGeändert = true;

@@ -8,8 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using FRAKO_Interfaces;
+using GARNENO_Interfaces;
 using DrameNo;
+using SWTOOLS;
 using TalriTra;
 using MelsaLix;
 using SWCOM;
@@ -86,13 +87,13 @@ namespace EMPQ_Control
             StatusText.Text = Msg;
             switch (Mode)
             {
-                case AnzeigeMode.Fehler:
+                case AnzeigeMode.ERROR:
                     HColor = System.Windows.Media.Brushes.Red;
                     break;
-                case AnzeigeMode.Warnung:
+                case AnzeigeMode.WARNING:
                     HColor = System.Windows.Media.Brushes.LightGray;
                     break;
-                case AnzeigeMode.Information:
+                case AnzeigeMode.INFO:
                     HColor = System.Windows.Media.Brushes.Lime;
                     break;
                 default:
@@ -423,7 +424,7 @@ namespace EMPQ_Control
             FWTools.Remove_CheckBoxBinding(cbDHCP);
             FWTools.Remove_CheckBoxBinding(cbJumpersUserDefined);
             FWTools.Remove_CheckBoxBinding(cbJumpersFixAddr);
-            FWTools.Remove_CheckBoxBinding(cbJumpersUserDefined);
+            FWTools.Remove_CheckBoxBinding(cbJumpersFixDHCP);
             FWTools.Remove_TextBoxBinding(tbSubnetMask);
             FWTools.Remove_TextBoxBinding(tbGateway);
             FWTools.Remove_TextBoxBinding(tbDNS1);

@@ -6,19 +6,10 @@ using System.Xml.XPath;
 
 using CalsaVo;
 
-using GARNENO_Passwort;
 using DrameNo;
-using GARNENO_ConfigInterfaces;
-using GARNENO_Attributes;
-using MimeRex;
-using GARNENO_ConfigManager;
-
-using GR_MWS_Info;
+using System.ComponentModel;
 
 using MelsaLix;
-
-using GeraeteInfoControl;
-using MesswertAnzeige;
 
 using EreignisAnzeige;
 

@@ -80,7 +80,7 @@ namespace EMPQ_Control
         /// </summary>
         public EMPQ_SETTINGS()
         {
-            base.Config_DeviceClass = Geräteklasse.EMPQ;
+            base.Config_DeviceClass = Geräteklasse.EPX;
             // TIMEEVENT.Find reads this static reference, so Find searches whichever instance this
             // constructor built last. The two-argument constructor does not set it.
             EMPQSETTINGS_MEMBER.EMPQsettings = this;
@@ -100,7 +100,7 @@ namespace EMPQ_Control
 
         public void Init()
         {
-            base.Config_DeviceClass = Geräteklasse.EMPQ;
+            base.Config_DeviceClass = Geräteklasse.EPX;
             this.BasicSettings = new BASIC_SETTINGS();
             this.TCP_Settings = new TCP_SETTINGS();
             this.RS485_Pnet_Settings = new RS485_PNET();

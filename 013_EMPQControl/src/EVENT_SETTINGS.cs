@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows;
 using System.Resources;
-using EMPQ_Control.Properties;
 
 namespace EMPQ_Control
 {

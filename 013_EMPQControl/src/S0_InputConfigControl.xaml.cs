@@ -239,7 +239,7 @@ namespace EMPQ_Control
             if(cbIsUsedAsPulseInput.IsChecked == true)
                 tcEingang.SelectedIndex = (int)SelectedInputType;
             else
-                tcEingang.SelectedIndex = (int)SelectedInputType.Digital;
+                tcEingang.SelectedIndex = (int)SelectedInputType.State;
         }
 
         private void bImpulswertigkeitAusCounterMulErmitteln_Click(object sender, RoutedEventArgs e)

@@ -1,7 +1,6 @@
 using GARNENO_Interfaces;
 using TalriTra;
 using MelsaLix;
-using Microsoft.Windows.Controls;
 using SWCOM;
 using SWTOOLS;
 using System;
@@ -373,14 +372,14 @@ namespace EreignisAnzeige
             // The server is always asked for all categories, and category filtering happens
             // locally in the view. Times are sent as UTC.
             AuftragsStatus AStatus = SWC.FTP_EREIGNISSE_StartGetData(GR.BK.ID, GR.ID, (ushort)Kategorie.Alle, von.ToUniversalTime(), ZeitBis.ToUniversalTime(), out EventReadHandle);
-            if (AStatus == AuftragsStatus.ok)
+            if (AStatus == AuftragsStatus.Busy)
             {
                 Timer.Start();
-                ShowStatusText(Properties.Resources.StatTxtEreignisseWerdenGelesen_Start, 3000, AnzeigeMode.Normal);
+                ShowStatusText(Properties.Resources.StatTxtEreignisseWerdenGelesen_Start, 3000, AnzeigeMode.INFO);
             }
             else
             {
-                ShowStatusText(String.Format(Properties.Resources.StatTxtFehlerGetEreignis, AStatus), 3000, AnzeigeMode.Error);
+                ShowStatusText(String.Format(Properties.Resources.StatTxtFehlerGetEreignis, AStatus), 3000, AnzeigeMode.ERROR);
             }
             // Recorded even when the request failed to start.
             LastZeitVon = ZeitVon;
@@ -391,16 +390,16 @@ namespace EreignisAnzeige
             float progress;
             // Abbruch is passed on every poll, so closing the control cancels a running transfer.
             AktFTPAuftragsStatus = SWC.FTP_GetProgress(EventReadHandle, out progress, Abbruch);
-            if (AktFTPAuftragsStatus == AuftragsStatus.busy)
+            if (AktFTPAuftragsStatus == AuftragsStatus.Busy)
             {
-                ShowStatusText(String.Format(Properties.Resources.StatTxtEreignisseWerdenGelesen, progress), 3000, AnzeigeMode.Normal);
+                ShowStatusText(String.Format(Properties.Resources.StatTxtEreignisseWerdenGelesen, progress), 3000, AnzeigeMode.INFO);
             }
-            else if (AktFTPAuftragsStatus >= AuftragsStatus.done)
+            else if (AktFTPAuftragsStatus >= AuftragsStatus.Finished)
             {
                 Timer.Stop();
                 object list;
                 AktFTPAuftragsStatus = SWC.FTP_GetData(EventReadHandle, typeof(List<Garneno_Ereignis>), out list);
-                if (AktFTPAuftragsStatus >= AuftragsStatus.done)
+                if (AktFTPAuftragsStatus >= AuftragsStatus.Finished)
                 {
                     List<Garneno_Ereignis> EreignisSubList = (List<Garneno_Ereignis>)list;
                     // A category change since the last completed fetch replaces the list instead
@@ -429,7 +428,7 @@ namespace EreignisAnzeige
                 // This status is reported as "no newer events" with a short green message instead
                 // of an error.
                 if (AktFTPAuftragsStatus != (AuftragsStatus)(-10023))   // kein Error, nur wenig Daten zur Übertragung vorhanden?
-                    ShowStatusText(String.Format(Properties.Resources.StatTxtFehlerGetEreignis, AktFTPAuftragsStatus), 3000, AnzeigeMode.Error);
+                    ShowStatusText(String.Format(Properties.Resources.StatTxtFehlerGetEreignis, AktFTPAuftragsStatus), 3000, AnzeigeMode.ERROR);
                 else
                     ShowStatusText(Properties.Resources.StatTxtKeineNeuerenEreignisse, 1000, AnzeigeMode.OK);
             }
@@ -471,7 +470,7 @@ namespace EreignisAnzeige
                 {
                     // A fetch is started only when no transfer is running. Otherwise it is retried
                     // after 1 s instead of overlapping a running request.
-                    if ((AktFTPAuftragsStatus >= AuftragsStatus.done) || (AktFTPAuftragsStatus < 0))
+                    if ((AktFTPAuftragsStatus >= AuftragsStatus.Finished) || (AktFTPAuftragsStatus < 0))
                     {
                         StartGetEreignisse();
                         AutoUpdateTimer.Interval = new TimeSpan(0, 0, 10);
@@ -494,13 +493,12 @@ namespace EreignisAnzeige
         {
             StatusText.Text = Text;
             Brush NewBackground = Brushes.Beige;
-            // Each mode is shifted by one so that the comments beside the cases give the raw
-            // values: Error -1, Normal 0, OK 1.
+            // Mode and the cases are shifted by the same one: ERROR red, INFO beige, OK lime.
             switch ((int)Mode + 1)
             {
-                case (int)AnzeigeMode.Error + 1: NewBackground = Brushes.Red; break;   //  -1
-                case (int)AnzeigeMode.Normal + 1: NewBackground = Brushes.Beige; break; //   0
-                case (int)AnzeigeMode.OK + 1: NewBackground = Brushes.Lime; break;  // 1
+                case (int)AnzeigeMode.ERROR + 1: NewBackground = Brushes.Red; break;
+                case (int)AnzeigeMode.INFO + 1: NewBackground = Brushes.Beige; break;
+                case (int)AnzeigeMode.OK + 1: NewBackground = Brushes.Lime; break;
             }
             StatusText.Background = NewBackground;
             Statusbar.Background = NewBackground;

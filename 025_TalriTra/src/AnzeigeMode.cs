@@ -3,5 +3,5 @@ namespace TalriTra
     /// <summary>
     /// Art einer Statusmeldung (Farbe der Statuszeile).
     /// </summary>
-    public enum AnzeigeMode { ERROR, INFO, OK }
+    public enum AnzeigeMode { ERROR, INFO, OK, WARNING }
 }

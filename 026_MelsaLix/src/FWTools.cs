@@ -32,7 +32,7 @@ namespace MelsaLix
         /// PropertyChanged writes every keystroke to the source instead of waiting for focus loss,
         /// so the rule also runs on every keystroke.
         /// </summary>
-        public static void BindTextBox(TextBox TB, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindTextBox(TextBox TB, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -65,7 +65,7 @@ namespace MelsaLix
         /// Same pattern as BindTextBox, aimed at the UpDown's Value. The overload below does the
         /// same for SW_WPF_Controls.UpDown.
         /// </summary>
-        public static void BindUpDown(Syncfusion.Windows.Shared.UpDown UD, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindUpDown(Syncfusion.Windows.Shared.UpDown UD, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -80,7 +80,7 @@ namespace MelsaLix
         {
             BindingOperations.ClearBinding(UD, Syncfusion.Windows.Shared.UpDown.ValueProperty);
         }
-        public static void BindUpDown(SW_WPF_Controls.UpDown UD, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindUpDown(SW_WPF_Controls.UpDown UD, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -96,7 +96,7 @@ namespace MelsaLix
             BindingOperations.ClearBinding(UD, SW_WPF_Controls.UpDown.ValueProperty);
         }
 
-        public static void BindIntegerTextBox(Syncfusion.Windows.Shared.IntegerTextBox ITB, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindIntegerTextBox(Syncfusion.Windows.Shared.IntegerTextBox ITB, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -112,7 +112,7 @@ namespace MelsaLix
             BindingOperations.ClearBinding(IT, Syncfusion.Windows.Shared.IntegerTextBox.ValueProperty);
         }
 
-        public static void BindDoubleTextBox(Syncfusion.Windows.Shared.DoubleTextBox DTB, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindDoubleTextBox(Syncfusion.Windows.Shared.DoubleTextBox DTB, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -131,7 +131,7 @@ namespace MelsaLix
         /// <summary>
         /// Binds DateTimeProperty, not a Value property as the other editors do.
         /// </summary>
-        public static void BindDateTimeEdit(Syncfusion.Windows.Shared.DateTimeEdit DTE, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindDateTimeEdit(Syncfusion.Windows.Shared.DateTimeEdit DTE, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -147,7 +147,7 @@ namespace MelsaLix
             BindingOperations.ClearBinding(DT, Syncfusion.Windows.Shared.DateTimeEdit.DateTimeProperty);
         }
 
-        public static void BindDateTimeUpDown(Xceed.Wpf.Toolkit.DateTimeUpDown DT, object SourceObj, string SourcePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindDateTimeUpDown(Xceed.Wpf.Toolkit.DateTimeUpDown DT, object SourceObj, string SourcePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -174,7 +174,7 @@ namespace MelsaLix
         /// itself. The notify flags raise SourceUpdated and TargetUpdated on the combo box for
         /// handlers that react to either direction.
         /// </summary>
-        public static void BindComboBox(ComboBox CB, object SourceObj, string SourcePropertyName, string SelectedValuePropertyName, IValueConverter Converter, ValidationRule VR)
+        public static void BindComboBox(ComboBox CB, object SourceObj, string SourcePropertyName, string SelectedValuePropertyName, IValueConverter Converter = null, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -198,7 +198,7 @@ namespace MelsaLix
         /// Binds the item object itself, so the source value must equal one of the items for a
         /// selection to show.
         /// </summary>
-        public static void BindComboBox(ComboBox CB, object SourceObj, string SourcePropertyName, ValidationRule VR)
+        public static void BindComboBox(ComboBox CB, object SourceObj, string SourcePropertyName, ValidationRule VR = null)
         {
             Binding nb = new Binding(SourcePropertyName);
             nb.Mode = BindingMode.TwoWay;
@@ -317,6 +317,8 @@ namespace MelsaLix
             return E.Parent as System.Windows.Window;
         }
 
+        public static void ShowDGCellInErrorStyle(System.Windows.Controls.DataGrid DG, int ColNr, int RowNr, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip)
+            => ShowDGCellInErrorStyle(DG, ColNr, RowNr, HasError, ErrorColor, ErrorToolTip, System.Windows.Media.Colors.White, null);
         /// <summary>
         /// ColNr and RowNr are zero-based indexes into Columns and Items. Fetching the cell may
         /// scroll the grid, and nothing is styled if no cell comes back.
@@ -327,11 +329,13 @@ namespace MelsaLix
             if (C != null)
                 ShowControlInErrorStyle(C, HasError, ErrorColor, ErrorToolTip, NormalColor, NormalToolTip);
         }
+        public static void ShowControlInErrorStyle(System.Windows.Controls.Control CL, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip)
+            => ShowControlInErrorStyle(CL, HasError, ErrorColor, ErrorToolTip, System.Windows.Media.Colors.White);
         /// <summary>
         /// Tooltip, background and a black foreground are set in both states, so a call with
         /// HasError false fully undoes an earlier error style.
         /// </summary>
-        public static void ShowControlInErrorStyle(System.Windows.Controls.Control CL, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip, System.Windows.Media.Color NormalColor, string NormalToolTip)
+        public static void ShowControlInErrorStyle(System.Windows.Controls.Control CL, bool HasError, System.Windows.Media.Color ErrorColor, string ErrorToolTip, System.Windows.Media.Color NormalColor, string NormalToolTip = null)
         {
             if (HasError)
             {

@@ -17,7 +17,7 @@ namespace MelsaLix
         /// The message is the caller's ErrorText, which stays null unless it is set through the
         /// constructor or the property.
         /// </summary>
-        public static ValidationResult Check(object value, string ErrorText)
+        public static ValidationResult Check(object value, string ErrorText = null)
         {
             if (value is null)
                 return new ValidationResult(false, ErrorText);

@@ -14,7 +14,7 @@ namespace MelsaLix
         {
             this.ErrorText = ErrorText;
         }
-        public static ValidationResult Check(object value, string ErrorText)
+        public static ValidationResult Check(object value, string ErrorText = null)
         {
             // Servername mit optionalem Port
             if (value is null)

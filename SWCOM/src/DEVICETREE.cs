@@ -185,6 +185,7 @@ namespace SWCOM
         [XmlAttribute] public ushort ID { get; set; }
         [XmlAttribute] public string Name { get; set; } = String.Empty;
         [XmlAttribute] public ushort TypNr { get; set; }
+        [XmlAttribute] public int Version { get; set; }
         [XmlAttribute] public string Bereich { get; set; } = String.Empty;
         [XmlAttribute] public string Standort { get; set; } = String.Empty;
         [XmlAttribute] public string Description { get; set; } = String.Empty;
@@ -211,6 +212,13 @@ namespace SWCOM
         /// Modbus devices have the type numbers 2500..3499.
         /// </summary>
         public bool IsModbusDevice { get { return TypNr >= 2500 && TypNr < 3500; } }
+    }
+
+    /// <summary>
+    /// A device on a PNET bus.
+    /// </summary>
+    public class Gerät_PNET : Gerät
+    {
     }
 
     /// <summary>

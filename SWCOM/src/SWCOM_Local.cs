@@ -15,7 +15,7 @@ namespace SWCOM
     /// its entry (IPAdr:Port, the 023 transport PQM_Com), opened at its first job and again after
     /// it was lost; the jobs of a collector go over it one after the other.
     /// </summary>
-    public class SWCOM_Local
+    public partial class SWCOM_Local : SWCOM_Base
     {
         public const string DeviceTreeFilename = "DEVICETREE.XML";
 
