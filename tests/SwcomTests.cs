@@ -212,6 +212,59 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The event log of a device as 016 (EreignisAnzeige) fetches it: start, poll the progress,
+        /// take the list; times are sent and logged in UTC and shown in local time.
+        /// </summary>
+        [Fact]
+        public void EventLog_FetchedForTimeRangeAndCategory()
+        {
+            int port = FreePort();
+            WriteTree(port);
+            PqmGateway.Gateway gateway = StandIn(port, "coupler 3 1000 100 000103 PNET PNET-Koppler",
+                "event 3 5 2024-03-01 07:00:00;1;1;1;0;0;Vorher",
+                "event 3 5 2024-03-01 08:05:00;2;1;1;0;1;Grenzwert U L1; 253 V",
+                "event 3 5 2024-03-01 08:06:00;3;101;0;2;0;Grenzwert U L1",
+                "event 3 5 2024-03-01 09:00:00;4;100;1;0;0;Server");
+            var swc = new SWCOM_Local();
+            Func<ushort, ushort, Kategorie, object> fetch = (bk, gr, k) =>
+            {
+                int handle;
+                AuftragsStatus status = swc.FTP_EREIGNISSE_StartGetData(bk, gr, (ushort)k, new DateTime(2024, 3, 1, 8, 0, 0, DateTimeKind.Utc), new DateTime(2024, 3, 1, 9, 0, 0, DateTimeKind.Utc), out handle);
+                if (status != AuftragsStatus.Busy) return status;
+                float progress = 0;
+                WaitUntil(() => (status = swc.FTP_GetProgress(handle, out progress, false)) != AuftragsStatus.Busy);
+                if (status != AuftragsStatus.Finished) return status;
+                Assert.Equal(100f, progress);
+                object list;
+                Assert.Equal(AuftragsStatus.Finished, swc.FTP_GetData(handle, typeof(List<Garneno_Ereignis>), out list));
+                object again;
+                Assert.Equal((AuftragsStatus)(int)eStatus.ErrKeinAuftrag, swc.FTP_GetData(handle, typeof(List<Garneno_Ereignis>), out again));
+                return list;
+            };
+            try
+            {
+                Assert.Null(swc.Start(DeviceTreeSource.LocalFile, ""));
+                var all = (List<Garneno_Ereignis>)fetch(3, 5, Kategorie.Alle);
+                Assert.Equal(new uint[] { 2, 3, 4 }, all.Select(e => e.ID));
+                Assert.IsType<Garneno_Ereignis_T01>(all[0]);
+                Assert.Equal("Grenzwert U L1; 253 V", all[0].Text);
+                Assert.Equal(new DateTime(2024, 3, 1, 8, 5, 0, DateTimeKind.Utc).ToLocalTime(), all[0].Zeitstempel);
+                Assert.True(all[0].Zustand);
+                Assert.Equal(Kategorie.PCD_Steuergeräte, all[1].Kategorie);
+                Assert.Equal(2u, all[1].VerweisID);
+                Assert.Equal(new uint[] { 4 }, ((List<Garneno_Ereignis>)fetch(3, 5, Kategorie.Serversystem)).Select(e => e.ID));
+
+                Assert.Equal((AuftragsStatus)(int)eStatus.DevErrGeraetAntwortetNicht, fetch(3, 6, Kategorie.Alle));
+                Assert.Equal((AuftragsStatus)(int)eStatus.ErrNotConnected, fetch(4, 5, Kategorie.Alle));
+            }
+            finally
+            {
+                swc.Stop();
+                gateway.Stop();
+            }
+        }
+
         [Fact]
         public void UnreachableCollector_JobsEndWithErrorStatus()
         {

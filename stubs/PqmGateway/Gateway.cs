@@ -3,8 +3,9 @@
 // Modbus jobs to simulated Modbus RTU slaves that keep their holding registers, and answers PNET
 // reads and writes from the configured memory of its PNET devices. Only on 127.0.0.1.
 // It also stands in for the data collector (EMIS 1500 / PQM 1588) that SWCOM's jobs go to: device
-// requests for the text of a data point (SPEC: names and units) and the alarm protocol from a
-// time and reference id on (EMIS command 0x0110), both from its configuration.
+// requests for the text of a data point (SPEC: names and units), a device's event log for a time
+// range (job type 2) and the alarm protocol from a time and reference id on (EMIS command
+// 0x0110), all from its configuration.
 //
 // Frame in both directions (numbers high byte first): Handle (2), protocol code (2), length of the
 // rest (2), then the data. Device errors are answered with protocol 0x11 (general answer) and the
@@ -44,6 +45,8 @@ namespace PqmGateway
         public Dictionary<Tuple<byte, byte>, Dictionary<ushort, byte[]>> PnetDevices = new Dictionary<Tuple<byte, byte>, Dictionary<ushort, byte[]>>();
         /// <summary>Texts of data points of the collector's devices, by coupler, device (GR) and DP.</summary>
         public Dictionary<Tuple<byte, byte, ushort>, string> Specs = new Dictionary<Tuple<byte, byte, ushort>, string>();
+        /// <summary>Event logs of the collector's devices: coupler, device (GR), time and the line as sent.</summary>
+        public List<Tuple<byte, byte, DateTime, string>> Events = new List<Tuple<byte, byte, DateTime, string>>();
         /// <summary>The collector's alarm protocol: time, reference id and the line as sent.</summary>
         public List<Tuple<DateTime, ushort, string>> Alarms = new List<Tuple<DateTime, ushort, string>>();
 
@@ -99,6 +102,14 @@ namespace PqmGateway
                             Alarms.Add(Tuple.Create(DateTime.ParseExact(a[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), ushort.Parse(a[1]), entry));
                             break;
                         }
+                    case "event":
+                        {
+                            f = new Regex(@"\s+").Split(line, 4);
+                            string[] e = f[3].Split(';');
+                            if (e.Length < 7) throw new FormatException("event entry with 7 fields expected");
+                            Events.Add(Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), DateTime.ParseExact(e[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), f[3]));
+                            break;
+                        }
                     default:
                         throw new FormatException("unknown entry " + f[0]);
                 }
@@ -126,7 +137,7 @@ namespace PqmGateway
         // Protocol codes (CalsaVo.eProtokoll) and device error numbers (CalsaVo.eStatus = -1000 - n).
         const ushort PNET = 0x10, ALLGEMEINE_ANTWORT = 0x11, GERAET = 0x12, EMIS = 0x20, MODBUS = 0x60;
         const ushort EMIS_BUSKOPPLERLISTE = 258, EMIS_ALARMPROTOKOLL = 0x0110;
-        const byte SPEC = 1;
+        const byte SPEC = 1, EREIGNISSE = 2;
         const ushort GERAET_ANTWORTET_NICHT = 1, PROTOKOLLFEHLER = 6, BUSKOPPLER_NICHT_ERREICHBAR = 7, PROTOKOLL_UNBEKANNT = 129;
 
         readonly Config cfg;
@@ -261,11 +272,13 @@ namespace PqmGateway
 
         /// <summary>
         /// Device request: coupler, device (GR), data point (2), job type (1: SPEC, the text of the
-        /// data point). Answers the coupler byte and the text (code page 1252).
+        /// data point; 2: the event log, category 2, from and to 4 each). Answers the coupler byte
+        /// and the text (code page 1252).
         /// </summary>
         byte[] Geraet(byte[] data, out ushort error)
         {
             error = PROTOKOLLFEHLER;
+            if (data.Length >= 13 && data[4] == EREIGNISSE) return Ereignisse(data, out error);
             if (data.Length < 5 || data[4] != SPEC) return null;
             error = BUSKOPPLER_NICHT_ERREICHBAR;
             if (!cfg.Couplers.Any(c => c.ID == data[0])) return null;
@@ -273,6 +286,32 @@ namespace PqmGateway
             string text;
             if (!cfg.Specs.TryGetValue(Tuple.Create(data[0], data[1], (ushort)(data[2] << 8 | data[3])), out text)) return null;
             return new[] { data[0] }.Concat(Encoding.GetEncoding(1252).GetBytes(text)).ToArray();
+        }
+
+        /// <summary>
+        /// The event log of a device: the entries from the first to the second time (seconds since
+        /// 1980, UTC, both included) of the category (0: all) as lines (CR LF between them); as
+        /// many as fit in one frame. A device with no entry in the configuration does not answer.
+        /// </summary>
+        byte[] Ereignisse(byte[] data, out ushort error)
+        {
+            error = BUSKOPPLER_NICHT_ERREICHBAR;
+            if (!cfg.Couplers.Any(c => c.ID == data[0])) return null;
+            error = GERAET_ANTWORTET_NICHT;
+            if (!cfg.Events.Any(e => e.Item1 == data[0] && e.Item2 == data[1])) return null;
+            Func<int, DateTime> time = i => new DateTime(1980, 1, 1).AddSeconds((uint)(data[i] << 24 | data[i + 1] << 16 | data[i + 2] << 8 | data[i + 3]));
+            ushort kategorie = (ushort)(data[5] << 8 | data[6]);
+            DateTime von = time(7), bis = time(11);
+            var r = new List<byte> { data[0] };
+            Encoding enc = Encoding.GetEncoding(1252);
+            foreach (var e in cfg.Events.Where(e => e.Item1 == data[0] && e.Item2 == data[1] && e.Item3 >= von && e.Item3 <= bis))
+            {
+                if (kategorie != 0 && e.Item4.Split(';')[2] != kategorie.ToString()) continue;
+                byte[] b = enc.GetBytes((r.Count > 1 ? "\r\n" : "") + e.Item4);
+                if (r.Count + b.Length > 60000) break;
+                r.AddRange(b);
+            }
+            return r.ToArray();
         }
 
         /// <summary>

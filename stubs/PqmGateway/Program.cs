@@ -22,8 +22,8 @@ namespace PqmGateway
             Config cfg = Config.Load(file);
             var gateway = new Gateway(cfg);
             gateway.Start(port);
-            Console.WriteLine("PQM stand-in on 127.0.0.1:{0} ({1}): {2} couplers, {3} Modbus slaves, {4} PNET devices, {5} data point texts, {6} alarm entries",
-                port, file, cfg.Couplers.Count, cfg.ModbusSlaves.Count, cfg.PnetDevices.Count, cfg.Specs.Count, cfg.Alarms.Count);
+            Console.WriteLine("PQM stand-in on 127.0.0.1:{0} ({1}): {2} couplers, {3} Modbus slaves, {4} PNET devices, {5} data point texts, {6} alarm entries, {7} event entries",
+                port, file, cfg.Couplers.Count, cfg.ModbusSlaves.Count, cfg.PnetDevices.Count, cfg.Specs.Count, cfg.Alarms.Count, cfg.Events.Count);
             string line;
             while ((line = Console.ReadLine()) != null)
             {

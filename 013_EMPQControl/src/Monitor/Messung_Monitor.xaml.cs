@@ -7,14 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using AWP;
-using AWP.ClassWebsocket;
-using AWP.Equot;
-using AWP.HTTP;
-using AWP_IO;
-using AWP_SWCOM;
 using DiagrammController;
-using DRAMENO_NS;
 using Diagramm;
 using MelsaLix;
 using TalriTra;
@@ -23,13 +16,10 @@ using SWCOM;
 using SWTOOLS;
 using ChartValueAxis = Syncfusion.UI.Xaml.Charts.ChartValueAxis;
 using Syncfusion.UI.Xaml.Charts;
-using EMPQ_Settings;
 using System.Windows.Documents;
 using CALSAVO;
 using Stream = System.IO.Stream;
 using System.IO;
-using WpfPageSwitcher;
-using EMPQ_Settings_NS;
 
 namespace EMPQ_Control.Monitor
 {

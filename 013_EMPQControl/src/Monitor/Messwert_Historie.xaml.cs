@@ -16,9 +16,9 @@ using DiagrammController;
 
 using EreignisAnzeige;
 
-using FRAKO_Interfaces;
+using GARNENO_Interfaces;
 
-using FRAKO_Passwort;
+using GARNENO_Passwort;
 
 using DrameNo;
 
