@@ -13,10 +13,10 @@ namespace EMPQ_Control
     /// </summary>
     public partial class S0_OutputConfigControl : UserControl
     {
-        public static readonly DependencyProperty Source_IDProperty = DependencyProperty.Register("Source_ID", typeof(ushort), typeof(S0_OutputConfigControl), new UIPropertyMetadata((ushort)0));
+        public static readonly DependencyProperty Source_IDProperty = DependencyProperty.Register("Source_ID", typeof(ushort), typeof(S0_OutputConfigControl), new UIPropertyMetadata((ushort)0, (d, e) => (d as S0_OutputConfigControl).ShowOutputType()));
         public static readonly DependencyProperty PulseValencyInKWhProperty = DependencyProperty.Register("PulseValencyInKWh", typeof(double), typeof(S0_OutputConfigControl), new UIPropertyMetadata(1.0));
         public static readonly DependencyProperty StateNameProperty = DependencyProperty.Register("StateName", typeof(string), typeof(S0_OutputConfigControl), new UIPropertyMetadata(string.Empty));
-        public static readonly DependencyProperty StateIsInvertedProperty = DependencyProperty.Register("StateIsInverted", typeof(bool), typeof(S0_OutputConfigControl), new UIPropertyMetadata(false, (d, e) => (d as S0_OutputConfigControl).ShowOutputType()));
+        public static readonly DependencyProperty StateIsInvertedProperty = DependencyProperty.Register("StateIsInverted", typeof(bool), typeof(S0_OutputConfigControl), new UIPropertyMetadata(false));
 
         public ushort Source_ID
         {
@@ -68,9 +68,11 @@ namespace EMPQ_Control
             FWTools.BindDoubleTextBox(tbPulseValencyInKWh, this, "PulseValencyInKWh");
             FWTools.BindTextBox(tbState_Name, this, "StateName");
             FWTools.BindCheckBox(cbStateIsInverted, this, "StateIsInverted");
-            Loaded += (s, e) => ShowOutputType();
         }
 
+        /// <summary>
+        /// An output with a measuring point shows its pulse tab, one without its state tab.
+        /// </summary>
         private void ShowOutputType()
         {
             SelectedOutputType = Source_ID == 0 ? SelectedOutputType.State : SelectedOutputType.Pulse;
