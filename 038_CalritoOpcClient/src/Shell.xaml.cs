@@ -427,7 +427,7 @@ namespace Calrito.Opc.Client
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                 {
                     this.dockManager.SaveLayout(ms);
-                    System.IO.File.WriteAllBytes(ApplicationManagement.FilePathLayout, ms.GetBuffer());
+                    System.IO.File.WriteAllBytes(ApplicationManagement.FilePathLayout, ms.ToArray());
                 }
             }
             catch (Exception ex)

@@ -55,11 +55,11 @@ namespace Calrito.Opc.Client.AddressSpaceModeler
         }
 
         /// <summary>
-        /// Only an empty tree is guarded; the node at index 2 is taken as the node sets parent.
+        /// The node at index 2 is taken as the node sets parent; a tree without it is left as it is.
         /// </summary>
         public void SelectNodeSetsParent()
         {
-            if (ObjectsTree.Nodes.Count == 0)
+            if (ObjectsTree.Nodes.Count < 3)
             {
                 return;
             }
@@ -74,7 +74,7 @@ namespace Calrito.Opc.Client.AddressSpaceModeler
         /// </summary>
         public void SelectNode(NodeId nodeId)
         {
-            if (ObjectsTree.Nodes.Count == 0)
+            if (ObjectsTree.Nodes.Count < 4)
             {
                 return;
             }

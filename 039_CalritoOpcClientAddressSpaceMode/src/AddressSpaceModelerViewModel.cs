@@ -8,10 +8,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Regions;
 using Calrito.Opc.Client.AddressSpaceModeler.ComponentModel;
-using Calrito.Opc.Client.ControlLibrary.Settings;
-using Calrito.Opc.Client.ControlLibrary.Theming;
 using Calrito.Opc.Client.ControlLibrary.Validation;
 using Calrito.Opc.Client.Interfaces.ViewModel;
 using Calrito.Opc.Client.Model;
@@ -25,7 +22,6 @@ using StatusCode = Calrito.Opc.Ua.Toolkit.StatusCode;
 using Application = Calrito.Opc.Ua.Toolkit.Application;
 using Application2 = System.Windows.Application;
 using Calrito.Opc.Client.Interfaces.Services.DialogService;
-using Calrito.Opc.Client.ControlLibrary.Properties;
 
 namespace Calrito.Opc.Client.AddressSpaceModeler
 {
@@ -2006,7 +2002,7 @@ namespace Calrito.Opc.Client.AddressSpaceModeler
                 _selectedItem = value;
                 // Evaluates the command when the selection changes. The notifications below
                 // refresh every CanAdd binding that depends on SelectedItem.
-                _addNodeCommand.CanExecute(null);
+                AddNodeCommand.CanExecute(null);
 
                 OnPropertyChanged("SelectedItem");
                 OnPropertyChanged("CanAddObjectType");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calrito.Opc.Client.AddressSpaceModeler.ComponentModel;
-using Calrito.Opc.Client.AddressSpaceModeler.EqualityComparers;
 using Calrito.Opc.Client.Services;
 using Calrito.Opc.Client.UIModel.MVVM;
 using Calrito.Opc.Ua.Toolkit;
@@ -128,6 +127,30 @@ namespace Calrito.Opc.Client.AddressSpaceModeler.ComponentModel
         protected virtual void SetForceSelection(ReferenceDescriptionNode referenceDescriptionNode)
         {
             
+        }
+    }
+
+    /// <summary>
+    /// Browses the node again even when it already holds its children, so they show the server's
+    /// current state.
+    /// </summary>
+    public class ForceExpandStrategy : BrowseExpandStrategy
+    {
+        public ForceExpandStrategy(Session session, ReferenceDescriptionNode referenceDescriptionNode, BrowseOptions browseOptions)
+            : base(session, referenceDescriptionNode, browseOptions)
+        {
+        }
+
+        public ForceExpandStrategy(Session session, ReferenceDescriptionNode referenceDescriptionNode)
+            : base(session, referenceDescriptionNode)
+        {
+        }
+
+        public override void Expand()
+        {
+            // Without children the browse below is not skipped as already done.
+            ReferenceDescriptionNode.Children.Clear();
+            base.Expand();
         }
     }
 
