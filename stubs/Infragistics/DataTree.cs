@@ -1,11 +1,14 @@
 // Stand-in for the Infragistics WPF data tree (XamDataTree, XAML namespace http://schemas.infragistics.com/xaml), its
-// drag and drop manager and the data presenter types that the model designer (039) uses. The tree is a WPF TreeView over
-// its own nodes: one XamDataTreeNode for each item of ItemsSource and, below it, for each item of the item's collection
-// named by ChildrenMemberPath, kept up to date as those collections change. A node's control (XamDataTreeNodeControl, a
-// TreeViewItem styled by NodeStyle) has the node as its DataContext and shows it with NodeTemplate. One node at a time
-// is selected. Drag and drop runs on WPF's own DragDrop: the events go to the DragSource of the dragged element.
+// drag and drop manager and the data presenter types that the model designer (039) uses. The tree keeps its own nodes:
+// one XamDataTreeNode for each item of ItemsSource and, below it, for each item of the item's collection named by
+// ChildrenMemberPath, kept up to date as those collections change. It shows the nodes of expanded parents as one flat,
+// indented list of node controls (XamDataTreeNodeControl, styled by NodeStyle, its template a Grid holding the expansion
+// indicator and the node shown with NodeTemplate); a node control has its node as DataContext. One node at a time is
+// selected, by a click or by code. Drag and drop runs on WPF's own DragDrop: the events go to the DragSource of the
+// dragged element.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -15,6 +18,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
+using Infragistics.Controls.Primitives;
 
 namespace Infragistics.Controls.Menus
 {
@@ -23,6 +28,7 @@ namespace Infragistics.Controls.Menus
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(XamDataTree),
             new PropertyMetadata(null, (d, e) => ((XamDataTree)d).Watch(((XamDataTree)d).Nodes, e.NewValue as IEnumerable, null)));
 
+        private readonly ObservableCollection<XamDataTreeNode> visible = new ObservableCollection<XamDataTreeNode>();
         private XamDataTreeNode[] shownSelection = new XamDataTreeNode[0];
 
         public XamDataTree()
@@ -30,7 +36,7 @@ namespace Infragistics.Controls.Menus
             Nodes = new ObservableCollection<XamDataTreeNode>();
             SelectionSettings = new TreeSelectionSettings();
             SelectionSettings.SelectedNodes.CollectionChanged += SelectionChanged;
-            Content = new NodeTreeView { ItemsSource = Nodes };
+            Content = new ScrollViewer { Content = new NodeList { ItemsSource = visible } };
         }
 
         public event EventHandler<InitializeNodeEventArgs> InitializeNode;
@@ -68,6 +74,22 @@ namespace Infragistics.Controls.Menus
             if (observable != null) observable.CollectionChanged += (s, e) => { if (parent != null || items == ItemsSource) Fill(nodes, items, parent); };
         }
 
+        /// <summary>Lists the nodes whose parents are all expanded, each after its parent.</summary>
+        internal void ShowNodes()
+        {
+            visible.Clear();
+            Show(Nodes);
+        }
+
+        private void Show(IEnumerable<XamDataTreeNode> nodes)
+        {
+            foreach (var node in nodes)
+            {
+                visible.Add(node);
+                if (node.IsExpanded) Show(node.Nodes);
+            }
+        }
+
         private void Fill(ObservableCollection<XamDataTreeNode> nodes, IEnumerable items, XamDataTreeNode parent)
         {
             var list = items == null ? new object[0] : items.Cast<object>().ToArray();
@@ -82,6 +104,8 @@ namespace Infragistics.Controls.Menus
                 }
                 else if (nodes.IndexOf(node) != i) nodes.Move(nodes.IndexOf(node), i);
             }
+
+            ShowNodes();
         }
 
         internal void OnExpansionChanged(XamDataTreeNode node)
@@ -98,7 +122,7 @@ namespace Infragistics.Controls.Menus
                 SelectedNodesCollectionChanged(this, new NodeSelectionEventArgs { CurrentSelectedNodes = SelectionSettings.SelectedNodes });
         }
 
-        private class NodeTreeView : TreeView
+        private class NodeList : ItemsControl
         {
             protected override DependencyObject GetContainerForItemOverride() { return new XamDataTreeNodeControl(); }
             protected override bool IsItemItsOwnContainerOverride(object item) { return item is XamDataTreeNodeControl; }
@@ -147,6 +171,7 @@ namespace Infragistics.Controls.Menus
         public NodesManager Manager { get; private set; }
         public ObservableCollection<XamDataTreeNode> Nodes { get; private set; }
         public XamDataTreeNodeControl Control { get; internal set; }
+        public int Level { get { return Manager.ParentNode == null ? 0 : Manager.ParentNode.Level + 1; } }
 
         public bool IsExpanded
         {
@@ -156,6 +181,7 @@ namespace Infragistics.Controls.Menus
                 if (isExpanded == value) return;
                 isExpanded = value;
                 Changed("IsExpanded");
+                Tree.ShowNodes();
                 Tree.OnExpansionChanged(this);
             }
         }
@@ -200,8 +226,28 @@ namespace Infragistics.Controls.Menus
         }
     }
 
-    public class XamDataTreeNodeControl : TreeViewItem
+    public class XamDataTreeNodeControl : ContentControl
     {
+        public XamDataTreeNodeControl()
+        {
+            var grid = new FrameworkElementFactory(typeof(Grid));
+            grid.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
+            var panel = new FrameworkElementFactory(typeof(StackPanel), "panel");
+            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            panel.SetBinding(MarginProperty, new Binding("Level") { Converter = new Indent() });
+            var indicator = new FrameworkElementFactory(typeof(ExpansionIndicator));
+            indicator.SetValue(ContentProperty, "+");
+            indicator.SetValue(WidthProperty, 16.0);
+            indicator.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsExpanded") { Mode = BindingMode.TwoWay });
+            indicator.SetBinding(VisibilityProperty, new Binding("Nodes.Count") { Converter = new Indent() });
+            panel.AppendChild(indicator);
+            panel.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+            grid.AppendChild(panel);
+            var selected = new DataTrigger { Binding = new Binding("IsSelected"), Value = true };
+            selected.Setters.Add(new Setter(Panel.BackgroundProperty, SystemColors.HighlightBrush, "panel"));
+            Template = new ControlTemplate(typeof(XamDataTreeNodeControl)) { VisualTree = grid, Triggers = { selected } };
+        }
+
         public XamDataTreeNode Node { get; private set; }
 
         internal void Attach(XamDataTreeNode node)
@@ -209,20 +255,25 @@ namespace Infragistics.Controls.Menus
             Node = node;
             node.Control = this;
             if (node.Tree.NodeStyle != null) Style = node.Tree.NodeStyle;
-            Header = node;
-            HeaderTemplate = node.Tree.NodeTemplate;
-            ItemsSource = node.Nodes;
-            SetBinding(IsExpandedProperty, new Binding("IsExpanded") { Source = node, Mode = BindingMode.TwoWay });
-            SetBinding(IsSelectedProperty, new Binding("IsSelected") { Source = node, Mode = BindingMode.TwoWay });
+            Content = node;
+            ContentTemplate = node.Tree.NodeTemplate;
         }
 
-        protected override DependencyObject GetContainerForItemOverride() { return new XamDataTreeNodeControl(); }
-        protected override bool IsItemItsOwnContainerOverride(object item) { return item is XamDataTreeNodeControl; }
-
-        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.PrepareContainerForItemOverride(element, item);
-            ((XamDataTreeNodeControl)element).Attach((XamDataTreeNode)item);
+            base.OnMouseLeftButtonDown(e);
+            Node.IsSelected = true;
+        }
+
+        /// <summary>A node's indentation by its level, and the indicator shown only for a node with children.</summary>
+        private class Indent : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                return targetType == typeof(Thickness) ? new Thickness(16 * (int)value, 0, 0, 0) : (object)((int)value > 0 ? Visibility.Visible : Visibility.Hidden);
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) { return value; }
         }
     }
 

@@ -53,6 +53,7 @@ namespace Calrito.Opc.Ua.Toolkit.Client
 
     internal class SimulatedServer
     {
+        private static readonly NodeId Designer = new NodeId("ModelDesigner", 2);
         internal static readonly SimulatedServer Instance = new SimulatedServer();
 
         private class Node
@@ -72,7 +73,6 @@ namespace Calrito.Opc.Ua.Toolkit.Client
 
         private readonly Dictionary<NodeId, Node> nodes = new Dictionary<NodeId, Node>();
         private readonly List<Reference> references = new List<Reference>();
-        private static readonly NodeId Designer = new NodeId("ModelDesigner", 2);
 
         private SimulatedServer()
         {
