@@ -80,9 +80,11 @@ namespace Calrito.Opc.Client.Model.Implementations
             OnPropertyChanged("IsModelDesignerButtonChecked");
         }
 
+        /// <summary>A view was closed: the designer's menu check follows it, and the first document takes the focus.</summary>
         public void NotifyCloseViewFor(IViewModel viewModel)
         {
             if (viewModel == modelDesigner) IsModelDesignerButtonChecked = false;
+            Shell.ActivateFirstDocument();
         }
 
         public void ViewsAreOpenPropertiesChanges()
