@@ -43,6 +43,8 @@ namespace Tests
 
         public StreamWriter Input => p.StandardInput;
 
+        public int ExitCode => p.ExitCode;
+
         /// <summary>Fails if done does not hold within the time or the program ends before.</summary>
         public void WaitUntil(Func<bool> done, int milliseconds)
         {

@@ -22,18 +22,30 @@ namespace Tests
             public Gateway()
             {
                 pqm = new CalsaVoTests.Pqm("coupler 2 2500 100 000102 MODBUS Modbus-Koppler", "modbus 2 1");
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                Port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-
-                server = new ConsoleProgram(ConsoleProgram.PartExe("031_ModbusTCPServer", "ModbusTCPServer.exe"), "/IP=127.0.0.1", "/BASEPORT=" + (Port - 2));
-                try { server.WaitUntil(() => server.Output.Contains("an Port " + Port), 30000); }
+                try { server = Start(out Port); }
                 catch
                 {
-                    Dispose();
+                    pqm.Dispose();
                     throw;
                 }
+            }
+
+            /// <summary>A gateway process whose coupler 2 listens on a free port.</summary>
+            public static ConsoleProgram Start(out int port)
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int p = port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+
+                var server = new ConsoleProgram(ConsoleProgram.PartExe("031_ModbusTCPServer", "ModbusTCPServer.exe"), "/IP=127.0.0.1", "/BASEPORT=" + (port - 2));
+                try { server.WaitUntil(() => server.Output.Contains("an Port " + p), 30000); }
+                catch
+                {
+                    server.Dispose();
+                    throw;
+                }
+                return server;
             }
 
             public void Dispose()
@@ -61,6 +73,19 @@ namespace Tests
 
         static byte[] Frame(ushort tid, byte unit, params byte[] pdu) =>
             new byte[] { (byte)(tid >> 8), (byte)tid, 0, 0, 0, (byte)(pdu.Length + 1), unit }.Concat(pdu).ToArray();
+
+        [Fact]
+        public void InputLine_EndsTheGatewayWithExitCodeZero()
+        {
+            // Its accept loops raced the stopped listeners and failed about one end in four: ten ends.
+            for (int i = 0; i < 10; i++)
+                using (var server = Gateway.Start(out _))
+                {
+                    server.Input.WriteLine();
+                    Assert.True(server.WaitForExit(10000), server.Output);
+                    Assert.True(server.ExitCode == 0, "exit code " + server.ExitCode + "\n" + server.Output);
+                }
+        }
 
         [Fact]
         public void WritesRegisters_ReadsThemBack()

@@ -20,6 +20,7 @@ namespace Modbus_TCP_Server
         static bool ServerRunning = true;
 
         static List<TcpListener> TCPservers = new List<TcpListener>();
+        static List<Task> Listeners = new List<Task>();
         static List<BuskopplerInfo> ModbusBKs;
         
         static void Main(string[] args)
@@ -70,15 +71,17 @@ namespace Modbus_TCP_Server
 
                     tcpServer.Start();
 
-                    ListenForClients(tcpServer, bk); // asynchron beginnt hier auf einen Client zu warten. 
+                    Listeners.Add(ListenForClients(tcpServer, bk)); // asynchron beginnt hier auf einen Client zu warten. 
                 }
 
                 Console.ReadLine();             // Anwendung läuft solange bis eine Konsoleneingabe erfolgt
             }
             finally
             {
+                ServerRunning = false;  // the accept loops end at the stopped listeners
                 foreach (TcpListener tcp in TCPservers)
                     tcp.Stop();
+                Task.WaitAll(Listeners.ToArray());
             }
         }
 
@@ -118,15 +121,17 @@ namespace Modbus_TCP_Server
         }
 
         /// <summary>
-        /// async void: the first await returns control to Main, so one loop per listener runs
-        /// alongside the console wait. Exceptions here, such as from Stop, are not observed by
-        /// Main.
+        /// The first await returns control to Main, so one loop per listener runs alongside the
+        /// console wait. Stop at the close of Main ends the waiting accept and so the loop; Main
+        /// waits for the loops before it exits.
         /// </summary>
-        static async void ListenForClients(TcpListener tcpServer, BuskopplerInfo bk)
+        static async Task ListenForClients(TcpListener tcpServer, BuskopplerInfo bk)
         {
             while (ServerRunning)
             {
-                TcpClient tcpClient = await tcpServer.AcceptTcpClientAsync();
+                TcpClient tcpClient;
+                try { tcpClient = await tcpServer.AcceptTcpClientAsync(); }
+                catch (Exception) when (!ServerRunning) { return; }
 
                 Console.WriteLine($"Client {tcpClient.Client.RemoteEndPoint} Connected!");
 
