@@ -40,6 +40,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DataViewOnAUnitThatDoesNotAnswer_ReportsTimeout()
+        {
+            using (var slave = new Slave("--tcp", out int port))
+            using (var lx = new LorbeNex(Setup("TCP", "127.0.0.1", port)))
+            {
+                // view 1 on unit 3; the slave answers unit 1 only
+                lx.Post("DataView/PostDataView/1003");
+                lx.Values(1003, -1);
+            }
+        }
+
+        [Fact]
         public void DataViewOverRtuThroughSerialEmulation_ReadsScaledValues_AndFollowsAChangedSetup()
         {
             string linkA = Path.Combine(Path.GetTempPath(), "garneno-ttyA-" + Guid.NewGuid().ToString("N").Substring(0, 8));
@@ -241,21 +253,23 @@ namespace Tests
                     return response.StatusCode;
             }
 
-            /// <summary>The view's ValueCalc list once every value is read valid (status 1) and accepted, within 20 s.</summary>
-            public double[] ValidValues(int id, Func<double[], bool> accept = null)
+            public double[] ValidValues(int id, Func<double[], bool> accept = null) => Values(id, 1, accept);
+
+            /// <summary>The view's ValueCalc list once every value has the status (1 valid, -1 timeout) and is accepted, within 20 s.</summary>
+            public double[] Values(int id, int status, Func<double[], bool> accept = null)
             {
                 Stopwatch sw = Stopwatch.StartNew();
                 while (true)
                 {
                     var values = Maps(Json(Get("DataView/GetDataViewValues/" + id))).ToList();
-                    if (values.Count > 0 && values.All(v => Convert.ToInt32(v["status"]) == 1))
+                    if (values.Count > 0 && values.All(v => Convert.ToInt32(v["status"]) == status))
                     {
                         double[] result = values.Select(v => Convert.ToDouble(v["valueCalc"])).ToArray();
                         if (accept == null || accept(result))
                             return result;
                     }
                     if (sw.ElapsedMilliseconds > 20000)
-                        throw new TimeoutException("no valid values: " + new JavaScriptSerializer().Serialize(values));
+                        throw new TimeoutException("no values of status " + status + ": " + new JavaScriptSerializer().Serialize(values));
                     Thread.Sleep(300);
                 }
             }

@@ -160,7 +160,8 @@ namespace Modbus_Client
                         return response;
                 }
             }
-            catch (IOException Ex) when ((Ex.InnerException as SocketException)?.SocketErrorCode == SocketError.TimedOut)
+            // Mono meldet das Ablaufen des ReceiveTimeout als WouldBlock.
+            catch (IOException Ex) when ((Ex.InnerException as SocketException)?.SocketErrorCode is SocketError.TimedOut or SocketError.WouldBlock)
             {
                 throw new TimeoutException("Keine Antwort vom Gerät", Ex);
             }
