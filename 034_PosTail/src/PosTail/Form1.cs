@@ -171,7 +171,7 @@ namespace PosTail
             this.B_Aktiv.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.B_Aktiv.Name = "B_Aktiv";
             this.B_Aktiv.Size = new System.Drawing.Size(127, 22);
-            this.B_Aktiv.Text = "Überwachung is aktiv!";
+            this.B_Aktiv.Text = "Überwachung ist aktiv!";
             this.B_Aktiv.Click += new System.EventHandler(this.B_Aktiv_Click);
             // 
             // toolStripSeparator4
