@@ -235,10 +235,10 @@ namespace Calrito.OPCToolbox.Client
                     continue;
                 string[] parts = line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 SimItem item = new SimItem { Value = parts.Length > 0 ? parts[0] : string.Empty };
-                if (parts.Length > 1)
-                    double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out item.Step);
-                if (parts.Length > 2)
-                    item.Quality = (EnumQuality)Enum.Parse(typeof(EnumQuality), parts[2], true);
+                // "<value> BAD": a quality without a step stands at the step's place
+                int q = parts.Length > 1 && !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out item.Step) ? 1 : 2;
+                if (parts.Length > q)
+                    item.Quality = (EnumQuality)Enum.Parse(typeof(EnumQuality), parts[q], true);
                 found[line.Substring(0, eq).Trim()] = item;
             }
             return found;
