@@ -142,8 +142,8 @@ namespace AlarmCollectorApp
       // Handle Unhandled Exceptions
       AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
-      // The life-check is written before any setup, so a slow startup does not look like a dead
-      // service.
+      // The life-check is written once the command folder exists, before the rest of the setup, so a
+      // slow startup does not look like a dead service.
       string Command_Path = FTools.GetSystempfad() + @"KONFIGPRGDATA\DATAPREPARER\";
       if (!Directory.Exists(Command_Path))
         Directory.CreateDirectory(Command_Path);
