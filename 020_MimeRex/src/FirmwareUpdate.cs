@@ -104,13 +104,13 @@ namespace MimeRex
 
             // Job used to write the reset command to the device. It has a 3 s job timeout.
             SA_Reset = new SysAuftrag_Data(new SysID(GR.BK.ID, GR.ID, 60010),
-                                     AuftragsTyp.ReadActual,
+                                     AuftragsTyp.WriteVerify_Once,
                                      new TimeSpan(0, 0, 3));
 
             // Job that reads the device version, used to detect when the device goes offline and
             // comes back.
             SA_Version = new SysAuftrag_Double(new SysID(GR.BK.ID, GR.ID, 60001),
-                                     AuftragsTyp.Init,
+                                     AuftragsTyp.ReadOnce,
                                      new TimeSpan(0, 0, 3));
         }
 
@@ -150,9 +150,9 @@ namespace MimeRex
                     {
                         pbFortschritt.Value = fPercent;
                     }
-                    else if (AS == AuftragsStatus.Ready || AS < 0)
+                    else if (AS == AuftragsStatus.Finished || AS < 0)
                     {
-                        if (AS == AuftragsStatus.Ready)
+                        if (AS == AuftragsStatus.Finished)
                         {
                             UploadErfolgreich = true;
                             LogAdd(FirmwareUpdate_Res.log_UploadErfolgreich);
@@ -195,7 +195,7 @@ namespace MimeRex
 
                     // Only a clear result changes state. If neither branch matches, the state
                     // stays NeustartAusgelöst and the reset is sent again on the next tick.
-                    if ((ex == null) && (SA_Reset.Status >= AuftragsStatus.Ready))
+                    if ((ex == null) && (SA_Reset.Status >= AuftragsStatus.Finished))
                     {
                         UpdateState = UpdateState.WarteBisGerätNichtMehrErreichbar;
                     }
@@ -237,7 +237,7 @@ namespace MimeRex
 
                     ex = SWC.DoAuftrag(SA_Version, out iTime, out bBlockingAccess);
 
-                    if (SA_Version.Status >= AuftragsStatus.Ready)
+                    if (SA_Version.Status >= AuftragsStatus.Finished)
                     {
                         //========================
                         // Gerät ist wieder online

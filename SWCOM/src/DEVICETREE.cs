@@ -171,21 +171,42 @@ namespace SWCOM
         }
     }
 
+    /// <summary>
+    /// How a bus coupler reaches its devices: a PNET RS485 port, a USB-RS485 adapter (isolated or
+    /// not), a serial-to-Ethernet server (Moxa) or the Ethernet port of an EMPQ device itself.
+    /// </summary>
+    public enum BuskopplerTyp { RS485_PNET, USB_RS485, USB_RS485_Non_Isolated, BK_MOXA, BK_EMPQ800 }
+
     public class Buskoppler
     {
         [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public BuskopplerTyp Typ { get; set; }
+        /// <summary>
+        /// The connection string of the coupler (023 ConnectionTools, e.g. "EMIS_TCP:IPAdr=...").
+        /// </summary>
+        [XmlAttribute] public string VerbindungsStr { get; set; } = String.Empty;
+        /// <summary>
+        /// The connection string of an EMIS bus coupler (ConnectionTools.Get_*_From_EMIS_BK_ConnectionStr).
+        /// </summary>
+        [XmlAttribute] public string EMIS_BK_ConnectionStr { get; set; } = String.Empty;
+        /// <summary>
+        /// The devices are reached through a VPN: their address is the IPAdr of VerbindungsStr.
+        /// </summary>
+        [XmlAttribute] public bool ConnectedViaVPN { get; set; }
 
         public List<Gerät> GRList { get; set; } = new List<Gerät>();
 
         [XmlIgnore] public Datensammler DS { get; set; }
     }
 
+    [XmlInclude(typeof(Gerät_PNET))]
     public class Gerät
     {
         [XmlAttribute] public ushort ID { get; set; }
         [XmlAttribute] public string Name { get; set; } = String.Empty;
         [XmlAttribute] public ushort TypNr { get; set; }
         [XmlAttribute] public int Version { get; set; }
+        [XmlAttribute] public uint SerienNr { get; set; }
         [XmlAttribute] public string Bereich { get; set; } = String.Empty;
         [XmlAttribute] public string Standort { get; set; } = String.Empty;
         [XmlAttribute] public string Description { get; set; } = String.Empty;
@@ -209,6 +230,11 @@ namespace SWCOM
         [XmlIgnore] public Buskoppler BK { get; set; }
 
         /// <summary>
+        /// The SCP (SSH) access to the device.
+        /// </summary>
+        [XmlIgnore] public Scp Scp { get; } = new Scp();
+
+        /// <summary>
         /// Modbus devices have the type numbers 2500..3499.
         /// </summary>
         public bool IsModbusDevice { get { return TypNr >= 2500 && TypNr < 3500; } }
@@ -219,6 +245,7 @@ namespace SWCOM
     /// </summary>
     public class Gerät_PNET : Gerät
     {
+        [XmlAttribute] public byte BusAdr { get; set; }
     }
 
     /// <summary>
@@ -281,6 +308,11 @@ namespace SWCOM
         public ushort BK { get; }
         public ushort GR { get; }
         public ushort DP { get; }
+
+        /// <summary>
+        /// A data point named by its bus coupler: the data collector is the one the coupler belongs to.
+        /// </summary>
+        public SysID(ushort BK, ushort GR, ushort DP) : this(0, BK, GR, DP) { }
 
         public SysID(ushort DS, ushort BK, ushort GR, ushort DP)
         {

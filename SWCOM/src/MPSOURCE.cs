@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 
 namespace SWCOM
@@ -37,6 +38,11 @@ namespace SWCOM
         [XmlAttribute] public bool isAnalog { get; set; }
         [XmlAttribute] public double Analog_Min { get; set; }
         [XmlAttribute] public double Analog_Max { get; set; }
+
+        public static MPSOURCE Find(ushort ID, List<MPSOURCE> MPSources)
+        {
+            return MPSources?.Find(M => M.ID == ID);
+        }
 
         public override string ToString()
         {

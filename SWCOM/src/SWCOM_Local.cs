@@ -71,17 +71,20 @@ namespace SWCOM
         }
 
         /// <summary>
-        /// Starts the jobs of the list that are not started yet and tells how far the list is:
-        /// Percent of the jobs ended (Finished or error), Finished when all have. Called again until
-        /// then. Returns FN_AuftragsListHasErrorsException while a job has ended with an error.
+        /// Steps the jobs of the list: a job that has not ended goes through DoAuftrag, so do cyclic
+        /// ones (ReadAlways, MODBUS_RTU_30), which take the newest value each time. Percent of the
+        /// jobs ended (Finished or error), Finished when all have; called again until then.
+        /// Returns FN_AuftragsListHasErrorsException while a job has ended with an error.
         /// </summary>
-        public Exception DoAufträge(List<SysAuftrag> SAs, out float Percent, out bool Finished)
+        public override Exception DoAufträge(List<SysAuftrag> SAs, out float Percent, out bool Finished)
         {
             int Ready = 0, Errors = 0;
             foreach (SysAuftrag SA in SAs)
             {
-                if (SA.Status == AuftragsStatus.Waiting)
-                    StartAuftrag(SA);
+                float P;
+                bool F;
+                if (SA.IsCyclic || (SA.Status != AuftragsStatus.Finished && SA.Status >= 0))
+                    DoAuftrag(SA, out P, out F);
                 if (SA.Status < 0)
                     Errors++;
                 if (SA.Status == AuftragsStatus.Finished || SA.Status < 0)
@@ -94,28 +97,123 @@ namespace SWCOM
             return null;
         }
 
-        private void StartAuftrag(SysAuftrag SA)
+        /// <summary>
+        /// A device job in the list: the last answer of its data point and type, kept for the
+        /// callers that ask with new job objects.
+        /// </summary>
+        private class Eintrag
         {
+            public Auftrag A;
+            public volatile bool Läuft;
+            public AuftragsStatus Status = AuftragsStatus.Waiting;
+            public DateTime Ende;
+            public bool Abgeholt;
+        }
+
+        private readonly Dictionary<string, Eintrag> Aufträge = new Dictionary<string, Eintrag>();
+
+        private static string Key(SysID ID, AuftragsTyp Typ)
+        {
+            return String.Format("{0}/{1}/{2}/{3}", ID.BK, ID.GR, ID.DP, Typ);
+        }
+
+        /// <summary>
+        /// Does a device job a step: the first call for its data point and type sends it to the
+        /// data collector, later calls (with this or a new job object) take its answer: Finished,
+        /// and the error when it ended with one. A job that reads once or writes is sent anew
+        /// when its answer was taken and is at least MinReadWriteIntervall old; a cyclic job
+        /// (ReadAlways, MODBUS_RTU_30) hands out its newest answer while the next read runs.
+        /// </summary>
+        public override Exception DoAuftrag(SysAuftrag SA, out float Progress, out bool Finished)
+        {
+            Progress = 0;
+            Finished = false;
             if (SA.SysId == null)
             {
                 SA.Status = (AuftragsStatus)(int)eStatus.ErrAuftragNotAssigned;
-                return;
+                Finished = true;
+                return new InvalidOperationException(SA.ToString());
             }
-            DSVerbindung V = GetVerbindung(SA.SysId.DS);
+            lock (Aufträge)
+            {
+                Eintrag E;
+                string K = Key(SA.SysId, SA.Typ);
+                bool Alt = Aufträge.TryGetValue(K, out E) && !E.Läuft && E.Abgeholt && DateTime.Now - E.Ende >= SA.MinReadWriteIntervall;
+                if (E == null || (Alt && !SA.IsCyclic))
+                {
+                    Aufträge[K] = E = new Eintrag();
+                    Start(SA, E);
+                }
+                else if (Alt)
+                    Start(SA, E);
+                if (E.A == null || (E.Läuft && E.Ende == default(DateTime)))
+                {
+                    SA.Status = E.Status;
+                    return null;
+                }
+                E.Abgeholt = true;
+                SA.Status = E.Status;
+                Progress = 100f;
+                Finished = true;
+                if (E.Status < 0)
+                    return new InvalidOperationException(String.Format("{0}: {1}", SA, E.Status));
+                SA.TakeResult(E.A);
+                return null;
+            }
+        }
+
+        private void Start(SysAuftrag SA, Eintrag E)
+        {
+            DSVerbindung V = GetVerbindungOfBK(SA.SysId.DS != 0 ? SA.SysId.DS : (ushort?)null, SA.SysId.BK);
             if (V == null)
             {
-                SA.Status = (AuftragsStatus)(int)eStatus.ErrNotConnected;
+                E.Status = (AuftragsStatus)(int)eStatus.ErrNotConnected;
+                E.Ende = DateTime.Now;
+                E.A = SA.CreateAuftrag();
                 return;
             }
-            SA.Status = AuftragsStatus.Busy;
+            E.Läuft = true;
+            if (E.A == null)
+                E.Status = AuftragsStatus.Busy;
             Auftrag A = SA.CreateAuftrag();
             Task.Run(async () =>
             {
                 await V.Do(A);
-                if (A.Status == eStatus.StatFertig)
-                    SA.TakeResult(A);
-                SA.Status = (AuftragsStatus)(int)A.Status;
+                lock (Aufträge)
+                {
+                    E.A = A;
+                    E.Status = A.Status == eStatus.StatFertig ? AuftragsStatus.Finished : (AuftragsStatus)(int)A.Status;
+                    E.Ende = DateTime.Now;
+                    E.Abgeholt = false;
+                    E.Läuft = false;
+                }
             });
+        }
+
+        public override void RemoveAuftrag(SysID ID, AuftragsTyp Typ)
+        {
+            lock (Aufträge)
+                Aufträge.Remove(Key(ID, Typ));
+        }
+
+        public override bool IsConnected(ushort BkId)
+        {
+            DSVerbindung V = GetVerbindungOfBK(null, BkId);
+            return V != null && V.Connected;
+        }
+
+        public override Gerät GetGerät(ushort DsId, ushort GrId)
+        {
+            return DeviceTree?.getDS((byte)DsId)?.getGR((byte)GrId);
+        }
+
+        /// <summary>
+        /// The connection to data collector DsId, or (null) to the one coupler BkId belongs to.
+        /// </summary>
+        private DSVerbindung GetVerbindungOfBK(ushort? DsId, ushort BkId)
+        {
+            Datensammler DS = DeviceTree?.DSList.FirstOrDefault(D => DsId == null ? D.BKList.Any(BK => BK.ID == BkId) : D.ID == DsId);
+            return DS == null ? null : GetVerbindung(DS.ID);
         }
 
         /// <summary>
@@ -171,7 +269,7 @@ namespace SWCOM
         {
             private readonly PQM_Com Pqm;
             private readonly SemaphoreSlim Frei = new SemaphoreSlim(1);
-            private bool Connected;
+            public volatile bool Connected;
             private bool Closed;
 
             public DSVerbindung(string IPAdr, int Port)

@@ -12,6 +12,29 @@ namespace SWCOM
         Waiting = (int)eStatus.StatNochNichtGesendet,
         Busy = (int)eStatus.StatInArbeit,
         Finished = (int)eStatus.StatFertig,
+        /// <summary>
+        /// No job: a job taken out of the list (RemoveAuftrag) or none started yet.
+        /// </summary>
+        Nichts = (int)eStatus.StatNoError,
+        Error = (int)eStatus.ErrReadWriteTimeout,
+        Cancel = (int)eStatus.ErrAuftragAbgebrochen,
+        UnexpectedData = (int)eStatus.ErrUnexpectedData,
+        CrcError = (int)eStatus.ErrChecksum,
+        InvalidLength = (int)eStatus.ErrFalscheDatenlaenge,
+        BusLockBlocked = (int)eStatus.ErrBusy,
+        /// <summary>
+        /// The device does not answer (e.g. while it restarts).
+        /// </summary>
+        NotOnBus = (int)eStatus.DevErrGeraetAntwortetNicht,
+        DeviceComFailed = (int)eStatus.DevErrBuskopplerNichtErreichbar,
+        /// <summary>
+        /// The device has no such data point or file.
+        /// </summary>
+        VarNotFound = (int)eStatus.DevErrAdressFehler,
+        /// <summary>
+        /// A transferred file (an event's attachment) could not be unpacked.
+        /// </summary>
+        EventUploadFailedBadData = (int)eStatus.ErrDeCompressFailed,
     }
 
     /// <summary>
@@ -23,6 +46,25 @@ namespace SWCOM
         /// The text of the data point (e.g. the name or unit of another point).
         /// </summary>
         SPEC = 1,
+        /// <summary>
+        /// The value of the data point, read once (DoAuftrag hands it out, then reads anew when
+        /// MinReadWriteIntervall has passed).
+        /// </summary>
+        ReadOnce = 3,
+        /// <summary>
+        /// The value of the data point, read again and again: DoAuftrag hands out the newest value
+        /// while the next read runs.
+        /// </summary>
+        ReadAlways = 4,
+        /// <summary>
+        /// Writes the job's data to the data point; the device answers when it has taken it.
+        /// </summary>
+        WriteVerify_Once = 5,
+        /// <summary>
+        /// A measured value the device reads through its Modbus RTU side, read again and again like
+        /// ReadAlways.
+        /// </summary>
+        MODBUS_RTU_30 = 30,
     }
 
     /// <summary>
@@ -37,7 +79,13 @@ namespace SWCOM
         public SysID SysId { get; }
         public AuftragsTyp Typ { get; }
         public TimeSpan Timeout { get; set; }
-        public AuftragsStatus Status { get { return status; } internal set { status = value; } }
+        public AuftragsStatus Status { get { return status; } set { status = value; } }
+        /// <summary>
+        /// DoAuftrag asks the device again only when the last answer is at least this old.
+        /// </summary>
+        public TimeSpan MinReadWriteIntervall { get; set; }
+        public bool HasErrorOrWaitForConnection { get { return Status < 0 || Status == AuftragsStatus.Waiting; } }
+        internal bool IsCyclic { get { return Typ == AuftragsTyp.ReadAlways || Typ == AuftragsTyp.MODBUS_RTU_30; } }
 
         protected SysAuftrag(SysID SysId, AuftragsTyp Typ, TimeSpan Timeout)
         {
@@ -52,6 +100,7 @@ namespace SWCOM
             A.wByte((byte)SysId.GR, 0);
             A.wUInt16(SysId.DP, 1);
             A.wByte((byte)Typ, 3);
+            AddSendData(A);
             return A;
         }
 
@@ -59,6 +108,8 @@ namespace SWCOM
         /// Takes the answer of a finished job.
         /// </summary>
         internal abstract void TakeResult(Auftrag A);
+
+        internal virtual void AddSendData(Auftrag A) { }
 
         public override string ToString()
         {
@@ -81,6 +132,53 @@ namespace SWCOM
         {
             Value = GarnenoData.rString(A.ReceiveData, 0, A.ReceiveData.Length, isASCII);
         }
+    }
+
+    /// <summary>
+    /// A job whose value is binary: written with the w* methods before it runs, read with the r*
+    /// methods when it has finished (numbers high byte first, as the transport sends them).
+    /// </summary>
+    public abstract class SysAuftrag_Data_Base : SysAuftrag
+    {
+        private byte[] Data = new byte[0];
+
+        protected SysAuftrag_Data_Base(SysID SysId, AuftragsTyp Typ, TimeSpan Timeout) : base(SysId, Typ, Timeout) { }
+
+        internal override void AddSendData(Auftrag A)
+        {
+            A.wBytes(Data, 4, false);
+        }
+
+        internal override void TakeResult(Auftrag A)
+        {
+            if (Typ != AuftragsTyp.WriteVerify_Once)
+                Data = A.ReceiveData;
+        }
+
+        public byte rByte(ushort Offset) { return Data[Offset]; }
+        public ushort rUInt16(ushort Offset) { return GarnenoData.rUInt16(Data, Offset); }
+        public uint rUInt32(ushort Offset) { return GarnenoData.rUInt32(Data, Offset); }
+        public float rSingle(ushort Offset) { return GarnenoData.rSingle(Data, Offset); }
+        public double rDouble(ushort Offset) { return GarnenoData.rDouble(Data, Offset); }
+        public void wByte(byte Value, ushort Offset = 0) { GarnenoData.wByte(ref Data, Value, Offset); }
+        public void wUInt16(ushort Value, ushort Offset = 0) { GarnenoData.wUInt16(ref Data, Value, Offset); }
+        public void wUInt32(uint Value, ushort Offset = 0) { GarnenoData.wUInt32(ref Data, Value, Offset); }
+        public void wString(string Value) { Data = System.Text.Encoding.GetEncoding(1252).GetBytes(Value); }
+    }
+
+    public class SysAuftrag_Data : SysAuftrag_Data_Base
+    {
+        public SysAuftrag_Data(SysID SysId, AuftragsTyp Typ, TimeSpan Timeout) : base(SysId, Typ, Timeout) { }
+    }
+
+    /// <summary>
+    /// A job whose value is one double.
+    /// </summary>
+    public class SysAuftrag_Double : SysAuftrag_Data_Base
+    {
+        public double Value { get { return rDouble(0); } }
+
+        public SysAuftrag_Double(SysID SysId, AuftragsTyp Typ, TimeSpan Timeout) : base(SysId, Typ, Timeout) { }
     }
 
     /// <summary>

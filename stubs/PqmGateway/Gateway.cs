@@ -5,7 +5,11 @@
 // It also stands in for the data collector (EMIS 1500 / PQM 1588) that SWCOM's jobs go to: device
 // requests for the text of a data point (SPEC: names and units), a device's event log for a time
 // range (job type 2) and the alarm protocol from a time and reference id on (EMIS command
-// 0x0110), all from its configuration.
+// 0x0110), all from its configuration. For the device controls (013, 020) it stands in for the
+// devices behind it too: their data points (read, write), their files (configuration, event
+// attachments, firmware) block by block, the meta info of their measurement stores (from the
+// configuration file) and the stored values, a password check and a restart after a firmware
+// update.
 //
 // Frame in both directions (numbers high byte first): Handle (2), protocol code (2), length of the
 // rest (2), then the data. Device errors are answered with protocol 0x11 (general answer) and the
@@ -47,12 +51,20 @@ namespace PqmGateway
         public Dictionary<Tuple<byte, byte, ushort>, string> Specs = new Dictionary<Tuple<byte, byte, ushort>, string>();
         /// <summary>Event logs of the collector's devices: coupler, device (GR), time and the line as sent.</summary>
         public List<Tuple<byte, byte, DateTime, string>> Events = new List<Tuple<byte, byte, DateTime, string>>();
+        /// <summary>Values of data points of the devices (coupler, GR, DP), high byte first.</summary>
+        public Dictionary<Tuple<byte, byte, ushort>, byte[]> Dps = new Dictionary<Tuple<byte, byte, ushort>, byte[]>();
+        /// <summary>Files of the devices (coupler, GR, name).</summary>
+        public Dictionary<Tuple<byte, byte, string>, byte[]> Files = new Dictionary<Tuple<byte, byte, string>, byte[]>();
+        /// <summary>The values of the devices' measurement stores: coupler, GR, time and the line as sent.</summary>
+        public List<Tuple<byte, byte, DateTime, string>> Mws = new List<Tuple<byte, byte, DateTime, string>>();
+        /// <summary>Folder of the configuration file (for the paths of file entries).</summary>
+        public string Dir = "";
         /// <summary>The collector's alarm protocol: time, reference id and the line as sent.</summary>
         public List<Tuple<DateTime, ushort, string>> Alarms = new List<Tuple<DateTime, ushort, string>>();
 
         public static Config Load(string file)
         {
-            var cfg = new Config();
+            var cfg = new Config { Dir = Path.GetDirectoryName(Path.GetFullPath(file)) };
             int nr = 0;
             foreach (string raw in File.ReadAllLines(file, Encoding.UTF8))
             {
@@ -110,6 +122,36 @@ namespace PqmGateway
                             Events.Add(Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), DateTime.ParseExact(e[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), f[3]));
                             break;
                         }
+                    case "dp":
+                        {
+                            var b = new List<byte>();
+                            foreach (string v in f.Skip(5))
+                                switch (f[4])
+                                {
+                                    case "u8": b.Add(byte.Parse(v)); break;
+                                    case "u16": b.AddRange(BE(BitConverter.GetBytes(ushort.Parse(v)))); break;
+                                    case "u32": b.AddRange(BE(BitConverter.GetBytes(uint.Parse(v)))); break;
+                                    case "f32": b.AddRange(BE(BitConverter.GetBytes(float.Parse(v, CultureInfo.InvariantCulture)))); break;
+                                    case "f64": b.AddRange(BE(BitConverter.GetBytes(double.Parse(v, CultureInfo.InvariantCulture)))); break;
+                                    case "text": b.AddRange(Encoding.GetEncoding(1252).GetBytes(string.Join(" ", f.Skip(5)))); goto done;
+                                    default: throw new FormatException("u8, u16, u32, f32, f64 or text expected");
+                                }
+                            done:
+                            Dps[Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), ushort.Parse(f[3]))] = b.ToArray();
+                            break;
+                        }
+                    case "file":
+                        f = new Regex(@"\s+").Split(line, 5);
+                        Files[Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), f[3])] = File.ReadAllBytes(Path.Combine(Dir, f[4]));
+                        break;
+                    case "mws":
+                        {
+                            f = new Regex(@"\s+").Split(line, 4);
+                            string[] m = f[3].Split(';');
+                            if (m.Length < 4) throw new FormatException("mws entry with 4 fields expected");
+                            Mws.Add(Tuple.Create(byte.Parse(f[1]), byte.Parse(f[2]), DateTime.ParseExact(m[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), f[3]));
+                            break;
+                        }
                     default:
                         throw new FormatException("unknown entry " + f[0]);
                 }
@@ -119,6 +161,9 @@ namespace PqmGateway
                 throw new FormatException(ex.Message);
             }
         }
+
+        /// <summary>The bytes of a number high byte first.</summary>
+        public static byte[] BE(byte[] b) { if (BitConverter.IsLittleEndian) Array.Reverse(b); return b; }
 
         public void WritePnet(byte bk, byte adr, ushort swNo, int offset, byte[] value)
         {
@@ -137,8 +182,17 @@ namespace PqmGateway
         // Protocol codes (CalsaVo.eProtokoll) and device error numbers (CalsaVo.eStatus = -1000 - n).
         const ushort PNET = 0x10, ALLGEMEINE_ANTWORT = 0x11, GERAET = 0x12, EMIS = 0x20, MODBUS = 0x60;
         const ushort EMIS_BUSKOPPLERLISTE = 258, EMIS_ALARMPROTOKOLL = 0x0110;
-        const byte SPEC = 1, EREIGNISSE = 2;
-        const ushort GERAET_ANTWORTET_NICHT = 1, PROTOKOLLFEHLER = 6, BUSKOPPLER_NICHT_ERREICHBAR = 7, PROTOKOLL_UNBEKANNT = 129;
+        const byte SPEC = 1, EREIGNISSE = 2, LESEN = 3, LESEN_ZYKLISCH = 4, SCHREIBEN = 5, DATEI_LESEN = 6, DATEI_SCHREIBEN = 7, LESEN_MODBUS = 30;
+        const ushort GERAET_ANTWORTET_NICHT = 1, PROTOKOLLFEHLER = 6, BUSKOPPLER_NICHT_ERREICHBAR = 7, ADRESSFEHLER = 32, PROTOKOLL_UNBEKANNT = 129;
+        // Data points with a rule of the device (013 EMPQ_ReadWrite, GARNENO_Passwort, 020): the
+        // configuration's version and date (set when the file CONFIG is written), the password
+        // (365), the password to check (370) and the check's result (375: 1 right), the
+        // firmware version (60001, a double, e.g. 158 for V1.58) and the restart command (60010:
+        // 0x5555 restarts the device, which then takes a firmware file written before).
+        const ushort DP_KONFIGVERSION = 600, DP_PASSWORT = 365, DP_PASSWORT_PRUEFEN = 370, DP_PASSWORT_OK = 375, DP_FIRMWAREVERSION = 60001, DP_NEUSTART = 60010;
+        /// <summary>How long a device does not answer while it restarts.</summary>
+        public static TimeSpan Neustartdauer = TimeSpan.FromSeconds(5);
+        readonly Dictionary<Tuple<byte, byte>, DateTime> neustartBis = new Dictionary<Tuple<byte, byte>, DateTime>();
 
         readonly Config cfg;
         readonly object sync = new object();
@@ -279,13 +333,126 @@ namespace PqmGateway
         {
             error = PROTOKOLLFEHLER;
             if (data.Length >= 13 && data[4] == EREIGNISSE) return Ereignisse(data, out error);
-            if (data.Length < 5 || data[4] != SPEC) return null;
+            if (data.Length < 5) return null;
             error = BUSKOPPLER_NICHT_ERREICHBAR;
             if (!cfg.Couplers.Any(c => c.ID == data[0])) return null;
             error = GERAET_ANTWORTET_NICHT;
+            DateTime bis;
+            if (neustartBis.TryGetValue(Tuple.Create(data[0], data[1]), out bis) && DateTime.Now < bis) return null;
+            if (data[4] != SPEC) return Geraetedaten(data, out error);
             string text;
             if (!cfg.Specs.TryGetValue(Tuple.Create(data[0], data[1], (ushort)(data[2] << 8 | data[3])), out text)) return null;
             return new[] { data[0] }.Concat(Encoding.GetEncoding(1252).GetBytes(text)).ToArray();
+        }
+
+        /// <summary>
+        /// Data points and files of a device: read a value (job types 3, 4, 30), write one (5;
+        /// the bytes follow), read a block of a file (6: offset 4, the name; answers the size 4
+        /// and the bytes from the offset on, as many as fit in one frame), write a block (7:
+        /// offset 4, size 4, length of the name 1, the name, the bytes). A data point or file
+        /// the device does not have is an address error.
+        /// </summary>
+        byte[] Geraetedaten(byte[] data, out ushort error)
+        {
+            error = ADRESSFEHLER;
+            byte bk = data[0], gr = data[1];
+            ushort dp = (ushort)(data[2] << 8 | data[3]);
+            byte[] value, ok = { bk };
+            Encoding enc = Encoding.GetEncoding(1252);
+            switch (data[4])
+            {
+                case LESEN: case LESEN_ZYKLISCH: case LESEN_MODBUS:
+                    return cfg.Dps.TryGetValue(Tuple.Create(bk, gr, dp), out value) ? ok.Concat(value).ToArray() : null;
+                case SCHREIBEN:
+                    value = data.Skip(5).ToArray();
+                    if (dp == DP_PASSWORT && !Lesen(bk, gr, DP_PASSWORT_OK).SequenceEqual(new byte[] { 1 })) { error = PROTOKOLLFEHLER; return null; }
+                    cfg.Dps[Tuple.Create(bk, gr, dp)] = value;
+                    if (dp == DP_PASSWORT_PRUEFEN)
+                        cfg.Dps[Tuple.Create(bk, gr, DP_PASSWORT_OK)] = new[] { (byte)(value.SequenceEqual(Lesen(bk, gr, DP_PASSWORT)) ? 1 : 0) };
+                    if (dp == DP_NEUSTART && value.SequenceEqual(new byte[] { 0x55, 0x55 })) Neustart(bk, gr);
+                    return ok;
+                case DATEI_LESEN:
+                    {
+                        int offset = data[5] << 24 | data[6] << 16 | data[7] << 8 | data[8];
+                        string name = enc.GetString(data, 9, data.Length - 9);
+                        value = Datei(bk, gr, name);
+                        if (value == null || offset > value.Length) return null;
+                        return ok.Concat(Config.BE(BitConverter.GetBytes((uint)value.Length))).Concat(value.Skip(offset).Take(60000)).ToArray();
+                    }
+                case DATEI_SCHREIBEN:
+                    {
+                        int offset = data[5] << 24 | data[6] << 16 | data[7] << 8 | data[8], size = data[9] << 24 | data[10] << 16 | data[11] << 8 | data[12];
+                        string name = enc.GetString(data, 14, data[13]);
+                        var key = Tuple.Create(bk, gr, "~" + name);
+                        if (!cfg.Files.TryGetValue(key, out value) || offset == 0) value = new byte[size];
+                        Array.Copy(data, 14 + data[13], value, offset, data.Length - 14 - data[13]);
+                        cfg.Files[key] = value;
+                        if (offset + data.Length - 14 - data[13] >= size)
+                        {
+                            cfg.Files.Remove(key);
+                            cfg.Files[Tuple.Create(bk, gr, name)] = value;
+                            if (name == "CONFIG") Konfiguriert(bk, gr, value);
+                        }
+                        return ok;
+                    }
+            }
+            error = PROTOKOLLFEHLER;
+            return null;
+        }
+
+        byte[] Lesen(byte bk, byte gr, ushort dp)
+        {
+            byte[] value;
+            return cfg.Dps.TryGetValue(Tuple.Create(bk, gr, dp), out value) ? value : new byte[0];
+        }
+
+        /// <summary>
+        /// A file of the device: MWSINFO is made from the configuration file (its data recordings
+        /// and measurement stores), "MWS;id;from;to;dr,..." from the stored values of those data
+        /// recordings in that time range (seconds since 1980, both included); others as kept.
+        /// </summary>
+        byte[] Datei(byte bk, byte gr, string name)
+        {
+            byte[] value;
+            if (name == "MWSINFO")
+            {
+                if (!cfg.Files.TryGetValue(Tuple.Create(bk, gr, "CONFIG"), out value)) return null;
+                var config = System.Xml.Linq.XDocument.Load(new MemoryStream(value)).Root;
+                var info = new System.Xml.Linq.XElement("MWS_Info", config.Element("DATARECORDING_SETTINGS"), config.Element("MWS_SETTINGS"));
+                return Encoding.UTF8.GetBytes(info.ToString());
+            }
+            string[] m = name.Split(';');
+            if (m[0] == "MWS" && m.Length == 5)
+            {
+                DateTime von = new DateTime(1980, 1, 1).AddSeconds(uint.Parse(m[2])), bis = new DateTime(1980, 1, 1).AddSeconds(uint.Parse(m[3]));
+                var drs = m[4].Split(',');
+                var lines = cfg.Mws.Where(e => e.Item1 == bk && e.Item2 == gr && e.Item3 >= von && e.Item3 <= bis && drs.Contains(e.Item4.Split(';')[1])).Select(e => e.Item4);
+                return Encoding.GetEncoding(1252).GetBytes(string.Join("\r\n", lines));
+            }
+            return cfg.Files.TryGetValue(Tuple.Create(bk, gr, name), out value) ? value : null;
+        }
+
+        /// <summary>A configuration file written: its version and date (XML attributes) become the device's.</summary>
+        void Konfiguriert(byte bk, byte gr, byte[] xml)
+        {
+            var root = System.Xml.Linq.XDocument.Load(new MemoryStream(xml)).Root;
+            Func<string, byte[]> u32 = a => Config.BE(BitConverter.GetBytes(uint.Parse((string)root.Attribute(a) ?? "0")));
+            cfg.Dps[Tuple.Create(bk, gr, DP_KONFIGVERSION)] = u32("Config_Version").Concat(u32("Config_Date")).ToArray();
+        }
+
+        /// <summary>
+        /// Restart: the device does not answer for Neustartdauer; a firmware file written before
+        /// (FIRMWARE;..._FIRMWARE_Vx.yy.z.ZIP) gives its new version x.yy (as x*100+yy).
+        /// </summary>
+        void Neustart(byte bk, byte gr)
+        {
+            neustartBis[Tuple.Create(bk, gr)] = DateTime.Now + Neustartdauer;
+            var firmware = cfg.Files.Keys.LastOrDefault(k => k.Item1 == bk && k.Item2 == gr && k.Item3.StartsWith("FIRMWARE;"));
+            if (firmware == null) return;
+            Match v = Regex.Match(firmware.Item3.ToUpperInvariant(), @"_FIRMWARE_V(\d+)\.(\d+)");
+            if (v.Success)
+                cfg.Dps[Tuple.Create(bk, gr, DP_FIRMWAREVERSION)] = Config.BE(BitConverter.GetBytes((double)(int.Parse(v.Groups[1].Value) * 100 + int.Parse(v.Groups[2].Value))));
+            cfg.Files.Remove(firmware);
         }
 
         /// <summary>

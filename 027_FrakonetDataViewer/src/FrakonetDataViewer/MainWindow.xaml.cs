@@ -27,6 +27,7 @@ using SWTOOLS;
 using System.Windows.Forms;
 using DP_Prepare;
 using DataPreparerToolsAndDef;
+using GM_Tools;
 
 namespace FrakonetDataViewer
 {

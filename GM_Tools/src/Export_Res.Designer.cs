@@ -1,4 +1,4 @@
-namespace FrakonetDataViewer
+namespace GM_Tools
 {
    [global::System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
    [global::System.Diagnostics.DebuggerNonUserCode]
@@ -17,7 +17,7 @@ namespace FrakonetDataViewer
          get
          {
             if (resourceMan == null)
-               resourceMan = new global::System.Resources.ResourceManager("FrakonetDataViewer.Export_Res", typeof(Export_Res).Assembly);
+               resourceMan = new global::System.Resources.ResourceManager("GM_Tools.Export_Res", typeof(Export_Res).Assembly);
             return resourceMan;
          }
       }

@@ -5,7 +5,7 @@ using System.Text;
 using SWCOM;
 using SWTOOLS;
 
-namespace FrakonetDataViewer
+namespace GM_Tools
 {
    public class Export
    {
