@@ -405,6 +405,22 @@ namespace EMPQ_Control
     /// <summary>
     /// Idle is 0 and therefore the starting state of a new field.
     /// </summary>
+    /// <summary>
+    /// Data points of the device that EMPQ_ReadWrite reads and writes: the configuration's
+    /// version and date (4 + 4 bytes, seconds since 1980), the short name, the serial number, the
+    /// firmware versions (main processor, DSP, Linux, hardware), the jumpers (RS485 mode, IP
+    /// address mode) and the clock (seconds since 1980, UTC).
+    /// </summary>
+    internal enum Datenpunkte
+    {
+        LokaleZeit_1980_DP = 450,
+        ConfigFileVersion_DP = 600,
+        WatchdogName_DP = 601,
+        SerialNumber_DP = 602,
+        UsedFirmwareBundle_DP = 603,
+        Jumper_DP = 604,
+    }
+
     internal enum ConfigReadState
     {
         Idle,

@@ -205,14 +205,14 @@ namespace EMPQ_Control
             // change) aborts the running read. A progress value below 2.0 is reported as the info
             // phase, and higher values as the file phase.
             AuftragsStatus Stat = SWC.FTP_GetProgress(MWSReadHandle, out P, CancelMWSLoading);
-            if (Stat == AuftragsStatus.Reading)
+            if (Stat == AuftragsStatus.Busy)
             {
                 if (P < 2.0)
-                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfo, P), AnzeigeMode.Status, false);
+                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfo, P), AnzeigeMode.INFO, false);
                 else
-                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSFiles, P), AnzeigeMode.Status, false);
+                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSFiles, P), AnzeigeMode.INFO, false);
             }
-            else if (Stat >= AuftragsStatus.OK)
+            else if (Stat >= AuftragsStatus.Finished)
             {
                 MWSReadTimer.Stop();
                 MWSReadInProgress = false;
@@ -225,9 +225,9 @@ namespace EMPQ_Control
                 // The same P threshold picks the error text for the phase in which the read
                 // failed.
                 if(P < 2.0)
-                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfoError, Stat), AnzeigeMode.Fehler, false);
+                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfoError, Stat), AnzeigeMode.ERROR, false);
                 else 
-                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSFilesErrror, Stat), AnzeigeMode.Fehler, false);
+                    ShowStatus(string.Format(EMPQ_MainControlRes.StatReadMWSFilesErrror, Stat), AnzeigeMode.ERROR, false);
             }
         }
 
@@ -293,7 +293,7 @@ namespace EMPQ_Control
             
             // The version timer keeps polling every 5 s until a read succeeds and the DSP revision
             // is above 0.
-            if ((res == AuftragsStatus.OK) && (VI.DSP_Version.Revision > 0))
+            if ((res == AuftragsStatus.Finished) && (VI.DSP_Version.Revision > 0))
                 EMPQVersionsReadTimer.Stop();
         }
 
@@ -324,7 +324,7 @@ namespace EMPQ_Control
                         uint V;
 
                         var Stat = RW.CheckReadConfigVersion(out V);
-                        if (Stat == SWCOM.AuftragsStatus.OK)
+                        if (Stat == SWCOM.AuftragsStatus.Finished)
                         {
                             ConfigVersion_Gerät = V;
                             // If the device reports a different config version from the one held
@@ -394,7 +394,7 @@ namespace EMPQ_Control
         {
             try
             {
-                if (FTools.GetGeräteKlasseFromTypNr(GR.TypNr) == Geräteklasse.EMPQ800)
+                if (FTools.GetGeräteKlasseFromTypNr(GR.TypNr) == Geräteklasse.EPX)
                 {
 
                     string Ident_Local = Path.GetTempFileName();
@@ -657,7 +657,7 @@ namespace EMPQ_Control
 
         private bool AufServerSpeichern()
         {
-            ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWirdGespeichert, AnzeigeMode.Status, ShowStatusInParentStatusbar);
+            ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWirdGespeichert, AnzeigeMode.INFO, ShowStatusInParentStatusbar);
             var ex = SWC.SaveConfig(GR.BK.DS.ID, GR.ID, typeof(EMPQ_SETTINGS), Config);
 
             if (ex == null)
@@ -672,7 +672,7 @@ namespace EMPQ_Control
             }
             else
             {
-                ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimSpeichernDerKonfiguration, AnzeigeMode.Fehler, ShowStatusInParentStatusbar);
+                ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimSpeichernDerKonfiguration, AnzeigeMode.ERROR, ShowStatusInParentStatusbar);
                 MessageBox.Show(string.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimSpeichernDerKonfiguration, swtools.GetCompleteExceptionMessage(ex)),
                                 EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -720,7 +720,7 @@ namespace EMPQ_Control
 
             if (SFD.ShowDialog().GetValueOrDefault())
             {
-                ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWirdGespeichert, AnzeigeMode.Status, ShowStatusInParentStatusbar);
+                ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWirdGespeichert, AnzeigeMode.INFO, ShowStatusInParentStatusbar);
                 var err = GeräteKonfiguration.Konfiguration.SaveToFile(SFD.FileName, Config);
 
                 if (err == null)
@@ -729,7 +729,7 @@ namespace EMPQ_Control
                 }
                 else
                 {
-                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimSpeichernDerKonfiguration, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimSpeichernDerKonfiguration, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                     MessageBox.Show(string.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimSpeichernDerKonfiguration, err.Message),
                                     EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -777,15 +777,15 @@ namespace EMPQ_Control
 
             if (OFD.ShowDialog().GetValueOrDefault())
             {
-                ShowStatus(EMPQ_MainControlRes.StatMsgLetzteKonfigurationwirdGeladen, AnzeigeMode.Status, ShowStatusInParentStatusbar);
+                ShowStatus(EMPQ_MainControlRes.StatMsgLetzteKonfigurationwirdGeladen, AnzeigeMode.INFO, ShowStatusInParentStatusbar);
                 object O;
                 var err = GeräteKonfiguration.Konfiguration.LoadFromFile(OFD.FileName, typeof(EMPQ_SETTINGS), out O);
                 if (err == null)
                 {
                     Config = O as EMPQ_SETTINGS;
                     // Configs without a device class are treated as EMPQ800.
-                    if (Config.Config_DeviceClass == Geräteklasse.None)
-                        Config.Config_DeviceClass = Geräteklasse.EMPQ800;
+                    if (Config.Config_DeviceClass == Geräteklasse.UNDEFINED)
+                        Config.Config_DeviceClass = Geräteklasse.EPX;
 
                     List<MPSOURCE> ML;
                     SWC.GetMPSources(GR.TypNr, swtools.LangTwoLetter, out ML);
@@ -796,7 +796,7 @@ namespace EMPQ_Control
                 }
                 else
                 {
-                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                     MessageBox.Show(string.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimLadenDerKonfiguration, err.Message),
                                     EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -848,14 +848,14 @@ namespace EMPQ_Control
                 }
                 else
                 {
-                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerDefaultKonfiguration, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerDefaultKonfiguration, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                     Config = new EMPQ_SETTINGS(true, MPSources);
                 }
             }
             else
             {
                 
-                ShowStatus(EMPQ_MainControlRes.StatMsgDefaultKonfigurationNichtGefunden, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                ShowStatus(EMPQ_MainControlRes.StatMsgDefaultKonfigurationNichtGefunden, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                 Config = new EMPQ_SETTINGS(true, MPSources);
                 
             }
@@ -959,7 +959,7 @@ namespace EMPQ_Control
                 {
                     ConfigFilesEntry CFE = Selected as ConfigFilesEntry;
 
-                    ShowStatus(EMPQ_MainControlRes.StatMsgBackupWirdGeladen,AnzeigeMode.Status,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgBackupWirdGeladen,AnzeigeMode.INFO,ShowStatusInParentStatusbar);
                     DRAMENO_BASE S;
                     ex = SWC.LoadConfig(GR.BK.DS.ID, GR.ID, CFE.Version, typeof(EMPQ_SETTINGS), out S);
                     if (ex == null)
@@ -971,7 +971,7 @@ namespace EMPQ_Control
                     }
                     else
                     {
-                        ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDesBackups, AnzeigeMode.Fehler, ShowStatusInParentStatusbar);
+                        ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDesBackups, AnzeigeMode.ERROR, ShowStatusInParentStatusbar);
                         MessageBox.Show(string.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimLadenDesBackups, ex.Message),
                                         EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
@@ -979,7 +979,7 @@ namespace EMPQ_Control
             }
             else
             {
-                ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                 MessageBox.Show(string.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimLadenDesBackups, ex.Message),
                                 EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -1090,7 +1090,7 @@ namespace EMPQ_Control
             AuftragsStatus Stat;
             // The current device version is needed to number the new config. Writing is refused if
             // it cannot be read.
-            if ((Stat = RW.ReadConfigVersion(out konf_version)) >= SWCOM.AuftragsStatus.OK)
+            if ((Stat = RW.ReadConfigVersion(out konf_version)) >= SWCOM.AuftragsStatus.Finished)
             {
                 ConfigVersion_Gerät = konf_version;
             }
@@ -1109,7 +1109,7 @@ namespace EMPQ_Control
             Config.Config_Version = ConfigVersion_Gerät+1;
             Config.Config_Date = swtools.TimeToTime1980(DateTime.Now.ToUniversalTime());
 
-            if ((Stat = SWC.FTP_StartWriteConfig(GR.BK.ID,GR.ID, Config, out UploadHandle)) == AuftragsStatus.Started)
+            if ((Stat = SWC.FTP_StartWriteConfig(GR.BK.ID,GR.ID, Config, out UploadHandle)) == AuftragsStatus.Busy)
             {
                 TransferStatusTimer.Start();
             }
@@ -1143,15 +1143,15 @@ namespace EMPQ_Control
             CancelMWSLoading = false;
             
             AuftragsStatus Stat = SWC.EMPQ2300_StartRead_CompleteMWS(GR.BK.ID, GR.ID, out MWSReadHandle);
-            if (Stat == AuftragsStatus.Started)
+            if (Stat == AuftragsStatus.Busy)
             {
-                ShowStatus(String.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfo, 0), AnzeigeMode.Status, false);
+                ShowStatus(String.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfo, 0), AnzeigeMode.INFO, false);
                 MWSReadTimer.Start();
                 MWSReadInProgress = true;
             }
             else if (Stat < 0)
             {
-                ShowStatus(String.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfoError, Stat), AnzeigeMode.Fehler, false);
+                ShowStatus(String.Format(EMPQ_MainControlRes.StatReadMWSProgressReadMWSInfoError, Stat), AnzeigeMode.ERROR, false);
             }
         }
 
@@ -1385,7 +1385,7 @@ namespace EMPQ_Control
         {
             // A missing connection is only reported here; the load is still started.
             if(!SWC.IsConnected(GR.BK.ID))
-                EA.ShowStatusText(EMPQ_MainControlRes.EreignisStatLadenFehlerNotConnected, 3000, AnzeigeMode.Fehler);
+                EA.ShowStatusText(EMPQ_MainControlRes.EreignisStatLadenFehlerNotConnected, 3000, AnzeigeMode.ERROR);
 
             FEAH = new GarnenoEventAttachmentHandler(this.SWC, this.GR,this.Config);
             FEAH.AttachmentLoaded += FEAH_AttachmentLoaded;
@@ -1400,19 +1400,19 @@ namespace EMPQ_Control
         bool FEAH_AttachmentLoading(AuftragsStatus Status, string Name, float Progress)
         {
             // The finished message needs both a status of OK or above and progress above 99.9.
-            if(Status >= AuftragsStatus.OK && Progress>99.9)
+            if(Status >= AuftragsStatus.Finished && Progress>99.9)
                 EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLadenFertig, Name), 3000, AnzeigeMode.OK);
             else if(Status == AuftragsStatus.Cancel)
-                EA.ShowStatusText(EMPQ_MainControlRes.Short, 3000, AnzeigeMode.Status);
+                EA.ShowStatusText(EMPQ_MainControlRes.Short, 3000, AnzeigeMode.INFO);
             else if (Status < 0)
             {
                 if (Status == AuftragsStatus.EventUploadFailedBadData)  // fehlerhafte Zip-Datei geuploaded
-                    EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLadenFehler2, Name), 3000, AnzeigeMode.Fehler);
+                    EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLadenFehler2, Name), 3000, AnzeigeMode.ERROR);
                 else                                                    // einfacher Fehler
-                    EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLadenFehler, Name,Status), 3000, AnzeigeMode.Fehler);
+                    EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLadenFehler, Name,Status), 3000, AnzeigeMode.ERROR);
             }
             else
-                EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLaden, Name,Progress), 3000, AnzeigeMode.Status);
+                EA.ShowStatusText(String.Format(EMPQ_MainControlRes.EreignisStatLaden, Name,Progress), 3000, AnzeigeMode.INFO);
             
             return LoadAttachmentCanceled;
         }
@@ -1423,7 +1423,7 @@ namespace EMPQ_Control
             FEAH.AttachmentLoaded -= FEAH_AttachmentLoaded;
             FEAH.AttachmentLoading -= FEAH_AttachmentLoading;
             
-            if (Status == AuftragsStatus.OK)
+            if (Status == AuftragsStatus.Finished)
             {
                 Exception ex;
                 
@@ -1529,7 +1529,7 @@ namespace EMPQ_Control
                     // Polls every 100 ms for at most 10 s until the version info reads OK. A
                     // timeout is turned into Error.
                     while (   
-                            ((Stat = RW.CheckReadEMPQVersionsInfo(out VI)) != AuftragsStatus.OK)
+                            ((Stat = RW.CheckReadEMPQVersionsInfo(out VI)) != AuftragsStatus.Finished)
                             && !Cancel
                             )
                     {
@@ -1543,7 +1543,7 @@ namespace EMPQ_Control
                     if (Cancel)
                         Stat = AuftragsStatus.Error;
 
-                    if (Stat != SWCOM.AuftragsStatus.OK)
+                    if (Stat != SWCOM.AuftragsStatus.Finished)
                     {
                         MessageBox.Show(EMPQ_MainControlRes.FWU_FehlerReadVersion,
                              EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK,
@@ -1698,7 +1698,7 @@ namespace EMPQ_Control
             {
                 if (Config_Source == ConfigSource.Server)
                 {
-                    ShowStatus(EMPQ_MainControlRes.StatMsgLetzteKonfigurationwirdGeladen, AnzeigeMode.Status,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgLetzteKonfigurationwirdGeladen, AnzeigeMode.INFO,ShowStatusInParentStatusbar);
                     DRAMENO_BASE S;
                     var ex = SWC.LoadConfig(GR.BK.DS.ID, GR.ID, 0, typeof(EMPQ_SETTINGS), out S);
                     if (ex == null)
@@ -1714,14 +1714,14 @@ namespace EMPQ_Control
                         // error. A default config is used in either case.
                         if (ex is FileNotFoundException)
                         {
-                            ShowStatus(EMPQ_MainControlRes.MsgBoxTxtInfoFileNotExists, AnzeigeMode.Status,ShowStatusInParentStatusbar);
+                            ShowStatus(EMPQ_MainControlRes.MsgBoxTxtInfoFileNotExists, AnzeigeMode.INFO,ShowStatusInParentStatusbar);
                             MessageBox.Show(String.Format(EMPQ_MainControlRes.MsgBoxTxtInfoFileNotExists, swtools.GetCompleteExceptionMessage(ex)),
                                              EMPQ_MainControlRes.MsgBoxHeaderInfo, MessageBoxButton.OK, MessageBoxImage.Information);
 
                         }
                         else
                         {
-                            ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.Fehler,ShowStatusInParentStatusbar);
+                            ShowStatus(EMPQ_MainControlRes.StatMsgFehlerBeimLadenDerKonfiguration, AnzeigeMode.ERROR,ShowStatusInParentStatusbar);
                             MessageBox.Show(String.Format(EMPQ_MainControlRes.MsgBoxTxtFehlerBeimLadenDerKonfiguration, swtools.GetCompleteExceptionMessage(ex)),
                                             EMPQ_MainControlRes.MsgBoxHeaderFEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -1736,7 +1736,7 @@ namespace EMPQ_Control
                 else
                 {
                     Config = new EMPQ_SETTINGS(true, MPSources);
-                    ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWurdeInitialisiert, AnzeigeMode.Status,ShowStatusInParentStatusbar);
+                    ShowStatus(EMPQ_MainControlRes.StatMsgKonfigurationWurdeInitialisiert, AnzeigeMode.INFO,ShowStatusInParentStatusbar);
                 }
             }
 
@@ -1811,11 +1811,11 @@ namespace EMPQ_Control
 
                 switch (Mode)
                 {
-                    case AnzeigeMode.Fehler:
+                    case AnzeigeMode.ERROR:
                         StatusBar.Background = System.Windows.Media.Brushes.Red;
                         StatusText.Background = System.Windows.Media.Brushes.Red;
                         break;
-                    case AnzeigeMode.Status:
+                    case AnzeigeMode.INFO:
                         StatusBar.Background = System.Windows.Media.Brushes.Beige;
                         StatusText.Background = System.Windows.Media.Brushes.Beige;
                         break;
@@ -1918,16 +1918,16 @@ namespace EMPQ_Control
             {
                 Stat = SWC.FTP_GetProgress(UploadHandle,out P, TransferCanceled);
                 
-                if(Stat == AuftragsStatus.Reading)
+                if(Stat == AuftragsStatus.Busy)
                     bTransferCancel.Visibility = System.Windows.Visibility.Visible;
                 else
                     bTransferCancel.Visibility = System.Windows.Visibility.Collapsed;      
           
-                if (Stat == AuftragsStatus.Reading)
+                if (Stat == AuftragsStatus.Busy)
                 {
-                    ShowStatus(String.Format(EMPQ_MainControlRes.StatProgressUpload, GR.Name, P), AnzeigeMode.Status, false);
+                    ShowStatus(String.Format(EMPQ_MainControlRes.StatProgressUpload, GR.Name, P), AnzeigeMode.INFO, false);
                 }
-                else if (Stat >= AuftragsStatus.OK)
+                else if (Stat >= AuftragsStatus.Finished)
                 {
                     
                     ShowStatus(String.Format(EMPQ_MainControlRes.StatWriteOK,GR.Name), AnzeigeMode.OK, false);
@@ -1938,7 +1938,7 @@ namespace EMPQ_Control
                 {
                     
                     ShowStatus(string.Format(EMPQ_MainControlRes.StatWriteFehler, Stat, GR.Name),
-                                AnzeigeMode.Fehler, false);
+                                AnzeigeMode.ERROR, false);
                 }
 
                 // Status values from 0 to 4 keep the timer polling. A negative status or a status
@@ -1952,27 +1952,27 @@ namespace EMPQ_Control
             else if (DownloadHandle >= 0)
             {
                 Stat = SWC.FTP_GetProgress(DownloadHandle, out P, TransferCanceled);
-                if (Stat == AuftragsStatus.Reading)
+                if (Stat == AuftragsStatus.Busy)
                     bTransferCancel.Visibility = System.Windows.Visibility.Visible;
                 else
                     bTransferCancel.Visibility = System.Windows.Visibility.Collapsed;
 
-                if (Stat == AuftragsStatus.Reading)
+                if (Stat == AuftragsStatus.Busy)
                 {
-                    ShowStatus(String.Format(EMPQ_MainControlRes.StatProgressDownload, GR.Name, P), AnzeigeMode.Status, false);
+                    ShowStatus(String.Format(EMPQ_MainControlRes.StatProgressDownload, GR.Name, P), AnzeigeMode.INFO, false);
                 }
-                else if (Stat >= AuftragsStatus.OK)
+                else if (Stat >= AuftragsStatus.Finished)
                 {
                     object O;
                     Stat = SWC.FTP_GetData(DownloadHandle, typeof(EMPQ_SETTINGS), out O);
 
-                    if (Stat >= AuftragsStatus.OK)
+                    if (Stat >= AuftragsStatus.Finished)
                     {
                         // A config read from the device is not yet stored on the server, so it
                         // counts as changed.
                         Config = O as EMPQ_SETTINGS;
-                        if (Config.Config_DeviceClass == Geräteklasse.None)
-                            Config.Config_DeviceClass = Geräteklasse.EMPQ800;
+                        if (Config.Config_DeviceClass == Geräteklasse.UNDEFINED)
+                            Config.Config_DeviceClass = Geräteklasse.EPX;
 
                         Update_DiagrammLinks();
                         ShowStatus(String.Format(EMPQ_MainControlRes.StatReadOK,GR.Name), AnzeigeMode.OK, false);
@@ -1986,13 +1986,13 @@ namespace EMPQ_Control
                     else
                     {
                         ShowStatus(String.Format(EMPQ_MainControlRes.StatReadFehler, Stat,GR.Name),
-                                    AnzeigeMode.Fehler, false);
+                                    AnzeigeMode.ERROR, false);
                     }
                 }
                 else if ((int)Stat < 0)
                 {
                     ShowStatus(string.Format(EMPQ_MainControlRes.StatReadFehler, Stat, GR.Name),
-                                AnzeigeMode.Fehler, false);
+                                AnzeigeMode.ERROR, false);
                 }
 
                 // Same end rule as the upload branch. Once DownloadHandle is -1, this branch is
@@ -2029,7 +2029,7 @@ namespace EMPQ_Control
             // one.
             TransferCanceled = false;
             AuftragsStatus Stat = SWC.FTP_StartReadConfig(GR.BK.ID,GR.ID, typeof(EMPQ_SETTINGS), out DownloadHandle);
-            if (Stat == AuftragsStatus.Started)
+            if (Stat == AuftragsStatus.Busy)
             {
                TransferStatusTimer.Start();
             }

@@ -42,7 +42,7 @@ namespace EMPQ_Control
 
             // The write request is removed after completion so it does not stay queued and get
             // repeated.
-            SWC.RemoveAuftrag(A.ID, AuftragsTyp.WriteVerify_Once);
+            SWC.RemoveAuftrag(A.SysId, AuftragsTyp.WriteVerify_Once);
 
             return A.Status;
         }
@@ -66,7 +66,7 @@ namespace EMPQ_Control
             }
             while (!Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 // The payload holds the version at offset 0 and the date as seconds-based 1980
                 // time at offset 4.
@@ -100,7 +100,7 @@ namespace EMPQ_Control
             }
             while (!Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 Kurzname = A.Value;
             }
@@ -127,12 +127,12 @@ namespace EMPQ_Control
 
             SWC.DoAuftrag(A, out Fortschritt, out Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 Gerätename = A.Value;
 
                 // Any success status is reported as plain OK.
-                return AuftragsStatus.OK;
+                return AuftragsStatus.Finished;
             }
             else
             {
@@ -159,10 +159,10 @@ namespace EMPQ_Control
 
             SWC.DoAuftrag(A, out Fortschritt, out Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 ConfigVersion = A.rUInt32(0);
-                return AuftragsStatus.OK;
+                return AuftragsStatus.Finished;
             }
             else
             {
@@ -188,7 +188,7 @@ namespace EMPQ_Control
                     break;
                 }
             }
-            while ((Status < AuftragsStatus.OK) && (Status > AuftragsStatus.Nichts));
+            while ((Status < AuftragsStatus.Finished) && (Status > AuftragsStatus.Nichts));
 
             return Status;
         }
@@ -208,7 +208,7 @@ namespace EMPQ_Control
 
             SWC.DoAuftrag(A, out Fortschritt, out Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 VersionInfo = new EMPQVersionsinfo();
 
@@ -227,7 +227,7 @@ namespace EMPQ_Control
                 VersionInfo.Hardwareversion_Prozessorplatte = A.rByte(16);
                 VersionInfo.Hardwareversion_Netzteilplatte = A.rByte(17);
 
-                return AuftragsStatus.OK;
+                return AuftragsStatus.Finished;
             }
             else
             {
@@ -251,7 +251,7 @@ namespace EMPQ_Control
 
             SWC.DoAuftrag(A, out Fortschritt, out Fertig);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 if (Jumpers == null)
                 {
@@ -266,11 +266,11 @@ namespace EMPQ_Control
 
                 // After a success the repeating read is removed and the status reset to Aktiv, so
                 // the next call starts a fresh read rather than returning the cached result.
-                SWC.RemoveAuftrag(A.ID, A.Typ);
+                SWC.RemoveAuftrag(A.SysId, A.Typ);
 
-                A.Status = AuftragsStatus.Aktiv;
+                A.Status = AuftragsStatus.Waiting;
 
-                return AuftragsStatus.OK;
+                return AuftragsStatus.Finished;
             }
             else if (A.Status < AuftragsStatus.Nichts)
             {
@@ -314,9 +314,9 @@ namespace EMPQ_Control
             }
             while (!Fertig && !Timeout);
 
-            SWC.RemoveAuftrag(A.ID, AuftragsTyp.WriteVerify_Once);
+            SWC.RemoveAuftrag(A.SysId, AuftragsTyp.WriteVerify_Once);
 
-            if (A.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished)
             {
                 // The reference time is taken just before the read-back starts, so the delay and
                 // transfer time count toward the 3 s tolerance.
@@ -337,12 +337,12 @@ namespace EMPQ_Control
             // Status reports the write failure first; only if the write succeeded does it carry
             // the read-back status.
             Status = A.Status;
-            if (Status >= AuftragsStatus.OK)
+            if (Status >= AuftragsStatus.Finished)
             {
                 Status = A1.Status;
             }
 
-            if (A.Status >= AuftragsStatus.OK && A1.Status >= AuftragsStatus.OK)
+            if (A.Status >= AuftragsStatus.Finished && A1.Status >= AuftragsStatus.Finished)
             {
                 // Both values are widened to Int64 so the subtraction of two uints cannot wrap;
                 // e.g. 100 - 103 gives 3, not about 4.29 billion.

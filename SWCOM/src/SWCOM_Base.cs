@@ -39,7 +39,7 @@ namespace SWCOM
         /// Transfers: the device's configuration (written: Config as XML; read: as DataType), its
         /// measurement stores (meta info, the values of data recordings DR_IDs of store MWS_ID in a
         /// time range: SortedDictionary&lt;MWSKey, MWSEntry&gt;), a firmware file, the attachment
-        /// of an event (byte[]), and all stores into the server (EMPQ2300_StartRead_CompleteMWS).
+        /// of an event and the current waveform (byte[]), and all stores into the server (EMPQ2300_StartRead_CompleteMWS).
         /// </summary>
         public abstract AuftragsStatus FTP_StartWriteConfig(ushort BkId, ushort GrId, DRAMENO_BASE Config, out int Handle);
         public abstract AuftragsStatus FTP_StartReadConfig(ushort BkId, ushort GrId, Type DataType, out int Handle);
@@ -49,6 +49,7 @@ namespace SWCOM
         public abstract AuftragsStatus FTP_MWS_StartGetData(ushort BkId, ushort GrId, ushort MWS_ID, DateTime VonUTC, DateTime BisUTC, List<ushort> DR_IDs, out int Handle);
         public abstract AuftragsStatus FTP_StartFirmwareUpdate(ushort BkId, ushort GrId, string Filename, out int Handle);
         public abstract AuftragsStatus FTP_EREIGNISANHANG_StartGetData(ushort BkId, ushort GrId, uint EreignisID, out int Handle);
+        public abstract AuftragsStatus FTP_KURVENFORM_StartGetData(ushort BkId, ushort GrId, out int Handle);
         public abstract AuftragsStatus EMPQ2300_StartRead_CompleteMWS(ushort BkId, ushort GrId, out int Handle);
         /// <summary>
         /// The measuring points (sources) that devices of type TypNr offer, named in language Lang.

@@ -256,6 +256,14 @@ namespace SWCOM
         }
 
         /// <summary>
+        /// The current waveform of the device: the file CURVE (INI text).
+        /// </summary>
+        public override AuftragsStatus FTP_KURVENFORM_StartGetData(ushort BkId, ushort GrId, out int Handle)
+        {
+            return StartTransfer(BkId, GrId, async (V, T) => await DateiLesen(V, T, "CURVE"), out Handle);
+        }
+
+        /// <summary>
         /// Copies the device's measurement stores to the server: the meta info (progress up to 2),
         /// then the values of each store (MWS_id.TXT, as the device sends them).
         /// </summary>

@@ -10,7 +10,6 @@ namespace EMPQ_Control.Monitor
     #region SA Status
 
     //Declaration and set properties of event handler Status_SA_Asymetrie
-    private bool status_SA_Asymetrie;
 
     /// <summary>
     /// Each setter stores the value and then calls Changed with the property name, even when the
@@ -33,7 +32,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Ieff
-    private bool status_SA_Ieff;
 
     public bool Status_SA_Ieff
     {
@@ -46,7 +44,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Ieff_Interv 
-    private bool status_SA_Ieff_Interv;
 
     public bool Status_SA_Ieff_Interv
     {
@@ -59,7 +56,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Ieff_ExtremMin 
-    private bool status_SA_Ieff_ExtremMin;
 
     public bool Status_SA_Ieff_ExtremMin
     {
@@ -72,7 +68,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Ieff_ExtremMax 
-    private bool status_SA_Ieff_ExtremMax;
 
     public bool Status_SA_Ieff_ExtremMax
     {
@@ -85,7 +80,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_UI 
-    private bool status_SA_THD_UI;
 
     public bool Status_SA_THD_UI
     {
@@ -98,7 +92,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler "Status_SA_THD_UI_IntervMittel"
-    private bool status_SA_THD_UI_IntervMittel;
 
     public bool Status_SA_THD_UI_IntervMittel
     {
@@ -111,7 +104,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_UI_IntervMax 
-    private bool status_SA_THD_UI_IntervMax;
 
     public bool Status_SA_THD_UI_IntervMax
     {
@@ -124,7 +116,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_U_ExtremMin
-    private bool status_SA_THD_U_ExtremMin;
 
     public bool Status_SA_THD_U_ExtremMin
     {
@@ -137,7 +128,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_U_ExtremMax 
-    private bool status_SA_THD_U_ExtremMax;
 
     public bool Status_SA_THD_U_ExtremMax
     {
@@ -150,7 +140,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_I_ExtremMin 
-    private bool status_SA_THD_I_ExtremMin;
 
     public bool Status_SA_THD_I_ExtremMin
     {
@@ -163,7 +152,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_THD_I_ExtremMax 
-    private bool status_SA_THD_I_ExtremMax;
 
     public bool Status_SA_THD_I_ExtremMax
     {
@@ -176,7 +164,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung
-    private bool status_SA_Leistung;
 
     public bool Status_SA_Leistung
     {
@@ -189,7 +176,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung_IntervMin 
-    private bool status_SA_Leistung_IntervMin;
 
     public bool Status_SA_Leistung_IntervMin
     {
@@ -202,7 +188,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung_IntervMittel
-    private bool status_SA_Leistung_IntervMittel;
 
     public bool Status_SA_Leistung_IntervMittel
     {
@@ -213,7 +198,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung_IntervMax 
-    private bool status_SA_Leistung_IntervMax;
  
     public bool Status_SA_Leistung_IntervMax {  
       get { return status_SA_Leistung_IntervMax; }
@@ -225,7 +209,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Flicker 
-    private bool status_SA_Flicker;
 
     public bool Status_SA_Flicker
     {
@@ -238,7 +221,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Asymtrie_UI_ExtremMin 
-    private bool status_SA_Asymtrie_UI_ExtremMin;
 
     /// <summary>
     /// The property name and the string passed to Changed are spelled identically. Bindings that
@@ -255,7 +237,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Asymtrie_UI_ExtremMax 
-    private bool status_SA_Asymtrie_UI_ExtremMax;
 
     public bool Status_SA_Asymtrie_UI_ExtremMax
     {
@@ -268,7 +249,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Temperatur 
-    private bool status_SA_Temperatur;
 
     public bool Status_SA_Temperatur
     {
@@ -281,7 +261,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Temperatur_ExtremMin 
-    private bool status_SA_Temperatur_ExtremMin;
 
     public bool Status_SA_Temperatur_ExtremMin
     {
@@ -294,7 +273,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Temperatur_ExtremMax
-    private bool status_SA_Temperatur_ExtremMax;
 
     public bool Status_SA_Temperatur_ExtremMax
     {
@@ -307,7 +285,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Alarmflags 
-    private bool status_SA_Alarmflags;
 
     /// <summary>
     /// Like the other status flags, this starts as false until a caller sets it. The setter does
@@ -324,7 +301,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung_Freq_Ableitstrom_ExtremMin 
-    private bool status_SA_Leistung_Freq_Ableitstrom_ExtremMin;
 
     /// <summary>
     /// This one flag covers several quantities at once. Setting it does not change or read any
@@ -341,7 +317,6 @@ namespace EMPQ_Control.Monitor
     }
 
     //Declaration and set properties of event handler Status_SA_Leistung_Freq_Ableitstrom_ExtremMax 
-    private bool status_SA_Leistung_Freq_Ableitstrom_ExtremMax;
 
     public bool Status_SA_Leistung_Freq_Ableitstrom_ExtremMax
     {
@@ -357,7 +332,6 @@ namespace EMPQ_Control.Monitor
     #region Umzurnummerieren
 
     // Expander is Expanded or not 
-    bool expSpannungPhN_IsExpanded;
 
     /// <summary>
     /// Each expander state starts as false, so every panel begins collapsed until a caller or a
@@ -371,7 +345,6 @@ namespace EMPQ_Control.Monitor
       set { expSpannungPhN_IsExpanded = value; Changed("ExpSpannungPhN_IsExpanded"); }
     }
 
-    bool expSpannungPhPh_IsExpanded;
 
     public bool ExpSpannungPhPh_IsExpanded
     {
@@ -379,7 +352,6 @@ namespace EMPQ_Control.Monitor
       set { expSpannungPhPh_IsExpanded = value; Changed("ExpSpannungPhPh_IsExpanded"); }
     }
 
-    bool expStrom_IsExpanded;
 
     public bool ExpStrom_IsExpanded
     {
@@ -387,7 +359,6 @@ namespace EMPQ_Control.Monitor
       set { expStrom_IsExpanded = value; Changed("ExpStrom_IsExpanded"); }
     }
 
-    bool expTHDSpannung_IsExpanded;
 
     public bool ExpTHDSpannung_IsExpanded
     {
@@ -395,7 +366,6 @@ namespace EMPQ_Control.Monitor
       set { expTHDSpannung_IsExpanded = value; Changed("ExpTHDSpannung_IsExpanded"); }
     }
 
-    bool expTHDStrom_IsExpanded;
 
     public bool ExpTHDStrom_IsExpanded
     {
@@ -403,7 +373,6 @@ namespace EMPQ_Control.Monitor
       set { expTHDStrom_IsExpanded = value; Changed("ExpTHDStrom_IsExpanded"); }
     }
 
-    bool expWirkleistung_IsExpanded;
 
     public bool ExpWirkleistung_IsExpanded
     {
@@ -411,7 +380,6 @@ namespace EMPQ_Control.Monitor
       set { expWirkleistung_IsExpanded = value; Changed("ExpWirkleistung_IsExpanded"); }
     }
 
-    bool expBlindleistung_IsExpanded;
 
     public bool ExpBlindleistung_IsExpanded
     {
@@ -423,7 +391,6 @@ namespace EMPQ_Control.Monitor
     /// This is separate from ExpBlindleistung_IsExpanded. Each panel keeps its own state, and
     /// changing one does not affect the other.
     /// </summary>
-    bool expBlindleistung50Hz_IsExpanded;
 
     public bool ExpBlindleistung50Hz_IsExpanded
     {
@@ -432,7 +399,6 @@ namespace EMPQ_Control.Monitor
     }
 
 
-    bool expScheinleistung_IsExpanded;
 
     public bool ExpScheinleistung_IsExpanded
     {
@@ -440,7 +406,6 @@ namespace EMPQ_Control.Monitor
       set { expScheinleistung_IsExpanded = value; Changed("ExpScheinleistung_IsExpanded"); }
     }
 
-    bool expLeistungsfaktor_IsExpanded;
 
     public bool ExpLeistungsfaktor_IsExpanded
     {
@@ -448,7 +413,6 @@ namespace EMPQ_Control.Monitor
       set { expLeistungsfaktor_IsExpanded = value; Changed("ExpLeistungsfaktor_IsExpanded"); }
     }
 
-    bool expFlicker_IsExpanded;
 
     public bool ExpFlicker_IsExpanded
     {
@@ -456,7 +420,6 @@ namespace EMPQ_Control.Monitor
       set { expFlicker_IsExpanded = value; Changed("ExpFlicker_IsExpanded"); }
     }
 
-    bool expCosPhi_IsExpanded;
 
     public bool ExpCosPhi_IsExpanded
     {
@@ -464,14 +427,12 @@ namespace EMPQ_Control.Monitor
       set { expCosPhi_IsExpanded = value; Changed("ExpCosPhi_IsExpanded"); }
     }
 
-    bool expTemperatur_IsExpanded;
     public bool ExpTemperatur_IsExpanded
     {
       get { return expTemperatur_IsExpanded; }
       set { expTemperatur_IsExpanded = value; Changed("ExpTemperatur_IsExpanded"); }
     }
 
-    bool expS0_Leistung_IsExpanded;
 
     public bool ExpS0_Leistung_IsExpanded
     {
@@ -479,7 +440,6 @@ namespace EMPQ_Control.Monitor
       set { expS0_Leistung_IsExpanded = value; Changed("ExpS0_Leistung_IsExpanded"); }
     }
 
-    bool expS0_Zustand_IsExpanded;
 
     public bool ExpS0_Zustand_IsExpanded
     {
@@ -490,7 +450,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Unit for THD and Harm U
     /// </summary>
-    private string einheit_THDundHarmU;
 
     /// <summary>
     /// This starts as null until assigned, so a display bound to it shows nothing before the first
@@ -509,7 +468,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Unit for THD and Harm I
     /// </summary>
-    private string einheit_THDundHarmI;
 
     /// <summary>
     /// This is set independently of Einheit_THDundHarmU. The voltage and current sides may hold
@@ -531,7 +489,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N;
 
     /// <summary>
     /// All float readings start at 0 until the first update. A displayed 0 cannot be told apart
@@ -551,7 +508,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L2 to Neutral
     /// </summary>
-    private float u_L2_N;
 
     public float U_L2_N
     {
@@ -566,7 +522,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L3 to Neutral
     /// </summary>
-    private float u_L3_N;
 
     public float U_L3_N
     {
@@ -580,7 +535,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage Neutral to Protective ground wire
     /// </summary>
-    private float u_N_PE;
 
     public float U_N_PE
     {
@@ -595,7 +549,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymmetry of the 3 phases
     /// </summary>
-    private float u_Asym;
 
     /// <summary>
     /// This is stored as given. The setter does not compute it from the three phase voltages.
@@ -614,7 +567,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N_Min;
 
     /// <summary>
     /// The setters do not enforce Min &lt;= Mittel &lt;= Max or any order between related values.
@@ -633,7 +585,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L2 to Neutral
     /// </summary>
-    private float u_L2_N_Min;
 
     public float U_L2_N_Min
     {
@@ -648,7 +599,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L3 to Neutral
     /// </summary>
-    private float u_L3_N_Min;
 
     public float U_L3_N_Min
     {
@@ -662,7 +612,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage Neutral to Protective ground wire
     /// </summary>
-    private float u_N_PE_Min;
 
     public float U_N_PE_Min
     {
@@ -677,7 +626,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Mean Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N_Mittel;
 
     /// <summary>
     /// This is a plain stored value. The setter does not average anything, and the mean is supplied
@@ -693,7 +641,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_L2_N_Mittel;
 
     public float U_L2_N_Mittel
     {
@@ -705,7 +652,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_L3_N_Mittel;
 
     public float U_L3_N_Mittel
     {
@@ -717,7 +663,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_N_PE_Mittel;
 
     public float U_N_PE_Mittel
     {
@@ -728,7 +673,6 @@ namespace EMPQ_Control.Monitor
         Changed("U_N_PE_Mittel");
       }
     }
-    private float u_Asym_Mittel;
 
     public float U_Asym_Mittel
     {
@@ -745,7 +689,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N_Max;
 
     public float U_L1_N_Max
     {
@@ -760,7 +703,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage L2 to Neutral
     /// </summary>
-    private float u_L2_N_Max;
 
     public float U_L2_N_Max
     {
@@ -775,7 +717,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage L3 to Neutral
     /// </summary>
-    private float u_L3_N_Max;
 
     public float U_L3_N_Max
     {
@@ -789,7 +730,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage Neutral to Protective ground wire
     /// </summary>
-    private float u_N_PE_Max;
 
     public float U_N_PE_Max
     {
@@ -801,7 +741,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_Asym_Max;
 
     public float U_Asym_Max
     {
@@ -817,7 +756,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N_ExtMin;
 
     /// <summary>
     /// This is independent of U_L1_N_Min. The setter neither compares it with nor updates it from
@@ -836,7 +774,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L2 to Neutral
     /// </summary>
-    private float u_L2_N_ExtMin;
 
     public float U_L2_N_ExtMin
     {
@@ -851,7 +788,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L3 to Neutral
     /// </summary>
-    private float u_L3_N_ExtMin;
 
     public float U_L3_N_ExtMin
     {
@@ -865,7 +801,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage Neutral to Protective ground wire
     /// </summary>
-    private float u_N_PE_ExtMin;
 
     public float U_N_PE_ExtMin
     {
@@ -877,7 +812,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_Asym_ExtMin;
 
     public float U_Asym_ExtMin
     {
@@ -893,7 +827,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L1 to Neutral
     /// </summary>
-    private float u_L1_N_ExtMax;
 
     public float U_L1_N_ExtMax
     {
@@ -908,7 +841,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L2 to Neutral
     /// </summary>
-    private float u_L2_N_ExtMax;
 
     public float U_L2_N_ExtMax
     {
@@ -923,7 +855,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L3 to Neutral
     /// </summary>
-    private float u_L3_N_ExtMax;
 
     public float U_L3_N_ExtMax
     {
@@ -937,7 +868,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage Neutral to Protective ground wire
     /// </summary>
-    private float u_N_PE_ExtMax;
 
     public float U_N_PE_ExtMax
     {
@@ -949,7 +879,6 @@ namespace EMPQ_Control.Monitor
       }
     }
 
-    private float u_Asym_ExtMax;
 
     public float U_Asym_ExtMax
     {
@@ -964,7 +893,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L1 to Neutral (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L1_N_ExtMin;
 
     /// <summary>
     /// DateTime fields start at default(DateTime) until set. A bound display shows that default
@@ -985,7 +913,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L2 to Neutral (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L2_N_ExtMin;
 
     public System.DateTime TS_U_L2_N_ExtMin
     {
@@ -1000,7 +927,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L3 to Neutral (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L3_N_ExtMin;
 
     public System.DateTime TS_U_L3_N_ExtMin
     {
@@ -1015,7 +941,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage Neutral to Protective ground wire (Minimum)
     /// </summary>
-    private System.DateTime tS_U_N_PE_ExtMin;
 
     public System.DateTime TS_U_N_PE_ExtMin
     {
@@ -1026,7 +951,6 @@ namespace EMPQ_Control.Monitor
         Changed("TS_U_N_PE_ExtMin");
       }
     }
-    private System.DateTime tS_U_Asym_ExtMin;
 
     public System.DateTime TS_U_Asym_ExtMin
     {
@@ -1042,7 +966,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L1 toNeutral  (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L1_N_ExtMax;
 
     public System.DateTime TS_U_L1_N_ExtMax
     {
@@ -1057,7 +980,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L2 to Neutral (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L2_N_ExtMax;
 
     public System.DateTime TS_U_L2_N_ExtMax
     {
@@ -1072,7 +994,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L3 to Neutral (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L3_N_ExtMax;
 
     public System.DateTime TS_U_L3_N_ExtMax
     {
@@ -1087,7 +1008,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage Neutral to Protective ground wire (Maximum)
     /// </summary>
-    private System.DateTime tS_U_N_PE_ExtMax;
 
     public System.DateTime TS_U_N_PE_ExtMax
     {
@@ -1098,7 +1018,6 @@ namespace EMPQ_Control.Monitor
         Changed("TS_U_N_PE_ExtMax");
       }
     }
-    private System.DateTime tS_U_Asym_ExtMax;
 
     public System.DateTime TS_U_Asym_ExtMax
     {
@@ -1114,7 +1033,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2;
 
     /// <summary>
     /// The phase-to-phase values have no N_PE or Asym counterparts in this group, unlike the
@@ -1133,7 +1051,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3;
 
     public float U_L2_L3
     {
@@ -1148,7 +1065,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1;
 
     public float U_L3_L1
     {
@@ -1163,7 +1079,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2_Min;
 
     public float U_L1_L2_Min
     {
@@ -1178,7 +1093,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3_Min;
 
     public float U_L2_L3_Min
     {
@@ -1193,7 +1107,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Minimum Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1_Min;
 
     public float U_L3_L1_Min
     {
@@ -1208,7 +1121,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Mean Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2_Mittel;
 
     public float U_L1_L2_Mittel
     {
@@ -1223,7 +1135,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Mean Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3_Mittel;
 
     public float U_L2_L3_Mittel
     {
@@ -1238,7 +1149,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Mean Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1_Mittel;
 
     public float U_L3_L1_Mittel
     {
@@ -1254,7 +1164,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// maximum Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2_Max;
 
     public float U_L1_L2_Max
     {
@@ -1269,7 +1178,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3_Max;
 
     public float U_L2_L3_Max
     {
@@ -1284,7 +1192,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Maximum Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1_Max;
 
     public float U_L3_L1_Max
     {
@@ -1300,7 +1207,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2_ExtMin;
 
     /// <summary>
     /// Extreme minima and maxima are kept per conductor pair and are never reset here. Clearing
@@ -1319,7 +1225,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3_ExtMin;
 
     public float U_L2_L3_ExtMin
     {
@@ -1334,7 +1239,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem minimal Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1_ExtMin;
 
     public float U_L3_L1_ExtMin
     {
@@ -1349,7 +1253,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L1 to L2
     /// </summary>
-    private float u_L1_L2_ExtMax;
 
     public float U_L1_L2_ExtMax
     {
@@ -1364,7 +1267,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L2 to L3
     /// </summary>
-    private float u_L2_L3_ExtMax;
 
     public float U_L2_L3_ExtMax
     {
@@ -1379,7 +1281,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Extrem maximum Voltage L3 to L1
     /// </summary>
-    private float u_L3_L1_ExtMax;
 
     public float U_L3_L1_ExtMax
     {
@@ -1394,7 +1295,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     ///  Timestamp Voltage L1 to L2 (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L1_L2_ExtMin;
 
     public System.DateTime TS_U_L1_L2_ExtMin
     {
@@ -1409,7 +1309,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L2 to L3 (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L2_L3_ExtMin;
 
     public System.DateTime TS_U_L2_L3_ExtMin
     {
@@ -1424,7 +1323,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L3 to L1 (Minimum)
     /// </summary>
-    private System.DateTime tS_U_L3_L1_ExtMin;
 
     public System.DateTime TS_U_L3_L1_ExtMin
     {
@@ -1439,7 +1337,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L1 to L2 (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L1_L2_ExtMax;
 
     public System.DateTime TS_U_L1_L2_ExtMax
     {
@@ -1454,7 +1351,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L2 to L3 (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L2_L3_ExtMax;
 
     public System.DateTime TS_U_L2_L3_ExtMax
     {
@@ -1469,7 +1365,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Voltage L3 to L1 (Maximum)
     /// </summary>
-    private System.DateTime tS_U_L3_L1_ExtMax;
 
     public System.DateTime TS_U_L3_L1_ExtMax
     {
@@ -1487,7 +1382,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1;
 
     public float I_L1
     {
@@ -1502,7 +1396,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2;
 
     public float I_L2
     {
@@ -1517,7 +1410,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3;
 
     public float I_L3
     {
@@ -1532,7 +1424,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N;
 
     public float I_N
     {
@@ -1547,7 +1438,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE;
 
     public float I_PE
     {
@@ -1562,7 +1452,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff;
 
     /// <summary>
     /// This is stored as given. The setter does not derive it from the phase currents, I_N or I_PE.
@@ -1580,7 +1469,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymetrical Current
     /// </summary>
-    private float i_Asym;
 
     /// <summary>
     /// Unlike the other current groups, the Min group below has no asymmetry entry. Only the live,
@@ -1602,7 +1490,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1_Min;
 
     /// <summary>
     /// The setter keeps no relation to I_L1. It neither compares the two nor updates one from the
@@ -1621,7 +1508,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2_Min;
 
     public float I_L2_Min
     {
@@ -1636,7 +1522,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3_Min;
 
     public float I_L3_Min
     {
@@ -1651,7 +1536,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N_Min;
 
     public float I_N_Min
     {
@@ -1666,7 +1550,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE_Min;
 
     public float I_PE_Min
     {
@@ -1681,7 +1564,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff_Min;
 
     public float I_Diff_Min
     {
@@ -1698,7 +1580,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1_Mittel;
 
     public float I_L1_Mittel
     {
@@ -1713,7 +1594,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2_Mittel;
 
     public float I_L2_Mittel
     {
@@ -1728,7 +1608,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3_Mittel;
 
     public float I_L3_Mittel
     {
@@ -1743,7 +1622,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N_Mittel;
 
     public float I_N_Mittel
     {
@@ -1758,7 +1636,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE_Mittel;
 
     public float I_PE_Mittel
     {
@@ -1773,7 +1650,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff_Mittel;
 
     public float I_Diff_Mittel
     {
@@ -1788,7 +1664,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymetrical Current
     /// </summary>
-    private float i_Asym_Mittel;
 
     public float I_Asym_Mittel
     {
@@ -1805,7 +1680,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1_Max;
 
     public float I_L1_Max
     {
@@ -1820,7 +1694,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2_Max;
 
     public float I_L2_Max
     {
@@ -1835,7 +1708,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3_Max;
 
     public float I_L3_Max
     {
@@ -1850,7 +1722,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N_Max;
 
     public float I_N_Max
     {
@@ -1865,7 +1736,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE_Max;
 
     public float I_PE_Max
     {
@@ -1880,7 +1750,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff_Max;
 
     public float I_Diff_Max
     {
@@ -1895,7 +1764,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymetrical Current
     /// </summary>
-    private float i_Asym_Max;
 
     public float I_Asym_Max
     {
@@ -1912,7 +1780,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1_ExtMin;
 
     public float I_L1_ExtMin
     {
@@ -1927,7 +1794,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2_ExtMin;
 
     public float I_L2_ExtMin
     {
@@ -1942,7 +1808,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3_ExtMin;
 
     public float I_L3_ExtMin
     {
@@ -1957,7 +1822,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N_ExtMin;
 
     public float I_N_ExtMin
     {
@@ -1972,7 +1836,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE_ExtMin;
 
     public float I_PE_ExtMin
     {
@@ -1987,7 +1850,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff_ExtMin;
 
     public float I_Diff_ExtMin
     {
@@ -2002,7 +1864,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymetrical Current
     /// </summary>
-    private float i_Asym_ExtMin;
 
     /// <summary>
     /// This is set independently of I_Asym_Max and I_Asym. No ordering between them is checked.
@@ -2022,7 +1883,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L1
     /// </summary>
-    private float i_L1_ExtMax;
 
     public float I_L1_ExtMax
     {
@@ -2037,7 +1897,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L2
     /// </summary>
-    private float i_L2_ExtMax;
 
     public float I_L2_ExtMax
     {
@@ -2052,7 +1911,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current L3
     /// </summary>
-    private float i_L3_ExtMax;
 
     public float I_L3_ExtMax
     {
@@ -2067,7 +1925,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through Neutral wire
     /// </summary>
-    private float i_N_ExtMax;
 
     public float I_N_ExtMax
     {
@@ -2082,7 +1939,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Current through protective grounding wire
     /// </summary>
-    private float i_PE_ExtMax;
 
     public float I_PE_ExtMax
     {
@@ -2097,7 +1953,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Differential current
     /// </summary>
-    private float i_Diff_ExtMax;
 
     public float I_Diff_ExtMax
     {
@@ -2112,7 +1967,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Asymetrical Current
     /// </summary>
-    private float i_Asym_ExtMax;
 
     public float I_Asym_ExtMax
     {
@@ -2129,7 +1983,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current L1 (Minimum)
     /// </summary>
-    private System.DateTime tS_I_L1_ExtMin;
 
     /// <summary>
     /// Timestamps here exist for L1, L2, L3, N and PE minima but only for L1 and L2 maxima. Other
@@ -2149,7 +2002,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current L2 (Minimum)
     /// </summary>
-    private System.DateTime tS_I_L2_ExtMin;
 
     public System.DateTime TS_I_L2_ExtMin
     {
@@ -2164,7 +2016,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current L3 (Minimum)
     /// </summary>
-    private System.DateTime tS_I_L3_ExtMin;
 
     public System.DateTime TS_I_L3_ExtMin
     {
@@ -2179,7 +2030,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current through Neutral wire (Minimum)
     /// </summary>
-    private System.DateTime tS_I_N_ExtMin;
 
     public System.DateTime TS_I_N_ExtMin
     {
@@ -2194,7 +2044,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current through protective grounding wire (Minimum)
     /// </summary>
-    private System.DateTime tS_I_PE_ExtMin;
 
     public System.DateTime TS_I_PE_ExtMin
     {
@@ -2209,7 +2058,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current L1 (Maximum)
     /// </summary>
-    private System.DateTime tS_I_L1_ExtMax;
 
     public System.DateTime TS_I_L1_ExtMax
     {
@@ -2224,7 +2072,6 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// Timestamp Current  L2 (Maximum)
     /// </summary>
-    private System.DateTime tS_I_L2_ExtMax;
 
     public System.DateTime TS_I_L2_ExtMax
     {

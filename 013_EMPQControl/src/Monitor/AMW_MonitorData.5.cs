@@ -673,11 +673,11 @@ namespace EMPQ_Control.Monitor
                     err1 = SWC.DoAuftrag(SA_Asymetrie, out secTimeOut, out check);
                     if ((err1 == null) && check)
                     {
-                        Status_SA_UI_PEN = true;
+                        Status_SA_Asymetrie = true;
                         I_Asym_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(24);
                         I_Asym_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(44);
                     }
-                    else Status_SA_UI_PEN = false;
+                    else Status_SA_Asymetrie = false;
 
                     err1 = SWC.DoAuftrag(SA_Ieff_ExtremMin, out secTimeOut, out check);
                     if ((err1 == null) && check)

@@ -900,6 +900,13 @@ namespace EMPQ_Control.Monitor
 
         }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void Changed(string Name)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(Name));
+        }
+
         #endregion CONSTRUCTORS
 
 

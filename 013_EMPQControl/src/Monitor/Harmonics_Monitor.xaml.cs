@@ -475,7 +475,7 @@ namespace EMPQ_Control.Monitor
             if (H.ID_Harmonics_Base1 > 0)
             {
                 // Each order gets a 20 s timeout.
-                A_Harmonics1 = new SWC.SysAuftrag_Data(new SWC.SysID(GR.BK.ID, GR.ID, H.ID_Harmonics_Base1), SWCOM.AuftragsTyp.Gerät_Info, new TimeSpan(0, 0, 20));
+                A_Harmonics1 = new SWC.SysAuftrag_Data(new SWC.SysID(GR.BK.ID, GR.ID, H.ID_Harmonics_Base1), SWCOM.AuftragsTyp.ReadAlways, new TimeSpan(0, 0, 20));
             }
             else
             {
@@ -483,7 +483,7 @@ namespace EMPQ_Control.Monitor
             }
             if (H.ID_Harmonics_Base2 > 0)
             {
-                A_Harmonics2 = new SWC.SysAuftrag_Data(new SWC.SysID(GR.BK.ID, GR.ID, H.ID_Harmonics_Base2), SWCOM.AuftragsTyp.Gerät_Info, new TimeSpan(0, 0, 20));
+                A_Harmonics2 = new SWC.SysAuftrag_Data(new SWC.SysID(GR.BK.ID, GR.ID, H.ID_Harmonics_Base2), SWCOM.AuftragsTyp.ReadAlways, new TimeSpan(0, 0, 20));
             }
             else
             {
@@ -562,7 +562,7 @@ namespace EMPQ_Control.Monitor
                         // The range check covers exactly the voltage IDs built above (50000..50008
                         // and 50018..50020); only for these, and only with device version 158 or
                         // higher, is byte 1 taken as the voltage source.
-                        if (GR.Version >= 158 && ((A_Harmonics1.ID.DP >= 50000 && A_Harmonics1.ID.DP <= 50008) || (A_Harmonics1.ID.DP >= 50018 && A_Harmonics1.ID.DP <= 50020)))
+                        if (GR.Version >= 158 && ((A_Harmonics1.SysId.DP >= 50000 && A_Harmonics1.SysId.DP <= 50008) || (A_Harmonics1.SysId.DP >= 50018 && A_Harmonics1.SysId.DP <= 50020)))
                         {
                             MD.QuelleHarmonische = (VoltageHarmonics_Source)A_Harmonics1.rByte(1);
                         }
@@ -708,13 +708,13 @@ namespace EMPQ_Control.Monitor
 
             if (A_Harmonics1 != null)
             {
-                SWC.RemoveAuftrag(A_Harmonics1.ID, A_Harmonics1.Typ);
-                A_Harmonics1.Status = SWCOM.AuftragsStatus.gelöscht;
+                SWC.RemoveAuftrag(A_Harmonics1.SysId, A_Harmonics1.Typ);
+                A_Harmonics1.Status = SWCOM.AuftragsStatus.Nichts;
             }
             if (A_Harmonics2 != null)
             {
-                SWC.RemoveAuftrag(A_Harmonics2.ID, A_Harmonics2.Typ);
-                A_Harmonics2.Status = SWCOM.AuftragsStatus.gelöscht;
+                SWC.RemoveAuftrag(A_Harmonics2.SysId, A_Harmonics2.Typ);
+                A_Harmonics2.Status = SWCOM.AuftragsStatus.Nichts;
             }
 
             MD.Wert1 = 0;

@@ -544,11 +544,11 @@ namespace EMPQ_Control.Monitor
                 // stays in place.
                 sValue = swtools.INI_GetString(Rec, string.Empty, "ValueType");
                 if (sValue.ToUpper() == "BOOLVALUE")
-                    dr.ValueType = SWCOM.ValueType.BoolValue;
+                    dr.ValueType = SWCOM.ValueType.Bool;
                 else if (sValue.ToUpper() == "FLOATVALUE")
-                    dr.ValueType = SWCOM.ValueType.FloatValue;
+                    dr.ValueType = SWCOM.ValueType.Float;
                 else if (sValue.ToUpper() == "COSPHI")
-                    dr.ValueType = SWCOM.ValueType.CosPhi;
+                    dr.ValueType = SWCOM.ValueType.Enum;
 
                 DRs.Add(dr);
             }

@@ -14,8 +14,6 @@ using TalriTra;
 using GARNENO_Interfaces;
 using SWCOM;
 using SWTOOLS;
-using ChartValueAxis = Syncfusion.UI.Xaml.Charts.ChartValueAxis;
-using Syncfusion.UI.Xaml.Charts;
 using System.Windows.Documents;
 using CALSAVO;
 using Stream = System.IO.Stream;
@@ -58,7 +56,7 @@ namespace EMPQ_Control.Monitor
 
             Diag.HeaderTextSize = 10;
 
-            Diag.XAxis.AxisType = XAxisType.Time;
+            Diag.XAxis.AxisType = XAxisType.DateTime;
 
             DateTime TMin, TMax;
             GetTimeRange(ME.DRs, out TMin, out TMax);
@@ -104,9 +102,9 @@ namespace EMPQ_Control.Monitor
 
         private bool TypeIsEqual(SWCOM.ValueType VT, YAxisType YT)
         {
-            if (VT == SWCOM.ValueType.Bool && YT == YAxisType.YesNo) return true;
-            if (VT == SWCOM.ValueType.Float && YT == YAxisType.Analog) return true;
-            if (VT == SWCOM.ValueType.Enum && YT == YAxisType.Int) return true;
+            if (VT == SWCOM.ValueType.Bool && YT == YAxisType.State) return true;
+            if (VT == SWCOM.ValueType.Float && YT == YAxisType.Curve) return true;
+            if (VT == SWCOM.ValueType.Enum && YT == YAxisType.CosPhi) return true;
 
             return false;
         }
@@ -201,20 +199,20 @@ namespace EMPQ_Control.Monitor
                 switch (DR.ValueType)
                 {
                     case SWCOM.ValueType.Bool:
-                        YT = YAxisType.YesNo;
-                        Cs = CurveStyle.StateDiagram;
+                        YT = YAxisType.State;
+                        Cs = CurveStyle.Stair;
                         break;
                     case SWCOM.ValueType.Float:
-                        YT = YAxisType.Analog;
-                        Cs = CurveStyle.Normal;
+                        YT = YAxisType.Curve;
+                        Cs = CurveStyle.PointToPoint;
                         break;
                     case SWCOM.ValueType.Enum:
-                        YT = YAxisType.Int;
-                        Cs = CurveStyle.Normal;
+                        YT = YAxisType.CosPhi;
+                        Cs = CurveStyle.PointToPoint;
                         break;
                     default:
-                        YT = YAxisType.Analog;
-                        Cs = CurveStyle.Normal;
+                        YT = YAxisType.Curve;
+                        Cs = CurveStyle.PointToPoint;
                         break;
                 }
 
@@ -225,7 +223,7 @@ namespace EMPQ_Control.Monitor
                     if (Xp == YAxisPos.Left)Xp = YAxisPos.Right;
                     else Xp = YAxisPos.Left;
 
-                    if (YT == YAxisType.YesNo)
+                    if (YT == YAxisType.State)
                     {
                         // This counts only records whose source is found in MPSources and is Bool,
                         // while offsets below count every record with StateDiagram style, so both
@@ -250,7 +248,7 @@ namespace EMPQ_Control.Monitor
                 C = new Curve(Diag, YA, 1, Diag.GetNextCurveColor(), Cs, Name);
 
 
-                if (C.Style == CurveStyle.StateDiagram || C.Style == CurveStyle.StateOnly)
+                if (C.Style == CurveStyle.Stair || C.Style == CurveStyle.Stair)
                 {
                     //Der Offset des ersten StateDiagramms ist 1, des zweiten ist 2 usw.
                     yStateCurveOffset++;
@@ -317,14 +315,14 @@ namespace EMPQ_Control.Monitor
 
         private void YA_OnTickTextDraw(YAxis YA, double TickPos, ref string[] TickText)
         {
-            if (YA.AxisType == YAxisType.YesNo)
+            if (YA.AxisType == YAxisType.State)
             {
                 foreach (var item in ME.DRs)
                 {
                     Curve C = (Curve)item.Tag;
 
                     //Ein Zustandsdiagramm wird auf der Achse bei seinem Offset beschriftet (Offset 1 bei "1")
-                    if (C.YAxis.AxisType == YAxisType.YesNo && TickPos == C.StateCurveOffset)
+                    if (C.YAxis.AxisType == YAxisType.State && TickPos == C.StateCurveOffset)
                         TickText = FormatYAchsenBeschriftung(C.Name);
                     else if (TickText[0].Length <= 2)
                         TickText[0] = string.Empty;

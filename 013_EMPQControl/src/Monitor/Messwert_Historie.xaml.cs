@@ -26,7 +26,7 @@ using TalriTra;
 
 using MelsaLix;
 
-using GeraeteInfoControl;
+using nsGeraeteInfoControl;
 
 using GM_Tools;
 
@@ -56,7 +56,7 @@ namespace EMPQ_Control.Monitor {
         private GR_MWS_Info.MWS_Info MWS_MetaInfo;
         private List<GR_DATARECORDING> DRs = new();
         private List<MPSOURCE> MPSources;
-        private AuftragsStatus MWS_Status = AuftragsStatus.AUFTRAGSTATUS_IDLE;
+        private AuftragsStatus MWS_Status = AuftragsStatus.Nichts;
         private int MWS_Handle = -1;
         private bool MWS_Abbruch;
         private bool enableAutoDateRequested;
@@ -112,7 +112,7 @@ namespace EMPQ_Control.Monitor {
             bAktualisieren.Visibility = Visibility;
             bAutoUpdate.Visibility = Visibility;
 
-            Diag.XAxis.AxisType = XAxisType.Time;
+            Diag.XAxis.AxisType = XAxisType.DateTime;
         }
 
         /// <summary>
@@ -134,12 +134,12 @@ namespace EMPQ_Control.Monitor {
 
             AuftragsStatus status = SWC.FTP_GetProgress( MWSInfo_Handle, out Progress, !isConnected );
 
-            if ( status == AuftragsStatus.AUFTRAGSTATUS_READY ) {
+            if ( status == AuftragsStatus.Finished ) {
                 MWSInfo_Timer.Stop();
 
                 status = SWC.FTP_GetMWSInfo( MWSInfo_Handle, out MWS_MetaInfo );
 
-                if ( status == AuftragsStatus.AUFTRAGSTATUS_READY && MWS_MetaInfo != null ) {
+                if ( status == AuftragsStatus.Finished && MWS_MetaInfo != null ) {
                     PrepareDiagramm();
                 } else {
                     FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.ErrTxtFehlerBeimLesenDerMWSInfo, status ), 3000, AnzeigeMode.ERROR );
@@ -156,7 +156,7 @@ namespace EMPQ_Control.Monitor {
                     PrepareDiagramm();
                 }
             } else {
-                FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadInfo, 3000, AnzeigeMode.Wait );
+                FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadInfo, 3000, AnzeigeMode.INFO );
             }
         }
 
@@ -204,7 +204,7 @@ namespace EMPQ_Control.Monitor {
             foreach ( GR_DATARECORDING DR in DRs ) {
                 MPSOURCE MP = MPSOURCE.Find( DR.Source_ID, MPSources );
                 if ( MP != null ) {
-                    if ( MP.Type == SWCOM.ValueType.BOOL ) {
+                    if ( MP.Type == SWCOM.ValueType.Bool ) {
                         Result++;
                     }
                 }
@@ -215,7 +215,7 @@ namespace EMPQ_Control.Monitor {
 
         private void Create_All_YAxis_And_Curves () {
             Curve Curve;
-            YAxisPos YAxisPos = YAxisPos.left;
+            YAxisPos YAxisPos = YAxisPos.Left;
             Diag.YAxisList.Clear();
             CurveStyle CurveStyle;
             int StateCounter = 0;
@@ -230,9 +230,9 @@ namespace EMPQ_Control.Monitor {
                     // The unit is overridden before the axis lookup, because
                     // GetYAxisWithThisUnitAndAxisType matches on MP.Einheit. All IND_CAP sources
                     // then share one axis, and so do all BOOL sources.
-                    if ( MP.Type == SWCOM.ValueType.IND_CAP ) {
+                    if ( MP.Type == SWCOM.ValueType.Enum ) {
                         Unit = "ind/cap";
-                    } else if ( MP.Type == SWCOM.ValueType.BOOL ) {
+                    } else if ( MP.Type == SWCOM.ValueType.Bool ) {
                         Unit = Messwert_Historie_Res.OnOff;
                     }
 
@@ -244,24 +244,24 @@ namespace EMPQ_Control.Monitor {
                     YAxisType AxisType;
 
                     switch ( MP.Type ) {
-                        case SWCOM.ValueType.BOOL:
+                        case SWCOM.ValueType.Bool:
                             AxisType = YAxisType.State;
-                            CurveStyle = CurveStyle.State;
+                            CurveStyle = CurveStyle.Stair;
                             break;
 
-                        case SWCOM.ValueType.REAL:
-                            AxisType = YAxisType.Analog;
-                            CurveStyle = CurveStyle.Line;
+                        case SWCOM.ValueType.Float:
+                            AxisType = YAxisType.Curve;
+                            CurveStyle = CurveStyle.PointToPoint;
                             break;
 
-                        case SWCOM.ValueType.IND_CAP:
-                            AxisType = YAxisType.IndCap;
-                            CurveStyle = CurveStyle.Line;
+                        case SWCOM.ValueType.Enum:
+                            AxisType = YAxisType.CosPhi;
+                            CurveStyle = CurveStyle.PointToPoint;
                             break;
 
                         default:
-                            AxisType = YAxisType.Analog;
-                            CurveStyle = CurveStyle.Line;
+                            AxisType = YAxisType.Curve;
+                            CurveStyle = CurveStyle.PointToPoint;
                             break;
                     }
 
@@ -269,10 +269,10 @@ namespace EMPQ_Control.Monitor {
                     // exists yet. Sides alternate, and because the position starts at left, the
                     // first new axis goes to the right.
                     if ( YA == null ) {
-                        if ( YAxisPos == YAxisPos.left ) {
-                            YAxisPos = YAxisPos.right;
+                        if ( YAxisPos == YAxisPos.Left ) {
+                            YAxisPos = YAxisPos.Right;
                         } else {
-                            YAxisPos = YAxisPos.left;
+                            YAxisPos = YAxisPos.Left;
                         }
 
                         if ( AxisType == YAxisType.State ) {
@@ -291,7 +291,7 @@ namespace EMPQ_Control.Monitor {
 
                     Curve = new Curve( Diag, YA, 1, Diag.GetNextCurveColor(), CurveStyle, MPName + DR.sRecordType );
 
-                    if ( Curve.Style == CurveStyle.State || Curve.Style == CurveStyle.StateWithYValue ) {
+                    if ( Curve.Style == CurveStyle.Stair || Curve.Style == CurveStyle.Stair ) {
                         // State curves are numbered in the order of DRs, starting at 1.
                         // YA_OnTickTextDraw matches ticks against this offset to print the curve
                         // name.
@@ -405,7 +405,7 @@ namespace EMPQ_Control.Monitor {
 
             MWS_Status = SWC.FTP_MWS_StartGetData( GR.BK.ID, GR.ID, MWS_ID, NewTminUTC, NewTmaxUTC, DR_IDs, out MWS_Handle );
             // The wait message is kept for 30 s, while MWS_Timer polls every 200 ms.
-            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSWaitForData, 30000, AnzeigeMode.Wait );
+            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSWaitForData, 30000, AnzeigeMode.INFO );
             MWS_Timer.Start();
         }
 
@@ -414,9 +414,9 @@ namespace EMPQ_Control.Monitor {
         /// gets a new axis.
         /// </summary>
         private bool TypeIsEqual ( SWCOM.ValueType VT, YAxisType YT ) {
-            if ( ( VT == SWCOM.ValueType.BOOL && YT == YAxisType.State ) ||
-                ( VT == SWCOM.ValueType.REAL && YT == YAxisType.Analog ) ||
-                ( VT == SWCOM.ValueType.IND_CAP && YT == YAxisType.IndCap ) ) {
+            if ( ( VT == SWCOM.ValueType.Bool && YT == YAxisType.State ) ||
+                ( VT == SWCOM.ValueType.Float && YT == YAxisType.Curve ) ||
+                ( VT == SWCOM.ValueType.Enum && YT == YAxisType.CosPhi ) ) {
                 return true;
             } else {
                 return false;
@@ -466,35 +466,35 @@ namespace EMPQ_Control.Monitor {
             // READY and every status above it count as finished, and negative statuses count as
             // failed. Only BUSY keeps the 200 ms polling going. Anything else is still shown to
             // the user but ends nothing.
-            if ( MWS_Status >= AuftragsStatus.AUFTRAGSTATUS_READY ) {
+            if ( MWS_Status >= AuftragsStatus.Finished ) {
                 FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadDataOK, 3000, AnzeigeMode.INFO );
             } else if ( MWS_Status < 0 ) {
                 FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.MWSReadDataError, MWS_Status ), 3000, AnzeigeMode.ERROR );
             }
 
-            if ( MWS_Status == AuftragsStatus.AUFTRAGSTATUS_BUSY ) {
+            if ( MWS_Status == AuftragsStatus.Busy ) {
                 // Below 10 % progress the job counts as still waiting for data. A reported
                 // timestamp that is not in the past clears the status text instead of showing it.
                 if ( Progress < 0.1 ) {
                     if ( MWSTimeStamp == DateTime.MinValue ) {
-                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSWaitForData, 10000, AnzeigeMode.Wait );
+                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSWaitForData, 10000, AnzeigeMode.INFO );
                     } else {
                         if ( MWSTimeStamp < DateTime.Now ) {
-                            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.MWSWaitForDataMitDatum, MWSTimeStamp ), 3000, AnzeigeMode.Wait );
+                            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.MWSWaitForDataMitDatum, MWSTimeStamp ), 3000, AnzeigeMode.INFO );
                         } else {
                             FWTools.ClearStatusText( Statusbar, StatusText );
                         }
                     }
                 } else {
                     if ( MWSTimeStamp == DateTime.MinValue ) {
-                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadData, 3000, AnzeigeMode.Wait );
+                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadData, 3000, AnzeigeMode.INFO );
                     } else {
-                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.MWSReadDataMitDatum, MWSTimeStamp ), 3000, AnzeigeMode.Wait );
+                        FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, string.Format( Messwert_Historie_Res.MWSReadDataMitDatum, MWSTimeStamp ), 3000, AnzeigeMode.INFO );
                     }
                 }
 
                 pbProgress.Value = Progress;
-            } else if ( MWS_Status >= AuftragsStatus.AUFTRAGSTATUS_READY || MWS_Status < 0 ) {
+            } else if ( MWS_Status >= AuftragsStatus.Finished || MWS_Status < 0 ) {
                 MWS_Timer.Stop();
 
                 // Points are loaded even after a failed status. GetCurves returns early unless the
@@ -524,7 +524,7 @@ namespace EMPQ_Control.Monitor {
         private AuftragsStatus GetCurves ( DateTime TminUTC, DateTime TmaxUTC ) {
             object Result;
             MWS_Status = SWC.FTP_GetData( MWS_Handle, typeof( SortedList<MWSKey, MWSEntry> ), out Result );
-            if ( MWS_Status != AuftragsStatus.AUFTRAGSTATUS_READY ) {
+            if ( MWS_Status != AuftragsStatus.Finished ) {
                 return MWS_Status;
             }
 
@@ -560,11 +560,11 @@ namespace EMPQ_Control.Monitor {
                         ( DR.Tag as Curve ).AddPoint( new CurvePoint( TimeStamp, Entry.Value, BP_OK, Entry ) );
                     }
                 }
-                return AuftragsStatus.AUFTRAGSTATUS_OK;
+                return AuftragsStatus.Finished;
             } catch ( Exception ) {
                 // Any exception while converting or adding points is reported as
                 // FAILED_INVALID_OPERAND instead of being thrown.
-                return AuftragsStatus.AUFTRAGSTATUS_FAILED_INVALID_OPERAND;
+                return AuftragsStatus.UnexpectedData;
             }
         }
         #endregion ############################# Konstruktoren ###################################################
@@ -613,7 +613,7 @@ namespace EMPQ_Control.Monitor {
             SWC.FTP_StartReadMWSInfo( GR.BK.ID, GR.ID, out MWSInfo_Handle );
             MWSInfo_Timer.Start();
 
-            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadInfo, 3000, AnzeigeMode.Wait );
+            FWTools.ShowStatusText( Statusbar, StatusText, StatusTimer, Messwert_Historie_Res.MWSReadInfo, 3000, AnzeigeMode.INFO );
 
             return this;
         }
