@@ -20,7 +20,7 @@ namespace Tests
     /// </summary>
     public class SwcomTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -30,7 +30,7 @@ namespace Tests
         }
 
         /// <summary>DS 1 (PQM 1588 at 127.0.0.1:port), DS 2 (EMIS 1500) and DS 3 (virtual).</summary>
-        static void WriteTree(int port)
+        internal static void WriteTree(int port)
         {
             File.WriteAllText(TestSystem.NewSystemDir() + "DEVICETREE.XML", $@"<?xml version=""1.0"" encoding=""utf-8""?>
 <DEVICETREE>
@@ -58,7 +58,7 @@ namespace Tests
 </DEVICETREE>");
         }
 
-        static void WaitUntil(Func<bool> done)
+        internal static void WaitUntil(Func<bool> done)
         {
             Stopwatch sw = Stopwatch.StartNew();
             while (!done())
@@ -68,7 +68,7 @@ namespace Tests
             }
         }
 
-        static PqmGateway.Gateway StandIn(int port, params string[] config)
+        internal static PqmGateway.Gateway StandIn(int port, params string[] config)
         {
             var cfg = new PqmGateway.Config();
             foreach (string line in config)

@@ -153,11 +153,11 @@ namespace EMPQ_Control
                     return Ex;
                 }
 
-                // The last handler's result is not checked inside the loop. Ex is overwritten on
-                // the next line, so only a voltage-drop error on the final line of the file
-                // reaches FileReadResult. Errors from the earlier handlers return at once and
-                // never get here.
                 Ex = CheckAbschnitt_ANALYSIS_VOLTAGE_DROPS(AktAbschnitt, sZeile, ref FAR);
+                if (Ex != null)
+                {
+                    return Ex;
+                }
             }
 
             // FileReadResult is set only on this path. On the early returns above it stays at its

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Windows;
@@ -15,7 +14,7 @@ namespace EMPQ_Control
     /// SWCOM_Base.FTP_EREIGNISANHANG_StartGetData), telling AttachmentLoading the progress (it
     /// answers whether to cancel) and AttachmentLoaded the end; ShowData shows each file of it by
     /// its type: a metering in Messung_Monitor, a waveform in Kurvenform_Monitor (each in a window
-    /// of its own), an analysis as the text report of Analysis_50160_61000.
+    /// of its own), an analysis as the text report of Analysis_50160_61000 (opened in the editor).
     /// </summary>
     public class GarnenoEventAttachmentHandler
     {
@@ -124,7 +123,6 @@ namespace EMPQ_Control
                     Analysis_50160_61000 A = new Analysis_50160_61000(new List<string> { Datei });
                     if ((Ex = A.ReadFiles()) != null || (Ex = A.WriteToFile(A.FARs[0], Datei + ".txt")) != null)
                         return Ex;
-                    Process.Start("Notepad.exe", Datei + ".txt");
                 }
             }
             return null;

@@ -523,7 +523,7 @@ namespace EMPQ_Control.Monitor {
         /// </summary>
         private AuftragsStatus GetCurves ( DateTime TminUTC, DateTime TmaxUTC ) {
             object Result;
-            MWS_Status = SWC.FTP_GetData( MWS_Handle, typeof( SortedList<MWSKey, MWSEntry> ), out Result );
+            MWS_Status = SWC.FTP_GetData( MWS_Handle, typeof( SortedDictionary<MWSKey, MWSEntry> ), out Result );
             if ( MWS_Status != AuftragsStatus.Finished ) {
                 return MWS_Status;
             }
