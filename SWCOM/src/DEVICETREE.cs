@@ -16,6 +16,15 @@ namespace SWCOM
         /// The device-tree file of this system: DEVICETREE.XML in SYSTEMDIR.
         /// </summary>
         LocalFile,
+        None,
+        /// <summary>
+        /// The tree of the configured system: DEVICETREE.XML in SYSTEMDIR, beside its SYSTEM.DTD.
+        /// </summary>
+        GarnenoNetSystem,
+        /// <summary>
+        /// The tree of the OPC system: DEVICETREE.XML in OPC_SYSTEMDIR (FTools.GetOPCSystempfad).
+        /// </summary>
+        OPC_System,
     }
 
     /// <summary>
@@ -78,6 +87,20 @@ namespace SWCOM
         }
 
         /// <summary>
+        /// Orders the data collectors, their couplers and their devices by ID.
+        /// </summary>
+        public void Sort()
+        {
+            DSList.Sort((A, B) => A.ID.CompareTo(B.ID));
+            foreach (Datensammler DS in DSList)
+            {
+                DS.BKList.Sort((A, B) => A.ID.CompareTo(B.ID));
+                foreach (Buskoppler BK in DS.BKList)
+                    BK.GRList.Sort((A, B) => A.ID.CompareTo(B.ID));
+            }
+        }
+
+        /// <summary>
         /// The SysID (DS, bus coupler, device, DP) of a SysId number DS&lt;&lt;24 | GR&lt;&lt;16 | DP;
         /// null when the tree has no such device.
         /// </summary>
@@ -96,7 +119,7 @@ namespace SWCOM
         /// <summary>
         /// Reads the tree from File and keeps the data collectors that Filter selects
         /// ("[DS-FILTER=]1,2[;INCLUDEVIRTUALDS]"): without IDs every collector, else those listed;
-        /// virtual collectors (TypNr 10000) only with INCLUDEVIRTUALDS.
+        /// virtual collectors (TypNr 10000) only with INCLUDEVIRTUALDS. A missing file gives an empty tree.
         /// </summary>
         internal static Exception Load(string File, string Filter, out DEVICETREE DT)
         {
@@ -107,7 +130,10 @@ namespace SWCOM
             if (Ex != null)
                 return Ex;
             if (!System.IO.File.Exists(File))
+            {
+                DT = new DEVICETREE();
                 return new DeviceTreeNotFoundException(String.Format("Der Gerätebaum {0} wurde nicht gefunden!", File));
+            }
             try
             {
                 using (FileStream FS = System.IO.File.OpenRead(File))
@@ -165,9 +191,51 @@ namespace SWCOM
 
         public List<Buskoppler> BKList { get; set; } = new List<Buskoppler>();
 
+        /// <summary>
+        /// The control the device manager (019) shows for the collector.
+        /// </summary>
+        [XmlIgnore] public object ConfigControl { get; set; }
+
+        public Datensammler() { }
+
+        /// <summary>
+        /// A collector for DeviceTree (added to its DSList by the caller).
+        /// </summary>
+        public Datensammler(DEVICETREE DeviceTree, ushort ID, string IPAdr, string Name, string Description)
+        {
+            this.ID = ID;
+            this.IPAdr = IPAdr;
+            this.Name = Name;
+            this.Description = Description;
+        }
+
         public Gerät getGR(byte GrId)
         {
             return BKList.SelectMany(BK => BK.GRList).FirstOrDefault(GR => GR.ID == GrId);
+        }
+
+        /// <summary>
+        /// Device IDs are unique within a data collector; coupler IDs too.
+        /// </summary>
+        public bool GRidInUse(ushort GrId)
+        {
+            return BKList.Any(BK => BK.GRList.Any(GR => GR.ID == GrId));
+        }
+
+        public ushort getNextFreeGRid()
+        {
+            ushort ID = 1;
+            while (GRidInUse(ID))
+                ID++;
+            return ID;
+        }
+
+        public ushort getNextFreeBKid()
+        {
+            ushort ID = 1;
+            while (BKList.Any(BK => BK.ID == ID))
+                ID++;
+            return ID;
         }
     }
 
@@ -180,6 +248,7 @@ namespace SWCOM
     public class Buskoppler
     {
         [XmlAttribute] public ushort ID { get; set; }
+        [XmlAttribute] public string Name { get; set; } = String.Empty;
         [XmlAttribute] public BuskopplerTyp Typ { get; set; }
         /// <summary>
         /// The connection string of the coupler (023 ConnectionTools, e.g. "EMIS_TCP:IPAdr=...").
@@ -197,6 +266,41 @@ namespace SWCOM
         public List<Gerät> GRList { get; set; } = new List<Gerät>();
 
         [XmlIgnore] public Datensammler DS { get; set; }
+
+        /// <summary>
+        /// The control the device manager (019) shows for the coupler.
+        /// </summary>
+        [XmlIgnore] public object ConfigControl { get; set; }
+
+        public Buskoppler() { }
+
+        /// <summary>
+        /// A coupler of collector DS (added to its BKList by SWCOM_Local.AddBK).
+        /// </summary>
+        public Buskoppler(Datensammler DS, ushort ID, BuskopplerTyp Typ, string Name)
+        {
+            this.DS = DS;
+            this.ID = ID;
+            this.Typ = Typ;
+            this.Name = Name;
+        }
+
+        /// <summary>
+        /// A PNET bus (RS485, also through a USB adapter) takes any number of devices; the other
+        /// couplers reach one.
+        /// </summary>
+        public static bool isPNETBusKoppler(BuskopplerTyp Typ)
+        {
+            return Typ == BuskopplerTyp.RS485_PNET || Typ == BuskopplerTyp.USB_RS485 || Typ == BuskopplerTyp.USB_RS485_Non_Isolated;
+        }
+
+        /// <summary>
+        /// The same coupler ID in the same data collector.
+        /// </summary>
+        public bool isEqual(Buskoppler BK)
+        {
+            return BK.ID == ID && BK.DS?.ID == DS?.ID;
+        }
     }
 
     [XmlInclude(typeof(Gerät_PNET))]
@@ -224,7 +328,7 @@ namespace SWCOM
         public GRspez_DPInfo[] GRspez_DPInfos
         {
             get { return GRspez_DPInfoList.Values.ToArray(); }
-            set { GRspez_DPInfoList.Clear(); foreach (GRspez_DPInfo I in value) GRspez_DPInfoList[I.ID] = I; }
+            set { GRspez_DPInfoList.Clear(); foreach (GRspez_DPInfo I in value ?? new GRspez_DPInfo[0]) GRspez_DPInfoList[I.ID] = I; }
         }
 
         [XmlIgnore] public Buskoppler BK { get; set; }
@@ -233,6 +337,13 @@ namespace SWCOM
         /// The SCP (SSH) access to the device.
         /// </summary>
         [XmlIgnore] public Scp Scp { get; } = new Scp();
+
+        /// <summary>
+        /// The configuration control the device manager (019) shows for the device, made at its
+        /// first selection; ServiceModeActive is set before it is shown.
+        /// </summary>
+        [XmlIgnore] public object ConfigControl { get; set; }
+        [XmlIgnore] public bool ServiceModeActive { get; set; }
 
         /// <summary>
         /// Modbus devices have the type numbers 2500..3499.
@@ -246,6 +357,25 @@ namespace SWCOM
     public class Gerät_PNET : Gerät
     {
         [XmlAttribute] public byte BusAdr { get; set; }
+
+        public Gerät_PNET() { }
+
+        public Gerät_PNET(Buskoppler BK, ushort ID, ushort TypNr, int Version, uint SerienNr, byte BusAdr)
+        {
+            this.BK = BK;
+            this.ID = ID;
+            this.TypNr = TypNr;
+            this.Version = Version;
+            this.SerienNr = SerienNr;
+            this.BusAdr = BusAdr;
+        }
+
+        public Gerät_PNET(Buskoppler BK, ushort ID, ushort TypNr, int Version, uint SerienNr, byte BusAdr, string Name, string Description)
+            : this(BK, ID, TypNr, Version, SerienNr, BusAdr)
+        {
+            this.Name = Name;
+            this.Description = Description;
+        }
     }
 
     /// <summary>
@@ -259,7 +389,7 @@ namespace SWCOM
         public DP_Base[] DPs
         {
             get { return DPList.Values.ToArray(); }
-            set { DPList.Clear(); foreach (DP_Base D in value) DPList[D.ID] = D; }
+            set { DPList.Clear(); foreach (DP_Base D in value ?? new DP_Base[0]) DPList[D.ID] = D; }
         }
     }
 
@@ -331,5 +461,15 @@ namespace SWCOM
     public class DeviceTreeNotFoundException : Exception
     {
         public DeviceTreeNotFoundException(string Message) : base(Message) { }
+    }
+
+    public class NoSystemPathDefinedException : Exception
+    {
+        public NoSystemPathDefinedException(string Message) : base(Message) { }
+    }
+
+    public class FN_GRAllreadyExistsInDevicetreeException : Exception
+    {
+        public FN_GRAllreadyExistsInDevicetreeException(string Message) : base(Message) { }
     }
 }

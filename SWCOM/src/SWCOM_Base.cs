@@ -82,5 +82,12 @@ namespace SWCOM
         public abstract Exception SaveConfig(ushort DsId, ushort GrId, Type DataType, DRAMENO_BASE Config);
         public abstract Exception LoadConfig(ushort DsId, ushort GrId, uint Version, Type DataType, out DRAMENO_BASE Config);
         public abstract Exception GetConfigBackupList(ushort DsId, ushort GrId, out List<ConfigFilesEntry> Files);
+        /// <summary>
+        /// Starts a scan of the PNET bus of coupler BK for devices of type TypNrMin..TypNrMax with at
+        /// least MinVersion; the handle is polled with BusScan_GetProgress, which hands out the
+        /// devices found since the last call and cancels the scan with Abbruch.
+        /// </summary>
+        public abstract object BusScan_Start(Buskoppler BK, ushort TypNrMin, ushort TypNrMax, ushort MinVersion);
+        public abstract AuftragsStatus BusScan_GetProgress(object Handle, out List<GeräteInfo> NeueGeräte, bool Abbruch, out float Progress);
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CalsaVo;
+using HDBreader;
 using SWTOOLS;
 using TalriTra;
 
@@ -27,12 +29,20 @@ namespace SWCOM
 
         /// <summary>
         /// Reads the device tree (see DEVICETREE.Load for the filter) without starting the
-        /// communication.
+        /// communication: DEVICETREE.XML in SYSTEMDIR, of the OPC system in OPC_SYSTEMDIR; the
+        /// configured system's needs its SYSTEM.DTD. A missing file gives an empty tree and
+        /// DeviceTreeNotFoundException.
         /// </summary>
         public Exception ReadDeviceTree(DeviceTreeSource Source, string Filter, out DEVICETREE DT)
         {
-            Exception Ex = DEVICETREE.Load(DeviceTreeFile, Filter, out DT);
-            if (Ex == null)
+            DT = null;
+            string Pfad = Source == DeviceTreeSource.OPC_System ? FTools.GetOPCSystempfad() : FTools.GetSystempfad();
+            if (String.IsNullOrEmpty(Pfad))
+                return new NoSystemPathDefinedException("Es ist kein Systempfad eingetragen!");
+            if (Source == DeviceTreeSource.GarnenoNetSystem && !File.Exists(Pfad + "SYSTEM.DTD"))
+                return new NoSYSTEM_DTD_File_Found(String.Format("Keine SYSTEM.DTD in {0} gefunden.", Pfad));
+            Exception Ex = DEVICETREE.Load(DeviceTreePfad = Pfad + DeviceTreeFilename, Filter, out DT);
+            if (DT != null)
                 DeviceTree = DT;
             return Ex;
         }
@@ -41,13 +51,13 @@ namespace SWCOM
         {
             DEVICETREE DT;
             Exception Ex = ReadDeviceTree(Source, Filter, out DT);
-            if (Ex != null)
+            if (DT == null)
                 return Ex;
             Stop();
             lock (Verbindungen)
                 foreach (Datensammler DS in DT.DSList)
-                    Verbindungen[DS.ID] = new DSVerbindung(DS.IPAdr, DS.Port);
-            return null;
+                    Verbindungen[DS.ID] = new DSVerbindung(DS.IPAdr, DS.Port) { WartezeitBisTrennen = WartezeitBisTrennen };
+            return Ex;
         }
 
         public Exception Stop()
@@ -271,6 +281,8 @@ namespace SWCOM
             private readonly SemaphoreSlim Frei = new SemaphoreSlim(1);
             public volatile bool Connected;
             private bool Closed;
+            public TimeSpan WartezeitBisTrennen = Timeout.InfiniteTimeSpan;
+            private int Zähler;
 
             public DSVerbindung(string IPAdr, int Port)
             {
@@ -295,8 +307,25 @@ namespace SWCOM
                 }
                 finally
                 {
+                    int Nr = ++Zähler;
                     Frei.Release();
+                    if (WartezeitBisTrennen != Timeout.InfiniteTimeSpan)
+                        _ = Task.Delay(WartezeitBisTrennen).ContinueWith(async T => await Trennen(Nr));
                 }
+            }
+
+            /// <summary>
+            /// Closes the connection when no job came after job Nr; the next job opens it again.
+            /// </summary>
+            private async Task Trennen(int Nr)
+            {
+                await Frei.WaitAsync().ConfigureAwait(false);
+                if (Nr == Zähler && Connected)
+                {
+                    Pqm.Close();
+                    Connected = false;
+                }
+                Frei.Release();
             }
 
             public void Close()

@@ -13,6 +13,13 @@ namespace SWCOM
         Busy = (int)eStatus.StatInArbeit,
         Finished = (int)eStatus.StatFertig,
         /// <summary>
+        /// A bus scan: the connection to the data collector is being made; then BusyResp while the
+        /// devices answer.
+        /// </summary>
+        Connecting = 3,
+        BusyResp = 5,
+        ConnectTimeout = (int)eStatus.ErrConnectTimeout,
+        /// <summary>
         /// No job: a job taken out of the list (RemoveAuftrag) or none started yet.
         /// </summary>
         Nichts = (int)eStatus.StatNoError,
