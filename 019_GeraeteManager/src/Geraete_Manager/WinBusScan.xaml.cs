@@ -19,7 +19,7 @@ namespace Geraete_Manager
         Buskoppler BK;
         List<Gerät> GRList;
         ObservableCollection<GeräteInfo> GIList;
-        AuftragsStatus Status = AuftragsStatus.WAITING;
+        AuftragsStatus Status = AuftragsStatus.Waiting;
         DispatcherTimer StatusTimer;
 
         ushort TypNrMin;
@@ -61,25 +61,25 @@ namespace Geraete_Manager
                 }
             }
 
-            if (Status == AuftragsStatus.CONNECTING)
+            if (Status == AuftragsStatus.Connecting)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextVerbindungWirdHergestellt);
-            else if(Status== AuftragsStatus.FT2302_CONNECT_TIMEOUT||Status== AuftragsStatus.USB_TIMEOUT)
+            else if(Status== AuftragsStatus.ConnectTimeout)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextConnectTimeout);
-            else if(Status== AuftragsStatus.BUSY_RESP)
+            else if(Status== AuftragsStatus.BusyResp)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextProgress, GIList.Count);
-            else if(Status>= AuftragsStatus.OK)
+            else if(Status>= AuftragsStatus.Finished)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextFertig, GIList.Count);
-            else if (Status == AuftragsStatus.BUSSCAN_ABBRUCH)
+            else if (Status == AuftragsStatus.Cancel)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextAbbruch, GIList.Count);
             else if (Status < 0)
                 lStatus.Content = String.Format(Geraete_Manager.WinBusScanRes.StatusTextFehler, Status.ToString());
 
             // Polling ends once the scan leaves its busy and connecting states. OK is enabled only
             // for a successful result, so a cancelled or failed scan cannot change the list.
-            if (Status != AuftragsStatus.BUSY && Status != AuftragsStatus.BUSY_RESP && Status != AuftragsStatus.CONNECTING)
+            if (Status != AuftragsStatus.Busy && Status != AuftragsStatus.BusyResp && Status != AuftragsStatus.Connecting)
             {
                 StatusTimer.Stop();
-                bOK.IsEnabled = (Status >= AuftragsStatus.OK);
+                bOK.IsEnabled = (Status >= AuftragsStatus.Finished);
             }
 
         }

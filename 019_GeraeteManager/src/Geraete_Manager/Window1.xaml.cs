@@ -21,6 +21,7 @@ using System.IO;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Infralution.Localization.Wpf;
+using HDBreader;
 
 
 namespace Geraete_Manager
@@ -112,7 +113,7 @@ namespace Geraete_Manager
                 // border keep its stored value.
                 if (Geraete_Manager.Properties.Settings.Default.GM_Left > SystemParameters.VirtualScreenWidth - 10.0)
                 {
-                    this.Left = SystemParameters.VirtualScreenWidth - this.ActualWidth;
+                    this.Left = SystemParameters.VirtualScreenWidth - this.Width;
                 }
                 else
                 {
@@ -121,7 +122,7 @@ namespace Geraete_Manager
 
                 if (Geraete_Manager.Properties.Settings.Default.GM_Top > SystemParameters.VirtualScreenHeight)
                 {
-                    this.Top = SystemParameters.VirtualScreenHeight - this.ActualHeight;
+                    this.Top = SystemParameters.VirtualScreenHeight - this.Height;
                 }
                 else
                 {
@@ -141,7 +142,7 @@ namespace Geraete_Manager
         /// </summary>
         private Exception MoveFilesToCommonDir()
         {
-            String Personal = swtools.ibksl(Environment.GetFolderPath(Environment.SpecialFolder.Personal)) + "GARNENO";
+            String Personal = swtools.ibksl(Environment.GetFolderPath(Environment.SpecialFolder.Personal)) + "GARNENO\\";
             String Remote_Personal = swtools.GetCommonDocumentsDirForThisApplication("Geraete_Manager");
 
             String OldDir = Personal + "EMMC-SW";
@@ -260,10 +261,10 @@ namespace Geraete_Manager
             Brush b = System.Windows.Media.Brushes.Beige;
             switch (Mode)
             {
-                case AnzeigeMode.Error:
+                case AnzeigeMode.ERROR:
                     b = Brushes.Red;
                     break;
-                case AnzeigeMode.Normal:
+                case AnzeigeMode.INFO:
                     b = Brushes.Beige;
                     break;
                 case AnzeigeMode.OK:
@@ -287,10 +288,10 @@ namespace Geraete_Manager
             Brush b = System.Windows.Media.Brushes.Beige;
             switch (Mode)
             {
-                case AnzeigeMode.Error:
+                case AnzeigeMode.ERROR:
                     b = Brushes.Red;
                     break;
-                case AnzeigeMode.Normal:
+                case AnzeigeMode.INFO:
                     b = Brushes.Beige;
                     break;
                 case AnzeigeMode.OK:
@@ -530,7 +531,7 @@ namespace Geraete_Manager
             }
             else
             {
-                System.Windows.MessageBox.Show(String.Format(Geraete_Manager.Window1Res.ErrMsg_SaveTree, Ex.Message));
+                System.Windows.MessageBox.Show(String.Format(Geraete_Manager.Window1Res.ErrMsg_SaveTree, Ex.Message, SWCOM_Local.DeviceTreeFile));
             }
             return Ex;
         }
@@ -569,9 +570,9 @@ namespace Geraete_Manager
                 {
                     // SELECTDEVICE needs both DS= and GR= as numbers. A missing or non-numeric
                     // value makes the whole command line invalid.
-                    if (!ushort.TryParse(swtools.GetEintrag(S, 0, "DS="), out cml_DSid))
+                    if (!ushort.TryParse(swtools.GetEintrag(S, 0, "DS=", "/|,| "), out cml_DSid))
                         Ret = false;
-                    if (!ushort.TryParse(swtools.GetEintrag(S, 0, "GR="), out cml_GRid))
+                    if (!ushort.TryParse(swtools.GetEintrag(S, 0, "GR=", "/|,| "), out cml_GRid))
                         Ret = false;
                     continue;
                 }
@@ -625,6 +626,7 @@ namespace Geraete_Manager
             cml_DSid = 0;
             cml_GRid = 0;
             cml_UseGarnenoSystem = false;
+            cml_UseOPCSystem = false;
             cml_Read = false;
             cml_Service = false;
             cml_Culture = FTools.GetSpracheAusRegistry();
@@ -684,10 +686,10 @@ namespace Geraete_Manager
                 else if (cml_UseOPCSystem)
                     DeviceTreeSource = SWCOM.DeviceTreeSource.OPC_System;    // OPC-CE-System
                 else
-                    DeviceTreeSource = SWCOM.DeviceTreeSource.UserInterface; // GM-DevicTree
+                    DeviceTreeSource = SWCOM.DeviceTreeSource.LocalFile; // GM-DevicTree
 
                 // Only a tree owned by this program can be edited.
-                DeviceTreeIsReadOnly = DeviceTreeSource != SWCOM.DeviceTreeSource.UserInterface;
+                DeviceTreeIsReadOnly = DeviceTreeSource != SWCOM.DeviceTreeSource.LocalFile;
 
                 String DSFilterString = String.Empty;
                 if (cml_DS_Filter != String.Empty)
@@ -798,10 +800,10 @@ namespace Geraete_Manager
             {
                 Datensammler DS = (Datensammler)TVDS.Tag;
                 WinBuskopplerInfoEdit WB = new WinBuskopplerInfoEdit(this);
-                BKID BKid = DS.getNextFreeBKid();
+                ushort BKid = DS.getNextFreeBKid();
                 String Vname = String.Format(Window1Res.DefaultVerbindungsname, BKid);
 
-                Buskoppler BK = new Buskoppler(DS, BKid, BuskopplerTyp.PNET_RS485_Port1, String.Empty);
+                Buskoppler BK = new Buskoppler(DS, BKid, BuskopplerTyp.RS485_PNET, Vname);
 
                 if (WB.ShowModal(Window1Res.TitleVerbindungskonfigNew, BK))
                 {
@@ -910,7 +912,7 @@ namespace Geraete_Manager
 
 
             (TVBK.Parent as TreeViewItem).Items.Remove(TVBK);
-            this.SWC.RemoveBK(BK.ID);
+            this.SWC.RemoveBK(BK);
 
             this.DeviceTreeChanged = true;
 
@@ -960,7 +962,7 @@ namespace Geraete_Manager
                     WinGeräteInfoEdit WB = new WinGeräteInfoEdit(this, SWC);
                     if (WB.ShowModal(WinGeraeteInfoEditRes.TitleGerätHinzufügen, GR, DeviceEditMode.Add))
                     {
-                        if (this.SWC.AddGR(GR, BK.ID) == null)
+                        if (this.SWC.AddGR(GR, BK) == null)
                         {
                             this.AddTreeEntry(TVBK.Items, GR);
                             // A config control that is already shown is told about the new device
@@ -1000,7 +1002,7 @@ namespace Geraete_Manager
                 {
                     foreach (TreeViewItem TVBK in TVDS.Items)
                     {
-                        if ((TVBK.Tag as Buskoppler).ID.isEqual(BK.ID))
+                        if ((TVBK.Tag as Buskoppler).isEqual(BK))
                             return TVBK;
                     }
                 }
@@ -1018,7 +1020,7 @@ namespace Geraete_Manager
                         foreach (TreeViewItem TVGR in TVBK.Items)
                         {
                             Gerät GR_DEV = TVGR.Tag as Gerät;
-                            if ((GR_DEV.BK.ID.isEqual(GR.BK.ID)) &&
+                            if ((GR_DEV.BK.isEqual(GR.BK)) &&
                                 (GR_DEV.ID == GR.ID))
                                 return TVGR;
                         }
@@ -1104,7 +1106,7 @@ namespace Geraete_Manager
                     String s = String.Empty;
                     foreach (Gerät GR in AddGRList)
                     {
-                        Exception Ex = this.SWC.AddGR(GR, BK.ID);
+                        Exception Ex = this.SWC.AddGR(GR, BK);
                         if (Ex == null)
                         {
                             this.AddTreeEntry(TVBK.Items, GR);
@@ -1114,7 +1116,7 @@ namespace Geraete_Manager
                             TreeViewItem TVGR = FindGRinBKTree(TVBK, GR);
                             if (TVGR == null)   // unbekanntes Gerät im Gerätebaum gefunden
                                 continue;
-                            Ex = this.SWC.UpdateGR(GR, BK.ID);
+                            Ex = this.SWC.UpdateGR(GR, BK);
                             if (Ex == null)
                             {
                                 this.UpdateTreeEntry(TVGR, GR);
@@ -1184,7 +1186,7 @@ namespace Geraete_Manager
             }
 
             (TVGR.Parent as TreeViewItem).Items.Remove(TVGR);
-            this.SWC.RemoveGR(GR.ID, GR.BK.ID);
+            this.SWC.RemoveGR(GR.ID, GR.BK);
             this.DeviceTreeChanged = true;
         }
 
@@ -1225,7 +1227,7 @@ namespace Geraete_Manager
                     WinGeräteInfoEdit WB = new WinGeräteInfoEdit(this, SWC);
                     if (WB.ShowModal(WinGeraeteInfoEditRes.TitleGerätEigenschaftenÄndern, GR_PNET, DeviceEditMode.Update))
                     {
-                        if (this.SWC.UpdateGR(GR_PNET, BK.ID) == null)
+                        if (this.SWC.UpdateGR(GR_PNET, BK) == null)
                         {
                             this.UpdateTreeEntry(TVGR, GR_PNET);
                             if (GR_PNET.ConfigControl != null)
@@ -1259,14 +1261,14 @@ namespace Geraete_Manager
 
         private void cbGerätebaumspeichern_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            this.ShowStatusText2(Geraete_Manager.Window1Res.StatusTextGerätebaumWirdGespeichert, AnzeigeMode.Normal);
+            this.ShowStatusText2(Geraete_Manager.Window1Res.StatusTextGerätebaumWirdGespeichert, AnzeigeMode.INFO);
 
             if (this.SaveTree() == null)
             {
                 this.ShowStatusText2(Geraete_Manager.Window1Res.StatusTextGerätebaumErfolgreichGespeichert, AnzeigeMode.OK);
             }
             else
-                this.ShowStatusText2(Geraete_Manager.Window1Res.StatusTextFehlerBeiSpeichernDesGerätebaums, AnzeigeMode.Error);
+                this.ShowStatusText2(Geraete_Manager.Window1Res.StatusTextFehlerBeiSpeichernDesGerätebaums, AnzeigeMode.ERROR);
         }
 
         /// <summary>
@@ -1295,22 +1297,22 @@ namespace Geraete_Manager
                 SWCOM.Gerät GR = M.Tag as Gerät;
                 Buskoppler BK = GR.BK;
                 ShowStatusText2(String.Format(
-                    Window1Res.GR_Info, BK.ID.DS, BK.ID.BK, GR.ID),
-                    AnzeigeMode.Normal);
+                    Window1Res.GR_Info, BK.DS.ID, BK.ID, GR.ID),
+                    AnzeigeMode.INFO);
             }
             else if (M.Tag is Buskoppler)
             {
                 SWCOM.Buskoppler BK = M.Tag as Buskoppler;
                 ShowStatusText2(String.Format(
-                    Window1Res.BK_Info, BK.ID.DS, BK.ID.BK),
-                    AnzeigeMode.Normal);
+                    Window1Res.BK_Info, BK.DS.ID, BK.ID),
+                    AnzeigeMode.INFO);
             }
             else if (M.Tag is Datensammler)
             {
                 SWCOM.Datensammler DS = M.Tag as Datensammler;
                 ShowStatusText2(String.Format(
                     Window1Res.DS_Info, DS.ID),
-                    AnzeigeMode.Normal);
+                    AnzeigeMode.INFO);
             }
         }
 
@@ -1555,7 +1557,7 @@ namespace Geraete_Manager
             //Focus auf Config-Control setzen
             if (sender == gControl)
             {
-                UIElement UI = gControl.GetVisualChild<UIElement>();
+                UIElement UI = FWTools.GetVisualChild<UIElement>(gControl);
                 if (UI is IConfigControl)
                 {
                     (UI as IConfigControl).SetFocus();
