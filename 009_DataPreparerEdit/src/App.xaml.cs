@@ -24,7 +24,7 @@ namespace DataPreparerEdit
             // caught.
             Exit += App_Exit;
 
-            SWTOOLS.swtools.DataDirMode = SWTOOLS.DataDirMode.CommonAppData;
+            SWTOOLS.swtools.DataDirMode = SWTOOLS.DataDirMode.Common;
             // DataDir must be set before the LogTextWriter is built, since it reads DataDir in its
             // constructor.
             SWTOOLS.swtools.DataDir = SWTOOLS.swtools.GetDataDir();

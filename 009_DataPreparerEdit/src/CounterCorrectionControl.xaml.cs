@@ -16,16 +16,12 @@ using TalriTra;
 using MelsaLix;
 
 using DataPreparerToolsAndDef;
-using DataPreparer;
 
 using DataAccess_Base;
-using HDBLib_Reader;
-using DataPreparerImportConfig;
 using System.Data.SqlClient;
 using SW_WPF_Controls;
-using DPDay;
+using GARNENO_Interfaces;
 using System.Windows.Threading;
-using DataPreparerToolsAndDef.Config;
 using DataPreparerEdit.Properties;
 using System.Windows.Media.Animation;
 
@@ -254,9 +250,9 @@ namespace DataPreparerEdit
         {
             switch (Mode)
             {
-                case AnzeigeMode.Error: StatusBar.Background = Brushes.Red; StatusText.Background = Brushes.Red; break;
-                case AnzeigeMode.Warning: StatusBar.Background = Brushes.Beige; StatusText.Background = Brushes.Beige; break;
-                case AnzeigeMode.Succsess: StatusBar.Background = Brushes.Lime; StatusText.Background = Brushes.Lime; break;
+                case AnzeigeMode.ERROR: StatusBar.Background = Brushes.Red; StatusText.Background = Brushes.Red; break;
+                case AnzeigeMode.WARNING: StatusBar.Background = Brushes.Beige; StatusText.Background = Brushes.Beige; break;
+                case AnzeigeMode.OK: StatusBar.Background = Brushes.Lime; StatusText.Background = Brushes.Lime; break;
             }
             StatusText.Text = Text;
             if (Timeout > 0)
@@ -359,10 +355,10 @@ namespace DataPreparerEdit
                 dgValues.ItemsSource = DPValueEntries;
                 dgValues.SelectedItem = null;
 
-                if (DPValueEntries.Count > 0) ShowStatus(string.Format(Properties.Resources._0_Einträge_im_gewählten_Zeitbereich_gefunden, DPValueEntries.Count), AnzeigeMode.Warning, 5000);
+                if (DPValueEntries.Count > 0) ShowStatus(string.Format(Properties.Resources._0_Einträge_im_gewählten_Zeitbereich_gefunden, DPValueEntries.Count), AnzeigeMode.WARNING, 5000);
                 else
                 {
-                    ShowStatus(string.Empty, AnzeigeMode.Warning);
+                    ShowStatus(string.Empty, AnzeigeMode.WARNING);
                 }
 
                 SetSearchButtonsEnabled(dgValues.Items.Count > 0);
@@ -403,11 +399,11 @@ namespace DataPreparerEdit
 
             this.udValue.Focus();
 
-            if (dgValues.SelectedItems.Count > 1) ShowStatus(string.Format(Properties.Resources._0_Einträge_zur_Korrektur_ausgewählt, dgValues.SelectedItems.Count), AnzeigeMode.Warning, 5000);
-            else if (dgValues.SelectedItems.Count == 1) ShowStatus(Properties.Resources._1_Eintrag_zur_Korrektur_ausgewählt, AnzeigeMode.Warning);
+            if (dgValues.SelectedItems.Count > 1) ShowStatus(string.Format(Properties.Resources._0_Einträge_zur_Korrektur_ausgewählt, dgValues.SelectedItems.Count), AnzeigeMode.WARNING, 5000);
+            else if (dgValues.SelectedItems.Count == 1) ShowStatus(Properties.Resources._1_Eintrag_zur_Korrektur_ausgewählt, AnzeigeMode.WARNING);
             else
             {
-                ShowStatus(string.Empty, AnzeigeMode.Warning);
+                ShowStatus(string.Empty, AnzeigeMode.WARNING);
             }
         }
         /// <summary>
@@ -457,7 +453,7 @@ namespace DataPreparerEdit
 
             try
             {
-                ShowStatus(Properties.Resources.Geänderte_Messwerte_werden_in_der_Datenbank_korrigiert, AnzeigeMode.Warning);
+                ShowStatus(Properties.Resources.Geänderte_Messwerte_werden_in_der_Datenbank_korrigiert, AnzeigeMode.WARNING);
 
                 List<DataCorrectionEntry> DCEs = new List<DataCorrectionEntry>();
 
@@ -512,19 +508,19 @@ namespace DataPreparerEdit
                     Err = SaveScipt();
                     if (Err == null)
                     {
-                        ShowStatus(Properties.Resources.Geänderte_Messwerte_wurden_erfolgreich_übernommen, AnzeigeMode.Succsess);
+                        ShowStatus(Properties.Resources.Geänderte_Messwerte_wurden_erfolgreich_übernommen, AnzeigeMode.OK);
                     }
                     else
                     {
                         ShowStatus(Properties.Resources.Geänderte_Messwerte_wurden_zwar_übernommen_allerdings_trat_ein_Fehler_beim_Speichern_der_Scriptdatei_auf,
-                            AnzeigeMode.Warning);
+                            AnzeigeMode.WARNING);
                     }
 
 
                 }
                 else
                 {
-                    ShowStatus(Properties.Resources.Beim_Schreiben_der_Messwerte_in_die_Datenbank_ist_ein_Fehler_aufgetreten, AnzeigeMode.Error);
+                    ShowStatus(Properties.Resources.Beim_Schreiben_der_Messwerte_in_die_Datenbank_ist_ein_Fehler_aufgetreten, AnzeigeMode.ERROR);
 
                     MessageBox.Show(string.Format(Properties.Resources.Beim_Schreiben_der_Messwerte_in_die_Datenbank_ist_folgender_Fehler_aufgetretenn0, Err), Properties.Resources.FEHLER,
                         MessageBoxButton.OK, MessageBoxImage.Error);
@@ -555,7 +551,7 @@ namespace DataPreparerEdit
         {
             if (dgValues.SelectedItems.Count == 0)
             {
-                ShowStatus(Properties.Resources.Es_wurde_kein_Wert_zum_Korrigieren_ausgewählt, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Es_wurde_kein_Wert_zum_Korrigieren_ausgewählt, AnzeigeMode.ERROR);
                 return;
             }
 
@@ -565,7 +561,7 @@ namespace DataPreparerEdit
                 // nothing is written.
                 if (Math.Abs(((DPValueEntry)dgValues.SelectedItem).Value_Diff - udValue.Value) < 1E-6)
                 {
-                    ShowStatus(Properties.Resources.Der_eingegebene_Korrekturwert_ergibt_keine_Veränderung, AnzeigeMode.Error);
+                    ShowStatus(Properties.Resources.Der_eingegebene_Korrekturwert_ergibt_keine_Veränderung, AnzeigeMode.ERROR);
                     return;
                 }
             }
@@ -574,7 +570,7 @@ namespace DataPreparerEdit
                 // A multiplier of 1 and a summand of 0 would leave every selected value as it is.
                 if (Math.Abs(udMul.Value - 1) < 1E-6 && Math.Abs(udAdd.Value) < 1E-6)
                 {
-                    ShowStatus(Properties.Resources.Die_Korrekturwerte_ergeben_keine_Veränderung, AnzeigeMode.Error);
+                    ShowStatus(Properties.Resources.Die_Korrekturwerte_ergeben_keine_Veränderung, AnzeigeMode.ERROR);
                     return;
                 }
             }
@@ -619,11 +615,11 @@ namespace DataPreparerEdit
                     dgValues.SelectedItem = StartDPVe;
                     dgValues.ScrollIntoView(dgValues.SelectedItem);
                 }
-                ShowStatus(Properties.Resources.Fehler_gefunden, AnzeigeMode.Succsess);
+                ShowStatus(Properties.Resources.Fehler_gefunden, AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(Properties.Resources.Kein_weiterer_Fehler_gefunden, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Kein_weiterer_Fehler_gefunden, AnzeigeMode.ERROR);
 
             }
         }
@@ -633,10 +629,9 @@ namespace DataPreparerEdit
             bool Found = false;
             DPValueEntry StartDPVe = (DPValueEntry)dgValues.SelectedItem;
             DPValueEntry DPVePrev = null;
-            // Runs backwards and stops before index 0, so the first entry is never checked.
-            // DPVePrev here is the later neighbour, so the hit is the last entry of an error run
+            // Runs backwards down to index 0. DPVePrev here is the later neighbour, so the hit is the last entry of an error run
             // seen from the front.
-            for (int i = DPValueEntries.Count - 1; i > 0; i--)
+            for (int i = DPValueEntries.Count - 1; i >= 0; i--)
             {
                 DPValueEntry DPVe = DPValueEntries[i];
 
@@ -663,11 +658,11 @@ namespace DataPreparerEdit
                     dgValues.SelectedItem = StartDPVe;
                     dgValues.ScrollIntoView(dgValues.SelectedItem);
                 }
-                ShowStatus(Properties.Resources.Fehler_gefunden, AnzeigeMode.Succsess);
+                ShowStatus(Properties.Resources.Fehler_gefunden, AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(Properties.Resources.Kein_weiterer_Fehler_gefunden, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Kein_weiterer_Fehler_gefunden, AnzeigeMode.ERROR);
             }
 
         }
@@ -746,11 +741,11 @@ namespace DataPreparerEdit
                     dgValues.SelectedItem = StartDPVe;
                     dgValues.ScrollIntoView(dgValues.SelectedItem);
                 }
-                ShowStatus(Properties.Resources.Korrektur_gefunden, AnzeigeMode.Succsess);
+                ShowStatus(Properties.Resources.Korrektur_gefunden, AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(Properties.Resources.Keine_weitere_Korrektur_gefunden, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Keine_weitere_Korrektur_gefunden, AnzeigeMode.ERROR);
             }
         }
 
@@ -759,9 +754,9 @@ namespace DataPreparerEdit
             bool Found = false;
             DPValueEntry StartDPVe = (DPValueEntry)dgValues.SelectedItem;
             DPValueEntry DPVePrev = null;
-            // Backward search: index 0 is never checked, and DPVePrev is the later neighbour, so
+            // Backward search down to index 0; DPVePrev is the later neighbour, so
             // the hit is the end of a correction run.
-            for (int i = DPValueEntries.Count - 1; i > 0; i--)
+            for (int i = DPValueEntries.Count - 1; i >= 0; i--)
             {
                 DPValueEntry DPVe = DPValueEntries[i];
                 if (StartDPVe != null)
@@ -784,11 +779,11 @@ namespace DataPreparerEdit
                     dgValues.SelectedItem = StartDPVe;
                     dgValues.ScrollIntoView(dgValues.SelectedItem);
                 }
-                ShowStatus(Properties.Resources.Korrektur_gefunden, AnzeigeMode.Succsess);
+                ShowStatus(Properties.Resources.Korrektur_gefunden, AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(Properties.Resources.Keine_weitere_Korrektur_gefunden, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Keine_weitere_Korrektur_gefunden, AnzeigeMode.ERROR);
             }
         }
 
@@ -800,14 +795,14 @@ namespace DataPreparerEdit
         {
             if (DCorr.DCs_All.Count == 0)
             {
-                ShowStatus(Properties.Resources.Bisher_wurden_keine_Änderungen_im_Änderungsscript_protokolliert, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Bisher_wurden_keine_Änderungen_im_Änderungsscript_protokolliert, AnzeigeMode.ERROR);
                 return;
             }
 
             if (MessageBox.Show(string.Format(Properties.Resources.Es_werden_jetzt_alle_0_im_Änderungsscript_eingetragenen_Änderungen_auf_die_Datenbank_angewendet_Dies_kann_einige_Minuten_dauernnnÄnderungen_jetzt_anwenden, DCorr.DCs_All.Count),
                 Properties.Resources.BESTÄTIGEN, MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.Cancel) return;
 
-            ShowStatus(Properties.Resources.Änderungsscript_wird_auf_Datenbank_angewendet, AnzeigeMode.Warning);
+            ShowStatus(Properties.Resources.Änderungsscript_wird_auf_Datenbank_angewendet, AnzeigeMode.WARNING);
             // The grid is detached before replaying the whole script, because its entries would no
             // longer match the database.
             dgValues.ItemsSource = null;
@@ -815,11 +810,11 @@ namespace DataPreparerEdit
             Exception Err = DCorr.DoScript();
             if (Err == null)
             {
-                ShowStatus(Properties.Resources.Alle_Änderungen_wurden_erfolgreich_ausgeführt, AnzeigeMode.Succsess);
+                ShowStatus(Properties.Resources.Alle_Änderungen_wurden_erfolgreich_ausgeführt, AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(Properties.Resources.Beim_Ausführen_des_Änderungsscriptes_ist_ein_Fehler_aufgetreten, AnzeigeMode.Error);
+                ShowStatus(Properties.Resources.Beim_Ausführen_des_Änderungsscriptes_ist_ein_Fehler_aufgetreten, AnzeigeMode.ERROR);
                 MessageBox.Show(string.Format(Properties.Resources.Beim_Ausführen_des_Änderungsscriptes_ist_folgender_Fehler_aufgetretenn0, Err), Properties.Resources.FEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
@@ -841,7 +836,7 @@ namespace DataPreparerEdit
                 TheDPVe.TimeStamp), Properties.Resources.BESTÄTIGEN, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
 
             DPDescriptionEntry TheDPD = (DPDescriptionEntry)cbZählerAuswahl.SelectedItem;
-            ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0_werden_ab_dem_1_gelöscht, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.Warning);
+            ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0_werden_ab_dem_1_gelöscht, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.WARNING);
 
             // Deletes from this time stamp on, so the data can be read again by the next import;
             // afterwards the range is loaded again so the grid matches the database.
@@ -850,11 +845,11 @@ namespace DataPreparerEdit
             if (Err == null)
             {
                 ZeitbereichAnzeigen();
-                ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0_wurden_erfolgreich_gelöscht, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.Succsess);
+                ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0_wurden_erfolgreich_gelöscht, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.OK);
             }
             else
             {
-                ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0konnten_nicht_gelöscht_werden, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.Error);
+                ShowStatus(string.Format(Properties.Resources.Daten_von_DP_0konnten_nicht_gelöscht_werden, TheDPD.ToString(), TheDPVe.TimeStamp), AnzeigeMode.ERROR);
                 MessageBox.Show(string.Format(Properties.Resources.Beim_Löschen_der_Einträge_des_aktuell_gewählten_Datenpunktes_ist_folgender_Fehler_aufgetretenn0, Err.Message), Properties.Resources.FEHLER, MessageBoxButton.YesNo, MessageBoxImage.Question);
             }
 

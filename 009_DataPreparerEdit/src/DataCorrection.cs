@@ -7,6 +7,7 @@ namespace DataPreparerEdit
     using DataAccess_Base;
     using DataPreparerToolsAndDef;
     using TalriTra;
+    using SWTOOLS;
 
     /// <summary>
     /// Holds all manual corrections keyed by data point and timestamp, mirrors them to the script
@@ -32,7 +33,7 @@ namespace DataPreparerEdit
 
             // The path is read a second time when building FileDir, so that call must keep
             // returning the same value.
-            if (Datapath == string.Empty)
+            if (string.IsNullOrEmpty(Datapath))
                 throw new DataCorrectionEntryException(Properties.Resources.Der_Systempfad_konnte_nicht_ermittelt_werden);
 
             this.FileDir = FTools.GetSystempfad() + @"DATABASE_PREP\";
@@ -157,7 +158,7 @@ namespace DataPreparerEdit
             }
 
             // Values are always written to the 300-second table, whatever the caller's interval.
-            Exception ret = DA.Update_DPValueDiffAndStatus(DBInterval._300sec, DPVs);
+            Exception ret = DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, DPVs);
 
             return ret;
         }

@@ -2,7 +2,7 @@ namespace DataPreparerEdit
 {
     using System;
     using System.Globalization;
-    using TalriTra;
+    using SWTOOLS;
 
     public class DataCorrectionEntry : CopyableObject
     {

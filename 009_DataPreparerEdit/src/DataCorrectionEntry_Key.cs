@@ -1,6 +1,6 @@
 namespace DataPreparerEdit
 {
-    using TalriTra;
+    using SWTOOLS;
     using System;
 
     public class DataCorrectionEntry_Key : CopyableObject, IComparable

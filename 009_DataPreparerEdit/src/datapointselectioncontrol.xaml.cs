@@ -8,15 +8,13 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Reflection;
-using DataPreparer;
 using DataPreparerToolsAndDef;
 using System.Windows.Threading;
 using System.IO;
-using HDB_Reader;
 using TalriTra;
-using DataAccess;
 using MelsaLix;
 using DataAccess_Base;
+using GARNENO_Interfaces;
 
 
 namespace DataPreparerEdit
@@ -182,7 +180,7 @@ namespace DataPreparerEdit
             {
                 Mouse.SetCursor(Cursors.Wait);
                 SetMinValidTimestampIfDPisActivated();
-                Exception Err = DPOs.DA.Write_DPDescriptions(DpDs, DBImportMode.heUpdate);
+                Exception Err = DPOs.DA.Write_DPDescriptions(DpDs, DBImportMode.Update_Only);
 
                 if (Err == null)
                 {
@@ -194,7 +192,7 @@ namespace DataPreparerEdit
                             ISAnzahl++;
                     }
 
-                    ShowStatus("Auswahl erfolgreich gespeichert! " + ISAnzahl + " von " + DpDs.Count + " DPs ausgewählt", AnzeigeMode.amSuccess);
+                    ShowStatus("Auswahl erfolgreich gespeichert! " + ISAnzahl + " von " + DpDs.Count + " DPs ausgewählt", AnzeigeMode.OK);
                     // Pumps messages so the status bar is drawn before the two-second pause blocks
                     // the UI thread, giving the user time to read it before the control closes.
                     WpfApplication.DoEvents();
@@ -340,15 +338,15 @@ namespace DataPreparerEdit
         {
             switch (Mode)
             {
-                case AnzeigeMode.amError:
+                case AnzeigeMode.ERROR:
                     StatusBar.Background = Brushes.Red;
                     StatusText.Background = Brushes.Red;
                     break;
-                case AnzeigeMode.amWarning:
+                case AnzeigeMode.WARNING:
                     StatusBar.Background = Brushes.Beige;
                     StatusText.Background = Brushes.Beige;
                     break;
-                case AnzeigeMode.amSuccess:
+                case AnzeigeMode.OK:
                     StatusBar.Background = Brushes.Lime;
                     StatusText.Background = Brushes.Lime;
                     break;
@@ -409,7 +407,7 @@ namespace DataPreparerEdit
                         // are ignored, and every datapoint not listed is switched off.
                         d.HasHistoryInDB = SelectedSysIds.ContainsKey(d.DPD.SysId) ? (short)1 : (short)0;
                     }
-                    ShowStatus("Auswahl erfolgreich aus \"" + OFD.FileName + "\" geladen!", AnzeigeMode.amSuccess);
+                    ShowStatus("Auswahl erfolgreich aus \"" + OFD.FileName + "\" geladen!", AnzeigeMode.OK);
                     this.SelectionHasChanged = true;
                 }
                 catch (Exception Ex)
@@ -444,7 +442,7 @@ namespace DataPreparerEdit
                 try
                 {
                     File.WriteAllLines(SFD.FileName, SelectedDPs);
-                    ShowStatus("Auswahl erfolgreich in \"" + SFD.FileName + "\" gespeichert!", AnzeigeMode.amSuccess);
+                    ShowStatus("Auswahl erfolgreich in \"" + SFD.FileName + "\" gespeichert!", AnzeigeMode.OK);
                     // Saving counts as a change as well, so OK becomes enabled after saving.
                     this.SelectionHasChanged = true;
                 }

@@ -10,7 +10,7 @@ namespace FrakonetDataViewer
    /// XML setup file.
    /// </summary>
    [Serializable]
-   public class DataViewerSetup : TalriTra.CopyableObject
+   public class DataViewerSetup : SWTOOLS.CopyableObject
    {  [XmlArray("SELECTED_DPKEYS")]
       [XmlArrayItem("DPKEY")]
       public List<DP_key> SelectedDPs { get; set; }

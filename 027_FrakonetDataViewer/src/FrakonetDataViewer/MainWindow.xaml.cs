@@ -25,7 +25,6 @@ using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
 using SWTOOLS;
 using System.Windows.Forms;
-using DP_Prepare;
 using DataPreparerToolsAndDef;
 using GM_Tools;
 
@@ -52,13 +51,14 @@ namespace FrakonetDataViewer
 
             DataViewer_ProgSetup.LoadConfig(out ProgSetup);
 
-            // A bad start parameter shows the message and closes the window before Setup runs, so
-            // no database connection is opened.
+            // A bad start parameter shows the message and closes the window once it is shown (a
+            // window closed in its constructor cannot be shown); Setup does not run, so no
+            // database connection is opened.
             Exception ex = GetStartParams();
             if (ex != null)
             {
                 System.Windows.MessageBox.Show(ex.Message, FrakonetDataViewer.Properties.Resources.FEHLER, MessageBoxButton.OK, MessageBoxImage.Error);
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
                 return;
             }
 
@@ -135,7 +135,8 @@ namespace FrakonetDataViewer
                 else if (Param.StartsWith("SHOWDIFFPDS_PERHOUR"))
                 {
                     sVal = swtools.GetEintrag(_Param, 0, "=", string.Empty, true);
-                    ProgSetup.ShowAllIntervals = sVal.Trim().ToUpper() == "TRUE";
+                    ProgSetup.ShowDiffDPs = sVal.Trim().ToUpper() == "TRUE";
+                    ProgSetup.Diff_Calculation = ProgSetup.ShowDiffDPs ? Diff_Calculation.PerHour : Diff_Calculation.PerInterval;
                 }
                 else if (Param.StartsWith("TIMERANGE"))
                 {
@@ -219,36 +220,36 @@ namespace FrakonetDataViewer
 
                 CurveDPDescriptionEntry CDPE;
                 // With ShowAllIntervals every interval is offered as an absolute value, from raw
-                // data (Inactiv) up to one week. Otherwise only intervals that suit the point's
+                // data (IntervUndefined) up to one week. Otherwise only intervals that suit the point's
                 // native interval are offered.
                 if (ProgSetup.ShowAllIntervals)
                 {
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Inactiv, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervUndefined, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s300, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv5Minuten, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s900, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv15Minuten, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s3600, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervStunde, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s86400, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervTag, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
-                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s604800, DpValueType.ABS, ProgSetup);
+                    CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervWoche, DpValueType.ABS, ProgSetup);
                     DPListe.Add(CDPE);
 
                     // Difference entries are never offered for STORAGE points or for DpType 3
                     // points, since those are drawn on state and load-factor axes.
                     if (ProgSetup.ShowDiffDPs && DPE.DP.Processing_Prep != (int)DataPreparerToolsAndDef.DP_CharacterType.STORAGE && DPE.DP.DpType!=3)
                     {
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s300, DpValueType.DIFF, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv5Minuten, DpValueType.DIFF, ProgSetup);
                         DPListe.Add(CDPE);
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s900, DpValueType.DIFF, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv15Minuten, DpValueType.DIFF, ProgSetup);
                         DPListe.Add(CDPE);
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s3600, DpValueType.DIFF, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervStunde, DpValueType.DIFF, ProgSetup);
                         DPListe.Add(CDPE);
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s86400, DpValueType.DIFF, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervTag, DpValueType.DIFF, ProgSetup);
                         DPListe.Add(CDPE);
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s604800, DpValueType.DIFF, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervWoche, DpValueType.DIFF, ProgSetup);
                         DPListe.Add(CDPE);
                     }
                 }
@@ -261,34 +262,34 @@ namespace FrakonetDataViewer
                     }
                     catch
                     {
-                        DpInt = DBInterval.Inactiv;
+                        DpInt = DBInterval.IntervUndefined;
                     }
                     // Native intervals shorter than 300 s offer both the raw history and the 300 s
                     // aggregate. Intervals longer than a day offer only the daily value. Anything
                     // in between offers exactly the native interval.
-                    if ((int)DpInt < (int)DBInterval.s300)
+                    if ((int)DpInt < (int)DBInterval.Interv5Minuten)
                     {
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Inactiv, DpValueType.ABS, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervUndefined, DpValueType.ABS, ProgSetup);
                         DPListe.Add(CDPE);
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s300, DpValueType.ABS, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv5Minuten, DpValueType.ABS, ProgSetup);
                         DPListe.Add(CDPE);
 
                         if (ProgSetup.ShowDiffDPs && DPE.DP.Processing_Prep != (int)DataPreparerToolsAndDef.DP_CharacterType.STORAGE && DPE.DP.DpType!=3)
                         {
-                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Inactiv, DpValueType.DIFF, ProgSetup);
+                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervUndefined, DpValueType.DIFF, ProgSetup);
                             DPListe.Add(CDPE);
-                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s300, DpValueType.DIFF, ProgSetup);
+                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.Interv5Minuten, DpValueType.DIFF, ProgSetup);
                             DPListe.Add(CDPE);
                         }
                     }
-                    else if ((int)DpInt > (int)DBInterval.s86400)
+                    else if ((int)DpInt > (int)DBInterval.IntervTag)
                     {
-                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s86400, DpValueType.ABS, ProgSetup);
+                        CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervTag, DpValueType.ABS, ProgSetup);
                         DPListe.Add(CDPE);
 
                         if (ProgSetup.ShowDiffDPs && DPE.DP.Processing_Prep != (int)DataPreparerToolsAndDef.DP_CharacterType.STORAGE && DPE.DP.DpType!=3)
                         {
-                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.s86400, DpValueType.DIFF, ProgSetup);
+                            CDPE = new CurveDPDescriptionEntry(DPE, (uint)DBInterval.IntervTag, DpValueType.DIFF, ProgSetup);
                             DPListe.Add(CDPE);
                         }
                     }
@@ -376,7 +377,7 @@ namespace FrakonetDataViewer
             if (ex != null)
             {
                 System.Windows.MessageBox.Show(ex.Message);
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
                 return;
             }
             else
@@ -390,7 +391,7 @@ namespace FrakonetDataViewer
             if (ex != null)
             {
                 System.Windows.MessageBox.Show(ex.Message);
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
                 return;
             }
 
@@ -503,7 +504,7 @@ namespace FrakonetDataViewer
 
             foreach (CurveDPDescriptionEntry DPE in cbSelectDPs.SelectedItems)
             {
-                YAxisType YType = YAxisType.Normal;
+                YAxisType YType = YAxisType.Curve;
 
                 if (DPE.DPE.DP.Processing_Prep == (int)DataPreparerToolsAndDef.DP_CharacterType.STORAGE)
                     YType = YAxisType.State;
@@ -512,7 +513,7 @@ namespace FrakonetDataViewer
                     // This sets the unit on the shared point description itself, so all DpType 3
                     // points share one "Cos(phi)" axis, and the change stays for later calls.
                     DPE.DPE.DP.Unit = "Cos(phi)";
-                    YType = YAxisType.Loadfactor;
+                    YType = YAxisType.CosPhi;
                 }
 
                 YAxis YA = GetYAxisWithThisUnit(DPE.Unit);
@@ -679,11 +680,11 @@ namespace FrakonetDataViewer
             if (C != null)
             {
                 // A curve name like "Pump 1 [kW]" splits into "Pump 1" and "kW]". The bracket is
-                // put back on the second line, and the first line is shortened to 25 characters.
+                // put back on the second line (empty for a name without " ["), and the first line
+                // is shortened to 25 characters.
                 string[] Teile = C.Name.Split(new string[]{" ["},2,StringSplitOptions.RemoveEmptyEntries);
-                TickText = Teile;
-                TickText[0] = swtools.KürzeString(TickText[0],25);
-                TickText[1] = "[" + TickText[1];
+                TickText[0] = swtools.KürzeString(Teile[0],25);
+                TickText[1] = Teile.Length > 1 ? "[" + Teile[1] : string.Empty;
             }
             else
             {
@@ -715,7 +716,7 @@ namespace FrakonetDataViewer
 
             Stopwatch Stopper = Stopwatch.StartNew();
 
-            if (DPE.Interval != (int)DBInterval.Inactiv)
+            if (DPE.Interval != (int)DBInterval.IntervUndefined)
             {
                 ex = DA.Read_DpValues(DPE.SysId, (DataPreparerToolsAndDef.DBInterval)DPE.Interval, Tmin2, Tmax2, out Values);
 
@@ -764,7 +765,7 @@ namespace FrakonetDataViewer
             }
             else
             {
-                // Interval Inactiv means raw history. The whole device's raw data is loaded, and
+                // Interval IntervUndefined means raw history. The whole device's raw data is loaded, and
                 // only this point's entries are used.
                 DataPrepare.DataPreparer DP = new DataPrepare.DataPreparer(DA, null);
                 byte Bus;
