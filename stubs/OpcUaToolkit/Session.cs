@@ -269,7 +269,7 @@ namespace Calrito.Opc.Ua.Toolkit.Client
                     var target = a[2] as NodeId;
                     if (a[1] == null || target == null || !nodes.ContainsKey((NodeId)a[1]) || !nodes.ContainsKey(target))
                         return Done(1, "Reference type or target does not exist.");
-                    Link(id, (uint)((NodeId)a[1]).Identifier, target);
+                    references.Add(new Reference { Source = id, Type = (NodeId)a[1], Target = target });
                     return Done(0, "Reference from " + id + " to " + target + " added.", id);
             }
         }

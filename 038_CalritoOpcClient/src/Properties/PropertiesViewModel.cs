@@ -23,6 +23,8 @@ namespace Calrito.Opc.Client.Properties
     public class PropertiesViewModel : BaseViewModel, IPropertiesViewModel
     {
         private PropertiesModelBase attributes;
+        private ShowProperties showPropertiesVisible;
+        private bool isModelDesignerItem;
         private readonly DelegateCommand<object> writeCommand, clearValueCommand, selectDataTypeCommand;
 
         public PropertiesViewModel()
@@ -40,8 +42,8 @@ namespace Calrito.Opc.Client.Properties
         public IShellViewModel ShellViewModel { get; set; }
         public Action<string, PropertiesModelBase, Action<List<KeyValuePair<string, string>>>> RequestModifyAttributes { get; set; }
         public PropertiesModelBase KnownAttributesSource { get; private set; }
-        public ShowProperties ShowPropertiesVisible { get; set; }
-        public bool IsModelDesignerItem { get; set; }
+        public ShowProperties ShowPropertiesVisible { get { return showPropertiesVisible; } set { showPropertiesVisible = value; OnPropertyChanged("ShowPropertiesVisible"); } }
+        public bool IsModelDesignerItem { get { return isModelDesignerItem; } set { isModelDesignerItem = value; OnPropertyChanged("IsModelDesignerItem"); } }
         public string Message { get; private set; }
         public ObservableCollection<AddReferenceInfo> References { get; private set; }
         public ICommand WriteCommand { get { return writeCommand; } }
@@ -73,6 +75,7 @@ namespace Calrito.Opc.Client.Properties
             }
 
             ShowPropertiesVisible = attributes == null ? ShowProperties.None : ShowProperties.Attributes;
+            IsModelDesignerItem = true;
             Show(attributes == null ? null : attributes.Copy(), null);
         }
 
