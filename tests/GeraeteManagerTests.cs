@@ -152,5 +152,31 @@ namespace Tests
             try { Assert.Equal((AuftragsStatus)(int)eStatus.ErrNotConnected, Scan(swc, swc.DeviceTree.getDS(1).BKList[0], 100, new List<GeräteInfo>())); }
             finally { swc.Stop(); }
         }
+
+        [Fact]
+        public void EmptyTree_DefaultCollector_CouplerAddedIsScanned_OnThisMachine()
+        {
+            TestSystem.NewSystemDir();
+            PqmGateway.Gateway gateway = SwcomTests.StandIn(8000, "coupler 1 1000 100 000101 PNET PNET-Koppler",
+                "pnet 1 9 1 0 u16 800", "pnet 1 9 2 0 text EM-PQ Einspeisung", "pnet 1 9 4 3 text EMPQ23150    004712");
+            var swc = new SWCOM_Local();
+            try
+            {
+                Assert.IsType<DeviceTreeNotFoundException>(swc.Start(DeviceTreeSource.LocalFile, ""));
+                // As 019's BuildTree and "Verbindung hinzufügen" do: the default collector (no address), a coupler in it.
+                var ds = new Datensammler(swc.DeviceTree, 1, String.Empty, "Verbindungen", String.Empty);
+                swc.DeviceTree.DSList.Add(ds);
+                var bk = new Buskoppler(ds, ds.getNextFreeBKid(), BuskopplerTyp.RS485_PNET, "Verbindung 1");
+                Assert.Null(swc.AddBK(bk));
+                var found = new List<GeräteInfo>();
+                Assert.Equal(AuftragsStatus.Finished, Scan(swc, bk, 100, found));
+                Assert.Equal(new byte[] { 9 }, found.Select(g => g.BusAdr));
+            }
+            finally
+            {
+                swc.Stop();
+                gateway.Stop();
+            }
+        }
     }
 }

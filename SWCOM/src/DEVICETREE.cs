@@ -81,7 +81,7 @@ namespace SWCOM
 
         public List<Datensammler> DSList { get; set; } = new List<Datensammler>();
 
-        public Datensammler getDS(byte DsId)
+        public Datensammler getDS(ushort DsId)
         {
             return DSList.FirstOrDefault(DS => DS.ID == DsId);
         }
@@ -209,7 +209,7 @@ namespace SWCOM
             this.Description = Description;
         }
 
-        public Gerät getGR(byte GrId)
+        public Gerät getGR(ushort GrId)
         {
             return BKList.SelectMany(BK => BK.GRList).FirstOrDefault(GR => GR.ID == GrId);
         }
@@ -242,8 +242,10 @@ namespace SWCOM
     /// <summary>
     /// How a bus coupler reaches its devices: a PNET RS485 port, a USB-RS485 adapter (isolated or
     /// not), a serial-to-Ethernet server (Moxa) or the Ethernet port of an EMPQ device itself.
+    /// The PNET kinds (isPNETBusKoppler) are numbered below 1000, the others from 1000 (019 tells
+    /// them apart so).
     /// </summary>
-    public enum BuskopplerTyp { RS485_PNET, USB_RS485, USB_RS485_Non_Isolated, BK_MOXA, BK_EMPQ800 }
+    public enum BuskopplerTyp { RS485_PNET = 0, USB_RS485 = 1, USB_RS485_Non_Isolated = 2, BK_MOXA = 1000, BK_EMPQ800 = 1001 }
 
     public class Buskoppler
     {

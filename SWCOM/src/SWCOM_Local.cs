@@ -13,9 +13,10 @@ namespace SWCOM
 {
     /// <summary>
     /// Communication with the data collectors of the local device tree. Start reads the tree
-    /// (DEVICETREE.XML in SYSTEMDIR) and makes one connection per data collector to the address of
-    /// its entry (IPAdr:Port, the 023 transport PQM_Com), opened at its first job and again after
-    /// it was lost; the jobs of a collector go over it one after the other.
+    /// (DEVICETREE.XML in SYSTEMDIR); one connection per data collector of the tree to the address
+    /// of its entry (IPAdr:Port, the 023 transport PQM_Com; without an IPAdr 127.0.0.1), made and
+    /// opened at its first job and opened again after it was lost; the jobs of a collector go over
+    /// it one after the other.
     /// </summary>
     public partial class SWCOM_Local : SWCOM_Base
     {
@@ -54,9 +55,6 @@ namespace SWCOM
             if (DT == null)
                 return Ex;
             Stop();
-            lock (Verbindungen)
-                foreach (Datensammler DS in DT.DSList)
-                    Verbindungen[DS.ID] = new DSVerbindung(DS.IPAdr, DS.Port) { WartezeitBisTrennen = WartezeitBisTrennen };
             return Ex;
         }
 
@@ -71,12 +69,19 @@ namespace SWCOM
             return null;
         }
 
+        /// <summary>
+        /// The connection to data collector DsId of the tree, made when first needed; a collector
+        /// without an address is the data collector on this machine (127.0.0.1).
+        /// </summary>
         private DSVerbindung GetVerbindung(ushort DsId)
         {
             lock (Verbindungen)
             {
                 DSVerbindung V;
-                return Verbindungen.TryGetValue(DsId, out V) ? V : null;
+                Datensammler DS;
+                if (!Verbindungen.TryGetValue(DsId, out V) && (DS = DeviceTree?.getDS(DsId)) != null)
+                    Verbindungen[DsId] = V = new DSVerbindung(String.IsNullOrEmpty(DS.IPAdr) ? "127.0.0.1" : DS.IPAdr, DS.Port) { WartezeitBisTrennen = WartezeitBisTrennen };
+                return V;
             }
         }
 
@@ -214,7 +219,7 @@ namespace SWCOM
 
         public override Gerät GetGerät(ushort DsId, ushort GrId)
         {
-            return DeviceTree?.getDS((byte)DsId)?.getGR((byte)GrId);
+            return DeviceTree?.getDS(DsId)?.getGR(GrId);
         }
 
         /// <summary>
