@@ -403,9 +403,6 @@ namespace EMPQ_Control
         Workingcounter = 560,
     }
     /// <summary>
-    /// Idle is 0 and therefore the starting state of a new field.
-    /// </summary>
-    /// <summary>
     /// Data points of the device that EMPQ_ReadWrite reads and writes: the configuration's
     /// version and date (4 + 4 bytes, seconds since 1980), the short name, the serial number, the
     /// firmware versions (main processor, DSP, Linux, hardware), the jumpers (RS485 mode, IP
@@ -421,6 +418,9 @@ namespace EMPQ_Control
         Jumper_DP = 604,
     }
 
+    /// <summary>
+    /// Idle is 0 and therefore the starting state of a new field.
+    /// </summary>
     internal enum ConfigReadState
     {
         Idle,

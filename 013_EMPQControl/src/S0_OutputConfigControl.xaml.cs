@@ -68,10 +68,12 @@ namespace EMPQ_Control
             FWTools.BindDoubleTextBox(tbPulseValencyInKWh, this, "PulseValencyInKWh");
             FWTools.BindTextBox(tbState_Name, this, "StateName");
             FWTools.BindCheckBox(cbStateIsInverted, this, "StateIsInverted");
+            Loaded += (s, e) => ShowOutputType();
         }
 
         /// <summary>
-        /// An output with a measuring point shows its pulse tab, one without its state tab.
+        /// An output with a measuring point shows its pulse tab, one without its state tab: when
+        /// the control is loaded and when its measuring point changes.
         /// </summary>
         private void ShowOutputType()
         {

@@ -248,7 +248,7 @@ namespace EMPQ_Control.Monitor
                 C = new Curve(Diag, YA, 1, Diag.GetNextCurveColor(), Cs, Name);
 
 
-                if (C.Style == CurveStyle.Stair || C.Style == CurveStyle.Stair)
+                if (C.Style == CurveStyle.Stair)
                 {
                     //Der Offset des ersten StateDiagramms ist 1, des zweiten ist 2 usw.
                     yStateCurveOffset++;

@@ -291,7 +291,7 @@ namespace EMPQ_Control.Monitor {
 
                     Curve = new Curve( Diag, YA, 1, Diag.GetNextCurveColor(), CurveStyle, MPName + DR.sRecordType );
 
-                    if ( Curve.Style == CurveStyle.Stair || Curve.Style == CurveStyle.Stair ) {
+                    if ( Curve.Style == CurveStyle.Stair ) {
                         // State curves are numbered in the order of DRs, starting at 1.
                         // YA_OnTickTextDraw matches ticks against this offset to print the curve
                         // name.
