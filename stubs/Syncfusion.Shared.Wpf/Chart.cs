@@ -2,13 +2,15 @@
 // ChartSeries, ChartAxis, DoubleRange, the segment presenters), as far as 013 Harmonics_Monitor
 // uses it: each series draws one column per item of its DataSource (value: the property
 // BindingPathsY), side by side per item, scaled to the range of the area's SecondaryAxis; each
-// column is a ChartSegmentPresenter showing the series' Template.
+// column is a ChartSegmentPresenter that draws the column in the series' colour beneath the
+// series' Template.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using System.Windows.Media;
 
 [assembly: XmlnsDefinition("http://schemas.syncfusion.com/wpf", "Syncfusion.Windows.Chart")]
 
@@ -65,6 +67,7 @@ namespace Syncfusion.Windows.Chart
                     ChartSeriesPresenter.ChartSegmentPresenter P = new ChartSeriesPresenter.ChartSegmentPresenter
                     {
                         Segment = new ChartSegment(S, Items[i], i), ContentTemplate = S.Template, Width = W * 0.9, Height = H,
+                        Fill = Farben[s % Farben.Length],
                     };
                     SetLeft(P, (i * Series.Count + s) * W);
                     SetTop(P, ActualHeight - H);
@@ -74,6 +77,9 @@ namespace Syncfusion.Windows.Chart
         }
 
         protected override IEnumerator LogicalChildren { get { return Series.GetEnumerator(); } }
+
+        /// <summary>The colours of the series' columns, by the series' place.</summary>
+        private static readonly Brush[] Farben = { Brushes.SteelBlue, Brushes.IndianRed, Brushes.SeaGreen };
     }
 
     public class ChartSeries : FrameworkElement
@@ -127,6 +133,13 @@ namespace Syncfusion.Windows.Chart
         public class ChartSegmentPresenter : ContentPresenter
         {
             public ChartSegment Segment { get; set; }
+            public Brush Fill { get; set; }
+
+            /// <summary>The column itself, beneath the content (the series' Template).</summary>
+            protected override void OnRender(DrawingContext dc)
+            {
+                dc.DrawRectangle(Fill, null, new Rect(RenderSize));
+            }
         }
     }
 }
