@@ -434,12 +434,12 @@ namespace SWCOM
         }
 
         /// <summary>
-        /// The time zones of this system by their names (on Linux "Europe/Berlin" and so on, as a
-        /// device takes them).
+        /// The time zones of the tz database by the names a device takes ("Europe/Berlin" and so
+        /// on): NodaTime's copy, the same on every host.
         /// </summary>
         public override Exception GetTimeZones(out List<string> TimeZones)
         {
-            TimeZones = TimeZoneInfo.GetSystemTimeZones().Select(Z => Z.Id).ToList();
+            TimeZones = NodaTime.DateTimeZoneProviders.Tzdb.Ids.ToList();
             return null;
         }
     }
