@@ -214,18 +214,16 @@ namespace Tests
 
         /// <summary>
         /// The event log of a device as 016 (EreignisAnzeige) fetches it: start, poll the progress,
-        /// take the list; times are sent and logged in UTC and shown in local time.
+        /// take the list; times are sent and logged in UTC and shown in local time. The device is
+        /// the sample's EM-PQ (GR 9 of stubs/PqmGateway/PQM.CFG).
         /// </summary>
         [Fact]
         public void EventLog_FetchedForTimeRangeAndCategory()
         {
             int port = FreePort();
             WriteTree(port);
-            PqmGateway.Gateway gateway = StandIn(port, "coupler 3 1000 100 000103 PNET PNET-Koppler",
-                "event 3 5 2024-03-01 07:00:00;1;1;1;0;0;Vorher",
-                "event 3 5 2024-03-01 08:05:00;2;1;1;0;1;Grenzwert U L1; 253 V",
-                "event 3 5 2024-03-01 08:06:00;3;101;0;2;0;Grenzwert U L1",
-                "event 3 5 2024-03-01 09:00:00;4;100;1;0;0;Server");
+            var gateway = new PqmGateway.Gateway(PqmGateway.Config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PQM.CFG")));
+            gateway.Start(port);
             var swc = new SWCOM_Local();
             Func<ushort, ushort, Kategorie, object> fetch = (bk, gr, k) =>
             {
@@ -245,18 +243,18 @@ namespace Tests
             try
             {
                 Assert.Null(swc.Start(DeviceTreeSource.LocalFile, ""));
-                var all = (List<Garneno_Ereignis>)fetch(3, 5, Kategorie.Alle);
+                var all = (List<Garneno_Ereignis>)fetch(3, 9, Kategorie.Alle);
                 Assert.Equal(new uint[] { 2, 3, 4 }, all.Select(e => e.ID));
                 Assert.IsType<Garneno_Ereignis_T01>(all[0]);
-                Assert.Equal("Grenzwert U L1; 253 V", all[0].Text);
+                Assert.Equal("Grenzwert U L1-N überschritten; 253 V", all[0].Text);
                 Assert.Equal(new DateTime(2024, 3, 1, 8, 5, 0, DateTimeKind.Utc).ToLocalTime(), all[0].Zeitstempel);
                 Assert.True(all[0].Zustand);
                 Assert.Equal(Kategorie.PCD_Steuergeräte, all[1].Kategorie);
                 Assert.Equal(2u, all[1].VerweisID);
-                Assert.Equal(new uint[] { 4 }, ((List<Garneno_Ereignis>)fetch(3, 5, Kategorie.Serversystem)).Select(e => e.ID));
+                Assert.Equal(new uint[] { 4 }, ((List<Garneno_Ereignis>)fetch(3, 9, Kategorie.Serversystem)).Select(e => e.ID));
 
                 Assert.Equal((AuftragsStatus)(int)eStatus.DevErrGeraetAntwortetNicht, fetch(3, 6, Kategorie.Alle));
-                Assert.Equal((AuftragsStatus)(int)eStatus.ErrNotConnected, fetch(4, 5, Kategorie.Alle));
+                Assert.Equal((AuftragsStatus)(int)eStatus.ErrNotConnected, fetch(4, 9, Kategorie.Alle));
             }
             finally
             {
