@@ -79,6 +79,7 @@ namespace FrakonetDataViewer
         string DefaultSetupPath;
 
         bool SetupChanged = false;
+        bool SelectingFromAktSetup = false;
 
 
 
@@ -415,16 +416,19 @@ namespace FrakonetDataViewer
 
         /// <summary>
         /// Selection is matched by SysId, interval and value type, so entries that are no longer
-        /// offered are dropped silently.
+        /// offered are dropped silently. The selection handler is held off meanwhile, so AktSetup
+        /// keeps every stored key.
         /// </summary>
         void SelectCbSelectedItemsFromAktSetup()
         {
+            SelectingFromAktSetup = true;
             cbSelectDPs.SelectedItems.Clear();
             foreach (CurveDPDescriptionEntry C in cbSelectDPs.Items)
             {
                 if(DataViewerSetup.DPisSelected(AktSetup, new DP_key(C.SysId,C.Interval,C.dpValueType,true)))
                     cbSelectDPs.SelectedItems.Add(C);
             }
+            SelectingFromAktSetup = false;
         }
         void InitSetup()
         {
@@ -872,6 +876,8 @@ namespace FrakonetDataViewer
         /// </summary>
         private void cbSelectDPs_ItemSelectionChanged(object sender, Xceed.Wpf.Toolkit.Primitives.ItemSelectionChangedEventArgs e)
         {
+            if (SelectingFromAktSetup)
+                return;
             List<DP_key> Keys = new List<DP_key>();
             Keys.AddRange(AktSetup.SelectedDPs);
             AktSetup.SelectedDPs.Clear();
