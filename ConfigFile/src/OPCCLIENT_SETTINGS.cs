@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
 using SWTOOLS;
@@ -182,14 +183,15 @@ namespace ConfigFile
     }
 
     [Serializable]
-    public class DATAPOINT : OPCCLIENTSETTINGS_MEMBER
+    public class DATAPOINT : OPCCLIENTSETTINGS_MEMBER, INotifyPropertyChanged
     {
         [XmlAttribute]
         public ushort ID { get; set; }
         [XmlAttribute]
         public string OpcItem { get; set; }
+        private ushort timeEvent_Id;
         [XmlAttribute]
-        public ushort TimeEvent_Id { get; set; }
+        public ushort TimeEvent_Id { get => timeEvent_Id; set { if (timeEvent_Id != value) { timeEvent_Id = value; OnPropertyChanged(nameof(TimeEvent_Id)); } } }
         [XmlAttribute]
         public ushort OpcServer_Id { get; set; }
         /// <summary>
@@ -202,8 +204,9 @@ namespace ConfigFile
         /// </summary>
         [XmlAttribute]
         public ushort GR_Id { get; set; }
+        private string unit;
         [XmlAttribute]
-        public string Unit { get; set; }
+        public string Unit { get => unit; set { if (unit != value) { unit = value; OnPropertyChanged(nameof(Unit)); } } }
         /// <summary>
         /// Zeitpunkt (UTC) des letzten gespeicherten Werts, nur zur Laufzeit
         /// </summary>
@@ -221,6 +224,13 @@ namespace ConfigFile
             ID = 1;
             if (OpcClientSettings != null && OpcClientSettings.DataPoints.Count > 0)
                 ID = (ushort)(OpcClientSettings.DataPoints.Max(x => x.ID) + 1);
+        }
+
+        // the configurator (028) binds its unit box and interval combo to a DATAPOINT
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public static DATAPOINT Find(ushort ID)
