@@ -132,6 +132,7 @@ namespace Network_Tools
 
             // The device answers on TCP port 8000 (PQM_Com).
             PQM_Com Verb = new PQM_Com(IPAddr.ToString(), 8000);
+            Verb.ConnectTimeout = 2000;
             if (!Verb.Connect())
                 return false;
 
@@ -191,6 +192,7 @@ namespace Network_Tools
 
             // The device answers on TCP port 8000 (PQM_Com).
             PQM_Com Verb = new PQM_Com(IPAddr.ToString(), 8000);
+            Verb.ConnectTimeout = 2000;
             if (!Verb.Connect())
                 return false;
 

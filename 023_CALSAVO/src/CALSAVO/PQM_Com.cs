@@ -26,6 +26,11 @@ namespace CalsaVo
         /// Result of the last Connect or job (list): NoError on success.
         /// </summary>
         public Exception LastEx { get; private set; } = new NoError();
+        /// <summary>
+        /// Longest wait for the connection in Connect, in ms; Timeout.Infinite (the default) waits as
+        /// long as the system does.
+        /// </summary>
+        public int ConnectTimeout { get; set; } = Timeout.Infinite;
 
         /// <summary>
         /// Raised by Do_Aufträge_Async after each job of the list, finished or failed; setting
@@ -54,7 +59,10 @@ namespace CalsaVo
             try
             {
                 tcp = new TcpClient();
-                tcp.Connect(IpAddr, Port);
+                IAsyncResult ar = tcp.BeginConnect(IpAddr, Port, null, null);
+                if (!ar.AsyncWaitHandle.WaitOne(ConnectTimeout))
+                    throw new TimeoutException(String.Format("Keine Verbindung zu {0}:{1} nach {2} ms.", IpAddr, Port, ConnectTimeout));
+                tcp.EndConnect(ar);
                 waiting = new ConcurrentDictionary<ushort, TaskCompletionSource<Byte[]>>();
                 stream = tcp.GetStream();
                 NetworkStream s = stream;
