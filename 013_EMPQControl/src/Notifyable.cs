@@ -161,7 +161,7 @@ namespace EMPQ_Control
                         return T + ": " + new PhaseEntry(Phase).Name;
                     case EventType.E_LIMITEXCEEDING:
                         string N = Source_ID.ToString(), U = String.Empty;
-                        MPSOURCE MP = MPSources == null ? null : MPSources.Find(S => S.ID == Source_ID);
+                        MPSOURCE MP = MPSOURCE.Find(Source_ID, MPSources);
                         if (MP != null)
                             EMPQ_Tools.GetNameUndEinheit(MP, Config, out N, out U);
                         return String.Format("{0} {1} {2} {3}", N, TriggerWhen == TriggerWhen.Greater ? ">" : "<", Limit, U).Trim();
@@ -406,7 +406,7 @@ namespace EMPQ_Control
             get
             {
                 string N = MP_Source_ID.ToString(), U;
-                MPSOURCE MP = MPSources == null ? null : MPSources.Find(S => S.ID == MP_Source_ID);
+                MPSOURCE MP = MPSOURCE.Find(MP_Source_ID, MPSources);
                 if (MP != null)
                     EMPQ_Tools.GetNameUndEinheit(MP, Config, out N, out U);
                 return N + " (" + ComboEntry.GetText(MP_RecordType) + ")";

@@ -1,30 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 
 namespace EMPQ_Control.Monitor
 {
     /// <summary>
-    /// Raises PropertyChanged for the property a setter names.
-    /// </summary>
-    public abstract class Notifier : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void Set<T>(ref T Field, T Value, [CallerMemberName] string Name = null)
-        {
-            Field = Value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(Name));
-        }
-    }
-
-    /// <summary>
     /// What the harmonics monitor shows besides the bars: the values 1..4 (RMS, THD, and the
     /// selected harmonic's mean and maximum) with their names, units and states.
     /// </summary>
-    public class HarmMonitorData : Notifier
+    public class HarmMonitorData : Notifyable
     {
         private THD_AquireMode anzeigeArt;
         private VoltageHarmonics_Source quelleHarmonische;
@@ -59,7 +43,7 @@ namespace EMPQ_Control.Monitor
     /// <summary>
     /// One harmonic (Nr 1: the fundamental): mean (or instantaneous) and maximum value.
     /// </summary>
-    public class Harmonic : Notifier
+    public class Harmonic : Notifyable
     {
         private float wertAvg, wertMax;
 
