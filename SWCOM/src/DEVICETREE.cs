@@ -219,7 +219,7 @@ namespace SWCOM
         /// </summary>
         public bool GRidInUse(ushort GrId)
         {
-            return BKList.Any(BK => BK.GRList.Any(GR => GR.ID == GrId));
+            return getGR(GrId) != null;
         }
 
         public ushort getNextFreeGRid()

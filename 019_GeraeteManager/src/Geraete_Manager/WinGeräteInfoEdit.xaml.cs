@@ -12,7 +12,6 @@ namespace Geraete_Manager
     /// </summary>
     public partial class WinGeräteInfoEdit : Window
     {
-        private readonly SWCOM_Base SWC;
         private Gerät_PNET GR;
         private DeviceEditMode Mode;
 
@@ -20,7 +19,6 @@ namespace Geraete_Manager
         {
             InitializeComponent();
             this.Owner = Owner;
-            this.SWC = SWC;
         }
 
         public bool ShowModal(string Title, Gerät_PNET GR, DeviceEditMode Mode)
@@ -46,7 +44,7 @@ namespace Geraete_Manager
             uint SerNr;
             if (!ushort.TryParse(tbID.Text, out ID) || !ushort.TryParse(tbTypNr.Text, out TypNr) || !byte.TryParse(tbBusAdr.Text, out BusAdr)
                 || !uint.TryParse(tbSerNr.Text, out SerNr) || tbName.Text.Trim() == String.Empty
-                || (Mode == DeviceEditMode.Add && SWC.GetGerät(GR.BK.DS.ID, ID) != null))
+                || (Mode == DeviceEditMode.Add && GR.BK.DS.GRidInUse(ID)))
             {
                 MessageBox.Show(WinGeraeteInfoEditRes.MsgEingabeUngültig, Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
