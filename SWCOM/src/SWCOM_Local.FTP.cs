@@ -96,10 +96,7 @@ namespace SWCOM
         {
             if (T.Abbruch)
                 throw new TransferException(AuftragsStatus.Cancel);
-            Auftrag_Raw A = new Auftrag_Raw(eProtokoll.GERAET_Anfrage, (byte)T.BK) { Timeout = TimeSpan.FromSeconds(30) };
-            A.wByte((byte)T.GR, 0);
-            A.wUInt16(0, 1);
-            A.wByte(Job, 3);
+            Auftrag_Raw A = SysAuftrag.GeraetAnfrage(T.BK, T.GR, 0, Job, TimeSpan.FromSeconds(30));
             Daten(A);
             await V.Do(A);
             if (T.Abbruch)

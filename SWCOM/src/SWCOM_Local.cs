@@ -161,7 +161,7 @@ namespace SWCOM
                 }
                 else if (Alt)
                     Start(SA, E);
-                if (E.A == null || (E.Läuft && E.Ende == default(DateTime)))
+                if (E.A == null)
                 {
                     SA.Status = E.Status;
                     return null;

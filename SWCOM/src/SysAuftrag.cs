@@ -103,11 +103,21 @@ namespace SWCOM
 
         internal Auftrag CreateAuftrag()
         {
-            Auftrag_Raw A = new Auftrag_Raw(eProtokoll.GERAET_Anfrage, (byte)SysId.BK) { Timeout = Timeout };
-            A.wByte((byte)SysId.GR, 0);
-            A.wUInt16(SysId.DP, 1);
-            A.wByte((byte)Typ, 3);
+            Auftrag_Raw A = GeraetAnfrage(SysId.BK, SysId.GR, SysId.DP, (byte)Typ, Timeout);
             AddSendData(A);
+            return A;
+        }
+
+        /// <summary>
+        /// A device request: on coupler BK, data GR (1), DP (2), the job type (1); what follows from
+        /// byte 4 on is the job's.
+        /// </summary>
+        internal static Auftrag_Raw GeraetAnfrage(ushort BK, ushort GR, ushort DP, byte Typ, TimeSpan Timeout)
+        {
+            Auftrag_Raw A = new Auftrag_Raw(eProtokoll.GERAET_Anfrage, (byte)BK) { Timeout = Timeout };
+            A.wByte((byte)GR, 0);
+            A.wUInt16(DP, 1);
+            A.wByte(Typ, 3);
             return A;
         }
 
