@@ -312,8 +312,16 @@ namespace PqmGateway
         {
             DateTime t = new DateTime(1980, 1, 1).AddSeconds((uint)(data[2] << 24 | data[3] << 16 | data[4] << 8 | data[5]));
             ushort refId = (ushort)(data[6] << 8 | data[7]);
-            var lines = cfg.Alarms.Where(a => a.Item1 > t || (a.Item1 == t && a.Item2 >= refId)).Select(a => a.Item3);
-            var r = new List<byte> { 0 };
+            return Zeilen(0, cfg.Alarms.Where(a => a.Item1 > t || (a.Item1 == t && a.Item2 >= refId)).Select(a => a.Item3));
+        }
+
+        /// <summary>
+        /// The byte first, then the lines (code page 1252, CR LF between them), as many as fit in
+        /// one frame.
+        /// </summary>
+        static byte[] Zeilen(byte first, IEnumerable<string> lines)
+        {
+            var r = new List<byte> { first };
             Encoding enc = Encoding.GetEncoding(1252);
             foreach (string line in lines)
             {
@@ -469,16 +477,8 @@ namespace PqmGateway
             Func<int, DateTime> time = i => new DateTime(1980, 1, 1).AddSeconds((uint)(data[i] << 24 | data[i + 1] << 16 | data[i + 2] << 8 | data[i + 3]));
             ushort kategorie = (ushort)(data[5] << 8 | data[6]);
             DateTime von = time(7), bis = time(11);
-            var r = new List<byte> { data[0] };
-            Encoding enc = Encoding.GetEncoding(1252);
-            foreach (var e in cfg.Events.Where(e => e.Item1 == data[0] && e.Item2 == data[1] && e.Item3 >= von && e.Item3 <= bis))
-            {
-                if (kategorie != 0 && e.Item4.Split(';')[2] != kategorie.ToString()) continue;
-                byte[] b = enc.GetBytes((r.Count > 1 ? "\r\n" : "") + e.Item4);
-                if (r.Count + b.Length > 60000) break;
-                r.AddRange(b);
-            }
-            return r.ToArray();
+            return Zeilen(data[0], cfg.Events.Where(e => e.Item1 == data[0] && e.Item2 == data[1] && e.Item3 >= von && e.Item3 <= bis
+                && (kategorie == 0 || e.Item4.Split(';')[2] == kategorie.ToString())).Select(e => e.Item4));
         }
 
         /// <summary>
