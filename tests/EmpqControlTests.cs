@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using EMPQ_Control;
 using GeräteKonfiguration;
 using Xunit;
+using static Tests.EmpqDeviceTests;
 
 namespace Tests
 {
@@ -16,13 +16,6 @@ namespace Tests
     /// </summary>
     public class EmpqControlTests
     {
-        static string Xml(EMPQ_SETTINGS Config)
-        {
-            var w = new StringWriter();
-            new XmlSerializer(typeof(EMPQ_SETTINGS)).Serialize(w, Config);
-            return w.ToString();
-        }
-
         /// <summary>The default configuration with a limit event, a metering, an SMS and a curve linked to events.</summary>
         static EMPQ_SETTINGS Sample()
         {

@@ -21,7 +21,7 @@ namespace Tests
     /// </summary>
     public class EmpqDeviceTests
     {
-        static string Xml(object O)
+        internal static string Xml(object O)
         {
             var w = new StringWriter();
             new XmlSerializer(O.GetType()).Serialize(w, O);

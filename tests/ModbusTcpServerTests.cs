@@ -33,10 +33,7 @@ namespace Tests
             /// <summary>A gateway process whose coupler 2 listens on a free port.</summary>
             public static ConsoleProgram Start(out int port)
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int p = port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
+                int p = port = SwcomTests.FreePort();
 
                 var server = new ConsoleProgram(ConsoleProgram.PartExe("031_ModbusTCPServer", "ModbusTCPServer.exe"), "/IP=127.0.0.1", "/BASEPORT=" + (port - 2));
                 try { server.WaitUntil(() => server.Output.Contains("an Port " + p), 30000); }

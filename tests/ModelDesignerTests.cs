@@ -12,6 +12,7 @@ using Calrito.Opc.Client.Model.Implementations;
 using Calrito.Opc.Client.UIModel.MVVM;
 using Calrito.Opc.Ua.Toolkit;
 using Xunit;
+using static Tests.SwcomTests;
 
 namespace Tests
 {
@@ -79,12 +80,6 @@ namespace Tests
         static ReferenceDescriptionNode Node(NodeId id, string name, NodeClass nodeClass)
         {
             return new ReferenceDescriptionNode { ReferenceDescription = new ReferenceDescription { NodeId = new ExpandedNodeId(id), DisplayName = new LocalizedText(name), NodeClass = nodeClass } };
-        }
-
-        static void WaitUntil(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(50);
-            Assert.True(condition());
         }
 
         [Fact]
