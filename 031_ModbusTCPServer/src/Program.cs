@@ -83,6 +83,9 @@ namespace Modbus_TCP_Server
                     tcp.Stop();
                 Task.WaitAll(Listeners.ToArray());
             }
+
+            // Mono ends the process only when its idle pool threads wake (5 to 60 s); end it now.
+            Environment.Exit(0);
         }
 
         static bool CheckParams(String[] args)
