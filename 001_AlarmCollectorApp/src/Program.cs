@@ -361,7 +361,7 @@ namespace AlarmCollectorApp
                 //Alarme aus den Strings holen
                 List<RAW_Alarm> Alarms;
                 ex = GetAlarms(EAP, out Alarms);
-                if (ex == null)
+                if (Alarms.Count > 0)
                 {
                   ex = DA.Write_RawAlarms(Alarms, DBImportMode.Insert_or_UpdateWhenExists);
                   if (ex == null)
@@ -471,7 +471,7 @@ namespace AlarmCollectorApp
         ushort AStatus;
         ushort AGruppe;
         // A line that cannot be parsed is skipped. The other lines are still returned together
-        // with the last parse error, so one bad line keeps the whole batch out of RAW_ALARM.
+        // with the last parse error, so the caller can still store the lines that were parsed.
         Exception ParseEx = EAP.ParseLine(Line, out TBegin, out RefId, out AId, out SysId, out AText, out AStatus, out AGruppe);
         if (ParseEx == null)
         {
