@@ -205,7 +205,8 @@ namespace DataAccess_Database
             else
             {
                 // Update Database Tabels
-                Update_DB_Structure_PREP();
+                ex = Update_DB_Structure_PREP();
+                if (ex != null) return ex;
             }
             return null;
         }
@@ -245,7 +246,8 @@ namespace DataAccess_Database
             else
             {
                 // Update Database Tabels
-                Update_DB_Structure_RAW();
+                ex = Update_DB_Structure_RAW();
+                if (ex != null) return ex;
             }
             return null;
         }
