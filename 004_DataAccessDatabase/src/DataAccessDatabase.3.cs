@@ -204,7 +204,8 @@ namespace DataAccess_Database
                 {
                     while (reader.Read())
                     {
-                        FirstTimeStamp = reader.GetDateTime(0);
+                        if (!reader.IsDBNull(0))
+                            FirstTimeStamp = reader.GetDateTime(0);
                     }
                 }
                 return null;
@@ -363,6 +364,7 @@ namespace DataAccess_Database
             bool create_TA = dbTA == null;
             SortedList<uint, DP_Value> lastDpValue = new SortedList<uint, DP_Value>();
             DP_Description dpDescr = null;
+            SortedList<uint, DP_Description> dpDescrs = new SortedList<uint, DP_Description>();
             Exception ex = null;
             try
             {
@@ -389,8 +391,8 @@ namespace DataAccess_Database
                 if (ex != null)
                     return ex;
 
-                // DPV_Last is read only while it is still null, so later values in the batch reuse
-                // it.
+                // DPV_Last is read only while it is null or belongs to another SysId, so later
+                // values of the same SysId reuse it.
                 DP_Value DPV_Last = null;
                 foreach (DP_Value DpValue in DpValues)
                 {
@@ -400,7 +402,7 @@ namespace DataAccess_Database
                     {
                         if (ImportMode == DBImportMode.Insert_Only)
                         {
-                            if (DPV_Last == null)
+                            if (DPV_Last == null || DPV_Last.SysId != DpValue.SysId)
                                 ex = Get_Last_DPValue(DpValue.SysId, Interval, out DPV_Last, dbTA);
                             if (ex == null)
                             {
@@ -430,7 +432,9 @@ namespace DataAccess_Database
                             Status = dpDescr.LastStatus
                         };
                         lastDpValue.Add(DpValue.SysId, newdpv);
+                        dpDescrs.Add(DpValue.SysId, dpDescr);
                     }
+                    dpDescr = dpDescrs[DpValue.SysId];
                     // Letzten DpValue bzw. letzten Status aktualisieren
                     if (DataPreparerTools.CompareTimeStampsRast(DpValue.TimeStamp_sec, lastDpValue[DpValue.SysId].TimeStamp_sec, (uint)Interval) >= 0)
                     {// DpValue aktualisieren nur, wenn Zeitstempel gleich oder größer
