@@ -237,10 +237,13 @@ namespace DataAccess_Database
                 // This runs on every exit from the try, including the early returns above, so no
                 // transaction is left open. If an exception is thrown instead of returned, ExRet
                 // is still null at this point.
-                if (ExRet == null)
-                    dbTA.Commit();
-                else
-                    dbTA.Rollback();
+                if (dbTA != null)
+                {
+                    if (ExRet == null)
+                        dbTA.Commit();
+                    else
+                        dbTA.Rollback();
+                }
             }
 
             return ExRet;
