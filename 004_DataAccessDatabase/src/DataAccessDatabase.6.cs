@@ -567,7 +567,7 @@ namespace DataAccess_Database
             //.. Bestimme die Datentyp und die TypenNummer
             int vInt = System.Int32.MinValue;
             double vDouble = System.Double.MinValue;
-            string vString = null;
+            string vString = string.Empty;
             DateTime vDateTime = DateTime.MaxValue;
             ControlValueType VType = ControlValueType.Undefined;
             if (Value is int) { vInt = (int)Value; VType = ControlValueType.Int32; }
@@ -621,7 +621,7 @@ namespace DataAccess_Database
             //.. Bestimme die Datentyp und die TypenNummer
             int vInt = System.Int32.MinValue;    
             double vDouble = System.Double.MinValue;
-            string vString = null;
+            string vString = string.Empty;
             DateTime vDateTime = DateTime.MaxValue;
             ControlValueType VType = ControlValueType.Undefined;
             if (Value is int) { vInt = (int)Value; VType = ControlValueType.Int32; }
