@@ -101,9 +101,14 @@ namespace DataAccess_Database
                 }
                 catch (Exception exc)
                 {
-                    return exc;
+                    exc2 = exc;
                 }
             }
+            if (exc2 != null)
+            {
+                try { myDBTA.Rollback(); } catch (Exception) { }
+            }
+            myDBTA.Dispose();
 
 
             // Null means all objects exist and the transaction is committed.
@@ -145,9 +150,14 @@ namespace DataAccess_Database
                 }
                 catch (Exception exc)
                 {
-                    return exc;
+                    exc2 = exc;
                 }
             }
+            if (exc2 != null)
+            {
+                try { myDBTA.Rollback(); } catch (Exception) { }
+            }
+            myDBTA.Dispose();
             return exc2;
         }
 
