@@ -266,6 +266,7 @@ namespace DataPrepare
                     }
                     else
                     {
+                        RetEx = Ex;
                         break;
                     }
                   
