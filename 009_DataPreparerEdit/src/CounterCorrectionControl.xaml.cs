@@ -592,10 +592,10 @@ namespace DataPreparerEdit
             foreach (DPValueEntry DPVe in DPValueEntries)
             {
                 if (StartDPVe != null)
-                    if (DPVe.DPV.TimeStamp <= StartDPVe.DPV.TimeStamp) continue;
+                    if (DPVe.DPV.TimeStamp <= StartDPVe.DPV.TimeStamp) { DPVePrev = DPVe; continue; }
 
                 // An error is a status above 15. Only the first entry of an error run counts, i.e.
-                // one whose predecessor is not an error; the entry right after the start is never
+                // one whose predecessor is not an error; the first entry of the list is never
                 // a hit because DPVePrev is still null there.
                 bool bDPVePrevIsNoneError = (DPVePrev != null) && (DPVePrev.Status <= 15);
                 if (DPVe.DPV.Status > 15 && bDPVePrevIsNoneError)
@@ -719,7 +719,7 @@ namespace DataPreparerEdit
             foreach (DPValueEntry DPVe in DPValueEntries)
             {
                 if (StartDPVe != null)
-                    if (DPVe.DPV.TimeStamp <= StartDPVe.DPV.TimeStamp) continue;
+                    if (DPVe.DPV.TimeStamp <= StartDPVe.DPV.TimeStamp) { DPVePrev = DPVe; continue; }
 
                 // A correction run starts where status 12 follows an entry with a different
                 // status; inside a run the search moves on to the next run.
