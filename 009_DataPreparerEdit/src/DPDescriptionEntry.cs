@@ -68,10 +68,10 @@ namespace DataPreparerEdit
         {
             get
             {
-                // Read_Name is trimmed here, so a null Read_Name throws; ToString instead treats
-                // null as empty. A blank or whitespace-only read name picks the shorter tooltip
+                // Read_Name is trimmed here; like ToString, a null Read_Name is treated
+                // as empty. A blank or whitespace-only read name picks the shorter tooltip
                 // format.
-                if (Read_Name.Trim() == string.Empty)
+                if ((Read_Name == null) || (Read_Name.Trim() == string.Empty))
                     return string.Format(Properties.Resources._0nGR_1nDPName_2, FTools.GetSysIdStr(this.SysId), GR.Name, DP.DP_Name);
                 else
                     return string.Format(Properties.Resources._0nGR_1nDPName_2nAusgelesener_Name_3, FTools.GetSysIdStr(this.SysId), GR.Name, DP.DP_Name, Read_Name);
