@@ -18,13 +18,13 @@ public class ShortToBool_Converter : IValueConverter
     }
 
     /// <summary>
-    /// Writes back 1 or 0 boxed as int, not short, so the bound source gets an int.
+    /// Writes back 1 or 0 boxed as short, so the bound source gets a short.
     /// </summary>
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
         bool b = (bool)value;
 
-        var s = 0;
+        short s = 0;
         if (b) s = 1;
 
         return s;
