@@ -69,7 +69,7 @@ namespace Diagramm
             double newInterv;
             double usrRange;
 
-            usrRange= max - min;
+            usrRange= Max - Min;
 
             for (int i = -9; i <= 9; i++)
             {
