@@ -735,6 +735,7 @@ namespace Diagramm
         {
             //Intervall zwischen zwei Rastern berechnen
             TickInterv = GetFloatInterv(min, max, this.MajorTickCount);
+            if (!(TickInterv > 0)) return;
 
             double uTpos = FindLastTickPos(max, TickInterv);
 
