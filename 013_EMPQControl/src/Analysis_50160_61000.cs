@@ -334,7 +334,7 @@ namespace EMPQ_Control
                                                 Phase + 1, FAR.Limit_THD_U,
                                                 FAR.Time_Percent_THD_U).PadRight(Labelbreite, '.') + ": " +
                                 GetTestresultStr(FAR.Analysis_THD[Phase].F1_Duration_Limit_violated,
-                                             100.0));
+                                             FAR.Time_Percent_THD_U));
                 }
 
             }
@@ -456,11 +456,11 @@ namespace EMPQ_Control
                     SL.Add(string.Format(Analysis_50160_61000_Res.Label_Analyse_THD_Ln, Phase + 1,
                                             0, FAR.Limit_THD_U,
                                             FAR.Time_Percent_THD_U).PadRight(Labelbreite, '.') + ": " + 
-                        GetTestresultStr(FAR.Analysis_THD[Phase].F2_Duration_Limit_violated, 
+                        GetTestresultStr(FAR.Analysis_THD[Phase].F1_Duration_Limit_violated, 
                                                  FAR.Time_Percent_THD_U));
                     SL.Add(Underline);
                     // Passes 1, so the shown violation figures come from F1. The heading result
-                    // above uses F2. The THD parser fills only the F1 fields.
+                    // above uses F1 as well. The THD parser fills only the F1 fields.
                     Write_AnalyseResult(SL, "%", 100.0, 0.0, FAR.Limit_THD_U,
                                                 FAR.Time_Percent_THD_U, 1,
                                                 FAR.Analysis_THD[Phase]);
@@ -487,7 +487,7 @@ namespace EMPQ_Control
                     SL.Add(string.Format(Analysis_50160_61000_Res.Label_Analyse_Harmonische_Einzeln, h, 
                                                             Phase + 1, 0, FAR.Limits_Max_Hnn_U[h],
                                                             FAR.Time_Percent_Hnn_U).PadRight(Labelbreite, '.') + ": " + 
-                        GetTestresultStr(FAR.Analysis_Harmonics[Phase, h].F2_Duration_Limit_violated, 
+                        GetTestresultStr(FAR.Analysis_Harmonics[Phase, h].F1_Duration_Limit_violated, 
                                                  FAR.Time_Percent_Hnn_U));
                     SL.Add(Underline);
                     Write_AnalyseResult(SL, "%", 100.0, 0.0, FAR.Limits_Max_Hnn_U[h],
