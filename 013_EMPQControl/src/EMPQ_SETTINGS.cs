@@ -81,8 +81,8 @@ namespace EMPQ_Control
         public EMPQ_SETTINGS()
         {
             base.Config_DeviceClass = Geräteklasse.EPX;
-            // TIMEEVENT.Find reads this static reference, so Find searches whichever instance this
-            // constructor built last. The two-argument constructor does not set it.
+            // TIMEEVENT.Find reads this static reference, so Find searches whichever instance a
+            // constructor built last. The two-argument constructor sets it as well.
             EMPQSETTINGS_MEMBER.EMPQsettings = this;
             this.init = false;
         }
@@ -91,6 +91,7 @@ namespace EMPQ_Control
         {
             // The object is filled with defaults only when InitSettings is true. Otherwise all
             // members stay null, as expected before XML deserialization fills them.
+            EMPQSETTINGS_MEMBER.EMPQsettings = this;
             init = InitSettings;
             if (init)
             {
