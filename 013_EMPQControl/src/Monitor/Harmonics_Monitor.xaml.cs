@@ -140,7 +140,7 @@ namespace EMPQ_Control.Monitor
                 string Legend2;
                 bool AllowChangeAnzeigeArt;
 
-                switch (Config.BasicSettings.VoltageHarmonics_Source)
+                switch (QuelleHarmonische_old)
                 {
                     case VoltageHarmonics_Source.Ph_N:
                         sNr = string.Format(Harmonics_Monitor_Res.HarmonischeSpannungUx_N, i);
@@ -185,7 +185,7 @@ namespace EMPQ_Control.Monitor
                 string Legend2;
                 bool AllowChangeAnzeigeArt;
 
-                switch (Config.BasicSettings.VoltageHarmonics_Source)
+                switch (QuelleHarmonische_old)
                 {
                     case VoltageHarmonics_Source.Ph_N:
                         sNr = string.Format(Harmonics_Monitor_Res.HarmonischeSpannungUx_N_Intervall, i);
@@ -226,7 +226,7 @@ namespace EMPQ_Control.Monitor
                 string Legend2;
                 bool AllowChangeAnzeigeArt;
 
-                switch (Config.BasicSettings.VoltageHarmonics_Source)
+                switch (QuelleHarmonische_old)
                 {
                     case VoltageHarmonics_Source.Ph_N:
                         sNr = string.Format(Harmonics_Monitor_Res.ZwischenharmonischeUx_N, i);
