@@ -43,7 +43,7 @@ namespace EMPQ_Control.Monitor
             #region determine the type of curve from header
             // Determine the curve type
             // curve type: CURVE, METERING, ANALYSIS_EN50160
-            string sValue = swtools.INI_GetString(Lines, "HEADER_GENERAL", "Type").Trim().ToUpper();
+            string sValue = (swtools.INI_GetString(Lines, "HEADER_GENERAL", "Type") ?? string.Empty).Trim().ToUpper();
             // The match is made after Trim and ToUpper, so case and surrounding spaces in the file
             // do not matter. Any other value is rejected.
             if (sValue == "CURVE") Type = MeasuringType.CURVE;
@@ -542,7 +542,7 @@ namespace EMPQ_Control.Monitor
 
                 // An unrecognised ValueType is not treated as an error; the default enum value
                 // stays in place.
-                sValue = swtools.INI_GetString(Rec, string.Empty, "ValueType");
+                sValue = swtools.INI_GetString(Rec, string.Empty, "ValueType") ?? string.Empty;
                 if (sValue.ToUpper() == "BOOLVALUE")
                     dr.ValueType = SWCOM.ValueType.Bool;
                 else if (sValue.ToUpper() == "FLOATVALUE")
