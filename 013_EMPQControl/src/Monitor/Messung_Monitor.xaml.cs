@@ -140,10 +140,8 @@ namespace EMPQ_Control.Monitor
 
             foreach (var DR in ME.DRs)
             {
-                MPSOURCE MS = MPSOURCE.Find((ushort)DR.Source_ID, MPSources);
-                if (MS != null)
-                    if(MS.Type == SWCOM.ValueType.Bool)
-                        i++;
+                if (DR.ValueType == SWCOM.ValueType.Bool)
+                    i++;
             }
 
             return i;
@@ -225,9 +223,9 @@ namespace EMPQ_Control.Monitor
 
                     if (YT == YAxisType.State)
                     {
-                        // This counts only records whose source is found in MPSources and is Bool,
-                        // while offsets below count every record with StateDiagram style, so both
-                        // must agree for the top state line to stay inside the axis.
+                        // This counts every record of type Bool, and offsets below count every
+                        // record with StateDiagram style, so both must agree for the top state
+                        // line to stay inside the axis.
                         int NumberOfStates = GetAnzahlBoolMPs();
                         // The state axis spans 0 to the number of Bool sources plus one, so state
                         // curves with offsets 1 to n all fit with a free row above; with three
