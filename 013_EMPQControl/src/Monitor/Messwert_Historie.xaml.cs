@@ -348,6 +348,9 @@ namespace EMPQ_Control.Monitor {
             if ( YA.AxisType == YAxisType.State ) {
                 foreach ( GR_DATARECORDING DR in DRs ) {
                     Curve Curve = (Curve)DR.Tag;
+                    if ( Curve == null ) {
+                        continue;
+                    }
 
                     // On a state axis the tick at a curve's offset shows that curve's name. Other
                     // ticks whose first line has at most 2 characters are blanked, so plain
