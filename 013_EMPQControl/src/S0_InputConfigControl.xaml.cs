@@ -167,9 +167,9 @@ namespace EMPQ_Control
                 }
                 double? diff = tbAnalog_ValueMax.Value - tbAnalog_ValueMin.Value;
                 // A span under 1e-6 counts as equal. Because the absolute value is taken, min may
-                // exceed max, and only equal values are rejected. Both value fields must hold a
-                // number here, because a null difference makes the cast throw.
-                hasError = (Math.Abs((double)diff) < 0.000001);
+                // exceed max, and only equal values are rejected. An empty value field gives a
+                // null difference and is flagged as well.
+                hasError = diff == null || (Math.Abs((double)diff) < 0.000001);
                 FWTools.ShowControlInErrorStyle(tbAnalog_ValueMin, hasError, Colors.Pink, S0_InputConfigControl_Res.ErrValueMinGleichValueMax, Colors.White, null);
                 FWTools.ShowControlInErrorStyle(tbAnalog_ValueMax, hasError, Colors.Pink, S0_InputConfigControl_Res.ErrValueMinGleichValueMax, Colors.White, null);
                 if(hasError)
@@ -180,9 +180,9 @@ namespace EMPQ_Control
             }
             else if(tcEingang.SelectedItem == tiCounter)
             {
-                // Only a zero multiplier is rejected, and negative values pass. The cast needs a
-                // non-null Value.
-                bool hasError = (Math.Abs((double)tbCounter_CounterMultiplier.Value) < 0.000001);
+                // Only a zero multiplier is rejected, and negative values pass. An empty field is
+                // flagged as well.
+                bool hasError = tbCounter_CounterMultiplier.Value == null || (Math.Abs((double)tbCounter_CounterMultiplier.Value) < 0.000001);
                 FWTools.ShowControlInErrorStyle(tbCounter_CounterMultiplier, hasError, Colors.Pink, S0_InputConfigControl_Res.ImpulswertigkeitIst0, Colors.White, null);
                 if(hasError)
                 {
