@@ -354,11 +354,18 @@ namespace HDBreader
 
             foreach (string Filename in FilesInRange)
             {
-                // A file that cannot be loaded is skipped without an error or progress call. A
-                // decompression failure below ends the whole read.
+                // A file that cannot be loaded is reported through OnError and, when skipped, gets
+                // no progress call. A decompression failure below ends the whole read.
                 ex = GzTools.LoadFileToByteArray(Filename, out gzContent);
                 if (ex != null)
                 {
+                    if (OnError != null)
+                    {
+                        if (!OnError(ex, String.Format(Properties.Resources.ErrorMsgReadEntries, Filename, ex.GetCompleteExceptionMessage())))
+                            return ex;
+                    }
+                    else
+                        return ex;
                     continue;
                 }
 
