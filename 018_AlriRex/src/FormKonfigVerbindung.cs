@@ -432,7 +432,7 @@ namespace AlriRex
         {
             if (this.tcVerbindungseinstellungen.SelectedTab == this.tpCOMSERVER)
             {
-                return this.CheckIPAdr(this.tbCOMSERVERIPAdresse);
+                return this.CheckIPAdr(this.tbCOMSERVERIPAdresse) && this.CheckCombobox(this.cbCOMSERVERComPort);
             }
             if (this.tcVerbindungseinstellungen.SelectedTab == this.tpETHER)
             {
