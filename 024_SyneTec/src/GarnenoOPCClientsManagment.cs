@@ -105,7 +105,10 @@ namespace SyneTec
             // at the end, including after an exception.
             WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
             if (csvExport == null)
+            {
+                WatchdogTimer.Change(WatdogIntervall, WatdogIntervall);
                 return;
+            }
             try
             {
                 // Starts at now, so with no clients the reported oldest value time is the current
