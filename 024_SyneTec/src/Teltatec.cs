@@ -134,6 +134,7 @@ namespace SyneTec
                             // again as a possible project.
                             while(noderreader.Read() && noderreader.Name == "E_DS")
                             { 
+                                if (noderreader.NodeType == XmlNodeType.EndElement) { continue; }
                                 // Collector IDs carry a "DS" prefix, e.g. "DS12" becomes 12; a
                                 // value that does not fit in a UInt16 aborts the whole read.
                                 if (!UInt16.TryParse(noderreader.GetAttribute("Datensammler").Replace("DS", string.Empty), out DSId))
