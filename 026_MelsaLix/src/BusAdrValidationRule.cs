@@ -17,13 +17,21 @@ namespace MelsaLix
             this.MaxBusAdr = MaxBusAdr;
         }
         /// <summary>
-        /// Any ushort from 0 up to MaxBusAdr passes, so address 0 is valid. Convert.ToUInt16 throws
-        /// on text that is not a number, and null becomes 0.
+        /// Any ushort from 0 up to MaxBusAdr passes, so address 0 is valid. Text that is not a number
+        /// or is out of range is invalid, and null becomes 0.
         /// </summary>
         public static ValidationResult Check(object value, ushort MaxBusAdr)
         {
             // Auread String in Int und Prüfen auf Gültigkeit
-            ushort BusAdr = System.Convert.ToUInt16(value);
+            ushort BusAdr;
+            try
+            {
+                BusAdr = System.Convert.ToUInt16(value);
+            }
+            catch (System.Exception ex) when (ex is System.FormatException || ex is System.OverflowException)
+            {
+                return new ValidationResult(false, ValidationRulesRes.ErrTxtKeineBusAdr);
+            }
             if (BusAdr <= MaxBusAdr)
                 return ValidationResult.ValidResult;
             else
