@@ -20,6 +20,10 @@ namespace MelsaLix
         }
         public static ValidationResult Check(object value, double Min, double Max, string ErrorTextMinMax)
         {
+            return Check(value, Min, Max, ErrorTextMinMax, null);
+        }
+        private static ValidationResult Check(object value, double Min, double Max, string ErrorTextMinMax, System.Globalization.CultureInfo cultureInfo)
+        {
             if (ErrorTextMinMax is null)
                 ErrorTextMinMax = ValidationRulesRes.ErrTxtUngültigerWert;
 
@@ -29,9 +33,8 @@ namespace MelsaLix
                 d = (double)value; // Bei Double immer OK, dieser wurde bereits geprüft
             else if (value is string)
             {
-                // TryParse uses the current culture, not the cultureInfo passed to Validate, so
-                // "1,5" can be 1.5 or 15.
-                if (!double.TryParse(value as string, out d))
+                // TryParse uses the cultureInfo passed to Validate, or the current culture if none is given.
+                if (!double.TryParse(value as string, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, cultureInfo, out d))
                     return new ValidationResult(false, string.Format(ErrorTextMinMax, Min, Max));
             }
             else
@@ -45,7 +48,7 @@ namespace MelsaLix
         }
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
-            return Check(value, Min, Max, ErrorTextMinMax);
+            return Check(value, Min, Max, ErrorTextMinMax, cultureInfo);
         }
     }
 }
