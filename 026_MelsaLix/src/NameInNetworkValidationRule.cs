@@ -23,7 +23,7 @@ namespace MelsaLix
             // Empty or whitespace-only names fail before the pattern is tried.
             if (ServerName.Trim() == string.Empty)
                 return new ValidationResult(false, ErrorText);
-            else if (Regex.IsMatch(ServerName, @"^[A-Za-z]+[A-Za-z0-9\-]+"))
+            else if (Regex.IsMatch(ServerName, @"^[A-Za-z]+[A-Za-z0-9\-\.]+\z"))
                 return ValidationResult.ValidResult;
             else
                 return new ValidationResult(false, ErrorText);
