@@ -228,9 +228,10 @@ namespace SyneTec
             {
                 ShowStatusText(Properties.Resources.StatTxtSaveOK, 3000, AnzeigeMode.OK);
             }
-            // ConfigChanged is cleared even when the save failed. Afterwards Save is disabled and
-            // closing no longer warns about the unsaved changes.
-            ConfigChanged = false;
+            // ConfigChanged is cleared only when the save succeeded, so Save stays enabled and
+            // closing still warns about the unsaved changes after a failed save.
+            if (ex == null)
+                ConfigChanged = false;
             return ex;
         }
         #endregion
@@ -286,8 +287,8 @@ namespace SyneTec
 
             ListCollectionView lcv = new ListCollectionView(Config.DataPoints);
             lcv.SortDescriptions.Add(new System.ComponentModel.SortDescription("OpcItem", System.ComponentModel.ListSortDirection.Ascending));
-            // Once the filter is set it refers to AktServer, so a view must be created only while
-            // a server is selected.
+            // Once the filter is set it refers to AktServer. While no server is selected it shows
+            // no points.
             lcv.Filter = new Predicate<object>(DatapointFilter);
 
             lbSelectedDPs.ItemsSource = lcv;
@@ -306,7 +307,7 @@ namespace SyneTec
             // A data point is listed only if it belongs to the current server. A GR or DS id of 0
             // from the command line means "no restriction" for that id. For example, GR=2 with
             // DS=0 shows every device of group 2 on this server.
-            if (dp.OpcServer_Id == AktServer.ID)
+            if (AktServer != null && dp.OpcServer_Id == AktServer.ID)
                 if (cml_GR_Id == 0 || dp.GR_Id == cml_GR_Id)
                     if (cml_DS_Id == 0 || dp.DS_Id == cml_DS_Id)
                         return true;
@@ -1067,8 +1068,7 @@ namespace SyneTec
                         break;
                     case MessageBoxResult.Yes:
                         // The window still closes when saving fails. SaveConfigFile shows the
-                        // error but clears ConfigChanged regardless, and its result is not checked
-                        // here.
+                        // error, and its result is not checked here.
                         SaveConfigFile(ConfigFileName, Config);
                         e.Cancel = false;
                         break;
