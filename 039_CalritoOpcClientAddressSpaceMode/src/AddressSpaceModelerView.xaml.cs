@@ -784,7 +784,7 @@ namespace Calrito.Opc.Client.AddressSpaceModeler
                      && dropGrid.Tag.ToString() == "References")
                 {
                     var isSourceReferenceType = sourceDescription as ReferenceTypeReferenceDescriptionNode;
-                    if (isSourceReferenceType != null)
+                    if (isSourceReferenceType == null)
                     {
                         e.OperationType = OperationType.DropNotAllowed;
                     }
