@@ -18,7 +18,7 @@ namespace SWTOOLS
             // does not match Typ comes back as the exception, with ConfigObj set to null.
             try
             {
-                using (FileStream fs = new FileStream(Filename, FileMode.Open))
+                using (FileStream fs = new FileStream(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     TextReader reader = new StreamReader(fs);
                     // The serializer is built for the requested type, so the caller must cast
