@@ -39,6 +39,9 @@ namespace SWTOOLS
             // the same type or derive from it.
             foreach (PropertyInfo property in properties)
             {
+                // properties without a setter cannot be copied into this object
+                if (!property.CanWrite)
+                    continue;
                 // get source property value object
                 object source_copyobject = property.GetValue(obj, null);
 
