@@ -96,11 +96,12 @@ namespace GeräteKonfiguration
         {
             // The file is created or overwritten before serialization, so a failure can leave it
             // partly written.
-            XmlTextWriter xtwConfig = new XmlTextWriter(Filename, System.Text.Encoding.UTF8);
+            XmlTextWriter xtwConfig = null;
             try
             {
-                // The runtime type is used, so ConfigObj must not be null, and a null object
-                // throws here before the try can catch it.
+                xtwConfig = new XmlTextWriter(Filename, System.Text.Encoding.UTF8);
+                // The runtime type is used, so a null ConfigObj comes back as the returned
+                // exception.
                 XmlSerializer x = new XmlSerializer(ConfigObj.GetType());
                 x.Serialize(xtwConfig, ConfigObj);
                 return null;
@@ -111,7 +112,8 @@ namespace GeräteKonfiguration
             }
             finally
             {
-                xtwConfig.Close();
+                if (xtwConfig != null)
+                    xtwConfig.Close();
             }
         }
     }
