@@ -79,7 +79,7 @@ namespace SWTOOLS
             // go through data and look for the <dle><stx> and <dle><etx> markers
             for (int i = 0; i < data.Length; i++) // for all bytes in the data stream
             {
-                // A doubled data <dle> followed by stx also matches here. Later markers overwrite
+                // A doubled data <dle> never pairs with the byte after it. Later markers overwrite
                 // earlier ones, so the last <dle><stx> and <dle><etx> in the buffer decide the
                 // block.
                 if (c == dle && data[i] == stx) // detect <dle><stx>
@@ -93,7 +93,7 @@ namespace SWTOOLS
                     // 2 and stop is 3, which gives one content byte.
                     stop = i - 1; // set index of the <dle> of <dle><etx>
                 }
-                c = data[i]; // remember this byte as the previous one in the stream
+                c = (c == dle && data[i] == dle) ? (byte)0 : data[i]; // remember this byte as the previous one in the stream, a stuffed <dle> pair starts no marker
             }
 
             // Both markers are required; a partial telegram gives null, not an empty array.
