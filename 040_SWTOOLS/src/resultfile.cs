@@ -33,7 +33,7 @@ namespace SWTOOLS
         }
 
         /// <summary>
-        /// Lade das Ergebnisfile (*.ERG) (Windows-1252)
+        /// Lade das Ergebnisfile (*.ERG) (UTF8)
         /// bzw. falls es Fehler gegeben hat in den initialwert
         /// </summary>
         /// <returns></returns>
@@ -45,16 +45,16 @@ namespace SWTOOLS
             {
                 // Line layout: 0 program, 1 start, 2 end, 3 status, 4 retries, 5 log file, 6
                 // errors joined by ":CRLF:", 7 process id, and 8 onward return values.
-                Res = File.ReadAllLines(Filename, Encoding.GetEncoding(1252));
+                Res = File.ReadAllLines(Filename, Encoding.UTF8);
             }
             catch (Exception Ex)
             {
                 return Ex;
             }
 
-            this.ProgrammName = Res[0].Trim();  
             try
             {
+                this.ProgrammName = Res[0].Trim();  
                 // The de-DE format matches what Save writes. Seconds are the finest precision
                 // kept.
                 this.ZeitStartUTC = DateTime.Parse(Res[1], new CultureInfo("de-DE",true));
@@ -113,7 +113,7 @@ namespace SWTOOLS
 
             for (int i = 0; i < this.ErrorList.Count; i++)
             {
-                ErrorList += this.ErrorList[i];
+                ErrorList += this.ErrorList[i].Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' ');
                 // The separator goes only between entries, which matches the split in Load.
                 if (i < this.ErrorList.Count - 1) ErrorList += ":CRLF:";
             }
