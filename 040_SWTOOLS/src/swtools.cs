@@ -296,7 +296,7 @@ namespace SWTOOLS
             s = s.Trim();
             if (s == string.Empty) return string.Empty;
             if (s[0] == AZchar) s = s.Remove(0, 1);
-            if (s[s.Length - 1] == AZchar) s = s.Remove(s.Length - 1, 1);
+            if (s.Length > 0 && s[s.Length - 1] == AZchar) s = s.Remove(s.Length - 1, 1);
             return s;
         }
         /// <summary>
@@ -503,10 +503,9 @@ namespace SWTOOLS
         /// <returns></returns>
         public static bool IsValidIPAddr(string strIP)
         {
-            // The pattern has no anchors, so the dot count below limits the input to exactly three
-            // dots. "1.2.3.4.5" is rejected by the count even though the pattern finds a match
-            // inside it.
-            Regex isValidIP = new Regex(@"\b(([01]?\d?\d|2[0-4]\d|25[0-5])\.){3}([01]?\d?\d|2[0-4]\d|25[0-5])\b");
+            // The pattern is anchored to the whole trimmed input, and the dot count below limits
+            // the input to exactly three dots.
+            Regex isValidIP = new Regex(@"^(([01]?\d?\d|2[0-4]\d|25[0-5])\.){3}([01]?\d?\d|2[0-4]\d|25[0-5])$");
 
             if (GetAnzahlCharInStr(strIP, '.') == 3) return isValidIP.IsMatch(strIP.Trim());
             return false;
@@ -777,16 +776,16 @@ namespace SWTOOLS
         {
             if (Pfad.Length <= Anzahl) return Pfad;
 
-            // The string is split at its middle, and Kürzen / 2 characters are removed from each
-            // side of the split, with ".." inserted.
+            // The string is split at its middle, and about half of Kürzen characters is removed
+            // from each side of the split, with ".." inserted.
             int i = Pfad.Length / 2;
 
             string s1 = Pfad.Substring(0, i);
             string s2 = Pfad.Substring(i);
 
-            int Kürzen = Pfad.Length - Anzahl - 2;
+            int Kürzen = Math.Min(Pfad.Length - Anzahl + 2, Pfad.Length);
 
-            string Res = s1.Substring(0, s1.Length - (Kürzen / 2)) + ".." + s2.Substring((Kürzen / 2));
+            string Res = s1.Substring(0, s1.Length - (Kürzen / 2)) + ".." + s2.Substring(Kürzen - (Kürzen / 2));
 
             // If the shortened form would not be shorter than the input, the input is returned as
             // it is.
@@ -876,10 +875,10 @@ namespace SWTOOLS
         /// <returns></returns>
         public static string GetTimeString(TimeSpan T)
         {
-            int h = T.Hours;
+            int h = (int)T.TotalHours;
             int i = T.Minutes;
             int s = T.Seconds;
-            // Only the Hours component is used; days are not added to it.
+            // The total hours are used, so days are included in the hour value.
             return string.Format("{0:000}:{1:00}:{2:00}", h, i, s);
         }
 
@@ -1082,7 +1081,7 @@ namespace SWTOOLS
             {
                 try
                 {
-                    List.Add(O);
+                    Ind = List.Add(O);
                 }
                 catch (Exception)
                 {
@@ -1216,7 +1215,7 @@ namespace SWTOOLS
 
                     // Collection stops at the next header. If the same section header appears
                     // again later, that block is never read.
-                    if (Z.Trim().StartsWith("[") && Z.Trim().EndsWith("]"))
+                    if (Z.Trim().StartsWith("[") && Z.Trim().IndexOf(']') > 0)
                     {
                         break;      // =====> raus
                     }
