@@ -126,6 +126,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LineThatFailsParsing_IsSkipped_AndTheOtherAlarmsOfTheBatchAreWritten()
+        {
+            using (var db = new TestDatabases())
+            {
+                var gateway = StandIn(db.SystemDir,
+                    "2024-03-01 08:00:00;1;1001;01050001;1;0;Überspannung L1",
+                    "2024-03-01 08:05:00;2;1002;01050002;1;;Überstrom L1",
+                    "2024-03-01 09:00:00;3;1003;01050001;1;0;Unterspannung L1");
+                try
+                {
+                    using (var collector = new ConsoleProgram(Exe, "/DS-FILTER=1"))
+                    {
+                        collector.WaitUntil(() => History(db).Count == 2, 60000);
+                        Assert.Equal(new ushort[] { 1, 3 }, Raw(db).Select(a => a.Ref_Id).OrderBy(r => r));
+                        Assert.Contains("ungültiger Eintrag im Alarmprotokoll", collector.Output);
+                        Quit(collector, db.SystemDir);
+                    }
+                }
+                finally { gateway.Stop(); }
+            }
+        }
+
+        [Fact]
         public void Acknowledgement_MovesTheStatusToAcknowledged_AndResetAllAlarms_ClearsTheActiveOnesOfTheLastRun()
         {
             using (var db = new TestDatabases())
