@@ -160,6 +160,36 @@ namespace Tests
         }
 
         [Fact]
+        public void DpValues_OfTwoDataPointsInOneBatch_AreCheckedAndDescribedPerDataPoint()
+        {
+            using (var db = new TestDatabases())
+            {
+                var dp1 = NewDp(1, 1, 1);
+                var dp2 = NewDp(1, 1, 2);
+                Assert.Null(db.DA.Write_DpDescription(dp1, DBImportMode.Insert_or_UpdateWhenExists));
+                Assert.Null(db.DA.Write_DpDescription(dp2, DBImportMode.Insert_or_UpdateWhenExists));
+                Func<DP_Description, int, DP_Value> at = (dp, min) => new DP_Value { SysId = dp.SysId, TimeStamp = T0.AddMinutes(min), Value = min, Value_HDB = min, Status = 1 };
+                Assert.Null(db.DA.Write_DpValues(DBInterval.Interv5Minuten, new List<DP_Value> { at(dp1, 30), at(dp2, 5) }, DBImportMode.Insert_or_UpdateWhenExists));
+
+                // Insert_Only: each point's value is compared with that point's own last value.
+                Assert.Null(db.DA.Write_DpValues(DBInterval.Interv5Minuten, new List<DP_Value> { at(dp1, 10), at(dp2, 10) }, DBImportMode.Insert_Only));
+                List<DP_Value> read;
+                Assert.Null(db.DA.Read_DpValues(dp1.SysId, DBInterval.Interv5Minuten, T0, T0.AddHours(1), out read));
+                Assert.Equal(new[] { 30.0 }, read.ConvertAll(v => v.Value));
+                Assert.Null(db.DA.Read_DpValues(dp2.SysId, DBInterval.Interv5Minuten, T0, T0.AddHours(1), out read));
+                Assert.Equal(new[] { 5.0, 10.0 }, read.ConvertAll(v => v.Value));
+
+                // Interleaved earlier values move each point's own first time stamp.
+                Assert.Null(db.DA.Write_DpValues(DBInterval.Interv5Minuten, new List<DP_Value> { at(dp1, -10), at(dp2, -5), at(dp1, -15) }, DBImportMode.Insert_or_UpdateWhenExists));
+                DP_Description dpRead;
+                Assert.Null(db.DA.Read_DpDescription(dp1.SysId, out dpRead));
+                Assert.Equal(T0.AddMinutes(-15), dpRead.FirstTimeStamp);
+                Assert.Null(db.DA.Read_DpDescription(dp2.SysId, out dpRead));
+                Assert.Equal(T0.AddMinutes(-5), dpRead.FirstTimeStamp);
+            }
+        }
+
+        [Fact]
         public void RawValues_WrittenAreReadBack_AndUpdatedInPlace()
         {
             using (var db = new TestDatabases())
