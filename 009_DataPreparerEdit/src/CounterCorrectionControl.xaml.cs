@@ -638,7 +638,7 @@ namespace DataPreparerEdit
                 //solange erneut suchen, bis wieder kein Fehler mehr gefunden wird
 
                 if (StartDPVe != null)
-                    if (DPVe.DPV.TimeStamp >= StartDPVe.DPV.TimeStamp) continue;
+                    if (DPVe.DPV.TimeStamp >= StartDPVe.DPV.TimeStamp) { DPVePrev = DPVe; continue; }
             
                 bool bDPVePrevIsNoneError = (DPVePrev != null) && (DPVePrev.Status <= 15);
 
@@ -760,7 +760,7 @@ namespace DataPreparerEdit
             {
                 DPValueEntry DPVe = DPValueEntries[i];
                 if (StartDPVe != null)
-                    if (DPVe.DPV.TimeStamp >= StartDPVe.DPV.TimeStamp) continue;
+                    if (DPVe.DPV.TimeStamp >= StartDPVe.DPV.TimeStamp) { DPVePrev = DPVe; continue; }
 
                 bool bDPVePrevIsNotCorrect = (DPVePrev != null) && (DPVePrev.Status != 12);
                 if (DPVe.DPV.Status == 12 && bDPVePrevIsNotCorrect)
