@@ -137,6 +137,27 @@ namespace Tests
             Assert.Equal("EMG_TCP: IPAdr=127.0.0.1", s);
         }
 
+        /// <summary>
+        /// A stored COM server port outside Com1..Com4 leaves the port list without a selection: OK keeps
+        /// the dialog open with an error marker on the list, and Cancel leaves the string as it was.
+        /// </summary>
+        [Fact]
+        public void ComServerPortOutsideTheList_IsRefused()
+        {
+            string s = "EML_WTCOMSRV: IPAdr=127.0.0.1; COMPort=5";
+            DialogResult r = Zeige(ref s, f =>
+            {
+                ComboBox port = Feld<ComboBox>(f, "cbCOMSERVERComPort");
+                Assert.Null(port.SelectedItem);
+                Feld<Button>(f, "bOK").PerformClick();
+
+                Assert.Equal(DialogResult.None, f.DialogResult);
+                Assert.NotEqual("", Feld<ErrorProvider>(f, "errorProvider1").GetError(port));
+            });
+            Assert.Equal(DialogResult.Cancel, r);
+            Assert.Equal("EML_WTCOMSRV: IPAdr=127.0.0.1; COMPort=5", s);
+        }
+
         [Fact]
         public void BuskopplerListe_IsReadFromTheDevice_AndSetsTheId()
         {
