@@ -266,6 +266,25 @@ namespace Tests
         }
 
         [Fact]
+        public void SystemXml_CollectorsWithClosingTags_AreRead()
+        {
+            string dir = TestSystem.NewSystemDir();
+            try
+            {
+                File.WriteAllText(dir + "SYSTEM.DTD", "");
+                File.WriteAllText(dir + "SYSTEM.XML", "<SYSTEM><PROJEKTE><P ID=\"P1\" Name=\"A\"><E_DATENSAMMLER>" +
+                    "<E_DS Datensammler=\"DS5\"></E_DS><E_DS Datensammler=\"DS6\"></E_DS></E_DATENSAMMLER></P></PROJEKTE></SYSTEM>");
+                List<Projekt> projects;
+                Assert.Null(Teltatec.ReadProjects(out projects));
+                Assert.Equal(new ushort[] { 5, 6 }, projects.Single().DSs.Select(d => d.ID));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void HistoryWithFewBadLines_KeepsItsGoodValues_ManyBadLinesNone()
         {
             string dir = TestSystem.NewSystemDir();
