@@ -24,7 +24,7 @@ namespace GeräteKonfiguration
             {
                 // Opening and closing the file at once is only an existence and access check, so a
                 // missing or locked file comes back as the returned exception.
-                using (FileStream fsConfig = File.Open(Filename, FileMode.Open))
+                using (FileStream fsConfig = File.Open(Filename, FileMode.Open, FileAccess.Read))
                 { }
             }
             catch (Exception exp)
