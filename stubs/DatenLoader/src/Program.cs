@@ -87,7 +87,7 @@ namespace DatenLoader
                 exe, start.ToString(de), DateTime.UtcNow.ToString(de), status.ToString(), "0", logFile,
                 prefix + text, Process.GetCurrentProcess().Id.ToString()
             };
-            File.WriteAllLines(Path.Combine(dir, string.Format("DatenLoader_{0}_{1}.ERG", Environment.UserName, projekt)), erg, Encoding.GetEncoding(1252));
+            File.WriteAllLines(Path.Combine(dir, string.Format("DatenLoader_{0}_{1}.ERG", Environment.UserName, projekt)), erg);
             return status;
         }
 
