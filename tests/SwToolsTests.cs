@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using GeräteKonfiguration;
 using SWTOOLS;
 using TalriTra;
 using Xunit;
@@ -76,6 +78,57 @@ namespace Tests
         {
             Assert.Equal("DS1 GR2 DP3", FTools.GetSysIdStr(FTools.SetSysId(1, 2, 3)));
             Assert.Contains("99", FTools.GetStatusStr(99));
+        }
+
+        [Fact]
+        public void StxEtx_StuffedDleStxInTheDataKeepsTheWholeContent()
+        {
+            byte[] data = { 0x41, 0x10, 0x02, 0x42, 0x10 };
+            byte[] frame = StxEtx.AddFrame(data);
+            Assert.Equal(new byte[] { 0x10, 0x02, 0x41, 0x10, 0x10, 0x02, 0x42, 0x10, 0x10, 0x10, 0x03 }, frame);
+            Assert.Equal(data, StxEtx.GetFrameContent(frame));
+            Assert.Equal(new byte[] { 0x10 }, StxEtx.GetFrameContent(new byte[] { 0x55, 0x10, 0x10, 0x10, 0x02, 0x10, 0x10, 0x10, 0x03 }));
+        }
+
+        [Fact]
+        public void Resultfile_SaveThenLoadKeepsLayoutAndUmlauts()
+        {
+            string file = TestSystem.NewSystemDir() + "R.ERG";
+            Resultfile r = new Resultfile { ProgrammName = "/opt/Prüfprogramm.exe", Status = -3, ProcessID = 4711 };
+            r.ErrorList.Add("Zeile 1" + Environment.NewLine + "Zeile 2");
+            r.ErrorList.Add("Größe falsch");
+            Assert.Null(r.Save(file));
+            Resultfile back = new Resultfile();
+            Assert.Null(back.Load(file));
+            Assert.Equal("/opt/Prüfprogramm.exe", back.ProgrammName);
+            Assert.Equal(new[] { "Zeile 1 Zeile 2", "Größe falsch" }, back.ErrorList);
+            Assert.Equal(4711, back.ProcessID);
+            File.WriteAllText(file, string.Empty);
+            Assert.IsType<IndexOutOfRangeException>(back.Load(file));
+        }
+
+        [Fact]
+        public void SwToolsHelpers_LoneQuoteAndCommentedSectionHeader()
+        {
+            Assert.Equal(string.Empty, swtools.RemoveAZ("\"", '"'));
+            var lines = new List<string> { "[A]", "X=1", "[B] ; next", "Y=2" };
+            Assert.Null(swtools.INI_GetString(lines, "A", "Y"));
+            Assert.Equal("2", swtools.INI_GetString(lines, "B", "Y"));
+        }
+
+        public class CopyableWithComputed : CopyableObject
+        {
+            public int A { get; set; }
+            public int Twice { get { return A * 2; } }
+        }
+
+        [Fact]
+        public void CopyFrom_SkipsGetOnlyProperties_KonfigurationSaveReturnsItsError()
+        {
+            CopyableWithComputed c = new CopyableWithComputed();
+            c.CopyFrom(new CopyableWithComputed { A = 3 });
+            Assert.Equal(6, c.Twice);
+            Assert.IsType<DirectoryNotFoundException>(Konfiguration.SaveToFile(TestSystem.NewSystemDir() + "missing/K.xml", "x"));
         }
     }
 }
