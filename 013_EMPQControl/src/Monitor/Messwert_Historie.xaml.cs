@@ -557,9 +557,10 @@ namespace EMPQ_Control.Monitor {
                             break;
                     }
 
-                    // Entries whose recording ID is not in DRs are skipped.
+                    // Entries whose recording ID is not in DRs, or whose recording has no curve,
+                    // are skipped.
                     GR_DATARECORDING DR = GR_DATARECORDING.Find( Entry.Key.ID, DRs );
-                    if ( DR != null ) {
+                    if ( DR != null && DR.Tag != null ) {
                         ( DR.Tag as Curve ).AddPoint( new CurvePoint( TimeStamp, Entry.Value, BP_OK, Entry ) );
                     }
                 }
