@@ -195,6 +195,16 @@ namespace Tests
             Assert.IsType<NotSupportedException>(new MeasuringHandler_Base().GetCurveData(Ini(string.Format(Header, "TREND"))));
         }
 
+        [Fact]
+        public void Attachments_WithoutTypeOrValueType_ReportedOrDefaulted()
+        {
+            var me = new MeasuringHandler_METERING();
+            Assert.Null(me.GetCurveData(Ini(string.Format(Header, "METERING") +
+                "[DATARECORDING_ID_1]\nSource-ID=300\nRecordType=MAX\nName=U1\nUnit=V\n[DATARECORDING_DATA]\nT1400000000=230.5\n")));
+            Assert.Equal(default(SWCOM.ValueType), me.DRs[0].ValueType);
+            Assert.IsType<NotSupportedException>(new MeasuringHandler_Base().GetCurveData(Ini(Header.Replace("Type={0}\n", ""))));
+        }
+
         const string Analyse = @"[HEADER_GENERAL]
 Type=ANALYSIS_EN50160
 Device_Type=2300
