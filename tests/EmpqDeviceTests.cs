@@ -296,5 +296,26 @@ VD2=1400300000.5;150;35.5;2
             File.WriteAllText(dir + "analyse.ini", string.Format(Analyse, "VD1=1400200000.25;lang;12.5;2"));
             Assert.IsType<AnalysisFileReadException>(a.ReadFiles());
         }
+
+        [Fact]
+        public void Analysis_ThdAndHarmonics_SummaryAndDetailAgree()
+        {
+            string dir = TestSystem.NewSystemDir();
+            // Out of limit 3 % (THD L1) and 6 % (THD L2, H3 L1) of the time, where 95 % in the limit are required.
+            File.WriteAllText(dir + "analyse.ini", string.Format(Analyse, "").Replace("THD_L1=0;0;1;2;3", "THD_L1=3;1;1;2;9\nTHD_L2=6;2;1;2;9").Replace("H3_L1=1;", "H3_L1=6;"));
+            var a = new Analysis_50160_61000(new List<string> { dir + "analyse.ini" });
+            Assert.Null(a.ReadFiles());
+            File.WriteAllText(dir + "Notepad.exe", "#!/bin/sh\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + dir + "Notepad.exe").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            try { Assert.Null(a.WriteToFile(a.FARs[0], dir + "bericht.txt")); }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+            string[] report = File.ReadAllLines(dir + "bericht.txt");
+            Func<string, string[]> results = label => report.Where(l => l.StartsWith(label)).Select(l => l.Split(':').Last().Trim()).ToArray();
+            Assert.Equal(new[] { "OK", "OK" }, results("THD L1 "));
+            Assert.Equal(new[] { "FEHLER", "FEHLER" }, results("THD L2 "));
+            Assert.Equal(new[] { "FEHLER" }, results("H3 L1 "));
+        }
     }
 }
