@@ -76,5 +76,12 @@ namespace Tests
             Assert.IsType<E_TIMEEVENT>(TIMEEVENT.IsUsedBy(6, config).Single());
             Assert.Empty(TIMEEVENT.IsUsedBy(4, config));
         }
+
+        [Fact]
+        public void TimeEventFind_SearchesANewConfiguration()
+        {
+            var config = new EMPQ_SETTINGS(true, null);
+            Assert.Same(config.TimeEvents[5], TIMEEVENT.Find(config.TimeEvents[5].ID));
+        }
     }
 }
