@@ -348,6 +348,9 @@ namespace EMPQ_Control.Monitor {
             if ( YA.AxisType == YAxisType.State ) {
                 foreach ( GR_DATARECORDING DR in DRs ) {
                     Curve Curve = (Curve)DR.Tag;
+                    if ( Curve == null ) {
+                        continue;
+                    }
 
                     // On a state axis the tick at a curve's offset shows that curve's name. Other
                     // ticks whose first line has at most 2 characters are blanked, so plain
@@ -554,9 +557,10 @@ namespace EMPQ_Control.Monitor {
                             break;
                     }
 
-                    // Entries whose recording ID is not in DRs are skipped.
+                    // Entries whose recording ID is not in DRs, or whose recording has no curve,
+                    // are skipped.
                     GR_DATARECORDING DR = GR_DATARECORDING.Find( Entry.Key.ID, DRs );
-                    if ( DR != null ) {
+                    if ( DR != null && DR.Tag != null ) {
                         ( DR.Tag as Curve ).AddPoint( new CurvePoint( TimeStamp, Entry.Value, BP_OK, Entry ) );
                     }
                 }
