@@ -108,7 +108,7 @@ namespace DataPrepare
             // Stays null when no point passes the filter, has history and has a valid first
             // timestamp. The caller then keeps its default start date.
             OldestLastEntry = null;
-            DateTime MinVaildTimeStamp = DataPreparerConsts.GetMinValidTimeStamp();
+            DateTime MinValidTimeStamp = DataPreparerConsts.GetMinValidTimeStamp();
 
             Exception Ex = DA.Read_DpDescriptions(DsId, GrId,out DPDescriptions);
             if (Ex != null)
@@ -127,11 +127,11 @@ namespace DataPrepare
                 {
                     // Non-short-circuit | and & are used here. Both sides are plain comparisons,
                     // so the outcome equals || and &&.
-                    if ((DPD.LastTimeStamp >= MinVaildTimeStamp | HDBLoadMode == HDBLoadMode.CheckAll) & DPD.LastTimeStamp < OldestLastEntry.LastTimeStamp)
+                    if ((DPD.LastTimeStamp >= MinValidTimeStamp | HDBLoadMode == HDBLoadMode.CheckAll) & DPD.LastTimeStamp < OldestLastEntry.LastTimeStamp)
                         OldestLastEntry = DPD;
                 }
                 else
-                    if (DPD.LastTimeStamp >= MinVaildTimeStamp)
+                    if (DPD.LastTimeStamp >= MinValidTimeStamp)
                         OldestLastEntry = DPD;
             }
             return null;
@@ -647,7 +647,7 @@ namespace DataPrepare
             SysDP_Info SI = new SysDP_Info();
             SI.OnCheckCancel += new OnCheckCancelHandler(SI_OnCheckCancel);
     
-            System.Collections.Generic.List<DP_DescriptionWithNameAndUnitFromDevice> DPDescritionList = new System.Collections.Generic.List<DP_DescriptionWithNameAndUnitFromDevice>();
+            System.Collections.Generic.List<DP_DescriptionWithNameAndUnitFromDevice> DPDescriptionList = new System.Collections.Generic.List<DP_DescriptionWithNameAndUnitFromDevice>();
     
             Trace.WriteLine(string.Format("{0}: Lese Frakonet-Gerätebaum...", DateTime.Now));
             // The communication is started before the try block. The finally block always stops
@@ -829,14 +829,14 @@ namespace DataPrepare
                 // Only points that reference a name or unit on the device are queued to have it
                 // read from the device.
                 if (NameId != 0 || UnitId != 0)
-                    DPDescritionList.Add(new DP_DescriptionWithNameAndUnitFromDevice(SI, D, NameId, UnitId, g));
+                    DPDescriptionList.Add(new DP_DescriptionWithNameAndUnitFromDevice(SI, D, NameId, UnitId, g));
             }
 
             if (ReadNamesAndUnitsFromDevices)
             {
                 // A read error other than cancellation is only logged. After the finally block, Ex
                 // is replaced by the result of Stop_SWC.
-                Ex = SI.ReadNamesAndUnits(DPDescritionList);
+                Ex = SI.ReadNamesAndUnits(DPDescriptionList);
                 if (Ex != null)
                 {
                     if (Ex is DataPreparerCanceledByUserException)
@@ -867,13 +867,13 @@ namespace DataPrepare
         /// Überprüft die DPValue-Tabelle auf DPWiderholungen und Datensatzlücken (Führt notwendige Reparaturen durch!)
         /// </summary>
         /// <param name="DA"></param>
-        /// <param name="AnzRecalulated"></param>
-        public static Exception Check_DPs_And_RecalculateDataRow(IFRAKONET_DataAccess DA, out uint AnzRecalulated)
+        /// <param name="AnzRecalculated"></param>
+        public static Exception Check_DPs_And_RecalculateDataRow(IFRAKONET_DataAccess DA, out uint AnzRecalculated)
         {
             // Checks for repeated points and gaps in the value table and repairs them.
-            // AnzRecalulated reports how many entries were recalculated.
+            // AnzRecalculated reports how many entries were recalculated.
             DataRecalculation DR = new DataRecalculation(DA);
-            return DR.Check_DPs_And_RecalculateDataRow(out AnzRecalulated);
+            return DR.Check_DPs_And_RecalculateDataRow(out AnzRecalculated);
         }
 
 

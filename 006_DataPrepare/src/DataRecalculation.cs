@@ -58,11 +58,11 @@ namespace DataPrepare
         /// (in each case some minutes - calculation depends from file database performance 
         /// and current load from server process!)
         /// </summary>
-        /// <param name="AnzRecalulated"></param>
+        /// <param name="AnzRecalculated"></param>
         /// <returns></returns>
-        public Exception Check_DPs_And_RecalculateDataRow(out uint AnzRecalulated)
+        public Exception Check_DPs_And_RecalculateDataRow(out uint AnzRecalculated)
         {
-            AnzRecalulated = 0;
+            AnzRecalculated = 0;
             Exception Exc;
             SortedList<uint, DP_Description> DPs;
             SortedList<uint, GR_Description> GRs;
@@ -93,7 +93,7 @@ namespace DataPrepare
                 //Compare last calculation time stamp with last modification time stamp
                 if (DataPreparerTools.CompareTimeStampsRast(CurDP.LastValidTimeStamp, CurDP.LastTimeStamp, DBInterval.Interv5Minuten) < 0) //timestamps are different, recalculation is needed
                 {
-                    AnzRecalulated++;
+                    AnzRecalculated++;
                     Trace.WriteLine($"Beim Datenpunkt {CurDP} ist ab {CurDP.LastValidTimeStamp} eine Neuberechnung erforderlich...");
 
                     // A failed recalculation is only logged; the loop continues and the method

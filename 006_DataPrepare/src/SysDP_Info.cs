@@ -242,11 +242,11 @@ namespace DataPrepare
             Stopwatch Stopp = Stopwatch.StartNew();
             
             float Progress_Percent;
-            bool FinisheAllCommands;
+            bool FinishedAllCommands;
             do
             {
 
-                Exception Ex = SWC.DoAufträge(SAs, out Progress_Percent, out FinisheAllCommands);
+                Exception Ex = SWC.DoAufträge(SAs, out Progress_Percent, out FinishedAllCommands);
 
                 // Integer division: this logs whenever elapsed whole seconds are a multiple of 5
                 // (0, 5, 10, ...). With the 1 s sleep, a 5 s window is usually hit once, but it
@@ -284,13 +284,13 @@ namespace DataPrepare
                 }
 
 
-                if (FinisheAllCommands == false)
+                if (FinishedAllCommands == false)
                     System.Threading.Thread.Sleep(1000);
 
-            } while (FinisheAllCommands == false && Stopp.ElapsedMilliseconds < (120 * 1000)); // 2 Minuten
+            } while (FinishedAllCommands == false && Stopp.ElapsedMilliseconds < (120 * 1000)); // 2 Minuten
 
 
-            if (FinisheAllCommands)
+            if (FinishedAllCommands)
                 Trace.WriteLine("Das Lesen von Namen und Einheiten abgeschlossen!");
             else
                 Trace.WriteLine("Das Lese von Namen und Einheiten wurde wegen Zeitüberschreitung abgebrochen!");
