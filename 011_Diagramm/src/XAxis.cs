@@ -481,8 +481,8 @@ namespace Diagramm
         {
             TickInterv = GetZeitInterv((long)min, (long)max, this.MajorTickCount);
             double uTpos = FindLastTickPos((long)max, (long)TickInterv);
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
             System.Windows.Media.Color cl;
 
             bool ShowTimeAll = true;
@@ -591,8 +591,8 @@ namespace Diagramm
             DateTime Time = Tmin;
             double ux = SWTOOLS.swtools.TimeToTime1980µs(Time);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             while (ux <= max)
             {
@@ -660,8 +660,8 @@ namespace Diagramm
             DateTime Time = FindFirstMonth(Tmin);
             double ux = SWTOOLS.swtools.TimeToTime1980µs(Time);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             while (ux <= max)
             {
@@ -739,8 +739,8 @@ namespace Diagramm
 
             double uTpos = FindLastTickPos(max, TickInterv);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             bool ShowMajorTick = true;
             while (uTpos >= min)
