@@ -650,7 +650,7 @@ namespace EMPQ_Control
                                     double Percent, double MaxPercent,
                                     bool MarkGrenzeUnten, bool MarkGrenzeOben)
         {
-            int FrontLenght = 15;
+            int FrontLength = 15;
 
             string Marker;
             // Both limit bins get the same ">" marker.
@@ -670,10 +670,10 @@ namespace EMPQ_Control
 
             // If MaxPercent is 0 the division gives NaN or infinity, and the cast yields an
             // unusable width. A negative width would make PadRight throw.
-            int BGesamtbreite = (int)((Percent / MaxPercent) * ((float)Gesamtbreite - (float)FrontLenght - 1));
+            int BGesamtbreite = (int)((Percent / MaxPercent) * ((float)Gesamtbreite - (float)FrontLength - 1));
             // Note that PadRight counts the "|" itself, so the drawn stars are one fewer than
             // BGesamtbreite.
-            SL.Add(string.Format("{0,5}{1}={2,6}%{3}", Value.ToString("F2"), Einheit, Percent.ToString("F2"), Marker).PadRight(FrontLenght) + "|".PadRight(BGesamtbreite, '*'));
+            SL.Add(string.Format("{0,5}{1}={2,6}%{3}", Value.ToString("F2"), Einheit, Percent.ToString("F2"), Marker).PadRight(FrontLength) + "|".PadRight(BGesamtbreite, '*'));
         }
 
         /// <summary>

@@ -1797,11 +1797,11 @@ namespace EMPQ_Control
                 };
             ushort AlarmSourceID = 3007;
             float UnomDIV100;
-            float SqrtFacor;
+            float SqrtFactor;
             // With Ph_Ph as the voltage harmonics source, the phase-to-neutral nominal voltage is
             // scaled by the square root of 3.
-            if (Config.BasicSettings.VoltageHarmonics_Source == VoltageHarmonics_Source.Ph_Ph) SqrtFacor = Convert.ToSingle(Math.Sqrt(3));
-            else SqrtFacor = 1;
+            if (Config.BasicSettings.VoltageHarmonics_Source == VoltageHarmonics_Source.Ph_Ph) SqrtFactor = Convert.ToSingle(Math.Sqrt(3));
+            else SqrtFactor = 1;
             bool Result = true;
             #endregion
             Event_Notifyable EN;
@@ -1809,7 +1809,7 @@ namespace EMPQ_Control
             {
                 // The limit in volts is the percentage times the scaled nominal voltage divided by
                 // 100. For example, 2 with 230 V and Ph_Ph gives 2 * 230 * 1.732 / 100 ≈ 7.97.
-                UnomDIV100 = Limit * (Config.BasicSettings.NominalVoltage_PhN * SqrtFacor) / 100;
+                UnomDIV100 = Limit * (Config.BasicSettings.NominalVoltage_PhN * SqrtFactor) / 100;
                 // If an event for this source already exists, only its limit is updated, so
                 // running the command twice creates no duplicates.
                 EN = Event_Notifyable.FindEventLimitExceedingWithSameSourceID(Events, AlarmSourceID);
