@@ -98,14 +98,14 @@ namespace SyneTec
                     this.Groups = Init_OPC_DP_Groups(this.daSession, this.exOp);
 
                     //auf Connect warten
-                    Stopwatch StopWatcH = Stopwatch.StartNew();
+                    Stopwatch stopWatch = Stopwatch.StartNew();
                     bool TimeOut = false;
                     // Polls every 100 ms until the state change handler reports CONNECTED, and
                     // gives up after 10 seconds with errConnectFailed.
                     do
                     {
                         Thread.Sleep(100);
-                        TimeOut = (StopWatcH.ElapsedMilliseconds > 10000);
+                        TimeOut = (stopWatch.ElapsedMilliseconds > 10000);
                     }
                     while (this.AktObjectState != EnumObjectState.CONNECTED && !TimeOut);
 

@@ -19,7 +19,7 @@ namespace SyneTec
         /// <summary>
         /// Watchdog period in milliseconds, also used as the due time of the first tick.
         /// </summary>
-        const int WatdogIntervall = 10000;
+        const int WatchdogIntervall = 10000;
 
         private string configFileName;
         private string configFilePath;
@@ -78,7 +78,7 @@ namespace SyneTec
             // The watchdog fires before Start may have run; it returns early while csvExport is
             // null.
             TimerCallback tcb = Watchdog;
-            WatchdogTimer = new Timer(tcb, null, WatdogIntervall, WatdogIntervall);
+            WatchdogTimer = new Timer(tcb, null, WatchdogIntervall, WatchdogIntervall);
         }
 
         private int MaxIntervalValueRead_old;
@@ -106,7 +106,7 @@ namespace SyneTec
             WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
             if (csvExport == null)
             {
-                WatchdogTimer.Change(WatdogIntervall, WatdogIntervall);
+                WatchdogTimer.Change(WatchdogIntervall, WatchdogIntervall);
                 return;
             }
             try
@@ -146,7 +146,7 @@ namespace SyneTec
                 // state.
                 CloseRequested = true;
             }
-            WatchdogTimer.Change(WatdogIntervall, WatdogIntervall);
+            WatchdogTimer.Change(WatchdogIntervall, WatchdogIntervall);
         }
 
         /// <summary>
