@@ -203,7 +203,7 @@ namespace MireTo {
         /// Returns true whenever the file can be read, even if some keys are missing. Missing
         /// values keep their defaults: MinValue for times and 0 for intervals.
         /// </summary>
-        public bool ReadOldestValueReadTimeStamp(out DateTime TimeStampWatdogFile, out DateTime TimeStampOldestValueRead, out DateTime TimeStampLastCsvExport, out int MaxIntervalValueRead, out int IntervalCsvImport) {
+        public bool ReadOldestValueReadTimeStamp(out DateTime TimeStampWatchdogFile, out DateTime TimeStampOldestValueRead, out DateTime TimeStampLastCsvExport, out int MaxIntervalValueRead, out int IntervalCsvImport) {
 
             // Read from inifile if Opcclient is running (returns true if successful)
             List<string> inidata;
@@ -212,7 +212,7 @@ namespace MireTo {
             var fullName = FOpcTools.GetOpcClientIniFileName();
 
             // get timestamp of last  ini file write
-            TimeStampWatdogFile = File.GetLastWriteTime(fullName).ToUniversalTime();
+            TimeStampWatchdogFile = File.GetLastWriteTime(fullName).ToUniversalTime();
 
             TimeStampOldestValueRead = DateTime.MinValue;
             TimeStampLastCsvExport = DateTime.MinValue;
