@@ -79,10 +79,10 @@ namespace Network_Tools
 
 			SetFilterCBs( cbDeepSearch.IsChecked == true );
 
-			var asse = swtools.GetMainAssemblyName();
-			if ( asse != null )
+			var assemblyName = swtools.GetMainAssemblyName();
+			if ( assemblyName != null )
 			{
-				this.Title = string.Format( Properties.Resources.Title, asse.Version.ToString() );
+				this.Title = string.Format( Properties.Resources.Title, assemblyName.Version.ToString() );
 			}
 		}
 
@@ -173,25 +173,25 @@ namespace Network_Tools
 				tbMaxIPAddr.Text = MaxIPAddr.ToString();
 			}
 
-			uint AnzahlAdreesen = MaxIPAddr.GetUIntValue() - MinIPAddr.GetUIntValue();
-			if ( AnzahlAdreesen > 65536 )
+			uint AnzahlAdressen = MaxIPAddr.GetUIntValue() - MinIPAddr.GetUIntValue();
+			if ( AnzahlAdressen > 65536 )
 			{
 				MessageBox.Show( Properties.Resources.Der_Adressbereich_ist_zu_groß_Bitte_reduzieren_Sie_den_Adressbereich, Properties.Resources.FEHLER, MessageBoxButton.OKCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel );
 				return;
 			}
 
-			if ( AnzahlAdreesen > 8192 )
+			if ( AnzahlAdressen > 8192 )
 			{
 				// Integer division, so for example 10000 addresses give (10000 / 512) * 5 = 19 * 5
 				// = 95.
-				uint remTime = ( AnzahlAdreesen / 512 ) * 5;
+				uint remTime = ( AnzahlAdressen / 512 ) * 5;
 				if ( MessageBoxResult.Cancel == MessageBox.Show( string.Format( Properties.Resources.Die_Scandauer_wird_voraussichtlich_0_Minuten_betragen, swtools.SekToMinSek( remTime ) ), Properties.Resources.WARNUNG, MessageBoxButton.OKCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel ) )
 				{
 					return;
 				}
 			}
 
-			if ( ( ( cbDeepSearch.IsChecked == true ) && ( AnzahlAdreesen > 256 ) ) && ( MessageBoxResult.No == MessageBox.Show( Properties.Resources.Adressbereich_für_DeepSearch_zu_groß, Properties.Resources.WARNUNG, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.Cancel ) ) )
+			if ( ( ( cbDeepSearch.IsChecked == true ) && ( AnzahlAdressen > 256 ) ) && ( MessageBoxResult.No == MessageBox.Show( Properties.Resources.Adressbereich_für_DeepSearch_zu_groß, Properties.Resources.WARNUNG, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.Cancel ) ) )
 			{
 				return;
 			}
