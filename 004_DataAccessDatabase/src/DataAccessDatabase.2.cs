@@ -345,14 +345,14 @@ namespace DataAccess_Database
             try
             {
                 bool CreateNewWhenFailed = true;
-                bool WasCreatedngWhenfailed;
+                bool WasCreatedWhenFailed;
                 string ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_RAW, config.DB_UserName, config.DB_Password);
                 // The first error stops the sequence, so a failure on the raw database leaves the
                 // prepared one unconnected.
-                ex = Connect(config.DB_Type, DB_PREPRAW.RAW, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
+                ex = Connect(config.DB_Type, DB_PREPRAW.RAW, ConnString, out WasCreatedWhenFailed, CreateNewWhenFailed);
                 if (ex != null) return ex;
                 ConnString = SetConnectionString(config.DB_Hostname, config.DB_DatabaseName_PREP, config.DB_UserName, config.DB_Password);
-                ex = Connect(config.DB_Type, DB_PREPRAW.PREP, ConnString, out WasCreatedngWhenfailed, CreateNewWhenFailed);
+                ex = Connect(config.DB_Type, DB_PREPRAW.PREP, ConnString, out WasCreatedWhenFailed, CreateNewWhenFailed);
                 if (ex != null) return ex;
                 
                 return null;
