@@ -109,33 +109,33 @@ namespace DataPreparerToolsAndDef
                 {
                     // Reading is retried up to 5 times with 200 ms pauses, about one second in
                     // all, because another program may be writing the file at the same moment.
-                    List<string> svek = File.ReadAllLines(FilePath).ToList();
+                    List<string> IniLines = File.ReadAllLines(FilePath).ToList();
                     //prüfen, welche Kommandos in der .ini Datei angegeben worden
                     string sec = "COMMANDS";
-                    List<string> SecCommands = swtools.INI_GetSectionContent(svek, sec);
+                    List<string> SecCommands = swtools.INI_GetSectionContent(IniLines, sec);
                     foreach (string cmd in SecCommands)
                     {
                         string iniCommand = swtools.GetEintrag(cmd, 0, string.Empty, "=", false).ToUpper();
                         string command = "DATAPREPARER_QUIT_REQUESTED";
                         if (iniCommand == command)
                         {
-                            string val = swtools.INI_GetString(svek, sec, command);
+                            string val = swtools.INI_GetString(IniLines, sec, command);
                             File_Command cfc = new File_Command(FileCommand.DATAPREPARER_QUIT, val);
                             Commands.Add(cfc);
                             // A QUIT_REQUESTED key that is found is written back as FALSE, so the
                             // request is taken only once and does not fire again on the next
                             // check.
-                            if (swtools.INI_Write_String(ref svek, sec, command, "FALSE"))
+                            if (swtools.INI_Write_String(ref IniLines, sec, command, "FALSE"))
                                 FileHasToBeChanged = true;
                         }
 
                         command = "ALARMCOLLECTOR_QUIT_REQUESTED";
                         if (iniCommand == command)
                         {
-                            string val = swtools.INI_GetString(svek, sec, command);
+                            string val = swtools.INI_GetString(IniLines, sec, command);
                             File_Command cfc = new File_Command(FileCommand.ALARMCOLLECTOR_QUIT, val);
                             Commands.Add(cfc);
-                            if (swtools.INI_Write_String(ref svek, sec, command, "FALSE"))
+                            if (swtools.INI_Write_String(ref IniLines, sec, command, "FALSE"))
                                 FileHasToBeChanged = true;
                         }
                     }
@@ -146,7 +146,7 @@ namespace DataPreparerToolsAndDef
                         // does not count as a new external change.
                         FS.EnableRaisingEvents = false;//Für die gültige Lese- und Schreiboperationen
 
-                        WriteIni(svek);
+                        WriteIni(IniLines);
                         FS.EnableRaisingEvents = true;
 
                     }
