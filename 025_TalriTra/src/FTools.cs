@@ -186,7 +186,7 @@ namespace TalriTra
 		}
 
 
-		public static string GetFirbirdPath()
+		public static string GetFirebirdPath()
 		{
 
             //Firebird x64
