@@ -380,7 +380,7 @@ namespace EMPQ_Control
         {
             // The limit of twenty is counted on the listed entries and is checked before the
             // duplicate test. With twenty entries even a duplicate gets the limit message.
-            if (this.lbEvents.Items.Count >= 20)
+            if (this.lbEvents.Items.Count >= EMPQ_SETTINGS.MaxTimeEvents)
             {
                 MessageBox.Show(ConfigEreignisquellen_Res.ErrMsgZuVieleZeitereignisse, ConfigEreignisquellen_Res.MsgHeaderInfo, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;

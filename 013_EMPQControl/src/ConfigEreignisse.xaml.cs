@@ -903,9 +903,9 @@ namespace EMPQ_Control
             // The maximum of 100 is checked after the duplicate search. When the list is full, the
             // duplicate question is not asked.
             EN = AktEvent.FindEventWithSameAttributes(Events);
-            if (lbEvents.Items.Count >= 100)
+            if (lbEvents.Items.Count >= EMPQ_SETTINGS.MaxEvents)
             {
-                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxEvents, 100), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxEvents, EMPQ_SETTINGS.MaxEvents), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             if (EN != null)
@@ -1037,9 +1037,9 @@ namespace EMPQ_Control
                     int N = Convert.ToInt32(A.MaxDuration / TEI.Interval) * A.MeteringMPs.Count;
                     // Above 100000 values the action is refused with a message and nothing is
                     // added or replaced.
-                    if (N > 100000)
+                    if (N > EMPQ_SETTINGS.MaxValuesPerMeteringAction)
                     {
-                        MessageBox.Show(string.Format(ConfigEreignisse_Res.AnzahlWerteZuHoch, N, 100000), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(string.Format(ConfigEreignisse_Res.AnzahlWerteZuHoch, N, EMPQ_SETTINGS.MaxValuesPerMeteringAction), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
                         return false;
                     }
                 }
@@ -1057,9 +1057,9 @@ namespace EMPQ_Control
             // duplicate and maximum checks.
             if (!Check_Action(AktAction)) return;
 
-            if (lbActions.Items.Count >= 100)
+            if (lbActions.Items.Count >= EMPQ_SETTINGS.MaxActions)
             {
-                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxActions, 100), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxActions, EMPQ_SETTINGS.MaxActions), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -1164,9 +1164,9 @@ namespace EMPQ_Control
         {
             if (lbVerfügbareMesspunkte.SelectedItem == null) return;
             // An action holds at most 30 metering points.
-            if (lbAusgewählteMesspunkte.Items.Count >= 30)
+            if (lbAusgewählteMesspunkte.Items.Count >= EMPQ_SETTINGS.MaxMeteringMPsPerAction)
             {
-                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxMeteringMPs, 30), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxMeteringMPs, EMPQ_SETTINGS.MaxMeteringMPsPerAction), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             
@@ -1222,9 +1222,9 @@ namespace EMPQ_Control
         private void cbAddEventControlledAction_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // At most 100 link rows are allowed.
-            if (EventControlledActions.Count >= 100)
+            if (EventControlledActions.Count >= EMPQ_SETTINGS.MaxEventControlledActions)
             {
-                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxEventControlledActions, 100), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(string.Format(ConfigEreignisse_Res.MsgMaxEventControlledActions, EMPQ_SETTINGS.MaxEventControlledActions), ConfigEreignisse_Res.MsgHeaderERROR, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             EventControlledAction_Notifyable EN = new EventControlledAction_Notifyable();
@@ -1781,7 +1781,7 @@ namespace EMPQ_Control
         {
             // The Add button stays enabled up to 99 events. Adding more than 100 is limited only
             // by the ID check at 199.
-            e.CanExecute = Events.Count < 100;
+            e.CanExecute = Events.Count < EMPQ_SETTINGS.MaxEvents;
         }
 
         private bool AddHarmonicsLimitExceedingEvents()
