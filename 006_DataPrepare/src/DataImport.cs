@@ -304,7 +304,7 @@ namespace DataPrepare
 
                 // Devices of type 10100 get the ten-year window. All others read the configured
                 // number of days per step.
-                if (GRD.TypeNo == 10100 )
+                if (GRD.TypeNo == FTools.TypNoManualDevice )
                     TSDev = TS_3650;
                 else
                     TSDev = TS_90;
@@ -390,7 +390,7 @@ namespace DataPrepare
                 }
                 // The window is cut at the run's current time, except for type 10100, which may
                 // reach past it.
-                if (ImportEnd > CurrentDateTime && GRD.TypeNo != 10100)
+                if (ImportEnd > CurrentDateTime && GRD.TypeNo != FTools.TypNoManualDevice)
                     ImportEnd = CurrentDateTime;
 
                 Trace.WriteLine(string.Format("{0}: Lade HDB-Daten DS{1:D2} GR{2:D2} im Bereich {3} bis {4}", DateTime.Now, GRD.DsId, GRD.GrId,ImportStart,ImportEnd));
@@ -788,7 +788,7 @@ namespace DataPrepare
 
 
                 // g may be null when channel info existed but the device was not found in the tree.
-                if (g != null && g.TypNr == 10100 && DP.Darstellungsart == SWCOM.Darstellungsart.INDEX_UP_NON_SKIPPING)
+                if (g != null && g.TypNr == FTools.TypNoManualDevice && DP.Darstellungsart == SWCOM.Darstellungsart.INDEX_UP_NON_SKIPPING)
                     ProcPrepare = 3;
 
                 // New descriptions start with no history. The flag is set later by whatever marks

@@ -31,7 +31,7 @@ namespace DataPrepare
                 // Group key combines GrId with DsId shifted by 256; a missing key throws
                 // KeyNotFoundException instead of returning an error.
                 var GR = GRs[DP.GrId + ((uint)DP.DsId * 256u)];
-                if (GR.TypeNo == 10100) // Manual Entered Data
+                if (GR.TypeNo == TalriTra.FTools.TypNoManualDevice) // Manual Entered Data
                 {
                     if (DP.LastValidTimeStamp_sec < DP.LastTimeStamp_sec)
                     {
