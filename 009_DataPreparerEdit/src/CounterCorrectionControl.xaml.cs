@@ -167,7 +167,7 @@ namespace DataPreparerEdit
                 if (DP.DpType != 5) continue;
                 
                 if (!DataPreparerTools.IsValidDBInterval(DP.Native_Interval_sec)) continue;
-                if(GR_Descriptions[GrSysId].TypeNo == 10100) continue;
+                if(GR_Descriptions[GrSysId].TypeNo == FTools.TypNoManualDevice) continue;
 
                 items.Add(new DPDescriptionEntry {
                     DP = DP,
