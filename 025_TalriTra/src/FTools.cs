@@ -785,7 +785,7 @@ namespace TalriTra
 			if ((TypNr >= 3100) && (TypNr < 3500)) return string.Format(TalriTra_Res.Typisiertes_Modbus_Gerät, TypNr);
 			if ((TypNr >= 4000) && (TypNr < 4500)) return TalriTra_Res.EIB_Gerät;
 
-			if (TypNr == 10100) return TalriTra_Res.Manual_Input;
+			if (TypNr == TypNoManualDevice) return TalriTra_Res.Manual_Input;
 
 			return string.Empty;
 		}
