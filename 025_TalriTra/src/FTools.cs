@@ -15,7 +15,7 @@ namespace TalriTra
 		public const int cGeräteKlassenBereich_TypNr_1000_9999 = 500;	//MBUS, MODBUS , PLMASTER, EMPQ2100, EM,PQ2500,EMPQ3000, EIB 
 
 		//vordefinierte Typnummer für das manuelle Eintragen von Analogwerten
-		public const ushort TypNoManualDevice = (ushort)10100;
+		public const ushort TypNoManualDevice = 10100;
 
 
 		//vordefinierte  DPIDs
