@@ -36,7 +36,7 @@ namespace EMPQ_Control.Monitor
             // request fails, the configured value is used, and on the first call that may still be
             // its default.
             if ((err == null) && check)
-                tmp_THD_AquireMode = (THD_AquireMode)((SWCOM.SysAuftrag_Data_Base)SA_THDAquireMode).rByte(0);
+                tmp_THD_AquireMode = (THD_AquireMode)SA_THDAquireMode.rByte(0);
             // The device's THD block holds two sets of ten floats. The set at offset 0 is used for
             // Fundamental mode, and the set at offset 40 for every other mode. For example, in
             // Effective mode L1-N is read at 40 and I_N at 40 + 36 = 76. The same offset is used
@@ -88,7 +88,7 @@ namespace EMPQ_Control.Monitor
                 Status_SA_EMPQ_Zeit = true;
                 // The meter's clock value is converted to local time, so that the comparison below
                 // uses the same time base as DateTime.Now.
-                EMPQ_Zeit = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Uhrzeit).rUInt32(0)).ToLocalTime();
+                EMPQ_Zeit = SWTOOLS.swtools.Time1980ToTime(SA_Uhrzeit.rUInt32(0)).ToLocalTime();
             }
             else Status_SA_EMPQ_Zeit = false;
             // The full-scale values are the ratio times a fixed factor. For example, CT_PH 50
@@ -121,7 +121,7 @@ namespace EMPQ_Control.Monitor
             {
                 Status_SA_Alarmflags = true;
                 // Byte 1 is the time-server flag, and any non-zero value means fault.
-                Fehler_Zeitserver = (((SWCOM.SysAuftrag_Data_Base)SA_Alarmflags).rByte(1) > 0) ?
+                Fehler_Zeitserver = (SA_Alarmflags.rByte(1) > 0) ?
                         MesswertAnzeige.ValueDisplayMode.error : MesswertAnzeige.ValueDisplayMode.normal;
                 // nur wenn definiert wert aus unten  ...
                 if ((Fehler_Zeitserver == MesswertAnzeige.ValueDisplayMode.error) && (Config.BasicSettings.TimeServer.Trim() != string.Empty))
@@ -138,9 +138,9 @@ namespace EMPQ_Control.Monitor
                 }
                 // The same byte 5 sets the sensor error and hides the temperature display. Any
                 // non-zero value means fault and hidden, and zero means normal and visible.
-                Fehler_Temperaturfühler = (((SWCOM.SysAuftrag_Data_Base)SA_Alarmflags).rByte(5) > 0) ?
+                Fehler_Temperaturfühler = (SA_Alarmflags.rByte(5) > 0) ?
                         MesswertAnzeige.ValueDisplayMode.error : MesswertAnzeige.ValueDisplayMode.normal;
-                Visibility_Temperaturanzeige = (((SWCOM.SysAuftrag_Data_Base)SA_Alarmflags).rByte(5) > 0) ?
+                Visibility_Temperaturanzeige = (SA_Alarmflags.rByte(5) > 0) ?
                         System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             }
             else Status_SA_Alarmflags = false;
@@ -156,12 +156,12 @@ namespace EMPQ_Control.Monitor
                     Status_SA_Ueff = true;
                     // The phase-to-neutral values come first at 0, 4 and 8, and the phase-to-phase
                     // values follow at 12, 16 and 20.
-                    U_L1_N = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(0);
-                    U_L2_N = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(4);
-                    U_L3_N = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(8);
-                    U_L1_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(12);
-                    U_L2_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(16);
-                    U_L3_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff).rSingle(20);
+                    U_L1_N = SA_Ueff.rSingle(0);
+                    U_L2_N = SA_Ueff.rSingle(4);
+                    U_L3_N = SA_Ueff.rSingle(8);
+                    U_L1_L2 = SA_Ueff.rSingle(12);
+                    U_L2_L3 = SA_Ueff.rSingle(16);
+                    U_L3_L1 = SA_Ueff.rSingle(20);
                 }
                 else Status_SA_Ueff = false;
 
@@ -169,10 +169,10 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Ieff = true;
-                    I_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff).rSingle(0);
-                    I_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff).rSingle(4);
-                    I_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff).rSingle(8);
-                    I_N = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff).rSingle(12);
+                    I_L1 = SA_Ieff.rSingle(0);
+                    I_L2 = SA_Ieff.rSingle(4);
+                    I_L3 = SA_Ieff.rSingle(8);
+                    I_N = SA_Ieff.rSingle(12);
                 }
                 else Status_SA_Ieff = false;
 
@@ -180,8 +180,8 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Asymetrie = true;
-                    U_Asym = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(0);
-                    I_Asym = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(4);
+                    U_Asym = SA_Asymetrie.rSingle(0);
+                    I_Asym = SA_Asymetrie.rSingle(4);
                 }
                 else Status_SA_Asymetrie = false;
 
@@ -194,9 +194,9 @@ namespace EMPQ_Control.Monitor
                     Status_SA_UI_PEN = true;
                     // N-PE voltage sits at 12, PE current at 8 and differential current at 0. This
                     // order differs from the property order.
-                    U_N_PE = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(12);
-                    I_PE = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(8);
-                    I_Diff = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(0);
+                    U_N_PE = SA_UI_PEN.rSingle(12);
+                    I_PE = SA_UI_PEN.rSingle(8);
+                    I_Diff = SA_UI_PEN.rSingle(0);
                 }
                 else Status_SA_UI_PEN = false;
 
@@ -212,33 +212,33 @@ namespace EMPQ_Control.Monitor
                     if (tmp_THD_AquireMode == THD_AquireMode.Absolute)
                     {
                         // 100% für THD entspricht zugehörigem Grundschwingungsanteil U1 bzw. I1. Anteil der einzelnen OW ist %-Anteil der Grundschwingung.
-                        THD_U_L1_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle(iOffset) / 100F * U_L1_N;
-                        THD_U_L2_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 4)) / 100F * U_L2_N;
-                        THD_U_L3_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 8)) / 100F * U_L3_N;
+                        THD_U_L1_N = SA_THD_UI.rSingle(iOffset) / 100F * U_L1_N;
+                        THD_U_L2_N = SA_THD_UI.rSingle((ushort)(iOffset + 4)) / 100F * U_L2_N;
+                        THD_U_L3_N = SA_THD_UI.rSingle((ushort)(iOffset + 8)) / 100F * U_L3_N;
 
-                        THD_U_L1_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 12)) / 100F * U_L1_L2;
-                        THD_U_L2_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 16)) / 100F * U_L2_L3;
-                        THD_U_L3_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 20)) / 100F * U_L3_L1;
+                        THD_U_L1_L2 = SA_THD_UI.rSingle((ushort)(iOffset + 12)) / 100F * U_L1_L2;
+                        THD_U_L2_L3 = SA_THD_UI.rSingle((ushort)(iOffset + 16)) / 100F * U_L2_L3;
+                        THD_U_L3_L1 = SA_THD_UI.rSingle((ushort)(iOffset + 20)) / 100F * U_L3_L1;
 
-                        THD_I_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 24)) / 100F * I_L1;
-                        THD_I_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 28)) / 100F * I_L2;
-                        THD_I_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 32)) / 100F * I_L3;
-                        THD_I_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 36)) / 100F * I_N;
+                        THD_I_L1 = SA_THD_UI.rSingle((ushort)(iOffset + 24)) / 100F * I_L1;
+                        THD_I_L2 = SA_THD_UI.rSingle((ushort)(iOffset + 28)) / 100F * I_L2;
+                        THD_I_L3 = SA_THD_UI.rSingle((ushort)(iOffset + 32)) / 100F * I_L3;
+                        THD_I_N = SA_THD_UI.rSingle((ushort)(iOffset + 36)) / 100F * I_N;
                     }
                     else // Bel. Modus
                     {
-                        THD_U_L1_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle(iOffset); 
-                        THD_U_L2_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 4)); 
-                        THD_U_L3_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 8)); 
+                        THD_U_L1_N = SA_THD_UI.rSingle(iOffset); 
+                        THD_U_L2_N = SA_THD_UI.rSingle((ushort)(iOffset + 4)); 
+                        THD_U_L3_N = SA_THD_UI.rSingle((ushort)(iOffset + 8)); 
                                         
-                        THD_U_L1_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 12)); 
-                        THD_U_L2_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 16)); 
-                        THD_U_L3_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 20)); 
+                        THD_U_L1_L2 = SA_THD_UI.rSingle((ushort)(iOffset + 12)); 
+                        THD_U_L2_L3 = SA_THD_UI.rSingle((ushort)(iOffset + 16)); 
+                        THD_U_L3_L1 = SA_THD_UI.rSingle((ushort)(iOffset + 20)); 
                                         
-                        THD_I_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 24)); 
-                        THD_I_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 28));
-                        THD_I_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 32));
-                        THD_I_N = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI).rSingle((ushort)(iOffset + 36)); 
+                        THD_I_L1 = SA_THD_UI.rSingle((ushort)(iOffset + 24)); 
+                        THD_I_L2 = SA_THD_UI.rSingle((ushort)(iOffset + 28));
+                        THD_I_L3 = SA_THD_UI.rSingle((ushort)(iOffset + 32));
+                        THD_I_N = SA_THD_UI.rSingle((ushort)(iOffset + 36)); 
                     }
                 }
                 else Status_SA_THD_UI = false;
@@ -247,25 +247,25 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Leistung = true;
-                    P_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(0);
-                    P_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(4);
-                    P_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(8);
-                    P_gesamt = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(12);
-                    S_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(16);
-                    S_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(20);
-                    S_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(24);
-                    S_gesamt = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(28);
-                    Q_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(32);
-                    Q_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(36);
-                    Q_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(40);
-                    Q_gesamt = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(44);
+                    P_L1 = SA_Leistung.rSingle(0);
+                    P_L2 = SA_Leistung.rSingle(4);
+                    P_L3 = SA_Leistung.rSingle(8);
+                    P_gesamt = SA_Leistung.rSingle(12);
+                    S_L1 = SA_Leistung.rSingle(16);
+                    S_L2 = SA_Leistung.rSingle(20);
+                    S_L3 = SA_Leistung.rSingle(24);
+                    S_gesamt = SA_Leistung.rSingle(28);
+                    Q_L1 = SA_Leistung.rSingle(32);
+                    Q_L2 = SA_Leistung.rSingle(36);
+                    Q_L3 = SA_Leistung.rSingle(40);
+                    Q_gesamt = SA_Leistung.rSingle(44);
                     // Offsets 48 to 64 are skipped. The power factor starts at 68 and frequency is
                     // at 84.
-                    LF_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(68);
-                    LF_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(72);
-                    LF_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(76);
-                    LF_gesamt = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(80);
-                    Frequenz = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung).rSingle(84);
+                    LF_L1 = SA_Leistung.rSingle(68);
+                    LF_L2 = SA_Leistung.rSingle(72);
+                    LF_L3 = SA_Leistung.rSingle(76);
+                    LF_gesamt = SA_Leistung.rSingle(80);
+                    Frequenz = SA_Leistung.rSingle(84);
                 }
                 else Status_SA_Leistung = false;
 
@@ -276,32 +276,32 @@ namespace EMPQ_Control.Monitor
                     // Only the reactive part of this block is read, at offsets 24 to 32. The cos
                     // phi values follow in groups of four: live at 40, min at 60, mean at 80 and
                     // max at 100.
-                    Q50_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(24);
-                    Q50_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(28);
-                    Q50_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(32);
+                    Q50_L1 = SA_Leistung50Hz.rSingle(24);
+                    Q50_L2 = SA_Leistung50Hz.rSingle(28);
+                    Q50_L3 = SA_Leistung50Hz.rSingle(32);
                     // The total is summed here from the three phase values and is not read from
                     // the device. Example: 1.2 + 0.8 + 1.0 gives 3.0.
                     Q50_gesamt = Q50_L1 + Q50_L2 + Q50_L3;
 
-                    CosPhi_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(40);
-                    CosPhi_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(44);
-                    CosPhi_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(48);
-                    CosPhi_gesamt = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(52);
+                    CosPhi_L1 = SA_Leistung50Hz.rSingle(40);
+                    CosPhi_L2 = SA_Leistung50Hz.rSingle(44);
+                    CosPhi_L3 = SA_Leistung50Hz.rSingle(48);
+                    CosPhi_gesamt = SA_Leistung50Hz.rSingle(52);
 
-                    CosPhi_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(60);
-                    CosPhi_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(64);
-                    CosPhi_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(68);
-                    CosPhi_gesamt_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(72);
+                    CosPhi_L1_Min = SA_Leistung50Hz.rSingle(60);
+                    CosPhi_L2_Min = SA_Leistung50Hz.rSingle(64);
+                    CosPhi_L3_Min = SA_Leistung50Hz.rSingle(68);
+                    CosPhi_gesamt_Min = SA_Leistung50Hz.rSingle(72);
 
-                    CosPhi_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(80);
-                    CosPhi_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(84);
-                    CosPhi_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(88);
-                    CosPhi_gesamt_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(92);
+                    CosPhi_L1_Mittel = SA_Leistung50Hz.rSingle(80);
+                    CosPhi_L2_Mittel = SA_Leistung50Hz.rSingle(84);
+                    CosPhi_L3_Mittel = SA_Leistung50Hz.rSingle(88);
+                    CosPhi_gesamt_Mittel = SA_Leistung50Hz.rSingle(92);
 
-                    CosPhi_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(100);
-                    CosPhi_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(104);
-                    CosPhi_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(108);
-                    CosPhi_gesamt_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung50Hz).rSingle(112);
+                    CosPhi_L1_Max = SA_Leistung50Hz.rSingle(100);
+                    CosPhi_L2_Max = SA_Leistung50Hz.rSingle(104);
+                    CosPhi_L3_Max = SA_Leistung50Hz.rSingle(108);
+                    CosPhi_gesamt_Max = SA_Leistung50Hz.rSingle(112);
                 }
                 else Status_SA_Leistung50Hz = false;
 
@@ -316,8 +316,8 @@ namespace EMPQ_Control.Monitor
                         // The total cos phi extremes sit at offset 40 of the current extreme
                         // blocks, with their timestamp at 44. These are the same blocks read again
                         // for the current section further down.
-                        CosPhiGes_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(40);
-                        TS_CosPhiGes_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(44)).ToLocalTime();
+                        CosPhiGes_ExtMin = SA_Ieff_ExtremMin.rSingle(40);
+                        TS_CosPhiGes_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(44)).ToLocalTime();
                     }
                     else Status_SA_Ieff_ExtremMin = false;
 
@@ -325,8 +325,8 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Ieff_ExtremMax = true;
-                        CosPhiGes_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(40);
-                        TS_CosPhiGes_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(44)).ToLocalTime();
+                        CosPhiGes_ExtMax = SA_Ieff_ExtremMax.rSingle(40);
+                        TS_CosPhiGes_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(44)).ToLocalTime();
                     }
                     else Status_SA_Ieff_ExtremMax = false;
                 }
@@ -335,12 +335,12 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Flicker = true;
-                    Kz_Flicker_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(0);
-                    Kz_Flicker_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(4);
-                    Kz_Flicker_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(8);
-                    Lz_Flicker_L1 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(12);
-                    Lz_Flicker_L2 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(16);
-                    Lz_Flicker_L3 = ((SWCOM.SysAuftrag_Data_Base)SA_Flicker).rSingle(20);
+                    Kz_Flicker_L1 = SA_Flicker.rSingle(0);
+                    Kz_Flicker_L2 = SA_Flicker.rSingle(4);
+                    Kz_Flicker_L3 = SA_Flicker.rSingle(8);
+                    Lz_Flicker_L1 = SA_Flicker.rSingle(12);
+                    Lz_Flicker_L2 = SA_Flicker.rSingle(16);
+                    Lz_Flicker_L3 = SA_Flicker.rSingle(20);
                 }
                 else Status_SA_Flicker = false;
 
@@ -351,17 +351,17 @@ namespace EMPQ_Control.Monitor
                     // Voltage min, mean and max are 28 bytes apart. Phase-to-neutral values take
                     // the first three floats of each group, and phase-to-phase values the next
                     // three.
-                    U_L1_N_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(0);
-                    U_L2_N_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(4);
-                    U_L3_N_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(8);
+                    U_L1_N_Min = SA_Ueff_Interv.rSingle(0);
+                    U_L2_N_Min = SA_Ueff_Interv.rSingle(4);
+                    U_L3_N_Min = SA_Ueff_Interv.rSingle(8);
 
-                    U_L1_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(28);
-                    U_L2_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(32);
-                    U_L3_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(36);
+                    U_L1_N_Mittel = SA_Ueff_Interv.rSingle(28);
+                    U_L2_N_Mittel = SA_Ueff_Interv.rSingle(32);
+                    U_L3_N_Mittel = SA_Ueff_Interv.rSingle(36);
 
-                    U_L1_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(56);
-                    U_L2_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(60);
-                    U_L3_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(64);
+                    U_L1_N_Max = SA_Ueff_Interv.rSingle(56);
+                    U_L2_N_Max = SA_Ueff_Interv.rSingle(60);
+                    U_L3_N_Max = SA_Ueff_Interv.rSingle(64);
                 }
                 else Status_SA_Ueff_Interv = false;
 
@@ -371,9 +371,9 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_UI_PEN = true;
-                    U_N_PE_Min = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(32);
-                    U_N_PE_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(52);
-                    U_N_PE_Max = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(72);
+                    U_N_PE_Min = SA_UI_PEN.rSingle(32);
+                    U_N_PE_Mittel = SA_UI_PEN.rSingle(52);
+                    U_N_PE_Max = SA_UI_PEN.rSingle(72);
                 }
                 else Status_SA_UI_PEN = false;
 
@@ -381,8 +381,8 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Asymetrie = true;
-                    U_Asym_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(20);
-                    U_Asym_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(40);
+                    U_Asym_Mittel = SA_Asymetrie.rSingle(20);
+                    U_Asym_Max = SA_Asymetrie.rSingle(40);
                 }
                 else Status_SA_Asymetrie = false;
 
@@ -395,19 +395,19 @@ namespace EMPQ_Control.Monitor
                     // TS_ExtremwertReset is written by up to three requests in one call, and the
                     // last successful one wins. Offset 0 of both the minimum and maximum extreme
                     // blocks is read as this timestamp.
-                    TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(0)).ToLocalTime();
+                    TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(0)).ToLocalTime();
 
-                    U_N_PE_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(28);
-                    TS_U_N_PE_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(32)).ToLocalTime();
+                    U_N_PE_ExtMin = SA_Ueff_ExtremMin.rSingle(28);
+                    TS_U_N_PE_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(32)).ToLocalTime();
 
-                    U_L1_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(36);
-                    TS_U_L1_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(40)).ToLocalTime();
+                    U_L1_N_ExtMin = SA_Ueff_ExtremMin.rSingle(36);
+                    TS_U_L1_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(40)).ToLocalTime();
 
-                    U_L2_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(44);
-                    TS_U_L2_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(48)).ToLocalTime();
+                    U_L2_N_ExtMin = SA_Ueff_ExtremMin.rSingle(44);
+                    TS_U_L2_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(48)).ToLocalTime();
 
-                    U_L3_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(52);
-                    TS_U_L3_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(56)).ToLocalTime();
+                    U_L3_N_ExtMin = SA_Ueff_ExtremMin.rSingle(52);
+                    TS_U_L3_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(56)).ToLocalTime();
                 }
                 else Status_SA_Ueff_ExtremMin = false;
 
@@ -415,8 +415,8 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Asymtrie_UI_ExtremMin = true;
-                    U_Asym_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMin).rSingle(0);
-                    TS_U_Asym_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMin).rUInt32(4)).ToLocalTime();
+                    U_Asym_ExtMin = SA_Asymtrie_UI_ExtremMin.rSingle(0);
+                    TS_U_Asym_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Asymtrie_UI_ExtremMin.rUInt32(4)).ToLocalTime();
                 }
                 else Status_SA_Asymtrie_UI_ExtremMin = false;
 
@@ -424,17 +424,17 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Ueff_ExtremMax = true;
-                    U_N_PE_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(28);
-                    TS_U_N_PE_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(32)).ToLocalTime();
+                    U_N_PE_ExtMax = SA_Ueff_ExtremMax.rSingle(28);
+                    TS_U_N_PE_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(32)).ToLocalTime();
 
-                    U_L1_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(36);
-                    TS_U_L1_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(40)).ToLocalTime();
+                    U_L1_N_ExtMax = SA_Ueff_ExtremMax.rSingle(36);
+                    TS_U_L1_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(40)).ToLocalTime();
 
-                    U_L2_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(44);
-                    TS_U_L2_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(48)).ToLocalTime();
+                    U_L2_N_ExtMax = SA_Ueff_ExtremMax.rSingle(44);
+                    TS_U_L2_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(48)).ToLocalTime();
 
-                    U_L3_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(52);
-                    TS_U_L3_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(56)).ToLocalTime();
+                    U_L3_N_ExtMax = SA_Ueff_ExtremMax.rSingle(52);
+                    TS_U_L3_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(56)).ToLocalTime();
 
                 }
                 else Status_SA_Ueff_ExtremMax = false;
@@ -443,8 +443,8 @@ namespace EMPQ_Control.Monitor
                 if ((err1 == null) && check)
                 {
                     Status_SA_Asymtrie_UI_ExtremMax = true;
-                    U_Asym_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMax).rSingle(0);
-                    TS_U_Asym_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMax).rUInt32(4)).ToLocalTime();
+                    U_Asym_ExtMax = SA_Asymtrie_UI_ExtremMax.rSingle(0);
+                    TS_U_Asym_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Asymtrie_UI_ExtremMax.rUInt32(4)).ToLocalTime();
                 }
                 else Status_SA_Asymtrie_UI_ExtremMax = false;
 
@@ -456,8 +456,8 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = true;
-                        Frequenz_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rSingle(56);
-                        TS_Frequenz_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rUInt32(60)).ToLocalTime();
+                        Frequenz_ExtMin = SA_Leistung_Freq_Ableitstrom_ExtremMin.rSingle(56);
+                        TS_Frequenz_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMin.rUInt32(60)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = false;
 
@@ -465,8 +465,8 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = true;
-                        Frequenz_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rSingle(56);
-                        TS_Frequenz_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rUInt32(60)).ToLocalTime();
+                        Frequenz_ExtMax = SA_Leistung_Freq_Ableitstrom_ExtremMax.rSingle(56);
+                        TS_Frequenz_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMax.rUInt32(60)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = false;
                 }
@@ -481,17 +481,17 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Ueff_Interv = true;
 
-                        U_L1_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(12);
-                        U_L2_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(16);
-                        U_L3_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(20);
+                        U_L1_L2_Min = SA_Ueff_Interv.rSingle(12);
+                        U_L2_L3_Min = SA_Ueff_Interv.rSingle(16);
+                        U_L3_L1_Min = SA_Ueff_Interv.rSingle(20);
 
-                        U_L1_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(40);
-                        U_L2_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(44);
-                        U_L3_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(48);
+                        U_L1_L2_Mittel = SA_Ueff_Interv.rSingle(40);
+                        U_L2_L3_Mittel = SA_Ueff_Interv.rSingle(44);
+                        U_L3_L1_Mittel = SA_Ueff_Interv.rSingle(48);
 
-                        U_L1_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(68);
-                        U_L2_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(72);
-                        U_L3_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_Interv).rSingle(76);
+                        U_L1_L2_Max = SA_Ueff_Interv.rSingle(68);
+                        U_L2_L3_Max = SA_Ueff_Interv.rSingle(72);
+                        U_L3_L1_Max = SA_Ueff_Interv.rSingle(76);
                     }
                     else Status_SA_Ueff_Interv = false;
 
@@ -501,19 +501,19 @@ namespace EMPQ_Control.Monitor
                         Status_SA_Ueff_ExtremMin = true;
                         // This rewrites the reset timestamp from the minimum block, as in the
                         // unconditional read above.
-                        TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(0)).ToLocalTime();
+                        TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(0)).ToLocalTime();
 
                         // The phase-to-phase extremes occupy offsets 4 to 24 of the same block
                         // whose offsets 28 to 56 hold the N-PE and phase-to-neutral extremes. Each
                         // value is followed by its timestamp 4 bytes later.
-                        U_L1_L2_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(4);
-                        TS_U_L1_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(8)).ToLocalTime();
+                        U_L1_L2_ExtMin = SA_Ueff_ExtremMin.rSingle(4);
+                        TS_U_L1_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(8)).ToLocalTime();
 
-                        U_L2_L3_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(12);
-                        TS_U_L2_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(16)).ToLocalTime();
+                        U_L2_L3_ExtMin = SA_Ueff_ExtremMin.rSingle(12);
+                        TS_U_L2_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(16)).ToLocalTime();
 
-                        U_L3_L1_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rSingle(20);
-                        TS_U_L3_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMin).rUInt32(24)).ToLocalTime();
+                        U_L3_L1_ExtMin = SA_Ueff_ExtremMin.rSingle(20);
+                        TS_U_L3_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMin.rUInt32(24)).ToLocalTime();
                     }
                     else Status_SA_Ueff_ExtremMin = false;
 
@@ -524,16 +524,16 @@ namespace EMPQ_Control.Monitor
                         // The reset timestamp is taken from the maximum block here. When this
                         // section is expanded, this value overrides the one from the minimum
                         // block.
-                        TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(0)).ToLocalTime();
+                        TS_ExtremwertReset = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(0)).ToLocalTime();
 
-                        U_L1_L2_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(4);
-                        TS_U_L1_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(8)).ToLocalTime();
+                        U_L1_L2_ExtMax = SA_Ueff_ExtremMax.rSingle(4);
+                        TS_U_L1_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(8)).ToLocalTime();
 
-                        U_L2_L3_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(12);
-                        TS_U_L2_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(16)).ToLocalTime();
+                        U_L2_L3_ExtMax = SA_Ueff_ExtremMax.rSingle(12);
+                        TS_U_L2_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(16)).ToLocalTime();
 
-                        U_L3_L1_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rSingle(20);
-                        TS_U_L3_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ueff_ExtremMax).rUInt32(24)).ToLocalTime();
+                        U_L3_L1_ExtMax = SA_Ueff_ExtremMax.rSingle(20);
+                        TS_U_L3_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ueff_ExtremMax.rUInt32(24)).ToLocalTime();
                     }
                     else Status_SA_Ueff_ExtremMax = false;
                 }
@@ -547,13 +547,13 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_UI_IntervMittel = true;
 
-                        THD_U_L1_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle(iOffset);
-                        THD_U_L2_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 4));
-                        THD_U_L3_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 8));
+                        THD_U_L1_N_Mittel = SA_THD_UI_IntervMittel.rSingle(iOffset);
+                        THD_U_L2_N_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 4));
+                        THD_U_L3_N_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 8));
 
-                        THD_U_L1_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 12));
-                        THD_U_L2_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 16));
-                        THD_U_L3_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 20));
+                        THD_U_L1_L2_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 12));
+                        THD_U_L2_L3_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 16));
+                        THD_U_L3_L1_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 20));
                     }
                     else Status_SA_THD_UI_IntervMittel = false;
 
@@ -562,13 +562,13 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_UI_IntervMax = true;
 
-                        THD_U_L1_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle(iOffset);
-                        THD_U_L2_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 4));
-                        THD_U_L3_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 8));
+                        THD_U_L1_N_Max = SA_THD_UI_IntervMax.rSingle(iOffset);
+                        THD_U_L2_N_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 4));
+                        THD_U_L3_N_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 8));
 
-                        THD_U_L1_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 12));
-                        THD_U_L2_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 16));
-                        THD_U_L3_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 20));
+                        THD_U_L1_L2_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 12));
+                        THD_U_L2_L3_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 16));
+                        THD_U_L3_L1_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 20));
                     }
                     else Status_SA_THD_UI_IntervMax = false;
 
@@ -580,23 +580,23 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_U_ExtremMin = true;
 
-                        THD_U_L1_L2_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(0);
-                        TS_THD_U_L1_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(4)).ToLocalTime();
+                        THD_U_L1_L2_ExtMin = SA_THD_U_ExtremMin.rSingle(0);
+                        TS_THD_U_L1_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(4)).ToLocalTime();
 
-                        THD_U_L2_L3_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(8);
-                        TS_THD_U_L2_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(12)).ToLocalTime();
+                        THD_U_L2_L3_ExtMin = SA_THD_U_ExtremMin.rSingle(8);
+                        TS_THD_U_L2_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(12)).ToLocalTime();
 
-                        THD_U_L3_L1_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(16);
-                        TS_THD_U_L3_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(20)).ToLocalTime();
+                        THD_U_L3_L1_ExtMin = SA_THD_U_ExtremMin.rSingle(16);
+                        TS_THD_U_L3_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(20)).ToLocalTime();
 
-                        THD_U_L1_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(24);
-                        TS_THD_U_L1_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(28)).ToLocalTime();
+                        THD_U_L1_N_ExtMin = SA_THD_U_ExtremMin.rSingle(24);
+                        TS_THD_U_L1_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(28)).ToLocalTime();
 
-                        THD_U_L2_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(32);
-                        TS_THD_U_L2_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(36)).ToLocalTime();
+                        THD_U_L2_N_ExtMin = SA_THD_U_ExtremMin.rSingle(32);
+                        TS_THD_U_L2_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(36)).ToLocalTime();
 
-                        THD_U_L3_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rSingle(40);
-                        TS_THD_U_L3_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMin).rUInt32(44)).ToLocalTime();
+                        THD_U_L3_N_ExtMin = SA_THD_U_ExtremMin.rSingle(40);
+                        TS_THD_U_L3_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMin.rUInt32(44)).ToLocalTime();
                     }
                     else Status_SA_THD_U_ExtremMin = false;
 
@@ -605,23 +605,23 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_U_ExtremMax = true;
 
-                        THD_U_L1_L2_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(0);
-                        TS_THD_U_L1_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(4)).ToLocalTime();
+                        THD_U_L1_L2_ExtMax = SA_THD_U_ExtremMax.rSingle(0);
+                        TS_THD_U_L1_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(4)).ToLocalTime();
 
-                        THD_U_L2_L3_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(8);
-                        TS_THD_U_L2_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(12)).ToLocalTime();
+                        THD_U_L2_L3_ExtMax = SA_THD_U_ExtremMax.rSingle(8);
+                        TS_THD_U_L2_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(12)).ToLocalTime();
 
-                        THD_U_L3_L1_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(16);
-                        TS_THD_U_L3_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(20)).ToLocalTime();
+                        THD_U_L3_L1_ExtMax = SA_THD_U_ExtremMax.rSingle(16);
+                        TS_THD_U_L3_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(20)).ToLocalTime();
 
-                        THD_U_L1_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(24);
-                        TS_THD_U_L1_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(28)).ToLocalTime();
+                        THD_U_L1_N_ExtMax = SA_THD_U_ExtremMax.rSingle(24);
+                        TS_THD_U_L1_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(28)).ToLocalTime();
 
-                        THD_U_L2_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(32);
-                        TS_THD_U_L2_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(36)).ToLocalTime();
+                        THD_U_L2_N_ExtMax = SA_THD_U_ExtremMax.rSingle(32);
+                        TS_THD_U_L2_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(36)).ToLocalTime();
 
-                        THD_U_L3_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rSingle(40);
-                        TS_THD_U_L3_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_U_ExtremMax).rUInt32(44)).ToLocalTime();
+                        THD_U_L3_N_ExtMax = SA_THD_U_ExtremMax.rSingle(40);
+                        TS_THD_U_L3_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_U_ExtremMax.rUInt32(44)).ToLocalTime();
                     }
                     else Status_SA_THD_U_ExtremMax = false;
                 }
@@ -634,20 +634,20 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Ieff_Interv = true;
 
-                        I_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(0);
-                        I_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(4);
-                        I_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(8);
-                        I_N_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(12);
+                        I_L1_Min = SA_Ieff_Interv.rSingle(0);
+                        I_L2_Min = SA_Ieff_Interv.rSingle(4);
+                        I_L3_Min = SA_Ieff_Interv.rSingle(8);
+                        I_N_Min = SA_Ieff_Interv.rSingle(12);
 
-                        I_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(16);
-                        I_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(20);
-                        I_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(24);
-                        I_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(28);
+                        I_L1_Mittel = SA_Ieff_Interv.rSingle(16);
+                        I_L2_Mittel = SA_Ieff_Interv.rSingle(20);
+                        I_L3_Mittel = SA_Ieff_Interv.rSingle(24);
+                        I_N_Mittel = SA_Ieff_Interv.rSingle(28);
 
-                        I_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(32);
-                        I_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(36);
-                        I_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(40);
-                        I_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_Interv).rSingle(44);
+                        I_L1_Max = SA_Ieff_Interv.rSingle(32);
+                        I_L2_Max = SA_Ieff_Interv.rSingle(36);
+                        I_L3_Max = SA_Ieff_Interv.rSingle(40);
+                        I_N_Max = SA_Ieff_Interv.rSingle(44);
                     }
                     else Status_SA_Ieff_Interv = false;
 
@@ -659,12 +659,12 @@ namespace EMPQ_Control.Monitor
                         // In this block, differential values come 8 bytes before PE values: min at
                         // 20/28, mean at 40/48 and max at 60/68. This matches the live values at 0
                         // and 8.
-                        I_PE_Min = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(28);
-                        I_Diff_Min = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(20);
-                        I_PE_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(48);
-                        I_Diff_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(40);
-                        I_PE_Max = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(68);
-                        I_Diff_Max = ((SWCOM.SysAuftrag_Data_Base)SA_UI_PEN).rSingle(60);
+                        I_PE_Min = SA_UI_PEN.rSingle(28);
+                        I_Diff_Min = SA_UI_PEN.rSingle(20);
+                        I_PE_Mittel = SA_UI_PEN.rSingle(48);
+                        I_Diff_Mittel = SA_UI_PEN.rSingle(40);
+                        I_PE_Max = SA_UI_PEN.rSingle(68);
+                        I_Diff_Max = SA_UI_PEN.rSingle(60);
                     }
                     else Status_SA_UI_PEN = false;
 
@@ -674,8 +674,8 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Asymetrie = true;
-                        I_Asym_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(24);
-                        I_Asym_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Asymetrie).rSingle(44);
+                        I_Asym_Mittel = SA_Asymetrie.rSingle(24);
+                        I_Asym_Max = SA_Asymetrie.rSingle(44);
                     }
                     else Status_SA_Asymetrie = false;
 
@@ -684,20 +684,20 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Ieff_ExtremMin = true;
 
-                        I_L1_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(0);
-                        TS_I_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(4)).ToLocalTime();
+                        I_L1_ExtMin = SA_Ieff_ExtremMin.rSingle(0);
+                        TS_I_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(4)).ToLocalTime();
 
-                        I_L2_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(8);
-                        TS_I_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(12)).ToLocalTime();
+                        I_L2_ExtMin = SA_Ieff_ExtremMin.rSingle(8);
+                        TS_I_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(12)).ToLocalTime();
 
-                        I_L3_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(16);
-                        TS_I_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(20)).ToLocalTime();
+                        I_L3_ExtMin = SA_Ieff_ExtremMin.rSingle(16);
+                        TS_I_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(20)).ToLocalTime();
 
-                        I_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(24);
-                        TS_I_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(28)).ToLocalTime();
+                        I_N_ExtMin = SA_Ieff_ExtremMin.rSingle(24);
+                        TS_I_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(28)).ToLocalTime();
 
-                        I_PE_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rSingle(32);
-                        TS_I_PE_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMin).rUInt32(36)).ToLocalTime();
+                        I_PE_ExtMin = SA_Ieff_ExtremMin.rSingle(32);
+                        TS_I_PE_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMin.rUInt32(36)).ToLocalTime();
                     }
                     else Status_SA_Ieff_ExtremMin = false;
 
@@ -707,8 +707,8 @@ namespace EMPQ_Control.Monitor
                         Status_SA_Asymtrie_UI_ExtremMin = true;
                         // The current asymmetry extremes follow the voltage ones in the same
                         // block, with the value at 8 and the timestamp at 12.
-                        I_Asym_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMin).rSingle(8);
-                        TS_I_Asym_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMin).rUInt32(12)).ToLocalTime();
+                        I_Asym_ExtMin = SA_Asymtrie_UI_ExtremMin.rSingle(8);
+                        TS_I_Asym_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Asymtrie_UI_ExtremMin.rUInt32(12)).ToLocalTime();
                     }
                     else Status_SA_Asymtrie_UI_ExtremMin = false;
 
@@ -717,20 +717,20 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Ieff_ExtremMax = true;
 
-                        I_L1_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(0);
-                        TS_I_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(4)).ToLocalTime();
+                        I_L1_ExtMax = SA_Ieff_ExtremMax.rSingle(0);
+                        TS_I_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(4)).ToLocalTime();
 
-                        I_L2_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(8);
-                        TS_I_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(12)).ToLocalTime();
+                        I_L2_ExtMax = SA_Ieff_ExtremMax.rSingle(8);
+                        TS_I_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(12)).ToLocalTime();
 
-                        I_L3_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(16);
-                        TS_I_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(20)).ToLocalTime();
+                        I_L3_ExtMax = SA_Ieff_ExtremMax.rSingle(16);
+                        TS_I_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(20)).ToLocalTime();
 
-                        I_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(24);
-                        TS_I_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(28)).ToLocalTime();
+                        I_N_ExtMax = SA_Ieff_ExtremMax.rSingle(24);
+                        TS_I_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(28)).ToLocalTime();
 
-                        I_PE_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rSingle(32);
-                        TS_I_PE_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Ieff_ExtremMax).rUInt32(36)).ToLocalTime();
+                        I_PE_ExtMax = SA_Ieff_ExtremMax.rSingle(32);
+                        TS_I_PE_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Ieff_ExtremMax.rUInt32(36)).ToLocalTime();
                     }
                     else Status_SA_Ieff_ExtremMax = false;
 
@@ -738,8 +738,8 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Asymtrie_UI_ExtremMax = true;
-                        I_Asym_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMax).rSingle(8);
-                        TS_I_Asym_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Asymtrie_UI_ExtremMax).rUInt32(12)).ToLocalTime();
+                        I_Asym_ExtMax = SA_Asymtrie_UI_ExtremMax.rSingle(8);
+                        TS_I_Asym_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Asymtrie_UI_ExtremMax.rUInt32(12)).ToLocalTime();
                     }
                     else Status_SA_Asymtrie_UI_ExtremMax = false;
 
@@ -750,8 +750,8 @@ namespace EMPQ_Control.Monitor
 
                         // The differential current extremes sit at offset 64 of the combined
                         // power, frequency and leakage block, with the timestamp at 68.
-                        I_Diff_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rSingle(64);
-                        TS_I_Diff_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rUInt32(68)).ToLocalTime();
+                        I_Diff_ExtMin = SA_Leistung_Freq_Ableitstrom_ExtremMin.rSingle(64);
+                        TS_I_Diff_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMin.rUInt32(68)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = false;
 
@@ -760,8 +760,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = true;
 
-                        I_Diff_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rSingle(64);
-                        TS_I_Diff_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rUInt32(68)).ToLocalTime();
+                        I_Diff_ExtMax = SA_Leistung_Freq_Ableitstrom_ExtremMax.rSingle(64);
+                        TS_I_Diff_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMax.rUInt32(68)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = false;
                 }
@@ -775,10 +775,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_UI_IntervMittel = true;
 
-                        THD_I_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 24));
-                        THD_I_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 28));
-                        THD_I_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 32));
-                        THD_I_N_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMittel).rSingle((ushort)(iOffset + 36));
+                        THD_I_L1_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 24));
+                        THD_I_L2_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 28));
+                        THD_I_L3_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 32));
+                        THD_I_N_Mittel = SA_THD_UI_IntervMittel.rSingle((ushort)(iOffset + 36));
                     }
                     else Status_SA_THD_UI_IntervMittel = false;
 
@@ -787,10 +787,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_UI_IntervMax = true;
 
-                        THD_I_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 24));
-                        THD_I_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 28));
-                        THD_I_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 32));
-                        THD_I_N_Max = ((SWCOM.SysAuftrag_Data_Base)SA_THD_UI_IntervMax).rSingle((ushort)(iOffset + 36));
+                        THD_I_L1_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 24));
+                        THD_I_L2_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 28));
+                        THD_I_L3_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 32));
+                        THD_I_N_Max = SA_THD_UI_IntervMax.rSingle((ushort)(iOffset + 36));
                     }
                     else Status_SA_THD_UI_IntervMax = false;
 
@@ -801,17 +801,17 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_I_ExtremMin = true;
 
-                        THD_I_L1_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rSingle(0);
-                        TS_THD_I_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rUInt32(4)).ToLocalTime();
+                        THD_I_L1_ExtMin = SA_THD_I_ExtremMin.rSingle(0);
+                        TS_THD_I_L1_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMin.rUInt32(4)).ToLocalTime();
 
-                        THD_I_L2_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rSingle(8);
-                        TS_THD_I_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rUInt32(12)).ToLocalTime();
+                        THD_I_L2_ExtMin = SA_THD_I_ExtremMin.rSingle(8);
+                        TS_THD_I_L2_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMin.rUInt32(12)).ToLocalTime();
 
-                        THD_I_L3_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rSingle(16);
-                        TS_THD_I_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rUInt32(20)).ToLocalTime();
+                        THD_I_L3_ExtMin = SA_THD_I_ExtremMin.rSingle(16);
+                        TS_THD_I_L3_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMin.rUInt32(20)).ToLocalTime();
 
-                        THD_I_N_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rSingle(24);
-                        TS_THD_I_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMin).rUInt32(28)).ToLocalTime();
+                        THD_I_N_ExtMin = SA_THD_I_ExtremMin.rSingle(24);
+                        TS_THD_I_N_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMin.rUInt32(28)).ToLocalTime();
                     }
                     else Status_SA_THD_I_ExtremMin = false;
 
@@ -820,17 +820,17 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_THD_I_ExtremMax = true;
 
-                        THD_I_L1_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rSingle(0);
-                        TS_THD_I_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rUInt32(4)).ToLocalTime();
+                        THD_I_L1_ExtMax = SA_THD_I_ExtremMax.rSingle(0);
+                        TS_THD_I_L1_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMax.rUInt32(4)).ToLocalTime();
 
-                        THD_I_L2_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rSingle(8);
-                        TS_THD_I_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rUInt32(12)).ToLocalTime();
+                        THD_I_L2_ExtMax = SA_THD_I_ExtremMax.rSingle(8);
+                        TS_THD_I_L2_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMax.rUInt32(12)).ToLocalTime();
 
-                        THD_I_L3_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rSingle(16);
-                        TS_THD_I_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rUInt32(20)).ToLocalTime();
+                        THD_I_L3_ExtMax = SA_THD_I_ExtremMax.rSingle(16);
+                        TS_THD_I_L3_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMax.rUInt32(20)).ToLocalTime();
 
-                        THD_I_N_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rSingle(24);
-                        TS_THD_I_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_THD_I_ExtremMax).rUInt32(28)).ToLocalTime();
+                        THD_I_N_ExtMax = SA_THD_I_ExtremMax.rSingle(24);
+                        TS_THD_I_N_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_THD_I_ExtremMax.rUInt32(28)).ToLocalTime();
                     }
                     else Status_SA_THD_I_ExtremMax = false;
                 }
@@ -845,10 +845,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMin = true;
 
-                        P_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(0);
-                        P_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(4);
-                        P_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(8);
-                        P_gesamt_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(12);
+                        P_L1_Min = SA_Leistung_IntervMin.rSingle(0);
+                        P_L2_Min = SA_Leistung_IntervMin.rSingle(4);
+                        P_L3_Min = SA_Leistung_IntervMin.rSingle(8);
+                        P_gesamt_Min = SA_Leistung_IntervMin.rSingle(12);
                     }
                     else Status_SA_Leistung_IntervMin = false;
 
@@ -857,10 +857,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMittel = true;
 
-                        P_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(0);
-                        P_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(4);
-                        P_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(8);
-                        P_gesamt_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(12);
+                        P_L1_Mittel = SA_Leistung_IntervMittel.rSingle(0);
+                        P_L2_Mittel = SA_Leistung_IntervMittel.rSingle(4);
+                        P_L3_Mittel = SA_Leistung_IntervMittel.rSingle(8);
+                        P_gesamt_Mittel = SA_Leistung_IntervMittel.rSingle(12);
                     }
                     else Status_SA_Leistung_IntervMittel = false;
 
@@ -869,10 +869,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMax = true;
 
-                        P_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(0);
-                        P_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(4);
-                        P_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(8);
-                        P_gesamt_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(12);
+                        P_L1_Max = SA_Leistung_IntervMax.rSingle(0);
+                        P_L2_Max = SA_Leistung_IntervMax.rSingle(4);
+                        P_L3_Max = SA_Leistung_IntervMax.rSingle(8);
+                        P_gesamt_Max = SA_Leistung_IntervMax.rSingle(12);
                     }
                     else Status_SA_Leistung_IntervMax = false;
 
@@ -884,8 +884,8 @@ namespace EMPQ_Control.Monitor
                         // Total active power extremes are at 0/4 of the combined block, reactive
                         // at 8/12, apparent at 16/20, frequency at 56/60 and differential current
                         // at 64/68.
-                        P_gesamt_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rSingle(0);
-                        TS_P_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rUInt32(4)).ToLocalTime();
+                        P_gesamt_ExtMin = SA_Leistung_Freq_Ableitstrom_ExtremMin.rSingle(0);
+                        TS_P_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMin.rUInt32(4)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = false;
 
@@ -894,8 +894,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = true;
 
-                        P_gesamt_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rSingle(0);
-                        TS_P_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rUInt32(4)).ToLocalTime();
+                        P_gesamt_ExtMax = SA_Leistung_Freq_Ableitstrom_ExtremMax.rSingle(0);
+                        TS_P_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMax.rUInt32(4)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = false;
                 }
@@ -907,10 +907,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMin = true;
 
-                        Q_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(32);
-                        Q_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(36);
-                        Q_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(40);
-                        Q_gesamt_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(44);
+                        Q_L1_Min = SA_Leistung_IntervMin.rSingle(32);
+                        Q_L2_Min = SA_Leistung_IntervMin.rSingle(36);
+                        Q_L3_Min = SA_Leistung_IntervMin.rSingle(40);
+                        Q_gesamt_Min = SA_Leistung_IntervMin.rSingle(44);
                     }
                     else Status_SA_Leistung_IntervMin = false;
 
@@ -919,10 +919,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMittel = true;
 
-                        Q_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(32);
-                        Q_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(36);
-                        Q_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(40);
-                        Q_gesamt_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(44);
+                        Q_L1_Mittel = SA_Leistung_IntervMittel.rSingle(32);
+                        Q_L2_Mittel = SA_Leistung_IntervMittel.rSingle(36);
+                        Q_L3_Mittel = SA_Leistung_IntervMittel.rSingle(40);
+                        Q_gesamt_Mittel = SA_Leistung_IntervMittel.rSingle(44);
                     }
                     else Status_SA_Leistung_IntervMittel = false;
 
@@ -931,10 +931,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMax = true;
 
-                        Q_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(32);
-                        Q_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(36);
-                        Q_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(40);
-                        Q_gesamt_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(44);
+                        Q_L1_Max = SA_Leistung_IntervMax.rSingle(32);
+                        Q_L2_Max = SA_Leistung_IntervMax.rSingle(36);
+                        Q_L3_Max = SA_Leistung_IntervMax.rSingle(40);
+                        Q_gesamt_Max = SA_Leistung_IntervMax.rSingle(44);
                     }
                     else Status_SA_Leistung_IntervMax = false;
 
@@ -943,8 +943,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = true;
 
-                        Q_gesamt_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rSingle(8);
-                        TS_Q_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rUInt32(12)).ToLocalTime();
+                        Q_gesamt_ExtMin = SA_Leistung_Freq_Ableitstrom_ExtremMin.rSingle(8);
+                        TS_Q_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMin.rUInt32(12)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = false;
 
@@ -953,8 +953,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = true;
 
-                        Q_gesamt_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rSingle(8);
-                        TS_Q_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rUInt32(12)).ToLocalTime();
+                        Q_gesamt_ExtMax = SA_Leistung_Freq_Ableitstrom_ExtremMax.rSingle(8);
+                        TS_Q_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMax.rUInt32(12)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = false;
                 }
@@ -966,10 +966,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMin = true;
 
-                        S_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(16);
-                        S_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(20);
-                        S_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(24);
-                        S_gesamt_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(28);
+                        S_L1_Min = SA_Leistung_IntervMin.rSingle(16);
+                        S_L2_Min = SA_Leistung_IntervMin.rSingle(20);
+                        S_L3_Min = SA_Leistung_IntervMin.rSingle(24);
+                        S_gesamt_Min = SA_Leistung_IntervMin.rSingle(28);
                     }
                     else Status_SA_Leistung_IntervMin = false;
 
@@ -978,10 +978,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMittel = true;
 
-                        S_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(16);
-                        S_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(20);
-                        S_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(24);
-                        S_gesamt_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(28);
+                        S_L1_Mittel = SA_Leistung_IntervMittel.rSingle(16);
+                        S_L2_Mittel = SA_Leistung_IntervMittel.rSingle(20);
+                        S_L3_Mittel = SA_Leistung_IntervMittel.rSingle(24);
+                        S_gesamt_Mittel = SA_Leistung_IntervMittel.rSingle(28);
                     }
                     else Status_SA_Leistung_IntervMittel = false;
 
@@ -990,10 +990,10 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_IntervMax = true;
 
-                        S_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(16);
-                        S_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(20);
-                        S_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(24);
-                        S_gesamt_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(28);
+                        S_L1_Max = SA_Leistung_IntervMax.rSingle(16);
+                        S_L2_Max = SA_Leistung_IntervMax.rSingle(20);
+                        S_L3_Max = SA_Leistung_IntervMax.rSingle(24);
+                        S_gesamt_Max = SA_Leistung_IntervMax.rSingle(28);
                     }
                     else Status_SA_Leistung_IntervMax = false;
 
@@ -1002,8 +1002,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = true;
 
-                        S_gesamt_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rSingle(16);
-                        TS_S_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMin).rUInt32(20)).ToLocalTime();
+                        S_gesamt_ExtMin = SA_Leistung_Freq_Ableitstrom_ExtremMin.rSingle(16);
+                        TS_S_gesamt_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMin.rUInt32(20)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMin = false;
 
@@ -1012,8 +1012,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = true;
 
-                        S_gesamt_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rSingle(16);
-                        TS_S_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Leistung_Freq_Ableitstrom_ExtremMax).rUInt32(20)).ToLocalTime();
+                        S_gesamt_ExtMax = SA_Leistung_Freq_Ableitstrom_ExtremMax.rSingle(16);
+                        TS_S_gesamt_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Leistung_Freq_Ableitstrom_ExtremMax.rUInt32(20)).ToLocalTime();
                     }
                     else Status_SA_Leistung_Freq_Ableitstrom_ExtremMax = false;
                 }
@@ -1026,11 +1026,11 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Leistung_IntervMin = true;
-                        LF_L1_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(68);
-                        LF_L2_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(72);
-                        LF_L3_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(76);
-                        LF_gesamt_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(80);
-                        Frequenz_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMin).rSingle(84);
+                        LF_L1_Min = SA_Leistung_IntervMin.rSingle(68);
+                        LF_L2_Min = SA_Leistung_IntervMin.rSingle(72);
+                        LF_L3_Min = SA_Leistung_IntervMin.rSingle(76);
+                        LF_gesamt_Min = SA_Leistung_IntervMin.rSingle(80);
+                        Frequenz_Min = SA_Leistung_IntervMin.rSingle(84);
                     }
                     else Status_SA_Leistung_IntervMin = false;
 
@@ -1038,11 +1038,11 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Leistung_IntervMittel = true;
-                        LF_L1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(68);
-                        LF_L2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(72);
-                        LF_L3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(76);
-                        LF_gesamt_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(80);
-                        Frequenz_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMittel).rSingle(84);
+                        LF_L1_Mittel = SA_Leistung_IntervMittel.rSingle(68);
+                        LF_L2_Mittel = SA_Leistung_IntervMittel.rSingle(72);
+                        LF_L3_Mittel = SA_Leistung_IntervMittel.rSingle(76);
+                        LF_gesamt_Mittel = SA_Leistung_IntervMittel.rSingle(80);
+                        Frequenz_Mittel = SA_Leistung_IntervMittel.rSingle(84);
                     }
                     else Status_SA_Leistung_IntervMittel = false;
 
@@ -1050,11 +1050,11 @@ namespace EMPQ_Control.Monitor
                     if ((err1 == null) && check)
                     {
                         Status_SA_Leistung_IntervMax = true;
-                        LF_L1_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(68);
-                        LF_L2_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(72);
-                        LF_L3_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(76);
-                        LF_gesamt_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(80);
-                        Frequenz_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Leistung_IntervMax).rSingle(84);
+                        LF_L1_Max = SA_Leistung_IntervMax.rSingle(68);
+                        LF_L2_Max = SA_Leistung_IntervMax.rSingle(72);
+                        LF_L3_Max = SA_Leistung_IntervMax.rSingle(76);
+                        LF_gesamt_Max = SA_Leistung_IntervMax.rSingle(80);
+                        Frequenz_Max = SA_Leistung_IntervMax.rSingle(84);
                     }
                     else Status_SA_Leistung_IntervMax = false;
                 }
@@ -1073,11 +1073,11 @@ namespace EMPQ_Control.Monitor
 
                     // Byte 0 holds the input status, and the floats start at offset 4: live, min,
                     // mean, max.
-                    Status_TemperaturEingang = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur).rByte(0);
-                    Temperatur = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur).rSingle(4);
-                    Temperatur_Min = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur).rSingle(8);
-                    Temperatur_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur).rSingle(12);
-                    Temperatur_Max = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur).rSingle(16);
+                    Status_TemperaturEingang = SA_Temperatur.rByte(0);
+                    Temperatur = SA_Temperatur.rSingle(4);
+                    Temperatur_Min = SA_Temperatur.rSingle(8);
+                    Temperatur_Mittel = SA_Temperatur.rSingle(12);
+                    Temperatur_Max = SA_Temperatur.rSingle(16);
                 }
                 else Status_SA_Temperatur = false;
 
@@ -1090,8 +1090,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Temperatur_ExtremMin = true;
 
-                        Temperatur_ExtMin = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur_ExtremMin).rSingle(0);
-                        TS_Temperatur_ExtMin = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Temperatur_ExtremMin).rUInt32(4)).ToLocalTime();
+                        Temperatur_ExtMin = SA_Temperatur_ExtremMin.rSingle(0);
+                        TS_Temperatur_ExtMin = SWTOOLS.swtools.Time1980ToTime(SA_Temperatur_ExtremMin.rUInt32(4)).ToLocalTime();
                     }
                     else Status_SA_Temperatur_ExtremMin = false;
 
@@ -1100,8 +1100,8 @@ namespace EMPQ_Control.Monitor
                     {
                         Status_SA_Temperatur_ExtremMax = true;
 
-                        Temperatur_ExtMax = ((SWCOM.SysAuftrag_Data_Base)SA_Temperatur_ExtremMax).rSingle(0);
-                        TS_Temperatur_ExtMax = SWTOOLS.swtools.Time1980ToTime(((SWCOM.SysAuftrag_Data_Base)SA_Temperatur_ExtremMax).rUInt32(4)).ToLocalTime();
+                        Temperatur_ExtMax = SA_Temperatur_ExtremMax.rSingle(0);
+                        TS_Temperatur_ExtMax = SWTOOLS.swtools.Time1980ToTime(SA_Temperatur_ExtremMax.rUInt32(4)).ToLocalTime();
                     }
                     else Status_SA_Temperatur_ExtremMax = false;
                 }
@@ -1148,13 +1148,13 @@ namespace EMPQ_Control.Monitor
 
                         // The live power of the three inputs comes first, followed by the interval
                         // means 12 bytes later.
-                        S0_Leistung_E1 = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(0);
-                        S0_Leistung_E2 = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(4);
-                        S0_Leistung_E3 = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(8);
+                        S0_Leistung_E1 = SA_S0_Leistung.rSingle(0);
+                        S0_Leistung_E2 = SA_S0_Leistung.rSingle(4);
+                        S0_Leistung_E3 = SA_S0_Leistung.rSingle(8);
 
-                        S0_Leistung_E1_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(12);
-                        S0_Leistung_E2_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(16);
-                        S0_Leistung_E3_Mittel = ((SWCOM.SysAuftrag_Data_Base)SA_S0_Leistung).rSingle(20);
+                        S0_Leistung_E1_Mittel = SA_S0_Leistung.rSingle(12);
+                        S0_Leistung_E2_Mittel = SA_S0_Leistung.rSingle(16);
+                        S0_Leistung_E3_Mittel = SA_S0_Leistung.rSingle(20);
                     }
                     else Status_SA_S0_Leistung = false;
                 }
@@ -1173,37 +1173,37 @@ namespace EMPQ_Control.Monitor
                     Status_SA_S0_Zustand = true;
 
                     // Any non-zero byte counts as on. Off is shown as inactive rather than error.
-                    S0_Zustand_E1 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(0) > 0) ?
+                    S0_Zustand_E1 = (SA_S0_Zustand.rByte(0) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.normal : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_E1 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(0) > 0) ?
+                    Str_S0_Zustand_E1 = (SA_S0_Zustand.rByte(0) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Ein : AktuelleMesswerte_Monitor_Res.Aus;
 
-                    S0_Zustand_E2 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(1) > 0) ?
+                    S0_Zustand_E2 = (SA_S0_Zustand.rByte(1) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.normal : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_E2 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(1) > 0) ?
+                    Str_S0_Zustand_E2 = (SA_S0_Zustand.rByte(1) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Ein : AktuelleMesswerte_Monitor_Res.Aus;
 
-                    S0_Zustand_E3 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(2) > 0) ?
+                    S0_Zustand_E3 = (SA_S0_Zustand.rByte(2) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.normal : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_E3 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(2) > 0) ?
+                    Str_S0_Zustand_E3 = (SA_S0_Zustand.rByte(2) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Ein : AktuelleMesswerte_Monitor_Res.Aus;
 
 
-                    S0_Zustand_A1 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(3) > 0) ?
+                    S0_Zustand_A1 = (SA_S0_Zustand.rByte(3) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.normal : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_A1 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(3) > 0) ?
+                    Str_S0_Zustand_A1 = (SA_S0_Zustand.rByte(3) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Ein : AktuelleMesswerte_Monitor_Res.Aus;
 
-                    S0_Zustand_A2 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(4) > 0) ?
+                    S0_Zustand_A2 = (SA_S0_Zustand.rByte(4) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.normal : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_A2 = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(4) > 0) ?
+                    Str_S0_Zustand_A2 = (SA_S0_Zustand.rByte(4) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Ein : AktuelleMesswerte_Monitor_Res.Aus;
 
                     // Unlike the other channels, an active alarm relay is shown as error with the
                     // alarm text, not as normal.
-                    S0_Zustand_AlarmRel = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(5) > 0) ?
+                    S0_Zustand_AlarmRel = (SA_S0_Zustand.rByte(5) > 0) ?
                             MesswertAnzeige.ValueDisplayMode.error : MesswertAnzeige.ValueDisplayMode.inactive;
-                    Str_S0_Zustand_AlarmRel = (((SWCOM.SysAuftrag_Data_Base)SA_S0_Zustand).rByte(5) > 0) ?
+                    Str_S0_Zustand_AlarmRel = (SA_S0_Zustand.rByte(5) > 0) ?
                             AktuelleMesswerte_Monitor_Res.Alarm : AktuelleMesswerte_Monitor_Res.Aus;
                 }
                 else Status_SA_S0_Zustand = false;
