@@ -781,7 +781,7 @@ namespace DataPrepare
                 if (DP.EinheitID != 0)
                     UnitId = TalriTra.FTools.SetSysId(dsid, grid, (ushort) Math.Abs(DP.EinheitID));
 
-                short ProcPrepare = (short)DP.Verarbeitung_Prep;
+                short ProcPrepare = DP.Verarbeitung_Prep;
                 // Control info always uses preparation method 105.
                 if (DP.Verarbeitung == SWCOM.VerarbeitungsArt.STEUERINFO) //bei Steuerinfos wird extra das Verfahren Values_wo_timeslope eingesetzt
                     ProcPrepare = 105;
