@@ -512,7 +512,7 @@ namespace AlarmCollectorApp
       {
         //Lese alle vorhandenen Alarme von der RAW-DB (immer ab dem letzen vorhandenen in der PREP-DB)
         PREP_Alarm PrepAlarmForReading;
-        ex = DA.Read_LastPrepAlarm((uint)DS.DsId, out PrepAlarmForReading);
+        ex = DA.Read_LastPrepAlarm(DS.DsId, out PrepAlarmForReading);
         List<PREP_Alarm> PrepAlarm = new List<PREP_Alarm>();
         if (ex != null)
         {
@@ -524,7 +524,7 @@ namespace AlarmCollectorApp
           PrepAlarmForReading.Alarm_Id = 0;
         }
         List<RAW_Alarm> RawAlarms;
-        ex = DA.Read_RawAlarms((uint)DS.DsId, PrepAlarmForReading.Alarm_Timestamp, DateTime.MaxValue, out RawAlarms);
+        ex = DA.Read_RawAlarms(DS.DsId, PrepAlarmForReading.Alarm_Timestamp, DateTime.MaxValue, out RawAlarms);
         if (ex != null)
           return ex;
 
