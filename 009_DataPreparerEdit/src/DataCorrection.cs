@@ -174,7 +174,7 @@ namespace DataPreparerEdit
                     // Stored values are per 300 seconds and are scaled to the grid interval: 900 s
                     // gives 3 times the value. Integer division makes intervals under 300 s give
                     // zero.
-                    uint cor = (uint)NativeInterval_sec / 300;
+                    uint cor = NativeInterval_sec / 300;
  
                     vdv.Value_Diff = cor * DCs_All[ID].NewValue;
 
