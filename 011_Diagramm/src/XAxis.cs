@@ -379,10 +379,10 @@ namespace Diagramm
             double dy;
 
             //wenn text dargestellt wird länger zeichnen
-            if (MajorTick == true) dy = (double)majorTickLength;
+            if (MajorTick == true) dy = majorTickLength;
 
             //wenn kein Text eingeblendet wird
-            else dy = (double)minorTickLength;
+            else dy = minorTickLength;
 
             //Position der ersten Koordinate (y) berechnen (beide strichmarkern sind auf der y-achse)
             double dx = D.AktYAxis.UserCordToScreen(D.AktYAxis.Min) + dy;  
