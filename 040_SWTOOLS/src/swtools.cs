@@ -69,7 +69,7 @@ namespace SWTOOLS
             DateTime T0 = new DateTime(1980, 1, 1, 0, 0, 0);
             // One microsecond is 10 ticks, so 1,500,000 gives 1.5 s after the base. Values outside
             // the DateTime range make AddTicks throw.
-            return T0.AddTicks((long)T1980µs * 10);
+            return T0.AddTicks(T1980µs * 10);
         }
 
         /// <summary>
