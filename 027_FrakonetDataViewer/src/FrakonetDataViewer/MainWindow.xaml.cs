@@ -202,7 +202,7 @@ namespace FrakonetDataViewer
             {
                 // The group key combines both ids, DsId in the high part and GrId in the low part.
                 // For example, GrId 5 with DsId 2 gives 5 + 256 * 2 = 517.
-                uint GR_SysId = (uint)(DPD.GrId + 256 * DPD.DsId);
+                uint GR_SysId = DPD.GrId + 256 * DPD.DsId;
                 if (!GrDescs.ContainsKey(GR_SysId))
                 {
                     continue;
