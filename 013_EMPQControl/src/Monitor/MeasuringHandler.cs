@@ -338,10 +338,10 @@ namespace EMPQ_Control.Monitor
             if (!int.TryParse(swtools.GetEintrag(Line, 0, "MW", "=", false), out pos))
                 return false;
 
-            // Sample index times the interval gives the offset from CurveTimeStart. Both factors
-            // are cast to long so the product cannot overflow int; for example, index 250 at an
+            // Sample index times the interval gives the offset from CurveTimeStart. The index
+            // is cast to long so the product cannot overflow int; for example, index 250 at an
             // interval of 200 µs (2000 ticks) gives 500000 ticks, which is 50 ms after the start.
-            CP.Timestamp = CurveTimeStart.AddTicks((long)pos * (long)Intervall.Ticks);
+            CP.Timestamp = CurveTimeStart.AddTicks((long)pos * Intervall.Ticks);
 
             double Value;
             string Values = swtools.GetEintrag(Line, 0, "=", string.Empty, false);
