@@ -398,7 +398,7 @@ namespace EMPQ_Control
             // already used. This must happen before the Add.
             NewTimeEvent.GetNextID(TimeEvents);
             TimeEvents.Add(NewTimeEvent);
-            this.lbEvents.SelectedItem = NewTimeEvent as TimeEvent;
+            this.lbEvents.SelectedItem = NewTimeEvent;
             AktTimeEventGeändert = false;
             ParameterGeändert = true;
         }
@@ -479,7 +479,7 @@ namespace EMPQ_Control
             // entry by its sort keys.
             TimeEvents.Remove(SelectedTimeEvent);
             TimeEvents.Add(NewTimeEvent);
-            this.lbEvents.SelectedItem = NewTimeEvent as TimeEvent;
+            this.lbEvents.SelectedItem = NewTimeEvent;
             AktTimeEventGeändert = false;
             ParameterGeändert = true;
         }
