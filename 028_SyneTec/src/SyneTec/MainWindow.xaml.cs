@@ -801,7 +801,7 @@ namespace SyneTec
             tb.Text = Header;
 
             // A new item has no parent yet, so this block never expands anything.
-            TreeViewItem pp = aTreeViewItem as TreeViewItem;
+            TreeViewItem pp = aTreeViewItem;
             if(pp != null && pp.Parent is TreeViewItem)
             {
                 (pp.Parent as TreeViewItem).IsExpanded =true;
