@@ -581,8 +581,8 @@ namespace Calrito.Opc.Client.AddressSpaceModeler
                     if (SessionDisplayItem.ModelDesignerBrowseNodes != null &&
                         SessionDisplayItem.ModelDesignerBrowseNodes.Count > 0)
                     {
-                        ((ReferenceDescriptionNode)SessionDisplayItem.ModelDesigner.AddressSpaceReferenceDescriptionNode).Children.Clear();
-                        ((ReferenceDescriptionNode)SessionDisplayItem.ModelDesigner.AddressSpaceReferenceDescriptionNode).Children.AddRange(SessionDisplayItem.ModelDesignerBrowseNodes);
+                        SessionDisplayItem.ModelDesigner.AddressSpaceReferenceDescriptionNode.Children.Clear();
+                        SessionDisplayItem.ModelDesigner.AddressSpaceReferenceDescriptionNode.Children.AddRange(SessionDisplayItem.ModelDesignerBrowseNodes);
                     }
                 }
 
