@@ -210,9 +210,8 @@ namespace HDBreader
             string von = fn.Substring(5, 8);
 
             UInt32 vv = SWTOOLS.swtools.HexToDec(von);
-            var vv2 = SWTOOLS.swtools.Time1980ToTime(vv);
 
-            return vv2;
+            return SWTOOLS.swtools.Time1980ToTime(vv);
         }
 
         DateTime DateBis(string Filename)
@@ -222,9 +221,8 @@ namespace HDBreader
             string von = fn.Substring(13, 8);
 
             UInt32 vv = SWTOOLS.swtools.HexToDec(von);
-            var vv2 = SWTOOLS.swtools.Time1980ToTime(vv);
 
-            return vv2;
+            return SWTOOLS.swtools.Time1980ToTime(vv);
 
         }
 
