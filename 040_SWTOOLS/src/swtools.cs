@@ -974,8 +974,7 @@ namespace SWTOOLS
             Assembly Entry = Assembly.GetEntryAssembly();
             if (Entry != null)
             {
-                AssemblyName AN = (Entry.GetName());
-                return AN;
+                return Entry.GetName();
             }
             return null;
         }
