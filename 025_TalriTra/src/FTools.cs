@@ -234,9 +234,7 @@ namespace TalriTra
 		{
 			if (RK != null)
 			{
-				string s = ((string)(RK.GetValue(Key)));
-
-                return s;
+				return ((string)(RK.GetValue(Key)));
             }
 			else
 				return null;
