@@ -32,8 +32,7 @@ namespace DataPrepare
             // constructed, so they should be created after this call.
             SWC = new SWCOM_Local();
 
-            Exception Ex = SWC.ReadDeviceTree(DeviceTreeSource.LocalFile, Params, out DV);
-            return Ex;
+            return SWC.ReadDeviceTree(DeviceTreeSource.LocalFile, Params, out DV);
         }
 
         public Exception Start_SWCAndReadDPsFromDevicetree(string Params)
