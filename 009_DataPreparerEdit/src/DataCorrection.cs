@@ -158,9 +158,7 @@ namespace DataPreparerEdit
             }
 
             // Values are always written to the 300-second table, whatever the caller's interval.
-            Exception ret = DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, DPVs);
-
-            return ret;
+            return DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, DPVs);
         }
 
         public void DoScript_DataGridOnly(ObservableCollection<DPValueEntry> DPValueEntries, uint NativeInterval_sec)
