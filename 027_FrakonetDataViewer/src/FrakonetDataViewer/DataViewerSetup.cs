@@ -32,8 +32,7 @@ namespace FrakonetDataViewer
          string dir = Path.GetDirectoryName(FilePath);
          if (!Directory.Exists(dir))
             Directory.CreateDirectory(dir);
-         Exception ex = GeräteKonfiguration.Konfiguration.SaveToFile(FilePath, DVS);
-         return ex;
+         return GeräteKonfiguration.Konfiguration.SaveToFile(FilePath, DVS);
       }
 
       /// <summary>
