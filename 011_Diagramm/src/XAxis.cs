@@ -287,8 +287,7 @@ namespace Diagramm
         {
             // This is the inverse of UserCordToScreen, so screen 150 maps back to 20 with the same
             // settings.
-            double ux = (x - D.DiagramLeft) * (max - min) / D.DiagramWidth + min;
-            return ux;
+            return (x - D.DiagramLeft) * (max - min) / D.DiagramWidth + min;
         }
 
         /// <summary>
