@@ -74,8 +74,7 @@ namespace DataPreparerToolsAndDef
             // Unsigned subtraction: if T_Sec is before the grid origin, the difference wraps
             // around and the result is meaningless.
             uint TimeDiff = (T_Sec - First_Sec) / Interval_Sec;
-            uint gridSec = First_Sec + TimeDiff * Interval_Sec;
-            return gridSec;
+            return First_Sec + TimeDiff * Interval_Sec;
         }
 
         /// <summary>
