@@ -428,17 +428,6 @@ namespace DataPreparerEdit
             // one five minutes after the interval start.
             for (double i = 1; i <= count; i++)
             {
-                // This DP_Value is built but not used; only the DataCorrectionEntry below reaches
-                // the list.
-                DP_Value dpvtmp = new DP_Value
-                {
-                    SysId = dpv.SysId,
-                    TimeStamp = timeStampStart.AddSeconds(i * new_interval),
-                    Value = 0,
-                    Value_Diff = dpv.Value_Diff / count,
-                    Status = (short)12
-                };
-
                 DataCorrectionEntry DCE = new DataCorrectionEntry(dpv.SysId, timeStampStart.AddSeconds(i * new_interval),
                                     dpv.Value_Diff / count, (short)12);
 
