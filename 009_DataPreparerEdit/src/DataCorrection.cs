@@ -158,9 +158,7 @@ namespace DataPreparerEdit
             }
 
             // Values are always written to the 300-second table, whatever the caller's interval.
-            Exception ret = DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, DPVs);
-
-            return ret;
+            return DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, DPVs);
         }
 
         public void DoScript_DataGridOnly(ObservableCollection<DPValueEntry> DPValueEntries, uint NativeInterval_sec)
@@ -174,7 +172,7 @@ namespace DataPreparerEdit
                     // Stored values are per 300 seconds and are scaled to the grid interval: 900 s
                     // gives 3 times the value. Integer division makes intervals under 300 s give
                     // zero.
-                    uint cor = (uint)NativeInterval_sec / 300;
+                    uint cor = NativeInterval_sec / 300;
  
                     vdv.Value_Diff = cor * DCs_All[ID].NewValue;
 

@@ -287,8 +287,7 @@ namespace Diagramm
         {
             // This is the inverse of UserCordToScreen, so screen 150 maps back to 20 with the same
             // settings.
-            double ux = (x - D.DiagramLeft) * (max - min) / D.DiagramWidth + min;
-            return ux;
+            return (x - D.DiagramLeft) * (max - min) / D.DiagramWidth + min;
         }
 
         /// <summary>
@@ -379,10 +378,10 @@ namespace Diagramm
             double dy;
 
             //wenn text dargestellt wird länger zeichnen
-            if (MajorTick == true) dy = (double)majorTickLength;
+            if (MajorTick == true) dy = majorTickLength;
 
             //wenn kein Text eingeblendet wird
-            else dy = (double)minorTickLength;
+            else dy = minorTickLength;
 
             //Position der ersten Koordinate (y) berechnen (beide strichmarkern sind auf der y-achse)
             double dx = D.AktYAxis.UserCordToScreen(D.AktYAxis.Min) + dy;  
@@ -481,8 +480,8 @@ namespace Diagramm
         {
             TickInterv = GetZeitInterv((long)min, (long)max, this.MajorTickCount);
             double uTpos = FindLastTickPos((long)max, (long)TickInterv);
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
             System.Windows.Media.Color cl;
 
             bool ShowTimeAll = true;
@@ -591,8 +590,8 @@ namespace Diagramm
             DateTime Time = Tmin;
             double ux = SWTOOLS.swtools.TimeToTime1980µs(Time);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             while (ux <= max)
             {
@@ -660,8 +659,8 @@ namespace Diagramm
             DateTime Time = FindFirstMonth(Tmin);
             double ux = SWTOOLS.swtools.TimeToTime1980µs(Time);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             while (ux <= max)
             {
@@ -739,8 +738,8 @@ namespace Diagramm
 
             double uTpos = FindLastTickPos(max, TickInterv);
 
-            System.Windows.Media.Pen AxixPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
-            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxixPen, false);
+            System.Windows.Media.Pen AxisPen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, axisThickness);
+            D.DrawLine(dc, min, D.AktYAxis.Min, max, D.AktYAxis.Min, AxisPen, false);
 
             bool ShowMajorTick = true;
             while (uTpos >= min)

@@ -380,7 +380,7 @@ namespace EMPQ_Control
         {
             // The limit of twenty is counted on the listed entries and is checked before the
             // duplicate test. With twenty entries even a duplicate gets the limit message.
-            if (this.lbEvents.Items.Count >= 20)
+            if (this.lbEvents.Items.Count >= EMPQ_SETTINGS.MaxTimeEvents)
             {
                 MessageBox.Show(ConfigEreignisquellen_Res.ErrMsgZuVieleZeitereignisse, ConfigEreignisquellen_Res.MsgHeaderInfo, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
@@ -398,7 +398,7 @@ namespace EMPQ_Control
             // already used. This must happen before the Add.
             NewTimeEvent.GetNextID(TimeEvents);
             TimeEvents.Add(NewTimeEvent);
-            this.lbEvents.SelectedItem = NewTimeEvent as TimeEvent;
+            this.lbEvents.SelectedItem = NewTimeEvent;
             AktTimeEventGeändert = false;
             ParameterGeändert = true;
         }
@@ -479,7 +479,7 @@ namespace EMPQ_Control
             // entry by its sort keys.
             TimeEvents.Remove(SelectedTimeEvent);
             TimeEvents.Add(NewTimeEvent);
-            this.lbEvents.SelectedItem = NewTimeEvent as TimeEvent;
+            this.lbEvents.SelectedItem = NewTimeEvent;
             AktTimeEventGeändert = false;
             ParameterGeändert = true;
         }

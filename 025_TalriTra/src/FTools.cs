@@ -15,7 +15,7 @@ namespace TalriTra
 		public const int cGeräteKlassenBereich_TypNr_1000_9999 = 500;	//MBUS, MODBUS , PLMASTER, EMPQ2100, EM,PQ2500,EMPQ3000, EIB 
 
 		//vordefinierte Typnummer für das manuelle Eintragen von Analogwerten
-		public const ushort TypNoManualDevice = (ushort)10100;
+		public const ushort TypNoManualDevice = 10100;
 
 
 		//vordefinierte  DPIDs
@@ -186,7 +186,7 @@ namespace TalriTra
 		}
 
 
-		public static string GetFirbirdPath()
+		public static string GetFirebirdPath()
 		{
 
             //Firebird x64
@@ -234,9 +234,7 @@ namespace TalriTra
 		{
 			if (RK != null)
 			{
-				string s = ((string)(RK.GetValue(Key)));
-
-                return s;
+				return ((string)(RK.GetValue(Key)));
             }
 			else
 				return null;
@@ -785,7 +783,7 @@ namespace TalriTra
 			if ((TypNr >= 3100) && (TypNr < 3500)) return string.Format(TalriTra_Res.Typisiertes_Modbus_Gerät, TypNr);
 			if ((TypNr >= 4000) && (TypNr < 4500)) return TalriTra_Res.EIB_Gerät;
 
-			if (TypNr == 10100) return TalriTra_Res.Manual_Input;
+			if (TypNr == TypNoManualDevice) return TalriTra_Res.Manual_Input;
 
 			return string.Empty;
 		}
