@@ -438,6 +438,13 @@ namespace DataAccess_Database
 
                 return Exc;
             }
+            catch (Exception e)
+            {
+                // E.g. the transaction could not be opened: the error is returned, and the finally
+                // block rolls back (a missing transaction only makes that rollback fail).
+                Exc = e;
+                return Exc;
+            }
             finally
             {
                 // Alles ok?
