@@ -364,18 +364,22 @@ namespace DataAccess_Database
 
                 // Resetting the control value to MaxValue marks every pending acknowledgement as
                 // imported. The next call then returns early until Quit_Alarm records a new quit.
+                // The control value lives in RAW_EMIS, so it is reset only once the prepared tables
+                // are committed: a failed commit leaves the acknowledgements pending.
+                dbTA.Commit();
+                dbTA = null;
                 E = Write_RawControl_Value(KEY_Oldest_QuitTimeStamp_Which_Is_Not_Imported, DateTime.MaxValue, DBImportMode.Update_Only);
                 return E;
             }
             finally
             {
                 if (E == null)
-                    dbTA.Commit();
+                    dbTA?.Commit();
                 else
                 {
                     try
                     {
-                        dbTA.Rollback();
+                        dbTA?.Rollback();
                     }
                     catch
                     {
