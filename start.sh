@@ -34,7 +34,7 @@ start_pqm() {
 tree_port() { local p; p=$(grep -o 'Port="[0-9]*"' "$SYSTEMDIR/DEVICETREE.XML" 2>/dev/null | head -1 | tr -dc 0-9); echo "${p:-8000}"; }
 case "$NAME" in
   PosTail)
-    # FILE from the caller's folder, made absolute (the watcher needs its folder); without one the last file.
+    # FILE from the caller's folder, made absolute (this script runs in its own folder); without one the last file.
     [ $# -gt 0 ] && set -- "$(cd "$OLDPWD" && realpath -m -- "$1")"
     [ -n "$DISPLAY" ] || exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$(exe 034_PosTail PosTail)" "$@"
     exec mono "$(exe 034_PosTail PosTail)" "$@" ;;

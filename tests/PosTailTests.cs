@@ -53,6 +53,12 @@ namespace Tests
                     Assert.Equal(Zeilen(24, 33), rb.Text.TrimStart('\n'));
                     Assert.DoesNotContain('\0', rb.Text);
                     Assert.Equal(zähler + 1, Feld<int>(f, "Änderungszähler"));
+
+                    // While the writer holds the file, the view stays as it was and counts no change.
+                    using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                        Rufe(f, "fileSystemWatcher_Changed", null, null);
+                    Assert.Equal(Zeilen(24, 33), rb.Text.TrimStart('\n'));
+                    Assert.Equal(zähler + 1, Feld<int>(f, "Änderungszähler"));
                 }
             }
             finally { File.Delete(file); }

@@ -467,10 +467,14 @@ namespace PosTail
                     rb.Text = sb.ToString();
                 }
             }
+            catch (IOException)
+            {
+                // Passed on: RefreshText tries again while the writer still holds the file.
+                throw;
+            }
             catch
             {
-                // Any error while reading shows an empty view instead of throwing, so the retry
-                // loop in RefreshText never sees an IOException from here.
+                // Any other error while reading shows an empty view instead of throwing.
                 rb.Text = string.Empty;
             }
         }
@@ -534,8 +538,8 @@ namespace PosTail
                     ZeitStart = DateTime.Now;
 
                     // The watcher gets its path here only; it was enabled in InitializeComponent
-                    // before a path was set.
-                    fileSystemWatcher.Path = System.IO.Path.GetDirectoryName(Filename);
+                    // before a path was set. A bare file name lies in the current folder.
+                    fileSystemWatcher.Path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Filename));
                     fileSystemWatcher.Filter = System.IO.Path.GetFileName(Filename);
 
                     L_Änderungszähler.Text = String.Format("{0} Änderungen seit {1}", Änderungszähler, ZeitStart.ToString());
