@@ -1326,7 +1326,8 @@ namespace Geraete_Manager
 
             ShowInfo(TVGR);
 
-            if (TVGR.Tag is Gerät)
+            // Removing the selected item clears the selection (TVGR null): the panel is cleared below.
+            if (TVGR?.Tag is Gerät)
             {
                 SWCOM.Gerät GR = (Gerät)TVGR.Tag;
                 // The previous config control is unsubscribed first, so it can no longer write
@@ -1353,7 +1354,7 @@ namespace Geraete_Manager
                 }
 
             }
-            else if (TVGR.Tag is SWCOM.Datensammler)
+            else if (TVGR?.Tag is SWCOM.Datensammler)
             {
                 FirstHelpControl FHC;
                 SWCOM.Datensammler DS = (Datensammler)TVGR.Tag;
@@ -1375,7 +1376,7 @@ namespace Geraete_Manager
 
                 gControl.Children.Add(FHC);
             }
-            else if (TVGR.Tag is SWCOM.Buskoppler)
+            else if (TVGR?.Tag is SWCOM.Buskoppler)
             {
                 FirstHelpControl FHC;
                 SWCOM.Buskoppler BK = (Buskoppler)TVGR.Tag;
