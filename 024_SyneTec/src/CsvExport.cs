@@ -471,9 +471,10 @@ namespace SyneTec
             }
             catch (Exception ex)
             {
-                // Exceptions here are logged only, and the error so far is returned. The caller
-                // may then delete the data.
+                // The loader did not run for every collector: an error is returned, so the caller keeps
+                // the data for the next try.
                 LogText.Write_Line(Loglevel.Errors, String.Format("Fehler beim Start des Datenloaders für den CSV-Export nach TELTATEC!\n{0}", swtools.GetCompleteExceptionMessage(ex)));
+                opcError = OPCErrors.errDatenloaderExportFailed;
             }
             return opcError;
         }
