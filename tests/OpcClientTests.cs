@@ -181,6 +181,34 @@ namespace Tests
         }
 
         [Fact]
+        public void LoaderThatCannotStart_KeepsTheCsvAndTheHistory()
+        {
+            using (OpcClientSystem sys = new OpcClientSystem())
+            {
+                File.Delete(sys.SystemDir + "PROGRAM/DatenLoader/DatenLoader.exe");
+                sys.Start();
+                sys.Wait(() => File.Exists(sys.DataDir + "OPC_Export.csv"), 40, "the CSV export");
+                sys.RequestClose();
+                Assert.True(File.Exists(sys.DataDir + "OPC_Export.csv"));
+                Assert.True(File.Exists(sys.DataDir + "DATA_SERVER_01.DAT"));
+            }
+        }
+
+        [Fact]
+        public void StopWhileTheReaderConnects_WaitsUntilItHasEnded()
+        {
+            using (OpcClientSystem sys = new OpcClientSystem())
+            {
+                Environment.SetEnvironmentVariable("OPCTOOLBOX_SIMULATION", sys.SystemDir + "SIMULATION.INI");
+                var client = new SyneTec.GarnenoOpcClient(1, sys.Config, sys.DataDir, new OpcClientController());
+                Assert.Equal(OPCErrors.OK, client.Start_OpcServerThread());
+                Assert.Equal(OPCErrors.OK, client.Stop_OpcServerThread());
+                var thread = (Thread)typeof(SyneTec.GarnenoOpcClient).GetField("opcServerThread", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(client);
+                Assert.False(thread.IsAlive);
+            }
+        }
+
+        [Fact]
         public void CloseRequestInTheIni_EndsTheClient()
         {
             using (OpcClientSystem sys = new OpcClientSystem())

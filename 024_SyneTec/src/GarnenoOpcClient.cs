@@ -110,6 +110,8 @@ namespace SyneTec
                 // Every start, including watchdog restarts, gets a new number so log lines from
                 // old and new threads can be told apart.
                 ThreadNr++;
+                // Cleared before the thread runs, so a stop requested while it starts is kept.
+                beenden_des_OpcServerThreads_Angefordert = false;
                 opcServerThread = new Thread(DoOpcServerReading);
                 opcServerThread.Name = string.Format("OpcServerReadingThread_Server_{0}_{1}", OpcServerId,ThreadNr);
                 // STA is set before Start because the apartment state can no longer be changed
@@ -171,9 +173,9 @@ namespace SyneTec
                 Stopwatch TO = new Stopwatch();
                 TO.Start();
                 bool Timeout = false;
-                // Waits on oPCClientBereit, which the thread clears in its finally block, rather
-                // than joining; DoEvents keeps a UI caller responsive meanwhile.
-                while (oPCClientBereit && !Timeout)
+                // Waits until the thread has ended, also one still connecting (oPCClientBereit not
+                // yet set), rather than joining; DoEvents keeps a UI caller responsive meanwhile.
+                while (opcServerThread.IsAlive && !Timeout)
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
@@ -192,8 +194,6 @@ namespace SyneTec
         private void DoOpcServerReading()
         {
             Calrito_OPC_DaSession Opc = null;
-            // Cleared here and not in Start, so a stop requested before the thread runs is lost.
-            beenden_des_OpcServerThreads_Angefordert = false;
             Reset_Count_noReadEventDetected();
 
             //Jeder OpcServer braucht seine Einstellungen
@@ -279,6 +279,8 @@ namespace SyneTec
             catch (Exception e)
             {
                 LogText.Write_Line(Loglevel.Errors, string.Format("OPC-Server {0}, Thread {1}: Exception aufgetreten!: {2}", OpcServerId, ThreadNr, e), TimeMode.Time_ms);
+                // Like a failed read start: the watchdog starts a new thread.
+                serverConnectionLost = true;
             }
             finally
             {
@@ -456,14 +458,12 @@ namespace SyneTec
 
         public void Dispose()
         {
+            // Stopped outside SyncStatic: the reading thread takes that lock to start a group read.
+            if (!disposed) Stop_OpcServerThread();
             lock (SyncStatic)
             {
                 if (!disposed)
                 {
-                    // Called under SyncStatic; Stop waits up to 10 s while the callback and other
-                    // servers block on the same lock.
-                    Stop_OpcServerThread();
-
                     disposed = true;
                     GC.SuppressFinalize(this);
                 }
