@@ -128,13 +128,14 @@ namespace CalmeLor
             if (ST_ServiceApplicationRunTime.ElapsedMilliseconds > RestartIntervall)
             {
                 SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Level_1, string.Format(Properties.Resources.MsgRestartAfterRunTimeElapsed, ST_ServiceApplicationRunTime.Elapsed.TotalHours), SWTOOLS.TimeMode.Time_Date_ms);
-                // Reschedules before restarting so the next check comes 30 s later, giving the new
-                // client time to write its watchdog file.
-                WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
+                // Paused while restarting (a stop can take up to 40 s), then the next check comes
+                // 30 s later, giving the new client time to write its watchdog file.
+                WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 if (StopServiceApplication() == true)
                 {
                     StartServiceApplication();
                 }
+                WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
             }
             else
             {
@@ -149,11 +150,12 @@ namespace CalmeLor
                     {
                         SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgWatchdogFileToOld, TimeStampWatchdogFile.ToLocalTime()), SWTOOLS.TimeMode.Time_Date_ms);
                         fActionNecessary = false;
-                        WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
+                        WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
                         if (StopServiceApplication() == true)
                         {
                             StartServiceApplication();
                         }
+                        WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
                         return;
                     }
 
@@ -177,11 +179,12 @@ namespace CalmeLor
                     {
                         SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, string.Format(Properties.Resources.MsgTimeoutCsvImport, TimeStampLastCsvExport.ToLocalTime()), SWTOOLS.TimeMode.Time_Date_ms);
                         fActionNecessary = false;
-                        WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
+                        WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
                         if (StopServiceApplication() == true)
                         {
                             StartServiceApplication();
                         }
+                        WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
                         return;
                     }
 
@@ -195,10 +198,12 @@ namespace CalmeLor
                 {
                     // If the watchdog data cannot be read, the client is restarted.
                     SWTOOLS.LogText.Write_Line(SWTOOLS.Loglevel.Errors, Properties.Resources.MsgReadingWatchdogFailed, SWTOOLS.TimeMode.Time_Date_ms);
+                    WatchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     if (StopServiceApplication() == true)
                     {
                         StartServiceApplication();
                     }
+                    WatchdogTimer.Change(WDIntervallFirst, WDIntervall);
                 }
             }
         }
