@@ -186,11 +186,11 @@ namespace Tests
             var curve = new MeasuringHandler_CURVE();
             Assert.Null(curve.GetCurveData(Ini(string.Format(Header, "CURVE") +
                 "[HEADER_CURVE_FORM]\nIntervall_us=200\nTimestamp_Start_Sek=1400000000\nTimestamp_Start_us=0\nTimestamp_End_Sek=1400000001\nTimestamp_End_us=0\n" +
-                "[HEADER_CURVE_EFFECTIVE]\nIntervall_us=10000\nTimestamp_Start_Sek=1400000000\nTimestamp_Start_us=0\nTimestamp_End_Sek=1400000001\nTimestamp_End_us=0\n" +
+                "[HEADER_CURVE_EFFECTIVE]\nIntervall_us=10000\nTimestamp_Start_Sek=1400000000\nTimestamp_Start_us=20000\nTimestamp_End_Sek=1400000001\nTimestamp_End_us=0\n" +
                 "[DATA_CURVE_FORM]\nMW0=1;2;3;4;5;6;7;8\nMW250=-1.5;2;3;4;5;6;7;-8\n[DATA_CURVE_EFFECTIVE]\nMW1=230;231;232;0;1;2;3;0\n")));
             Assert.Equal(new[] { 1, -1.5 }, curve.U1.Select(c => c.Value));
             Assert.Equal(curve.CurveTimeStart.AddMilliseconds(50), curve.In[1].TimeStamp);
-            Assert.Equal(curve.CurveTimeStart.AddMilliseconds(10), curve.Ueff2[0].TimeStamp);
+            Assert.Equal(curve.CurveTimeStart.AddMilliseconds(30), curve.Ueff2[0].TimeStamp);   // RMS from its own start
             Assert.IsType<UnexpectedCurveTypeException>(new MeasuringHandler_CURVE().GetCurveData(Ini(string.Format(Header, "METERING"))));
             Assert.IsType<NotSupportedException>(new MeasuringHandler_Base().GetCurveData(Ini(string.Format(Header, "TREND"))));
         }
@@ -269,7 +269,8 @@ VD2=1400300000.5;150;35.5;2
         public void Analysis_ReportFromAnalysisFile_AndParseErrorsReported()
         {
             string dir = TestSystem.NewSystemDir();
-            File.WriteAllText(dir + "analyse.ini", string.Format(Analyse, "VD1=1400200000.25;40;12.5;2"));
+            // without an asymmetry distribution: that chart stays empty
+            File.WriteAllText(dir + "analyse.ini", string.Format(Analyse, "VD1=1400200000.25;40;12.5;2").Replace("VA1=0.5;100;10;0", ""));
             var a = new Analysis_50160_61000(new List<string> { dir + "analyse.ini" });
             Assert.Null(a.ReadFiles());
             File_Analysis_Result far = a.FARs[0];

@@ -690,8 +690,8 @@ namespace EMPQ_Control
             int LastNr = 0;
             int iMarkerGrenzeUnten = 0;
             int iMarkerGrenzeOben = 0;
-            // With an empty list MaxVerteilung stays at double.MinValue. The draw loop then runs
-            // once with i equal to 0 and throws, because DEs is empty.
+            // With an empty list (a file without this distribution) MaxVerteilung stays at
+            // double.MinValue and the draw loop below draws no bar.
             double MaxVerteilung = double.MinValue;
             foreach (DistributionEntry D in DEs)
             {
@@ -769,7 +769,7 @@ namespace EMPQ_Control
             FirstNr = Math.Min(FirstNr, iMarkerGrenzeUnten);
             LastNr = Math.Max(LastNr, iMarkerGrenzeOben);
 
-            for (int i = FirstNr; i <= LastNr; i++)
+            for (int i = FirstNr; i <= LastNr && i < DEs.Count; i++)
             {
                 AddBalken(ref SL, DEs[i].Value, Einheit, DEs[i].Relative_Frequency,
                             MaxVerteilung,

@@ -277,7 +277,7 @@ namespace EMPQ_Control.Monitor
             CurvePointsAtTimestamp CP;
             foreach (string l in DataLines)
             {
-                if (!GetCurvePointsFromLine(l, CurveIntervall, out CP))
+                if (!GetCurvePointsFromLine(l, CurveTimeStart, CurveIntervall, out CP))
                     return new InvalidCastException(String.Format(@"At least one value in Line >{0}< couldn't be converted to double!", l));
 
                 U1.Add(CP.GetPoint(CP.U1));
@@ -305,9 +305,8 @@ namespace EMPQ_Control.Monitor
 
             foreach (string l in DataLines_eff)
             {
-                // The RMS samples use the RMS interval for spacing but are offset from
-                // CurveTimeStart, not from CurveEffTimeStart.
-                if (!GetCurvePointsFromLine(l, CurveEffIntervall, out CP))
+                // The RMS samples use the RMS interval and start time.
+                if (!GetCurvePointsFromLine(l, CurveEffTimeStart, CurveEffIntervall, out CP))
                     return new InvalidCastException(String.Format(@"At least one value in Line >{0}< couldn't be converted to double!", l));
 
                 Ueff1.Add(CP.GetPoint(CP.U1));
@@ -328,7 +327,7 @@ namespace EMPQ_Control.Monitor
         /// I1, I2, I3, In. Returns false on the first value that fails to parse, leaving CP partly
         /// filled.
         /// </summary>
-        private bool GetCurvePointsFromLine(string Line, TimeSpan Intervall, out CurvePointsAtTimestamp CP)
+        private bool GetCurvePointsFromLine(string Line, DateTime Start, TimeSpan Intervall, out CurvePointsAtTimestamp CP)
         {
             CP = new CurvePointsAtTimestamp();
 
@@ -338,10 +337,10 @@ namespace EMPQ_Control.Monitor
             if (!int.TryParse(swtools.GetEintrag(Line, 0, "MW", "=", false), out pos))
                 return false;
 
-            // Sample index times the interval gives the offset from CurveTimeStart. The index
+            // Sample index times the interval gives the offset from Start. The index
             // is cast to long so the product cannot overflow int; for example, index 250 at an
             // interval of 200 µs (2000 ticks) gives 500000 ticks, which is 50 ms after the start.
-            CP.Timestamp = CurveTimeStart.AddTicks((long)pos * Intervall.Ticks);
+            CP.Timestamp = Start.AddTicks((long)pos * Intervall.Ticks);
 
             double Value;
             string Values = swtools.GetEintrag(Line, 0, "=", string.Empty, false);
