@@ -367,7 +367,7 @@ namespace EMPQ_Control
             // Resets the editor to the defaults of a fresh interval event, copying into the bound
             // instance for the same reason as on selection. The flag is cleared afterwards so Add
             // stays disabled until the user changes a field.
-            CopyableObject.CopyObject<TimeEvent>(new TIMEEVENT_INTERVAL(), ref AktTimeEvent);
+            CopyableObject.CopyObject<TimeEvent>(new TimeEvent(new TIMEEVENT_INTERVAL()), ref AktTimeEvent);
             AktTimeEventGeändert = false;
         }
 
