@@ -828,7 +828,8 @@ namespace AlarmCollectorApp
       if (Message != string.Empty)
         Console.WriteLine(Message);
       // A pending key is not read from the buffer, so it stays available until something reads it.
-      bool b = Console.KeyAvailable;
+      // With redirected input there are no keys (KeyAvailable would throw).
+      bool b = !Console.IsInputRedirected && Console.KeyAvailable;
       b = b || FCommand.CheckfileCommand(FileCommand.ALARMCOLLECTOR_QUIT);
 
       if (b)

@@ -554,9 +554,9 @@ namespace DataPreparerApp
             WriteHeartBeat();
             Console.WriteLine(Message);
             // KeyAvailable does not consume the key, so once a key is pressed every later check
-            // also reports a cancel. The console input must not be redirected, otherwise
-            // KeyAvailable throws InvalidOperationException.
-            bool Abbruch = Console.KeyAvailable || FCommand.CheckfileCommand(FileCommand.DATAPREPARER_QUIT);
+            // also reports a cancel. With redirected input (e.g. from a scheduler) there are no keys,
+            // and KeyAvailable would throw InvalidOperationException.
+            bool Abbruch = (!Console.IsInputRedirected && Console.KeyAvailable) || FCommand.CheckfileCommand(FileCommand.DATAPREPARER_QUIT);
             
             if (Abbruch)
             {
