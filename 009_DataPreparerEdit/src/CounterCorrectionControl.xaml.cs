@@ -483,9 +483,9 @@ namespace DataPreparerEdit
 
                     Get5MinEntries_From_NativeEntry((DBInterval)TheDPD.DP.Native_Interval_sec, TheDPVe.DPV, ref DCEs);
 
-                    // In single-value mode LastValidTimeStamp is set to this interval's start
-                    // unconditionally, even if that is later than the current value.
-                    TheDPD.DP.LastValidTimeStamp = TheDPVe.DPV.TimeStamp.AddSeconds(-TheDPD.DP.Native_Interval_sec);
+                    // As in range mode, LastValidTimeStamp only moves back to this interval's start.
+                    if (TheDPVe.DPV.TimeStamp.AddSeconds(-TheDPD.DP.Native_Interval_sec) < TheDPD.DP.LastValidTimeStamp)
+                        TheDPD.DP.LastValidTimeStamp = TheDPVe.DPV.TimeStamp.AddSeconds(-TheDPD.DP.Native_Interval_sec);
                 }
                 
                 //neues Scipt wird ausgeführt:
