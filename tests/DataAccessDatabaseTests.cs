@@ -215,6 +215,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ALostConnection_IsReturnedAsTheError()
+        {
+            using (var db = new TestDatabases())
+            {
+                var values = new List<DP_Value> { new DP_Value { SysId = FTools.SetSysId(1, 1, 1), TimeStamp = T0, Value = 1 } };
+                db.DA.Disconnect_All();
+                Assert.NotNull(db.DA.Write_DpValues(DBInterval.Interv5Minuten, values, DBImportMode.Insert_or_UpdateWhenExists));
+                Assert.NotNull(db.DA.Update_DPValueDiffAndStatus(DBInterval.Interv5Minuten, values));
+                Assert.NotNull(db.DA.Delete_DpValues(values[0].SysId, T0));
+                Assert.NotNull(db.DA.ReplaceAllDpRawValues_And_UpdateLastValidTimeStamp(1, 1, new SortedList<uint, DP_Description>(), Raw(values[0].SysId, 1)));
+            }
+        }
+
+        [Fact]
         public void ReplacingTheRawValuesOfOneDevice_KeepsTheOtherDevicesOfTheCollector()
         {
             using (var db = new TestDatabases())

@@ -484,6 +484,12 @@ namespace DataAccess_Database
 
                 return ex;
             }
+            catch (Exception e)
+            {
+                // E.g. the transaction could not be opened: the error is returned.
+                ex = e;
+                return ex;
+            }
             finally
             {
                 // Commit and rollback happen here, so that every early return inside the try also
@@ -737,6 +743,12 @@ namespace DataAccess_Database
                 } // foreach DpValue
 
                 return null;
+            }
+            catch (Exception e)
+            {
+                // E.g. the transaction could not be opened: the error is returned.
+                ex = e;
+                return ex;
             }
             finally
             {

@@ -440,8 +440,7 @@ namespace DataAccess_Database
             }
             catch (Exception e)
             {
-                // E.g. the transaction could not be opened: the error is returned, and the finally
-                // block rolls back (a missing transaction only makes that rollback fail).
+                // E.g. the transaction could not be opened: the error is returned.
                 Exc = e;
                 return Exc;
             }

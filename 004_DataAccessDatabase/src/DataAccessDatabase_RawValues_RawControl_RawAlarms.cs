@@ -399,10 +399,14 @@ namespace DataAccess_Database
 
                 return Err;
             }
+            catch (Exception e)
+            {
+                // E.g. the transaction could not be opened: the error is returned.
+                Err = e;
+                return Err;
+            }
             finally
             {
-                // If BeginTransaction itself throws, Err stays null, dbTA is null, and the commit
-                // here fails in turn.
                 if (Err == null)
                 {
                     dbTA.Commit();

@@ -232,11 +232,15 @@ namespace DataAccess_Database
                 // now update the dp description
                 ExRet = Update_DpDescription(DP, dbTA);
             }
+            catch (Exception e)
+            {
+                // E.g. the transaction could not be opened: the error is returned.
+                ExRet = e;
+            }
             finally
             {
                 // This runs on every exit from the try, including the early returns above, so no
-                // transaction is left open. If an exception is thrown instead of returned, ExRet
-                // is still null at this point.
+                // transaction is left open.
                 if (dbTA != null)
                 {
                     if (ExRet == null)
